@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Runtime.CompilerServices;
+
+
+public class CasinoController : ItemListController
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EnvironmentOverlay : MonoBehaviour
+{
+    /// <summary>
+    /// Indexed by environment number.
+    /// </summary>
+    public GameObject[] Overlays;
+}

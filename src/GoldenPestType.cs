@@ -1,0 +1,24 @@
+using UnityEngine;
+/// <summary>
+/// Offers a mission to collect gold from pests once the Presents1 tutorial is done.
+/// </summary>
+public class GoldenPestType : MissionType
+{
+    public GoldenPestType(MissionManager manager, MissionType.MissionCategory category)
+        : base(manager, category)
+    {
+    }
+
+    public override Mission CanHave()
+    {
+        if (!TutorialManager.Instance.IsComplete(Tutorial.TutorialType.Presents1))
+        {
+            return null;
+        }
+        // Paired by index: 2 or 3 gold needed pays 1, and 4 needed pays 2.
+        int[] array = new int[3] { 2, 3, 4 };
+        int[] array2 = new int[3] { 1, 1, 2 };
+        int num = UnityEngine.Random.Range(0, array.Length);
+        return new GoldenPestMission(base.Category, array[num], array2[num], 0, false);
+    }
+}

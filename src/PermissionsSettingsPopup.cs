@@ -1,0 +1,125 @@
+using UnityEngine;
+using UnityEngine.UI;
+using MelriLor.Core;
+using System;
+
+/// <summary>
+/// A separate instance with the same dialog behaviour, so it can show alongside MessagePopup.
+/// </summary>
+public class PermissionsSettingsPopup : SingletonInstance<PermissionsSettingsPopup> {
+
+    public Popup Popup;
+    public Text TitleText;
+    public Text MessageText;
+    public GameObject NoButton;
+    public GameObject YesButton;
+    public Text[] YesText;
+    public Text[] NoText;
+
+    static public void ShowOfflineMessage()
+    {
+        ShowMessage("Dialog_Offline_Message", "Dialog_Offline_Title", false, "Misc_Ok", null, null, null);
+    }
+    static public void ShowErrorMessage(string error, string title)
+    {
+        ShowMessage(error, title, false, "Misc_Ok", null, null, null);
+    }
+
+    /// <summary>
+    /// yesText and noText are localization keys; the key itself is the fallback when it has no
+    /// entry.
+    /// </summary>
+    static public void ShowMessage(string message, string title, bool show2Buttons, string yesText = null, string noText = null, Action onYes = null, Action onNo = null)
+    {
+
+        SingletonInstance<PermissionsSettingsPopup>.Instance.MessageText.SetText(message);
+        SingletonInstance<PermissionsSettingsPopup>.Instance.TitleText.SetText(title);
+
+        var loc = LocalizationManager.Instance;
+
+        if (string.IsNullOrEmpty(yesText))
+        {
+            // Falls back to the Misc_Yes key when no button text is given.
+            yesText = "Misc_Yes";
+        }
+
+        yesText = loc.GetLocalizedText(yesText, yesText);
+
+        foreach (var item in SingletonInstance<PermissionsSettingsPopup>.Instance.YesText)
+        {
+            item.text = yesText;
+        }
+
+        // The No button shows only for two-button dialogs; its labels are left unchanged
+        // otherwise.
+        SingletonInstance<PermissionsSettingsPopup>.Instance.NoButton.SetActive(show2Buttons);
+        SingletonInstance<PermissionsSettingsPopup>.Instance.YesButton.SetActive(true);
+
+        if (show2Buttons)
+        {
+            if (string.IsNullOrEmpty(noText))
+            {
+                noText = "Misc_No";
+            }
+
+            noText = loc.GetLocalizedText(noText, noText);
+            foreach (var item in SingletonInstance<PermissionsSettingsPopup>.Instance.NoText)
+            {
+                item.text = noText;
+            }
+        }
+
+        // A new call replaces any callbacks from a dialog still open.
+        SingletonInstance<PermissionsSettingsPopup>.Instance.m_onYesAction = onYes;
+        SingletonInstance<PermissionsSettingsPopup>.Instance.m_onNoAction = onNo;
+
+        SingletonInstance<PermissionsSettingsPopup>.Instance.Popup.OpenPopup();
+    }
+
+    static public void ShowMessageNoButtons(string message, string title)
+    {
+
+        // Leaves any stored callbacks in place, since no button can fire them.
+        SingletonInstance<PermissionsSettingsPopup>.Instance.MessageText.SetText(message);
+        SingletonInstance<PermissionsSettingsPopup>.Instance.TitleText.SetText(title);
+
+        SingletonInstance<PermissionsSettingsPopup>.Instance.NoButton.SetActive(false);
+        SingletonInstance<PermissionsSettingsPopup>.Instance.YesButton.SetActive(false);
+
+        SingletonInstance<PermissionsSettingsPopup>.Instance.Popup.OpenPopup();
+    }
+
+    System.Action m_onYesAction;
+    System.Action m_onNoAction;
+
+    public void OnYesPressed()
+    {
+        // Closes before running the callback so the callback may open this dialog again.
+        this.Popup.ClosePopup();
+
+        if(m_onYesAction != null)
+        {
+            m_onYesAction();
+        }
+
+        // Cleared after running so a second press cannot repeat the action.
+        m_onYesAction = null;
+        m_onNoAction = null;
+        
+    }
+
+    public void OnNoPressed()
+    {
+        this.Popup.ClosePopup();
+
+        if (m_onNoAction != null)
+        {
+            m_onNoAction();
+        }
+
+        // Both actions are dropped so neither button fires the previous dialog's callback.
+        m_onYesAction = null;
+        m_onNoAction = null;
+        
+    }
+}
