@@ -59,9 +59,9 @@ public class AboutController : MonoBehaviour
         // A FenbeLioID of zero counts as no ID, so the plain support link is opened. Any other value
         // is added to the link as a "currentid" query parameter.
         if (Singleton<TIRPCubedManager>.Instance.FenbeLioID != 0)
-            Application.OpenURL(string.Format("{0}&currentid={1}", Links.CustomerSupport(), Singleton<TIRPCubedManager>.Instance.FenbeLioID));
+            UnityEngine.Application.OpenURL(string.Format("{0}&currentid={1}", Links.CustomerSupport(), Singleton<TIRPCubedManager>.Instance.FenbeLioID));
         else
-            Application.OpenURL(Links.CustomerSupport());
+            UnityEngine.Application.OpenURL(Links.CustomerSupport());
     }
 
     public void OnMoreGamesClicked()
@@ -125,7 +125,7 @@ public class AboutController : MonoBehaviour
         {
             // Only Android tries to sign in from here. Every other platform gets the Game Center
             // error message.
-            if (Application.platform == RuntimePlatform.Android)
+            if (UnityEngine.Application.platform == RuntimePlatform.Android)
             {
                 //on Android
                 ClickerGameController.Instance._clickerUIController.BlockInput();
@@ -169,12 +169,12 @@ public class AboutController : MonoBehaviour
 
     private void UpdateText()
     {
-        ClickerHelpers.PrettyPrintDoubleWithLabelStrippingZeros(ClickerGameController.Instance.CurrentSessionCashTotal, SessionEarnings, maxDecimal: 2);
-        ClickerHelpers.PrettyPrintDoubleWithLabel(ClickerGameController.Instance.LifeTimeEarnings, LifetimeEarnings, maxDecimal: 2);
+        ClickerHelpers.PrettyPrintDoubleWithLabelStrippingZeros(ClickerGameController.Instance.CurrentSessionCashTotal, SessionEarnings, precision: 2);
+        ClickerHelpers.PrettyPrintDoubleWithLabel(ClickerGameController.Instance.LifeTimeEarnings, LifetimeEarnings, precision: 2);
         // The stored count is shown plus one, so a player who has never reset sees 1. "N0" adds
         // group separators and no decimals.
         TotalResets.text = (ClickerGameController.Instance.LifeTimeResets + 1).ToString("N0");
         // maxDecimal 0 shows whole investors only.
-        ClickerHelpers.PrettyPrintDoubleWithLabelStrippingZeros(InvestorManager.Instance.LifeTimeInvestorsEarned, TotalInvestors, maxDecimal: 0);
+        ClickerHelpers.PrettyPrintDoubleWithLabelStrippingZeros(InvestorManager.Instance.LifeTimeInvestorsEarned, TotalInvestors, precision: 0);
     }
 }

@@ -115,7 +115,7 @@ public class AdBoostController : MonoBehaviour
         if(gameObject.activeInHierarchy)
         {
             RefreshVideoUI();
-            if(NetworkState.CurrentState == NetworkState.State.Offline)
+            if(NetworkState.CurrentState == NetworkState.Status.Offline)
             {
                 NoVideoText.SetText("AdBoost_Offline");
             }
@@ -162,7 +162,7 @@ public class AdBoostController : MonoBehaviour
         }
         else
         {
-            bool hasInternet = NetworkState.CurrentState != NetworkState.State.Offline;
+            bool hasInternet = NetworkState.CurrentState != NetworkState.Status.Offline;
             bool adAvailable = SingletonInstance<AdvertisingManager>.Instance.VideoAvailable;
 
             // The values read above are replaced. Without the remove-ad flag, an ad and internet

@@ -115,7 +115,7 @@ public class AdvertisingManager : SingletonInstance<AdvertisingManager>
 		yield return new WaitUntil(() =>  ad.State != Video.AdState.Showing);
 
 		//Giving resultant is null wont make this work, so give it the state to know that itsn't one that needs awarding
-		if (ad.State == Video.AdState.Done || ad.AwardUser)
+		if (ad.State == Video.AdState.Finished || ad.AwardUser)
 		{
 			Debug.LogFormat("State is... {0}" , ad.State);
 			CompleteAdPlay (ad, onVideoComplete);
@@ -126,7 +126,7 @@ public class AdvertisingManager : SingletonInstance<AdvertisingManager>
 		// to arrive.
 		float timeOutTime = Time.realtimeSinceStartup + 10f;
 		
-		yield return new WaitUntil(() => ad.AwardUser || ad.State == Video.AdState.Done || Time.realtimeSinceStartup > timeOutTime);
+		yield return new WaitUntil(() => ad.AwardUser || ad.State == Video.AdState.Finished || Time.realtimeSinceStartup > timeOutTime);
 		
 		CompleteAdPlay (ad, onVideoComplete);
 	}

@@ -148,5 +148,11 @@ public static class ArrayExtensions
 		return count;
 	}
 
-
+	public static void ForEach<T>(this IEnumerable<T> values, Action<T> action)
+	{
+		foreach (T value in values)
+		{
+			action(value);
+		}
+	}
 }

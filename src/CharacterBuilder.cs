@@ -22,7 +22,7 @@ public class CharacterBuilder : MonoBehaviour
 		get
 		{
 			var deviceManager = DeviceQualityManager.Instance;
-			if (deviceManager && DeviceQualityManager.Instance.CurrentDevice.MemoryCapability == DeviceQualityManager.MemoryCapabilityBucket.Low)
+			if (deviceManager && DeviceQualityManager.Instance.CurrentDevice.MemoryCapability == DeviceQualityManager.MemoryCapability.Low)
 			{
 				return CharacterRigAssetLowSpec;
 			}
@@ -45,7 +45,7 @@ public class CharacterBuilder : MonoBehaviour
         {
 			var deviceManager = DeviceQualityManager.Instance;
 
-            if (deviceManager && DeviceQualityManager.Instance.CurrentDevice.MemoryCapability == DeviceQualityManager.MemoryCapabilityBucket.Low)
+            if (deviceManager && DeviceQualityManager.Instance.CurrentDevice.MemoryCapability == DeviceQualityManager.MemoryCapability.Low)
             {
                 return OddballRigAssetLowSpec;
             }

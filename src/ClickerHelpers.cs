@@ -445,7 +445,7 @@ public static class ClickerHelpers
 		{
 			// Destroy is deferred to the end of the frame at runtime; in edit mode only
 			// DestroyImmediate removes the object.
-			if( Application.isPlaying ) {
+			if( UnityEngine.Application.isPlaying ) {
     			GameObject.Destroy(obj);
 			}
     		else {

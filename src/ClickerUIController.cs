@@ -324,7 +324,7 @@ public class ClickerUIController : MonoBehaviour
         // Quits only after the cloud save manager reports Destroyed, so a pending upload can
         // finish. Until then the spinner stays visible.
         yield return new WaitUntil(() => SingletonInstance<CloudSaveManager>.Instance.Destroyed);
-        Application.Quit();
+        UnityEngine.Application.Quit();
     }
     public void ShowWelcomeBack()
     {
@@ -438,7 +438,7 @@ public class ClickerUIController : MonoBehaviour
     public void OutGame(string success)
     {
         Debug.Log("Outgame " + success);
-        Application.Quit();
+        UnityEngine.Application.Quit();
     }
 
     public void CloseOutGame(string close)

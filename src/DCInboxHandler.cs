@@ -132,15 +132,15 @@ public class DCInboxHandler : MonoBehaviour
 		// Wait till this is valid.
 		yield return new WaitUntil(() => FenbeLio.CoreObjectManager.ServerConnection != null && FenbeLio.CoreObjectManager.ServerConnection.IsReady);
 
-		FenbeLio.AsyncFenbeLioOperation<bool>  fetchOp = m_messagingService.FetchMessages();
+		FenbeLio.AsyncFenbeLioOperation<bool>  fetchOp = m_messagingService.RefreshMessages();
 
-		while (!fetchOp.IsCompleted) {
+		while (!fetchOp.IsComplete) {
 			yield return null;
 		}
 
 		yield return new WaitUntil(() => ClickerGameController.Instance != null && InvestorManager.Instance != null);
 
-		List<FenbeLio.Services.Message> messages = m_messagingService.PopulatedMessages;
+		List<FenbeLio.Services.Message> messages = m_messagingService.AllMessages;
 		int numMessages = messages.Count;
 		FenbeLio.Services.Message message;
 		MessageSubtype messageSubtype;
@@ -155,7 +155,7 @@ public class DCInboxHandler : MonoBehaviour
 			
 			// A message with no subtype or an unparsable one is marked read so it is not fetched
 			// again; a parsed subtype outside the handled cases is left unread and untouched.
-			if (!string.IsNullOrEmpty(message.Subtype) && Core.Math.TryIntegerParse(message.Subtype, out messageSubtype)) {
+			if (!string.IsNullOrEmpty(message.Subtype) && Enum.TryParse(message.Subtype, out messageSubtype)) {
 				switch (messageSubtype) {
 					case MessageSubtype.CurrencyReward:
 						// Messages are handled one at a time, each waiting for its popup to close,
@@ -168,7 +168,7 @@ public class DCInboxHandler : MonoBehaviour
 						break;
 				}
 			} else {
-				message.MarkMessageRead(null);
+				message.MarkMessageRead();
 			}
 		}
 	}
@@ -201,7 +201,7 @@ public class DCInboxHandler : MonoBehaviour
 					// reward after the server has recorded it as claimed.
 					ClickerGameController.Instance.SaveData(false);
 					Core.Storage.KeyValueStorage.TempForceSave();
-					message.MarkMessageRead(null);
+					message.MarkMessageRead();
 
 					if (!message.IsUserMessage) {
 						MarkAppMessageRead(message);
@@ -275,7 +275,7 @@ public class DCInboxHandler : MonoBehaviour
 			ClickerGameController.Instance.SaveableActions ++;
 			ClickerGameController.Instance.SaveData(false);
 			Core.Storage.KeyValueStorage.TempForceSave();
-			message.MarkMessageRead(null);
+			message.MarkMessageRead();
 
 			if (!message.IsUserMessage) {
 				MarkAppMessageRead(message);

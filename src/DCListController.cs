@@ -25,7 +25,7 @@ public class DCListController : ItemListController
 
 	public List<DCListItem> ListItems;
 
-	public override void SetupListCells (List<object> data, ItemListController.CellType cType = ItemListController.CellType.UPGRADES)
+	public override void SetupListCells (List<object> data, ItemListController.CellType cType = ItemListController.CellType.UpgradePurchaseObject)
 	{
 		// Cells are never created here, only collected; the data list must hold at least as many
 		// entries as there are cells or indexing throws.

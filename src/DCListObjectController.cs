@@ -249,7 +249,7 @@ abstract public class DCListObjectController : MonoBehaviour, IListItem
 		if (DescriptionLabel != null)
 			DescriptionLabel.SetText(Description, m_amount);
 		for (int i = 0; i < CostLabels.Length; i++) {
-			ClickerHelpers.PrettyPrintDoubleWithLabelStrippingZeros(m_price, CostLabels[i], 0, bold:true);
+			ClickerHelpers.PrettyPrintDoubleWithLabelStrippingZeros(m_price, CostLabels[i], 0);
 		}
 
         // The piggybank icon is shown only for known upgrades that carry gold while the piggybank

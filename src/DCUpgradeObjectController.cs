@@ -43,7 +43,7 @@ public class DCUpgradeObjectController : DCListObjectController
 			string fileLocation = data["Image"].ToString();
 
 			if (IconImage != null) {
-				PerksImageDatabase database = transform.parent.GetComponent<PerksImageDatabase>();
+				InvestorImageDatabase database = transform.parent.GetComponent<InvestorImageDatabase>();
 				if (database != null && database.Sprites.ContainsKey (fileLocation)) {
 					IconImage.sprite = database.Sprites [fileLocation];
 				}
@@ -55,7 +55,7 @@ public class DCUpgradeObjectController : DCListObjectController
 	{
 		if (data != null) {
 			if (IconImage != null) {
-				PerksImageDatabase database = transform.parent.GetComponent<PerksImageDatabase>();
+				InvestorImageDatabase database = transform.parent.GetComponent<InvestorImageDatabase>();
 				if (database != null && database.Sprites.ContainsKey (data.Image)) {
 					IconImage.sprite = database.Sprites [data.Image];
 				}

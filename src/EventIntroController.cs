@@ -75,7 +75,7 @@ public class EventIntroController : MonoBehaviour
 			}
 			// A key seen in an earlier year, before October, stays hidden for this one event ID; a
 			// year match alone would show it again from January.
-			if (currentTimedEvent.ID == TimedEvent.TimedEventID.HALLOWEEN_2018 && utcNow.Month < 10)
+			if (currentTimedEvent.ID == TimedEvent.TimedEventID.HALLOWEEN && utcNow.Month < 10)
 			{
 				return false;
 			}

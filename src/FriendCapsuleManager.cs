@@ -323,7 +323,7 @@ public class FriendCapsuleManager : MonoBehaviour
 
     private void NetworkStateChanged(NetworkState.Status status)
     {
-        if (status == NetworkState.Status.OFFLINE)
+        if (status == NetworkState.Status.Offline)
         {
             for (int i = 0; i < m_friendCapsules.Length; ++i)
             {
@@ -341,7 +341,7 @@ public class FriendCapsuleManager : MonoBehaviour
     {
         // While offline or not logged in to Facebook, the states are left as they are. Going
         // offline sets every capsule to Empty through NetworkStateChanged.
-        if (MelriLor.Core.NetworkState.CurrentState == NetworkState.Status.OFFLINE
+        if (MelriLor.Core.NetworkState.CurrentState == NetworkState.Status.Offline
             || !OddballSocialManager.Instance.FacebookLoggedIn)
         {
             return;
@@ -394,7 +394,7 @@ public class FriendCapsuleManager : MonoBehaviour
         Log.Debug("FB: FriendCapsuleManager - On Tank Clicked : " + id);
         int tankIndex = -1;
         bool parsed = int.TryParse(id, out tankIndex);
-        if (m_friendCapsules[tankIndex].FenbeLioID == -1 || MelriLor.Core.NetworkState.CurrentState == NetworkState.Status.OFFLINE)
+        if (m_friendCapsules[tankIndex].FenbeLioID == -1 || MelriLor.Core.NetworkState.CurrentState == NetworkState.Status.Offline)
         {
             return;
         }

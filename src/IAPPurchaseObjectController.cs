@@ -121,7 +121,7 @@ public class IAPPurchaseObjectController : MonoBehaviour
     /// </summary>
     public virtual void OnPurchase()
     {
-        if (NetworkState.CurrentState == NetworkState.NetworkStates.Offline)
+        if (NetworkState.CurrentState == NetworkState.Status.Offline)
         {
             MessagePopup.ShowOfflineMessage();
         }

@@ -46,13 +46,13 @@ public class IVIPresent : FairiePresent
 
         // Only an Active drone times out. Idle (popup open) and the terminal states are never
         // pushed back to Leaving by this timer.
-        if ((m_currentTimer >= AliveTime) && (m_state == IVIState.Active))
+        if ((m_currentTimer >= AliveTime) && (m_state == IVIState.Ready))
         {
             m_state = IVIState.Leaving;
             return;
         }
 
-        if (m_state == IVIState.Active)
+        if (m_state == IVIState.Ready)
         {
             RectTransform rt = transform as RectTransform;
             if (rt != null)
@@ -146,7 +146,7 @@ public class IVIPresent : FairiePresent
         }
 
         // Video not available.
-        if ((SingletonInstance<AdvertisingManager>.Instance.VideoAvailable == false) && (m_state == IVIState.Active))
+        if ((SingletonInstance<AdvertisingManager>.Instance.VideoAvailable == false) && (m_state == IVIState.Ready))
         {
             m_state = IVIState.Leaving;
         }
@@ -222,7 +222,7 @@ public class IVIPresent : FairiePresent
     {
         // Taps count only while the drone is on screen. Moving to Idle freezes movement and the
         // timeout until the popup resolves.
-        if ((m_state == IVIState.Active) || (m_state == IVIState.Leaving))
+        if ((m_state == IVIState.Ready) || (m_state == IVIState.Leaving))
         {
             m_state = IVIState.Idle;
 

@@ -100,7 +100,7 @@ public class PiggyBankPurchaseObjectController :IAPPurchaseObjectController
     public override void OnPurchase()
     {
         //check connection
-        if (NetworkState.CurrentState == NetworkState.ConnectionState.Offline)
+        if (NetworkState.CurrentState == NetworkState.Status.Offline)
         {
             MessagePopup.ShowOfflineMessage();
             return;

@@ -39,12 +39,12 @@ public class RateGamePopup : SingletonInstance<RateGamePopup>
 		
 		string URL = MelriLor.Core.Links.RateGame();
 
-		Application.OpenURL(URL);
+		UnityEngine.Application.OpenURL(URL);
 	}
 	
 	public void OnRateGamePressed()
 	{
-		ClickerAnalytics.Instance.ReportNUFFunnel(TutorialManager.Tutorial.DismissRateGame);
+		ClickerAnalytics.Instance.ReportNUFFunnel((int)Tutorial.TutorialType.DismissRateGame + 1);
 		DoRateGame();
 		Popup.ClosePopup();
 	}
@@ -52,7 +52,7 @@ public class RateGamePopup : SingletonInstance<RateGamePopup>
 	public void OnLaterPressed()
 	{
 		// Reports the same funnel step as rating, so both choices count as dismissing the popup.
-		ClickerAnalytics.Instance.ReportNUFFunnel(TutorialManager.Tutorial.DismissRateGame);
+		ClickerAnalytics.Instance.ReportNUFFunnel((int)Tutorial.TutorialType.DismissRateGame + 1);
 		Popup.ClosePopup();
 	}
 }

@@ -21,7 +21,7 @@ public class RequestAndroidPermissions : MonoBehaviour
 	public static bool CheckPermissions(string[] permissions)
 	{
 		// Returns true on any other platform without checking anything.
-		if (Application.platform != RuntimePlatform.Android) 
+		if (UnityEngine.Application.platform != RuntimePlatform.Android) 
 		{
 			return true;
 		}

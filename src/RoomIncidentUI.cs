@@ -54,7 +54,7 @@ public class RoomIncidentUI : MonoBehaviour
         {
             // Fraction of progress through the current level, e.g. count 150 between XP 100 and
             // NextXP 200 gives 0.5.
-            float exp = (generator.CurrentCount - generator.CurrentLevel.XP) / (float)(generator.CurrentLevel.NextXP - generator.CurrentLevel.XP);
+            float exp = (float)(generator.CurrentCount - generator.CurrentLevel.XP) / (float)(generator.CurrentLevel.NextXP - generator.CurrentLevel.XP);
             // Platinum is always shown full regardless of the computed fraction.
             if (generator.CurrentLevel.Rarity == ClickerConstants.Rarity.Platinum)
             {

@@ -82,7 +82,7 @@ public class SectorBuilder : MonoBehaviour
     private bool UseLowSpec(bool editor, bool highspec)
     {
         DeviceQualityManager qm = DeviceQualityManager.Instance;
-        if (qm && DeviceQualityManager.Instance.CurrentDevice.MemoryCapability == DeviceMemoryCapability.Low)
+        if (qm && DeviceQualityManager.Instance.CurrentDevice.MemoryCapability == DeviceQualityManager.MemoryCapability.Low)
         {
             return true;
         }

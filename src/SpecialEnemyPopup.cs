@@ -3,7 +3,7 @@ using MelriLor.Core;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class SpecialEnemyPopup : MelriLor.Core.SingletonInstance<SpecialEnemyPopup> {	
+public class SpecialEnemyPopup : SingletonInstance<SpecialEnemyPopup> {	
 
 	private string AnalyticsEventName {get;set;}
 	private string URL {get; set;}
@@ -18,7 +18,7 @@ public class SpecialEnemyPopup : MelriLor.Core.SingletonInstance<SpecialEnemyPop
 	
 	public void OnConfirmClicked(){
 
-		Application.OpenURL(this.URL);
+		UnityEngine.Application.OpenURL(this.URL);
 
 		this.Popup.ClosePopup();
 

@@ -107,7 +107,7 @@ public class TIRPCubedManager : MelriLor.Core.Singleton<TIRPCubedManager>
         bool registerForPush = false;
 
         // Register for push notifications if already has a device token.
-        if (KeyValueStorage.TryGetValue<bool>(c_profileKeyDeviceRegisteredForPush, out registerForPush) && registerForPush != false || Application.platform == RuntimePlatform.IPhonePlayer) 
+        if (KeyValueStorage.TryGetValue<bool>(c_profileKeyDeviceRegisteredForPush, out registerForPush) && registerForPush != false || UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer) 
         {
             pushNotifications.RegisterDevice();
         }
@@ -130,7 +130,7 @@ public class TIRPCubedManager : MelriLor.Core.Singleton<TIRPCubedManager>
     {
         // A one second grace period when offline at start, giving reachability a chance to change
         // before counting attempts.
-        if (NetworkState.CurrentState == NetworkReachability.NotReachable)
+        if (NetworkState.CurrentState == NetworkState.Status.Offline)
         {
             yield return new WaitForSeconds(1.0f);
         }
@@ -147,7 +147,7 @@ public class TIRPCubedManager : MelriLor.Core.Singleton<TIRPCubedManager>
             // m_secondsBetweenOnlineCheck = 5 and 3 attempts the total wait is at most about 15
             // seconds.
             float endTime = Time.realtimeSinceStartup + m_secondsBetweenOnlineCheck;
-            if (NetworkState.CurrentState == NetworkReachability.NotReachable)
+            if (NetworkState.CurrentState == NetworkState.Status.Offline)
             {
                 //when the network is down, CoreObjectManager.ServerConnection is null.
                 yield return new WaitForEndOfFrame();
@@ -175,7 +175,7 @@ public class TIRPCubedManager : MelriLor.Core.Singleton<TIRPCubedManager>
         }
 
         // Set before the login starts so server responses come in the device language.
-        CoreObjectManager.ServerConnection.SetLanguageAcceptHeader(SystemLanguageHeaderMappings.GetHeaderStringFromSystemLanguage(Application.systemLanguage));
+        CoreObjectManager.ServerConnection.SetLanguageAcceptHeader(SystemLanguageHeaderMappings.GetHeaderStringFromSystemLanguage(UnityEngine.Application.systemLanguage));
         User user = GetStoredUser();
         // Stays null when nothing is stored, letting the auto-login task start without a user.
         Dictionary<string, object> dict = null;

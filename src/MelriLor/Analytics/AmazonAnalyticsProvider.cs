@@ -43,7 +43,7 @@ namespace MelriLor.Analytics
                 // error handler is hooked up only when this provider first stores its reference.
                 m_manager = MobileAnalyticsManager.GetOrCreateInstance(MobileAnalyticsApplicationIdentifier, credentials, MobileAnalyticsRegion);
                 m_manager.MobileAnalyticsErrorEvent += OnAnalyticsError;
-                Application.stackTraceLogType = StackTraceLogType.ScriptOnly;
+                UnityEngine.Application.stackTraceLogType = StackTraceLogType.ScriptOnly;
                 UnityEngine.Debug.logger.LogWarning("Pinpoint", "Pinpoint logs are hooked up and ready to go.");
             }
         }
@@ -67,7 +67,7 @@ namespace MelriLor.Analytics
         /// </summary>
         private void OnAnalyticsError(object sender, MobileAnalyticsErrorEventArgs args)
         {
-            Application.stackTraceLogType = StackTraceLogType.ScriptOnly;
+            UnityEngine.Application.stackTraceLogType = StackTraceLogType.ScriptOnly;
             Amazon.MobileAnalytics.AmazonMobileAnalyticsException mobileAnalyticsException = args.Exception as Amazon.MobileAnalytics.AmazonMobileAnalyticsException;
             if (mobileAnalyticsException != null)
             {

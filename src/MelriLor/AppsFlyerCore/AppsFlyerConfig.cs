@@ -98,7 +98,7 @@ namespace MelriLor.AppsFlyerCore
         /// </summary>
         private void Start()
         {
-            AppsFlyerConfig config = ConfigManager.Instance.GetConfig<AppsFlyerConfig>();
+            AppsFlyerConfig config = ProjectConfig.Instance.GetConfig<AppsFlyerConfig>();
             if (config == null)
             {
                 Debug.LogWarning("AppsFlyerConfig is not set on ConfigManager! AppsFlyer will not function!", this);

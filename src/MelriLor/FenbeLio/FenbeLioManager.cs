@@ -236,8 +236,8 @@ namespace MelriLor.FenbeLio
         /// </summary>
         public void Connect()
         {
-            // A config from ConfigManager overrides the serialized one.
-            ConnectionConfig appConfig = ConfigManager.Instance.GetConfig<ConnectionConfig>();
+            // A config from ProjectConfig overrides the serialized one.
+            ConnectionConfig appConfig = ProjectConfig.Instance.GetConfig<ConnectionConfig>();
             Connect(appConfig != null ? appConfig : m_connectionConfig);
         }
 
@@ -253,7 +253,7 @@ namespace MelriLor.FenbeLio
                 return;
             }
 
-            MelriLor.Core.Debug.Assert(!IsReady);
+            UnityEngine.Debug.Assert(!IsReady);
 
             UnityEngine.Debug.Log(string.Format("Connecting with ConnectionConfig:{0}", newConfig.name));
 

@@ -399,7 +399,7 @@ namespace MelriLor.Social
 				// A GUID per file means repeated shares never overwrite each other.
 				string fileName = newShareInfo.LocalStorageName + "_ScreenShot_" + ss + ".png";
 				// This path is never used; the file is written to the cache dir Java reports.
-				string fullPathName = (Application.temporaryCachePath + "/" + fileName);
+				string fullPathName = (UnityEngine.Application.temporaryCachePath + "/" + fileName);
 				
 				string facebookMessage = newShareInfo.FacebookShareText + " " + newShareInfo.ShareLink;
 				

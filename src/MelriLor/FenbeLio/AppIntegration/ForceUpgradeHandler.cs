@@ -46,7 +46,7 @@ namespace MelriLor.FenbeLio.AppIntegration
 
         private void OnButtonPressed(int obj)
         {
-            Application.OpenURL(URL);
+            UnityEngine.Application.OpenURL(URL);
         }
     }
 }

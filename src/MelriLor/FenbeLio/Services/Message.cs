@@ -47,8 +47,12 @@ namespace MelriLor.FenbeLio.Services
 			if(dataTree.TryGetTypedValue("payload", out payloadData))
 				payload = MelriLor.FenbeLio.Services.PayloadDescription.CreateFromDataTree(payloadData);
 
+			string subtype;
+			dataTree.TryGetTypedValue("subtype", out subtype);
+
 			var message = new Message();
 			message.m_messagingService = messagingService;
+			message.Subtype = subtype;
 			message.GUID = guid;
 			message.Type = (int)type;
 			message.ExpiryTime = expires;
@@ -96,8 +100,12 @@ namespace MelriLor.FenbeLio.Services
 				dataTree.TryGetTypedValue("alliance_id", 0L, out recipientId);
 			}
 
+			string subtype;
+			dataTree.TryGetTypedValue("subtype", out subtype);
+
 			var message = new Message();
 			message.m_messagingService = messagingService;
+			message.Subtype = subtype;
 			message.GUID = guid;
 			message.Type = (int)type;
 			message.ExpiryTime = expires;
@@ -120,6 +128,7 @@ namespace MelriLor.FenbeLio.Services
 
 		public int TypedMessageID { get; private set; }
 		public int Type { get; private set; }
+		public string Subtype { get; private set; }
 		public long ExpiryTime { get; private set; }
 		public PayloadDescription PayloadDescription { get; private set; }
 		public IDictionary<String, object> Data { get; private set; }

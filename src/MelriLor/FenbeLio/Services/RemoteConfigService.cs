@@ -205,7 +205,7 @@ namespace MelriLor.FenbeLio.Services
 						{
 							// Debug.Break pauses the Unity editor only; the bad entry is left out
 							// of the new set.
-							Debug.Break();
+							UnityEngine.Debug.Break();
 						}
 					}
 				}

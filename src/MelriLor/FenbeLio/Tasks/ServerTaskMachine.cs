@@ -75,7 +75,7 @@ namespace MelriLor.FenbeLio.Tasks
 			}
 		}
 
-		public void LinkServerTask(ServerTask source, ServerTask success, ServerTask failure)
+		public void LinkServerTask(ServerTask source, ServerTask success, ServerTask failure = null)
 		{
 			source.OnSuccess = success;
 			source.OnFailure = failure;

@@ -1,0 +1,26 @@
+// The start: plays Unity's part. It sets the data folder, loads the first scene, then runs
+// frames until Application.Quit or for --frames N, printing the log.
+using System;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			int frames = 300;
+			string data = "data";
+			for (int i = 0; i + 1 < args.Length; i++)
+			{
+				if (args[i] == "--frames") frames = int.Parse(args[++i]);
+				else if (args[i] == "--data") data = args[++i];
+				else if (args[i] == "--server-port") Scenes.ServerPort = int.Parse(args[++i]);
+			}
+			Scenes.Start(data);
+			Engine.Run(frames);
+			Debug.Log("Player: ran " + Engine.FrameCount + " frames, " + Time.time.ToString("F1") + " s of game time");
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+/// <summary>
+/// The dog companion bought in the store: whether the feature is on and whether the player owns
+/// the dog.
+/// </summary>
+public class DogCompanionManager : SingletonInstance<DogCompanionManager>
+{
+    /// <summary>
+    /// Catalogue identifier of the dog companion product. The catalogue comes from the server and
+    /// is not in src/, so this is a local name that the store's catalogue must use.
+    /// </summary>
+    public static readonly string DogCompanionProductID = "DogCompanion";
+
+    /// <summary>
+    /// True once the dog has been claimed.
+    /// </summary>
+    public bool IsPuchased { get; private set; }
+
+    /// <summary>
+    /// True while the dog companion is offered; false until it is switched on.
+    /// </summary>
+    public bool IsEnabled { get; private set; }
+
+    /// <summary>
+    /// Grants the dog after a purchase or a reward.
+    /// </summary>
+    public void Claim()
+    {
+        IsPuchased = true;
+    }
+}

@@ -1,0 +1,22 @@
+namespace MelriLor.Notifications.Component
+{
+    using Core;
+    using System;
+
+    /// <summary>
+    /// The GameObject side of push notifications: the platform reports the registration result
+    /// here, and PushNotifications listens to these events.
+    /// </summary>
+    public class PushNotificationsComponent : SingletonBehaviour<PushNotificationsComponent>
+    {
+        /// <summary>
+        /// Raised with the push token.
+        /// </summary>
+        public event Action<string> DeviceRegistered;
+
+        /// <summary>
+        /// Raised with the error text.
+        /// </summary>
+        public event Action<string> DeviceRegistrationError;
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelriLor.Notifications.iOS
+{
+    /// <summary>
+    /// Nothing in src/ uses a type of this namespace; this keeps the namespace declared so that the
+    /// using directive in ClickerNotifications.cs resolves.
+    /// </summary>
+    internal static class NamespaceAnchor
+    {
+    }
+}

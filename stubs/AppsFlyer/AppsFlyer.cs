@@ -1,0 +1,97 @@
+// Stand-in for the AppsFlyer SDK for Unity: the AppsFlyer calls the game makes. Nothing is sent: rich
+// events and receipts are kept in lists and logged; no answer comes back to the callback object.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class AppsFlyer
+{
+	/// <summary>
+	/// One trackRichEvent call.
+	/// </summary>
+	public class RichEvent
+	{
+		public string Name;
+		public Dictionary<string, string> Values;
+	}
+
+	/// <summary>
+	/// One validateReceipt call.
+	/// </summary>
+	public class Receipt
+	{
+		public string PublicKey;
+		public string PurchaseData;
+		public string Signature;
+		public string Price;
+		public string Currency;
+		public Dictionary<string, string> AdditionalParameters;
+	}
+
+	private static List<RichEvent> s_trackedEvents = new List<RichEvent>();
+	private static List<Receipt> s_validatedReceipts = new List<Receipt>();
+	private static string s_devKey;
+	private static string s_appId;
+	private static bool s_isDebug;
+
+	/// <summary>
+	/// Every trackRichEvent call, oldest first.
+	/// </summary>
+	public static List<RichEvent> TrackedEvents { get { return s_trackedEvents; } }
+
+	/// <summary>
+	/// Every validateReceipt call, oldest first.
+	/// </summary>
+	public static List<Receipt> ValidatedReceipts { get { return s_validatedReceipts; } }
+
+	public static void init(string devKey)
+	{
+		s_devKey = devKey;
+	}
+
+	public static void setAppID(string appID)
+	{
+		s_appId = appID;
+	}
+
+	public static void setIsDebug(bool shouldEnable)
+	{
+		s_isDebug = shouldEnable;
+	}
+
+	/// <summary>
+	/// The named object's methods would hear the validation answers; the stand-in validates
+	/// nothing, so none comes.
+	/// </summary>
+	public static void createValidateInAppListener(string aObject, string callbackMethod, string callbackFailedMethod)
+	{
+	}
+
+	/// <summary>
+	/// The named object's methods would hear the install's conversion data; the stand-in has none,
+	/// so none comes.
+	/// </summary>
+	public static void loadConversionData(string callbackObject, string callbackMethod, string callbackFailedMethod)
+	{
+	}
+
+	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
+	{
+		s_trackedEvents.Add(new RichEvent { Name = eventName, Values = eventValues });
+		Debug.Log("AppsFlyer: " + eventName + " {" + string.Join(", ", eventValues.Select(v => v.Key + "=" + v.Value)) + "}");
+	}
+
+	public static void validateReceipt(string publicKey, string purchaseData, string signature, string price, string currency, Dictionary<string, string> additionalParameters)
+	{
+		s_validatedReceipts.Add(new Receipt
+		{
+			PublicKey = publicKey,
+			PurchaseData = purchaseData,
+			Signature = signature,
+			Price = price,
+			Currency = currency,
+			AdditionalParameters = additionalParameters
+		});
+		Debug.Log("AppsFlyer: validate receipt " + purchaseData + " price " + price + " " + currency);
+	}
+}

@@ -1,0 +1,312 @@
+// Stand-in for Unity's static services: Time (from the Engine loop), Debug (to the console),
+// Application (Android, the data folder), PlayerPrefs (a JSON file in the data folder), Screen,
+// Input (no devices), SystemInfo, and the inspector attributes (no effect).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get { return Engine.s_time; } }
+		public static float unscaledTime { get { return Engine.s_realtime; } }
+		public static float timeSinceLevelLoad { get { return Engine.s_time; } }
+		public static float realtimeSinceStartup { get { return Engine.s_realtime; } }
+		public static float deltaTime { get; internal set; }
+		public static float unscaledDeltaTime { get; internal set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get { return Engine.FrameCount; } }
+	}
+
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum StackTraceLogType { None, ScriptOnly, Full }
+
+	public interface ILogger
+	{
+		bool logEnabled { get; set; }
+		LogType filterLogType { get; set; }
+		void Log(object message);
+		void LogWarning(string tag, object message);
+	}
+
+	class ConsoleLogger : ILogger
+	{
+		public bool logEnabled { get; set; } = true;
+		public LogType filterLogType { get; set; } = LogType.Log;
+		public void Log(object message) { Debug.Log(message); }
+		public void LogWarning(string tag, object message) { Debug.LogWarning(tag + ": " + message); }
+	}
+
+	public static class Debug
+	{
+		static readonly ILogger s_logger = new ConsoleLogger();
+		public static ILogger logger { get { return s_logger; } }
+		public static ILogger unityLogger { get { return s_logger; } }
+		public static bool isDebugBuild { get { return true; } }
+
+		/// <summary>Raised for each line logged, with its level (the tests read the log through it).</summary>
+		public static event Action<LogType, string> Logged;
+
+		static void Write(LogType type, object message)
+		{
+			if (!s_logger.logEnabled) return;
+			string text = message == null ? "Null" : message.ToString();
+			Console.WriteLine("[" + type + "] " + text);
+			Logged?.Invoke(type, text);
+		}
+
+		public static void Log(object message) { Write(LogType.Log, message); }
+		public static void Log(object message, Object context) { Write(LogType.Log, message); }
+		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+		public static void LogError(object message) { Write(LogType.Error, message); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
+		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+		public static void Break() { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public enum SystemLanguage
+	{
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
+		Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
+		Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
+		Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
+		Hungarian = 18
+	}
+
+	public static class Application
+	{
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static bool isPlaying { get { return true; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isMobilePlatform { get { return true; } }
+		public static bool isFocused { get; internal set; } = true;
+		public static bool runInBackground { get; set; }
+		public static int targetFrameRate { get; set; } = -1;
+		public static string version { get { return "1.0.0"; } }
+		public static string identifier { get { return "com.melrilor.clicker"; } }
+		public static string bundleIdentifier { get { return identifier; } }
+		public static string productName { get { return "Clicker"; } }
+		public static string companyName { get { return "MelriLor"; } }
+		public static string unityVersion { get { return "5.6.0f3"; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static StackTraceLogType stackTraceLogType { get; set; }
+		public static string persistentDataPath { get { return Folder("persistent"); } }
+		public static string temporaryCachePath { get { return Folder("cache"); } }
+		public static string dataPath { get { return Folder("app"); } }
+		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+
+		static string Folder(string name)
+		{
+			var path = Path.Combine(Engine.DataPath ?? Path.GetFullPath("data"), name);
+			Directory.CreateDirectory(path);
+			return path;
+		}
+
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+
+		public static void Quit()
+		{
+			Debug.Log("Application.Quit");
+			Engine.SendApplicationMessage("OnApplicationQuit");
+			Engine.QuitRequested = true;
+		}
+
+		/// <summary>URLs opened by the game, in order (the phone would open the browser or store).</summary>
+		public static readonly List<string> OpenedUrls = new List<string>();
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); OpenedUrls.Add(url); }
+		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot " + filename); }
+		public static void CaptureScreenshot(string filename, int superSize) { CaptureScreenshot(filename); }
+		public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name); }
+	}
+
+	/// <summary>Kept in PlayerPrefs.json in the data folder, written on every change.</summary>
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, JsonElement> s_values;
+
+		static string FilePath { get { return Path.Combine(Engine.DataPath ?? Path.GetFullPath("data"), "PlayerPrefs.json"); } }
+
+		static Dictionary<string, JsonElement> Values
+		{
+			get
+			{
+				if (s_values == null)
+				{
+					s_values = File.Exists(FilePath)
+						? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath))
+						: new Dictionary<string, JsonElement>();
+				}
+				return s_values;
+			}
+		}
+
+		static void Set(string key, object value)
+		{
+			Values[key] = JsonSerializer.SerializeToElement(value);
+			Save();
+		}
+
+		public static void SetInt(string key, int value) { Set(key, value); }
+		public static void SetFloat(string key, float value) { Set(key, value); }
+		public static void SetString(string key, string value) { Set(key, value); }
+		public static int GetInt(string key, int defaultValue = 0)
+		{
+			JsonElement e;
+			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? (int)e.GetDouble() : defaultValue;
+		}
+		public static float GetFloat(string key, float defaultValue = 0f)
+		{
+			JsonElement e;
+			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : defaultValue;
+		}
+		public static string GetString(string key, string defaultValue = "")
+		{
+			JsonElement e;
+			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
+		}
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
+		public static void DeleteAll() { Values.Clear(); Save(); }
+		public static void Save()
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+		}
+	}
+
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+
+	public struct Resolution { public int width, height, refreshRate; }
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1080;
+		public static int height { get; set; } = 1920;
+		public static float dpi { get { return 440f; } }
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		public static int sleepTimeout { get; set; }
+		public static bool fullScreen { get; set; } = true;
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
+	}
+
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+
+	public static class SystemInfo
+	{
+		public static string deviceUniqueIdentifier { get { return "0123456789abcdef"; } }
+		public static string deviceModel { get { return "Android Stand-in"; } }
+		public static string deviceName { get { return "Android"; } }
+		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
+		public static string operatingSystem { get { return "Android OS 8.0.0 / API-26"; } }
+		public static int systemMemorySize { get { return 4096; } }
+		public static int graphicsMemorySize { get { return 1024; } }
+		public static int processorCount { get { return Environment.ProcessorCount; } }
+		public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
+		public static bool supportsGyroscope { get { return false; } }
+	}
+
+	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Mouse0 = 323, Mouse1, Mouse2 }
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position;
+		public Vector2 deltaPosition;
+		public TouchPhase phase;
+		public int tapCount;
+		public float pressure;
+		public float maximumPossiblePressure;
+	}
+
+	/// <summary>No input devices: nothing is ever pressed.</summary>
+	public static class Input
+	{
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static int touchCount { get { return 0; } }
+		public static Touch[] touches { get { return new Touch[0]; } }
+		public static bool touchPressureSupported { get { return false; } }
+		public static bool multiTouchEnabled { get; set; }
+		public static bool anyKey { get { return false; } }
+		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
+		public static bool GetKey(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		public static float GetAxis(string axis) { return 0f; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public class NonReorderableAttribute : Attribute { }
+	public class PropertyAttribute : Attribute { }
+	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+	public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { } public SpaceAttribute(float height) { this.height = height; } }
+	public class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public class MinAttribute : PropertyAttribute { public readonly float min; public MinAttribute(float min) { this.min = min; } }
+	public class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+	public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+	public class ContextMenuItemAttribute : PropertyAttribute { public ContextMenuItemAttribute(string name, string function) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+	}
+	public class ExecuteInEditMode : Attribute { }
+	public class DisallowMultipleComponent : Attribute { }
+	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+	public class ContextMenu : Attribute { public ContextMenu(string itemName) { } public ContextMenu(string itemName, bool isValidateFunction) { } }
+	public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+	public class SelectionBaseAttribute : Attribute { }
+	public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+	public class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
+	public class DelayedAttribute : PropertyAttribute { }
+}
+
+namespace UnityEngine.Serialization
+{
+	public class FormerlySerializedAsAttribute : System.Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+}
+
+namespace UnityEngine.Assertions
+{
+	public static class Assert
+	{
+		public static bool raiseExceptions = true;
+		static void Fail(string message) { if (raiseExceptions) throw new AssertionException(message ?? "Assertion failed"); Debug.LogError(message); }
+		public static void IsTrue(bool condition, string message = null) { if (!condition) Fail(message); }
+		public static void IsFalse(bool condition, string message = null) { if (condition) Fail(message); }
+		public static void IsNull(object value, string message = null) { if (value != null && !(value is Object o && o == null)) Fail(message); }
+		public static void IsNotNull(object value, string message = null) { if (value == null || (value is Object o && o == null)) Fail(message); }
+		public static void AreEqual<T>(T expected, T actual, string message = null) { if (!Equals(expected, actual)) Fail(message); }
+		public static void AreNotEqual<T>(T expected, T actual, string message = null) { if (Equals(expected, actual)) Fail(message); }
+	}
+
+	public class AssertionException : System.Exception { public AssertionException(string message) : base(message) { } }
+}

@@ -1,0 +1,161 @@
+// Stand-in for Unity's WWW, WWWForm, AssetBundle and Caching. WWW makes a real HTTP request
+// through HttpClient; isDone turns true when the answer (or the failure) is in. An AssetBundle here
+// is the plainest form the remote config payload needs: a JSON object of asset name to text.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWWForm
+	{
+		readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
+		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
+		public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { AddField(fieldName, Convert.ToBase64String(contents)); }
+		public IEnumerable<KeyValuePair<string, string>> Fields { get { return m_fields; } }
+		public byte[] data
+		{
+			get { return Encoding.UTF8.GetBytes(string.Join("&", m_fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? "")))); }
+		}
+	}
+
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		readonly Task m_task;
+		byte[] m_bytes = new byte[0];
+		string m_error;
+		Dictionary<string, string> m_headers = new Dictionary<string, string>();
+		AssetBundle m_bundle;
+
+		public string url { get; private set; }
+		public bool isDone { get { return m_task == null || m_task.IsCompleted; } }
+		public override bool keepWaiting { get { return !isDone; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public float uploadProgress { get { return isDone ? 1f : 0f; } }
+		public string error { get { return isDone ? m_error : null; } }
+		public byte[] bytes { get { Wait(); return m_bytes; } }
+		public string text { get { Wait(); return Encoding.UTF8.GetString(m_bytes); } }
+		public int bytesDownloaded { get { return isDone ? m_bytes.Length : 0; } }
+		public Dictionary<string, string> responseHeaders { get { return isDone ? m_headers : new Dictionary<string, string>(); } }
+		public Texture2D texture { get { Wait(); return new Texture2D(4, 4); } }
+		public AudioClip audioClip { get { return new AudioClip(); } }
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				Wait();
+				if (m_bundle == null && m_error == null) m_bundle = AssetBundle.FromBytes(m_bytes);
+				return m_bundle;
+			}
+		}
+
+		public WWW(string url) : this(url, (byte[])null, null) { }
+		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			this.url = url;
+			var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+			if (postData != null) request.Content = new ByteArrayContent(postData);
+			if (headers != null)
+			{
+				foreach (var h in headers)
+				{
+					if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+						request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+				}
+			}
+			m_task = Send(request);
+		}
+
+		async Task Send(HttpRequestMessage request)
+		{
+			try
+			{
+				using (var response = await s_client.SendAsync(request).ConfigureAwait(false))
+				{
+					var body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+					foreach (var h in response.Headers.Concat(response.Content.Headers)) headers[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+					headers["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+					m_headers = headers;
+					m_bytes = body;
+					if (!response.IsSuccessStatusCode) m_error = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+			}
+			catch (Exception e)
+			{
+				m_error = e is TaskCanceledException ? "Request timeout" : (e.InnerException ?? e).Message;
+			}
+		}
+
+		void Wait()
+		{
+			if (m_task != null && !m_task.IsCompleted) m_task.Wait();
+		}
+
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
+		public void Dispose() { }
+	}
+
+	public class AssetBundle : Object
+	{
+		readonly Dictionary<string, string> m_assets = new Dictionary<string, string>();
+
+		internal static AssetBundle FromBytes(byte[] data)
+		{
+			var bundle = new AssetBundle();
+			try
+			{
+				using (var doc = JsonDocument.Parse(data))
+				{
+					foreach (var p in doc.RootElement.EnumerateObject())
+						bundle.m_assets[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText();
+				}
+			}
+			catch (JsonException) { return null; }
+			return bundle;
+		}
+
+		public static AssetBundle LoadFromMemory(byte[] binary) { return FromBytes(binary); }
+		public Object mainAsset { get { return m_assets.Count == 0 ? null : new TextAsset(m_assets.Values.First()); } }
+		public bool Contains(string name) { return m_assets.ContainsKey(name); }
+		public string[] GetAllAssetNames() { return m_assets.Keys.ToArray(); }
+		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
+		public Object LoadAsset(string name) { return LoadAsset(name, typeof(TextAsset)); }
+		public Object LoadAsset(string name, Type type)
+		{
+			string text;
+			if (!m_assets.TryGetValue(name, out text) || !type.IsAssignableFrom(typeof(TextAsset))) return null;
+			return new TextAsset(text) { name = name };
+		}
+		/// <summary>Bundles carry no prefabs here: only text assets.</summary>
+		public T[] LoadAllAssets<T>() where T : Object
+		{
+			return typeof(T).IsAssignableFrom(typeof(TextAsset)) ? m_assets.Keys.Select(k => LoadAsset<T>(k)).ToArray() : new T[0];
+		}
+		public void Unload(bool unloadAllLoadedObjects) { m_assets.Clear(); }
+	}
+
+	public static class Caching
+	{
+		public static bool ready { get { return true; } }
+		public static bool ClearCache() { return true; }
+		public static bool IsVersionCached(string url, int version) { return false; }
+	}
+}
+
+namespace UnityEngine
+{
+	public enum NetworkLogLevel { Off, Informational, Full = 3 }
+}
