@@ -91,7 +91,7 @@ namespace UnityEngine
 				return AllGameObjects().Where(g => g.activeInHierarchy).Cast<Object>().ToArray();
 			return AllGameObjects().Where(g => g.activeInHierarchy)
 				.SelectMany(g => g.m_components)
-				.Where(c => !c.m_destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled))
+				.Where(c => !c.m_destroyed && type.IsInstanceOfType(c))
 				.Cast<Object>().ToArray();
 		}
 
