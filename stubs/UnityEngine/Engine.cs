@@ -478,6 +478,7 @@ namespace UnityEngine
 			Time.unscaledDeltaTime = FrameStep;
 			s_time += Time.deltaTime;
 			s_realtime += FrameStep;
+			WWW.WaitForPending();
 			AsyncOperation.Tick();
 			foreach (var mb in Live())
 			{

@@ -73,6 +73,20 @@ namespace UnityEngine
 				}
 			}
 			m_task = Send(request);
+			lock (s_pending) s_pending.Add(m_task);
+		}
+
+		static readonly List<Task> s_pending = new List<Task>();
+
+		/// <summary>
+		/// Waits (in real time) for the requests in flight, so an answer arrives within the frame
+		/// and runs repeat whatever the network's speed.
+		/// </summary>
+		internal static void WaitForPending()
+		{
+			Task[] pending;
+			lock (s_pending) { pending = s_pending.ToArray(); s_pending.Clear(); }
+			if (pending.Length > 0) Task.WaitAll(pending, TimeSpan.FromSeconds(35));
 		}
 
 		async Task Send(HttpRequestMessage request)
