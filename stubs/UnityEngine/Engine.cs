@@ -95,14 +95,17 @@ namespace UnityEngine
 				.Cast<Object>().ToArray();
 		}
 
+		/// <summary>Looks in the engine's own load context first (a fresh game in a test has its own copies).</summary>
 		public static Type FindType(string name)
 		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			var own = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Engine).Assembly).Assemblies;
+			var assemblies = own.Concat(AppDomain.CurrentDomain.GetAssemblies().Except(own)).ToArray();
+			foreach (var asm in assemblies)
 			{
 				var t = asm.GetType(name, false);
 				if (t != null) return t;
 			}
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			foreach (var asm in assemblies)
 			{
 				Type[] types;
 				try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
