@@ -30,6 +30,13 @@ namespace MelriLor.Core
 		
 		void Awake()
 		{
+#if UNITY_ANDROID
+			m_networkConnectivity = new NetworkConnectivity_Android();
+#else
+			m_networkConnectivity = new NetworkConnectivity_Stub();
+#endif
+			m_networkConnectivity.Start(gameObject.name);
+			SetNetworkState(m_networkConnectivity.GetNetworkState());
 		}
 
 		void OnNetworkConnectivityChanged(string message)

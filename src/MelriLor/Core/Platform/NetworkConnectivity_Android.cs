@@ -12,6 +12,7 @@ namespace MelriLor.Core.Platform
 
 	    public NetworkConnectivity_Android()
 		{
+			m_receiverClass = new AndroidJavaClass("com.melrilor.NetworkConnectivityReceiver");
 		}
 
 		#region INetworkConnectivity implementation

@@ -1,0 +1,36 @@
+// The online part of the first scene: TIRPCubedManager and FenbeLioManager on one object under
+// GameLoader (TIRPCubedManager finds FenbeLioManager with GetComponent), with the connection
+// config pointed at the game server's loopback port.
+using System;
+using MelriLor.Core;
+using MelriLor.FenbeLio;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		static partial void AddOnline(GameObject loader)
+		{
+			var config = ProjectConfig.Instance.GetConfig<ConnectionConfig>();
+			config.ServerURL = new UriBuilder(config.ServerURL) { Port = ServerPort }.Uri.GetLeftPart(UriPartial.Authority);
+
+			// Inactive until its fields are set, as FenbeLioManager connects from OnEnable.
+			var online = new GameObject("TIRPCubedManager");
+			online.SetActive(false);
+			online.transform.SetParent(loader.transform);
+
+			var tirp = online.AddComponent<TIRPCubedManager>();
+			Set(tirp, "m_connectionConfigProduction", config);
+			Set(tirp, "m_secondsBetweenOnlineCheck", 5);
+			Set(tirp, "m_numOnlineCheckAttempts", 3);
+
+			var fenbeLio = online.AddComponent<FenbeLioManager>();
+			Set(fenbeLio, "m_connectionConfig", config);
+			Set(fenbeLio, "m_logLevel", NetworkLogLevel.Informational);
+			Set(fenbeLio, "m_servicesUsed", Resources.Load<ServiceVersionConfig>("ServiceVersionConfig"));
+
+			online.SetActive(true);
+		}
+	}
+}

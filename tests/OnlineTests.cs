@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using MelriLor.FenbeLio;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The online client in the first scene (TIRPCubedManager, FenbeLioManager).</summary>
+	public class OnlineTests
+	{
+		static int ClosedPort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		[Fact]
+		public void WithNoServerLoadingFallsBackToTheBundledData()
+		{
+			var dir = Fresh.NewDataFolder();
+			int port = ClosedPort();
+			Fresh.Run(() =>
+			{
+				var log = new List<string>();
+				Debug.Logged += (type, text) => log.Add(text);
+				Player.Scenes.ServerPort = port;
+				Player.Scenes.Start(dir);
+				Engine.Run(3);
+				Assert.Null(GameLoader.Instance.GameConfigData);
+
+				Engine.Run(200);
+				Assert.NotNull(GameLoader.Instance.GameConfigData);
+				Assert.Equal(2, log.Count(l => l == "Loading data from file"));
+				Assert.Contains(log, l => l.Contains("URL=/handshake") && l.Contains("IsSuccessful=False"));
+				Assert.Contains(log, l => l.StartsWith("RemoteConfigService failed to download"));
+				Assert.False(Object.FindObjectOfType<FenbeLioManager>().IsReady);
+			});
+		}
+
+		[Fact]
+		public void OldAppVersionErrorsShowOneUpgradeAlert()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Engine.Run(1);
+				int alerts = 0;
+				Debug.Logged += (type, text) => { if (text.StartsWith("AlertView:")) alerts++; };
+				IRequestErrorHandler errors = Object.FindObjectOfType<FenbeLioManager>();
+				for (int i = 0; i < 2; i++)
+				{
+					var request = new Request("/user/login");
+					request.Complete(new RequestStatus(new Dictionary<string, object> { { "code", (long)Error.OldAppVersion } }), null);
+					errors.HandleErrors(request);
+				}
+				Assert.Equal(1, alerts);
+			});
+		}
+	}
+}
