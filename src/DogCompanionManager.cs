@@ -5,10 +5,9 @@
 public class DogCompanionManager : SingletonInstance<DogCompanionManager>
 {
     /// <summary>
-    /// Catalogue identifier of the dog companion product. The catalogue comes from the server and
-    /// is not in src/, so this is a local name that the store's catalogue must use.
+    /// Catalogue identifier of the dog companion product.
     /// </summary>
-    public static readonly string DogCompanionProductID = "DogCompanion";
+    public static readonly string DogCompanionProductID = "ef0c630efdd047bda5530ed3f64b7add";
 
     /// <summary>
     /// True once the dog has been claimed.

@@ -94,8 +94,8 @@ namespace MelriLor.Store
 		#endregion
 
 		/// <summary>
-		/// The lists are created here, so the promoted-product members must not be used before
-		/// Start has run.
+		/// The lists and the platform store are created here, and the catalogue is started, so the
+		/// promoted-product members, StoreReady and purchases must not be used before Start has run.
 		/// </summary>
 		public void Start() {
 			PromotedProductOrder = new List<string>();
@@ -103,6 +103,21 @@ namespace MelriLor.Store
 
             // Stays true until the first catalogue update or failure has been handled.
             m_waitingOnCatalogue = true;
+
+            // An Android build: purchases go through Google Play.
+            m_iapManager = new IAP.IAPManager_AndroidNative(Catalogue, AndroidStoreKey);
+            m_iapManager.ProductInformationRequestSucceeded += OnProductInfoReceived;
+            m_iapManager.ProductInformationRequestFailed += OnProductInfoRequestFailed;
+            m_iapManager.PurchaseSucceeded += OnPurchaseSucceeded;
+            m_iapManager.PurchaseFinished += OnPurchaseFinished;
+            m_iapManager.PurchaseFailed += OnPurchaseFailed;
+            m_iapManager.RestorePurchasesFinished += OnRestorePurchasesFinished;
+            m_iapManager.RestorePurchasesFailed += OnRestorePurchasesFailed;
+            m_iapManager.Init();
+
+            Catalogue.CatalogueUpdated += OnCatalogueUpdated;
+            Catalogue.CatalogueUpdateFailed += OnCatalogueUpdateFailed;
+            Catalogue.Start();
 		}
 
 		#region Public Methods
