@@ -176,7 +176,7 @@ public class GameLoader : Singleton<GameLoader>
     /// </summary>
     private void LoadJSONData(string json)
     {
-        Dictionary<string, object> data = Json.Deserialize(json) as Dictionary<string, object>;
+        Dictionary<string, object> data = MiniJsonEL.Json.Deserialize(json) as Dictionary<string, object>;
         List<object> results = data["results"] as List<object>;
         m_gameConfigData = new Dictionary<string, List<object>>();
         foreach (Dictionary<string, object> result in results)

@@ -387,7 +387,7 @@ public class OddballSocialManager : MonoBehaviour
     bool ParsePublicUserState(string userstate, long id, string alias, string facebookId)
     {
         //should be in some format of JSON
-        Dictionary<string, object> parsedObjects = (Dictionary<string, object>)Json.Deserialize(userstate);
+        Dictionary<string, object> parsedObjects = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(userstate);
         // Missing or empty state JSON counts as invalid, and no friend entry is stored.
         if (parsedObjects == null || parsedObjects.Count == 0)
             return false;
