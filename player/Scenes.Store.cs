@@ -12,7 +12,7 @@ namespace Player
 			var store = loader.AddComponent<StoreManager>();
 			store.Catalogue = Resources.Load<ProductCatalogue>("ProductCatalogue");
 			store.AndroidStoreKey = com.melrilor.AndroidStore.LicenseKey;
-			loader.AddComponent<ProductCatalogueConfig>();
+			loader.GetComponentInChildren<MelriLor.FenbeLio.FenbeLioManager>(true).gameObject.AddComponent<ProductCatalogueConfig>();
 		}
 	}
 }

@@ -97,8 +97,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				Player.Scenes.Start(dir);
-				Engine.Run(1);
+				Engine.Start(dir);
 				for (int i = 0; i < 100; i++) KeyValueStorage.SetValue("n", i);
 				var list = KeyValueStorage.SetList("list", new Value[] { 1, 2, 3 });
 				list.RemoveAt(0);
