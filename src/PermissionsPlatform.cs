@@ -7,13 +7,12 @@ using System;
 public class PermissionsPlatform
 {
 	private AndroidJavaObject m_unityActivity = null;
-	private static bool IsValid = false;
+	private static bool IsValid = Application.platform == RuntimePlatform.Android;
 	// Using "if (IsValid)" means we do not need to worry about scripting define symbols Unity uses
 
 	public PermissionsPlatform(String messageObject) 
 	{
-		// IsValid is false and never set here, so m_unityActivity stays null and no Java call is
-		// made in the constructor.
+		// Off Android m_unityActivity stays null and no Java call is made in the constructor.
 		if (IsValid)
 		{
 			AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");

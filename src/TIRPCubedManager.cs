@@ -319,6 +319,7 @@ public class TIRPCubedManager : MelriLor.Core.Singleton<TIRPCubedManager>
     {
         PushNotifications pushNotifications = PushNotifications.Instance;
         pushNotifications.RegisterDevice();
+        KeyValueStorage.SetValue(c_profileKeyDeviceRegisteredForPush, true);
     }
     #endregion
 

@@ -1,10 +1,15 @@
 namespace MelriLor.Notifications
 {
+    using System;
+    using UnityEngine;
+
     /// <summary>
     /// Lazily created singleton that schedules and cancels local notifications on the device.
     /// </summary>
     public class LocalNotifications
     {
+        private const string c_javaClass = "com.melrilor.notifications.LocalNotificationManager";
+
         private static LocalNotifications s_instance;
 
         private LocalNotifications()
@@ -26,22 +31,37 @@ namespace MelriLor.Notifications
 
         public void ScheduleNotification(LocalNotification notification)
         {
-            throw new System.NotImplementedException("Step 17 of 19: notifications and permissions: LocalNotifications, the push layer, the Android side");
+            // The Java side takes the fire time as milliseconds since the epoch.
+            long fireTimeMillis = new DateTimeOffset(notification.ScheduledTime).ToUnixTimeMilliseconds();
+            using (var manager = new AndroidJavaClass(c_javaClass))
+            {
+                manager.CallStatic("scheduleNotification", notification.ID, notification.Title, notification.Message, notification.Icon,
+                    fireTimeMillis, notification.BadgeNumber, notification.AndroidNotificationIdentifier, notification.AndroidChannel);
+            }
         }
 
         public void CancelNotification(int id)
         {
-            throw new System.NotImplementedException("Step 17 of 19: notifications and permissions: LocalNotifications, the push layer, the Android side");
+            using (var manager = new AndroidJavaClass(c_javaClass))
+            {
+                manager.CallStatic("cancelNotification", id);
+            }
         }
 
         public void CancelAllNotifications()
         {
-            throw new System.NotImplementedException("Step 17 of 19: notifications and permissions: LocalNotifications, the push layer, the Android side");
+            using (var manager = new AndroidJavaClass(c_javaClass))
+            {
+                manager.CallStatic("cancelAllNotifications");
+            }
         }
 
         public void SetApplicationIconBadgeNumber(int badgeNumber)
         {
-            throw new System.NotImplementedException("Step 17 of 19: notifications and permissions: LocalNotifications, the push layer, the Android side");
+            using (var manager = new AndroidJavaClass(c_javaClass))
+            {
+                manager.CallStatic("setBadgeNumber", badgeNumber);
+            }
         }
     }
 }

@@ -18,5 +18,27 @@ namespace MelriLor.Notifications.Component
         /// Raised with the error text.
         /// </summary>
         public event Action<string> DeviceRegistrationError;
+
+        /// <summary>
+        /// Called from native with the push token.
+        /// </summary>
+        public void OnDeviceRegistered(string token)
+        {
+            if (DeviceRegistered != null)
+            {
+                DeviceRegistered(token);
+            }
+        }
+
+        /// <summary>
+        /// Called from native with the error text.
+        /// </summary>
+        public void OnDeviceRegistrationError(string error)
+        {
+            if (DeviceRegistrationError != null)
+            {
+                DeviceRegistrationError(error);
+            }
+        }
     }
 }

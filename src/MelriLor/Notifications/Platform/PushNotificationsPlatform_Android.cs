@@ -1,12 +1,15 @@
 namespace MelriLor.Notifications.Platform
 {
     using Notifications.Component;
+    using UnityEngine;
 
     /// <summary>
     /// Android push registration; results are reported to the component given here.
     /// </summary>
     public class PushNotificationsPlatform_Android : IPushNotificationsPlatform
     {
+        private const string c_javaClass = "com.melrilor.notifications.PushNotificationManager";
+
         private PushNotificationsComponent m_component;
 
         public PushNotificationsPlatform_Android(PushNotificationsComponent component)
@@ -16,12 +19,19 @@ namespace MelriLor.Notifications.Platform
 
         public void RegisterDevice()
         {
-            throw new System.NotImplementedException("Step 17 of 19: notifications and permissions: LocalNotifications, the push layer, the Android side");
+            // The token comes back through UnitySendMessage to the component's object.
+            using (var manager = new AndroidJavaClass(c_javaClass))
+            {
+                manager.CallStatic("registerDevice", m_component.gameObject.name);
+            }
         }
 
         public void UnregisterDevice()
         {
-            throw new System.NotImplementedException("Step 17 of 19: notifications and permissions: LocalNotifications, the push layer, the Android side");
+            using (var manager = new AndroidJavaClass(c_javaClass))
+            {
+                manager.CallStatic("unregisterDevice");
+            }
         }
     }
 }

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using com.melrilor.notifications;
+using com.unity3d.player;
+using MelriLor.Core;
+using MelriLor.Notifications;
+using Amazon.MobileAnalytics.MobileAnalyticsManager;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class NotificationsTests
+	{
+		[Fact]
+		public void EnablingNotificationsRegistersForPushAndTheNextStartRegistersAgain()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Engine.Run(2);
+				// What TutorialManager.OnTutorialStopped calls when the EnableNotifications step ends.
+				Singleton<TIRPCubedManager>.Instance.RegisterForPushNotifications();
+				Assert.False(string.IsNullOrEmpty(PushNotifications.Instance.PushToken));
+				Engine.SendApplicationMessage("OnApplicationPause", true);
+			});
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Assert.NotNull(Singleton<TIRPCubedManager>.Instance); // the first scene's, once built there
+				Engine.Run(2);
+				Assert.False(string.IsNullOrEmpty(PushNotifications.Instance.PushToken));
+			});
+		}
+
+		[Fact]
+		public void ScheduledNotificationsAreCancelledOneByRequestCodeThenAll()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Engine.Run(1);
+				var fireAt = DateTime.Now.AddHours(8);
+				ClickerNotifications.ScheduleNotification("Cash", "Your rooms are full", fireAt, 7);
+				ClickerNotifications.ScheduleNotification("Present", "A present arrived", fireAt, 9, 3, 2);
+				var first = LocalNotificationManager.Scheduled[0];
+				Assert.Equal(new[] { 7, 9 }, LocalNotificationManager.Scheduled.Select(n => n.Id));
+				Assert.Equal(("Cash", "tir_notification_icon", "default"), (first.Title, first.Icon, first.Channel));
+				Assert.Equal(new DateTimeOffset(fireAt).ToUnixTimeMilliseconds(), first.FireTimeMillis);
+
+				ClickerNotifications.CancelNotification(7);
+				Assert.Equal(new[] { 9 }, LocalNotificationManager.Scheduled.Select(n => n.Id));
+
+				LocalNotificationManager.BadgeNumber = 2; // the delivered notification's badge
+				ClickerNotifications.CancelAllNotifications();
+				Assert.Empty(LocalNotificationManager.Scheduled);
+				Assert.Equal(0, LocalNotificationManager.BadgeNumber);
+			});
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ThePermissionsPopupAsksTheSystemAndRecordsTheAnswer(bool allow)
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Engine.Run(1);
+				var popup = AddPermissionsPopup();
+				Engine.Run(1);
+				var ui = ClickerGameController.Instance._clickerUIController;
+				var launcher = (AdBoostPopupLauncher)ui.Buttons[1];
+				launcher.Button.isOn = true;
+				popup.ShowPopup(launcher);
+
+				popup.AllowPermissions();
+				var activity = UnityPlayer.currentActivity;
+				Assert.Equal(new[] { "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE" }, activity.PendingPermissions);
+				activity.AnswerPermissionRequest(allow);
+
+				Assert.Equal(allow, Singleton<PermissionsManager>.Instance.IsPermissionAllowed(PermissionsManager.Permission.WRITE_EXTERNAL_STORAGE));
+				Assert.Equal(allow, launcher.Button.isOn);
+				Assert.False(popup.Popup.gameObject.activeSelf);
+				Assert.False(ui.InputShield.enabled);
+				var recorded = MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "IVI_Permission");
+				Assert.Equal(1, recorded.Metrics["InternalPopupAllowed"]);
+				Assert.Equal(allow ? 1 : 0, recorded.Metrics["SystemPopupAllowed"]);
+			});
+		}
+
+		/// <summary>The Game scene's objects the permissions popup reaches, until that scene is built.</summary>
+		static PermissionsPopup AddPermissionsPopup()
+		{
+			var game = new GameObject("Game");
+			var controller = game.AddComponent<ClickerGameController>();
+			game.AddComponent<CurrencyGeneratorManager>();
+			Player.Scenes.AddAnalytics(game);
+			new GameObject("PermissionsManager").AddComponent<PermissionsManager>();
+			new GameObject("Popups").AddComponent<PopupManager>();
+
+			var uiObject = new GameObject("ClickerUI");
+			uiObject.SetActive(false);
+			var ui = uiObject.AddComponent<ClickerUIController>();
+			ui.InputShield = uiObject.AddComponent<Touchable>();
+			var launcher = new GameObject("AdBoostButton").AddComponent<AdBoostPopupLauncher>();
+			launcher.Button = launcher.gameObject.AddComponent<DCToggle>();
+			ui.Buttons = new List<PopupLauncher> { null, launcher };
+			controller._clickerUIController = ui;
+
+			var popupObject = new GameObject("PermissionsPopup");
+			popupObject.SetActive(false);
+			var popup = popupObject.AddComponent<Popup>();
+			popup.HideMainScreen = false;
+			var permissions = popupObject.AddComponent<PermissionsPopup>();
+			permissions.Popup = popup;
+			return permissions;
+		}
+	}
+}
