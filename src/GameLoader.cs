@@ -81,6 +81,7 @@ public class GameLoader : Singleton<GameLoader>
             return;
         }
 
+        DebugJournal.SetCustomExceptionLogging(new CrashlyticsCustomExceptionLogging());
         Debug.Log("Thanh cong");
         foreach (Transform t in transform)
         {

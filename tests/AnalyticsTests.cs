@@ -1,0 +1,77 @@
+using System.IO;
+using System.Linq;
+using Amazon.MobileAnalytics.MobileAnalyticsManager;
+using Fabric.Crashlytics;
+using MelriLor.Core;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class AnalyticsTests
+	{
+		[Fact]
+		public void GameEventsReachBothProvidersWithTheirAttributes()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Engine.Run(1);
+				// The Game scene's objects the reports read, until that scene is built.
+				var game = new GameObject("Game");
+				game.AddComponent<ClickerGameController>();
+				var generators = game.AddComponent<CurrencyGeneratorManager>();
+				Player.Scenes.AddAnalytics(game);
+				Engine.Run(1);
+
+				// The second room of the first location, as game_data describes it; buying it
+				// (CurrencyGenerator's purchase handler) reports it with this call.
+				var room = generators.GetGenerator(0, 1);
+				room.ItemTopic = ClickerConstants.TopicType.Game2;
+				ClickerAnalytics.Instance.ReportMachineFunnel(room);
+				var amazon = MobileAnalyticsManager.RecordedEvents.Last();
+				var appsFlyer = AppsFlyer.TrackedEvents.Last();
+				Assert.Equal(("funnel.room", "funnel.room"), (amazon.EventType, appsFlyer.Name));
+				Assert.Equal((1.0, 1.0), (amazon.Metrics["Progression"], amazon.Metrics["ov:WorldProgress"]));
+				Assert.Equal("0", amazon.Attributes["ov:PurchaseCount"]);
+				Assert.Equal(("1", "1", "0"), (appsFlyer.Values["Progression"], appsFlyer.Values["ov:PlayerProgress"], appsFlyer.Values["ov:PurchaseCount"]));
+
+				// A call to action carries the common segmentation parameters (AdBoostController's wheel).
+				ClickerAnalytics.Instance.ReportCTAEvent(true, "Wheel IVI", "IVI", "Premium");
+				amazon = MobileAnalyticsManager.RecordedEvents.Last();
+				appsFlyer = AppsFlyer.TrackedEvents.Last();
+				Assert.Equal(("Wheel IVI", "Wheel IVI"), (amazon.Attributes["ImpressionName"], appsFlyer.Values["ImpressionName"]));
+				Assert.Equal(("0", "0"), (amazon.Attributes["FenbeLioID"], appsFlyer.Values["FenbeLioID"]));
+				Assert.Equal(ClickerAnalytics.Instance.SessionCount, amazon.Metrics["ov:Sessions"]);
+				Assert.True(appsFlyer.Values.ContainsKey("ov:Cohort"));
+			});
+		}
+
+		[Fact]
+		public void ADamagedSaveIsReportedToCrashlytics()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Singleton<TIRPCubedManager>.Instance.RegisterForPushNotifications();
+				Engine.Run(1);
+				Engine.SendApplicationMessage("OnApplicationPause", true);
+				Assert.Empty(Crashlytics.CustomExceptions);
+			});
+			// The last write was cut short.
+			var journal = Directory.GetFiles(dir, "KeyValueStorage.journal", SearchOption.AllDirectories).Single();
+			using (var file = File.Open(journal, FileMode.Open)) file.SetLength(file.Length - 1);
+
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Assert.NotNull(Singleton<TIRPCubedManager>.Instance); // the first scene's, once built there
+				Engine.Run(1);
+				var report = Crashlytics.CustomExceptions.First(e => e.Name == "ReadCommandsEndStateFailure");
+				Assert.Contains("EndedInsideCommand", report.Reason);
+			});
+		}
+	}
+}
