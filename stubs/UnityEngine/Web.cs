@@ -1,5 +1,6 @@
 // Stand-in for Unity's WWW, WWWForm, AssetBundle and Caching. WWW makes a real HTTP request
-// through HttpClient; isDone turns true when the answer (or the failure) is in. An AssetBundle here
+// through HttpClient; isDone turns true at the first frame start after the answer (or the failure)
+// is in, never in the frame that made the request, as in Unity. An AssetBundle here
 // is the plainest form the remote config payload needs: a JSON object of asset name to text.
 using System;
 using System.Collections.Generic;
@@ -29,13 +30,14 @@ namespace UnityEngine
 	{
 		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task m_task;
+		bool m_done;
 		byte[] m_bytes = new byte[0];
 		string m_error;
 		Dictionary<string, string> m_headers = new Dictionary<string, string>();
 		AssetBundle m_bundle;
 
 		public string url { get; private set; }
-		public bool isDone { get { return m_task == null || m_task.IsCompleted; } }
+		public bool isDone { get { return m_task == null || m_done; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public float uploadProgress { get { return isDone ? 1f : 0f; } }
@@ -73,20 +75,21 @@ namespace UnityEngine
 				}
 			}
 			m_task = Send(request);
-			lock (s_pending) s_pending.Add(m_task);
+			lock (s_pending) s_pending.Add(this);
 		}
 
-		static readonly List<Task> s_pending = new List<Task>();
+		static readonly List<WWW> s_pending = new List<WWW>();
 
 		/// <summary>
-		/// Waits (in real time) for the requests in flight, so an answer arrives within the frame
-		/// and runs repeat whatever the network's speed.
+		/// Waits (in real time) for the requests in flight and marks them done, so an answer arrives
+		/// at the frame's start and runs repeat whatever the network's speed.
 		/// </summary>
 		internal static void WaitForPending()
 		{
-			Task[] pending;
+			WWW[] pending;
 			lock (s_pending) { pending = s_pending.ToArray(); s_pending.Clear(); }
-			if (pending.Length > 0) Task.WaitAll(pending, TimeSpan.FromSeconds(35));
+			if (pending.Length > 0) Task.WaitAll(pending.Select(w => w.m_task).ToArray(), TimeSpan.FromSeconds(35));
+			foreach (var w in pending) w.m_done = true;
 		}
 
 		async Task Send(HttpRequestMessage request)
