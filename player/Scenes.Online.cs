@@ -1,6 +1,7 @@
-// The online part of the first scene: TIRPCubedManager and FenbeLioManager on one object under
-// GameLoader (TIRPCubedManager finds FenbeLioManager with GetComponent), with the connection
-// config pointed at the game server's loopback port.
+// The online part of the first scene: TIRPCubedManager, FenbeLioManager and the inbox's
+// DCInboxHandler on one object under GameLoader (TIRPCubedManager and StoreMessaging find
+// FenbeLioManager with GetComponent), with the connection config pointed at the game server's
+// loopback port.
 using System;
 using MelriLor.Core;
 using MelriLor.FenbeLio;
@@ -29,6 +30,9 @@ namespace Player
 			Set(fenbeLio, "m_connectionConfig", config);
 			Set(fenbeLio, "m_logLevel", NetworkLogLevel.Informational);
 			Set(fenbeLio, "m_servicesUsed", Resources.Load<ServiceVersionConfig>("ServiceVersionConfig"));
+
+			// The inbox beside them: its StoreMessaging (added with it) finds FenbeLioManager with GetComponent.
+			online.AddComponent<DCInboxHandler>();
 
 			online.SetActive(true);
 		}

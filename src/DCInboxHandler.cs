@@ -70,6 +70,7 @@ public class DCInboxHandler : MonoBehaviour
 		
 		// Subscribe to the login change event so we know when to auto get messages.
 		m_userService.LoginChanged += OnLoginChanged;
+		Core.Application.ApplicationPaused += OnApplicationPaused;
 		
 		// Determine whether this is a Xperia device.
 		string manufacterString = Core.Parameters.Manufacter;

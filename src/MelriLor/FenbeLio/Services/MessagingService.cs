@@ -66,7 +66,7 @@ namespace MelriLor.FenbeLio.Services {
         }
 
         public AsyncFenbeLioOperation<bool> SendUserMessageWithPush(long destinationUserId, IDictionary<string, object> content, int messageType, int expiryMinutes, string pushTitle = null, string pushMessage = null, string pushDeeplink = null, System.Action<bool,long> messageSentCallback = null) {
-            Request req = new Request(GetServiceURL("/send_message/user"), m_userService.CurrentUser);
+            Request req = new Request(GetServiceURL("send_message/user"), m_userService.CurrentUser);
             AsyncFenbeLioOperation<bool> op = new AsyncFenbeLioOperation<bool>(req);
             req.SetCompleteCallback((Request r) => {
                 OnMessageSent(r, destinationUserId, op, messageSentCallback);

@@ -273,9 +273,9 @@ namespace MelriLor.FenbeLio.Services
 
 		private void CheckLoadedStateAndNotify(bool isOnline, AsyncFenbeLioOperation<bool> payloadsAsyncOp, Action<bool> onPayloadsRetrieved)
 		{
-			// The flag makes completion happen once per request; later download callbacks do
-			// nothing.
-			if(!m_configPayloadsLoaded)
+			// Completion happens once per request's operation; a download callback left from an
+			// earlier request does nothing, even after a later request has cleared the flag.
+			if(!payloadsAsyncOp.IsComplete)
 			{
 				bool configPayloadsLoaded = true;
 				bool configPayloadsFailed = false;
