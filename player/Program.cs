@@ -18,7 +18,13 @@ namespace Player
 				else if (args[i] == "--server-port") Scenes.ServerPort = int.Parse(args[++i]);
 			}
 			Scenes.Start(data);
-			Engine.Run(frames);
+			// The cash is logged every 10 s of game time once the game is playing.
+			for (int done = 0; done < frames && !Engine.QuitRequested; done += 100)
+			{
+				Engine.Run(Math.Min(100, frames - done));
+				var game = ClickerGameController.Instance;
+				if (game != null && game.GoodToGo) Debug.Log("Player: cash " + game.CurrentCashTotal.ToString("F2") + " at " + Time.time.ToString("F1") + " s");
+			}
 			Debug.Log("Player: ran " + Engine.FrameCount + " frames, " + Time.time.ToString("F1") + " s of game time");
 			return 0;
 		}

@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using Facebook.Unity;
+using MelriLor.Core;
+using MelriLor.Core.Storage;
 using UnityEngine;
 
 /// <summary>
@@ -32,6 +36,23 @@ public class ClickerGameController : MonoBehaviour
     //Statics
 
     private static ClickerGameController s_instance;
+
+    /// <summary>
+    /// Storage key of the saved profile: one JSON object of the counters below and of each
+    /// manager's data under its own key.
+    /// </summary>
+    private const string c_profileKey = "Profile";
+
+    // The game_data tables handed to the loaders.
+    private const string c_roomsTable = "Rooms";
+    private const string c_sectorsTable = "Sectors";
+    private const string c_roomLevelsTable = "RoomLevels";
+    private const string c_environmentMultipliersTable = "EnvironmentMultipliers";
+    private const string c_upgradesTable = "Upgrades";
+    private const string c_investorsTable = "Investors";
+    private const string c_piggybankTable = "Piggybank";
+    private const string c_friendCapsulesTable = "FriendCapsules";
+    private const string c_tutorialsTable = "Tutorials";
 
     /// <summary>
     /// Looked up lazily with FindObjectOfType and cached; stays null while no controller is in the
@@ -170,7 +191,8 @@ public class ClickerGameController : MonoBehaviour
     public DateTime IVIDroneNextSeen { get; set; }
 
     /// <summary>
-    /// Count of changes made since the last save.
+    /// Count of the player's saveable changes over the profile's life; it is saved with the profile
+    /// and ranks cloud copies of equal progress.
     /// </summary>
     public int SaveableActions { get; set; }
 
@@ -252,9 +274,28 @@ public class ClickerGameController : MonoBehaviour
         CurrencyGeneratorManager.Instance.UpgradePurchased(upgrade);
     }
 
+    /// <summary>
+    /// Raises the highest counts reached of unlocked rooms and of rooms at silver, gold and
+    /// platinum or above; the counts never go down.
+    /// </summary>
     public void UpdateMaximumRoomRarity()
     {
-        throw new NotImplementedException("Step 8 of 19: upgrades, room rarity, investors and the doomsday reset");
+        CurrencyGeneratorManager manager = CurrencyGeneratorManager.Instance;
+        int silver = 0;
+        int gold = 0;
+        int platinum = 0;
+
+        for (int i = 0; manager.GetGeneratorList(i) != null; i++)
+        {
+            silver += manager.CountCurrencyGeneratorOfRarity(ClickerConstants.Rarity.Silver, i, true);
+            gold += manager.CountCurrencyGeneratorOfRarity(ClickerConstants.Rarity.Gold, i, true);
+            platinum += manager.CountCurrencyGeneratorOfRarity(ClickerConstants.Rarity.Platinum, i, true);
+        }
+
+        MaxUnlockedRoomsPrevious = Math.Max(MaxUnlockedRoomsPrevious, manager.NumGeneratorsUnlocked);
+        MaxSilverRoomsPrevious = Math.Max(MaxSilverRoomsPrevious, silver);
+        MaxGoldRoomsPrevious = Math.Max(MaxGoldRoomsPrevious, gold);
+        MaxPlatinumRoomsPrevious = Math.Max(MaxPlatinumRoomsPrevious, platinum);
     }
 
     /// <summary>
@@ -262,7 +303,13 @@ public class ClickerGameController : MonoBehaviour
     /// </summary>
     public void SharesSold()
     {
-        throw new NotImplementedException("Step 8 of 19: upgrades, room rarity, investors and the doomsday reset");
+        InvestorManager.Instance.AwardInvestors();
+        InvestorManager.Instance.Reset();
+        LifeTimeResets++;
+        ResetRound();
+
+        SaveableActions++;
+        SaveData();
     }
 
     /// <summary>
@@ -270,36 +317,359 @@ public class ClickerGameController : MonoBehaviour
     /// </summary>
     public void InvestorsClaimed()
     {
-        throw new NotImplementedException("Step 8 of 19: upgrades, room rarity, investors and the doomsday reset");
+        InvestorManager.Instance.AwardInvestors();
     }
 
+    /// <summary>
+    /// Starts the player over as a new profile: cash, gold, lifetime counters, rooms, upgrades and
+    /// investors are cleared and the cleared profile is saved over the old one.
+    /// </summary>
     public void HardResetGame()
     {
-        throw new NotImplementedException("Step 7 of 19: game core: ClickerGameController, ClickerConstants, game_data and the scene \"Game\"");
+        ResetRound();
+        InvestorManager.Instance.HardReset();
+
+        CurrentGoldTotal = 0;
+        LifeTimeEarnings = 0;
+        LifeTimeResets = 0;
+        LifeTimeUpgrades = 0;
+        LifeTimeGoldPurchaseCount = 0;
+        MaxUnlockedRoomsPrevious = 0;
+        MaxSilverRoomsPrevious = 0;
+        MaxGoldRoomsPrevious = 0;
+        MaxPlatinumRoomsPrevious = 0;
+        HasBoughtGold = false;
+        HasBought4xWheel = false;
+        EverGotMutantPerk = false;
+        SaveableActions = 0;
+        NewProfile();
+        StartFirstRoom();
+
+        SaveData();
+    }
+
+    /// <summary>
+    /// Empties the rooms, sectors and upgrades and the cash of this round.
+    /// </summary>
+    private void ResetRound()
+    {
+        CurrentCashTotal = 0;
+        CurrentCashLerpTotal = 0;
+        CurrentSessionCashTotal = 0;
+
+        CurrencyGeneratorManager.Instance.ResetData();
+        UpgradesManager.Instance.Reset();
+        _clickerUIController.Reset();
+    }
+
+    #endregion
+
+    #region Loading
+
+    /// <summary>
+    /// Waits until GameLoader has both the scene and the game data, then loads the data and the
+    /// saved profile (or starts a new one), credits the earnings of the time away and sets
+    /// GoodToGo.
+    /// </summary>
+    private IEnumerator Start()
+    {
+        GameLoader loader = GameLoader.Instance;
+        yield return new WaitUntil(() => loader.LoadPhase == GameLoader.GameLoadPhase.WaitingForClickerManager);
+
+        LoadGameData(loader.GameConfigData);
+        LoadProfile();
+
+        GoodToGo = true;
+
+        if (ApplicationRunningEvent != null)
+        {
+            ApplicationRunningEvent();
+        }
+        OnApplicationActive();
+    }
+
+    /// <summary>
+    /// Hands each table of the game data to its loader; a missing table is handed on as null.
+    /// </summary>
+    private void LoadGameData(Dictionary<string, List<object>> data)
+    {
+        CurrencyGeneratorManager generators = CurrencyGeneratorManager.Instance;
+        generators.LoadGameLevelData(GetTable(data, c_roomLevelsTable));
+        generators.LoadEnvironmentMultiplierData(GetTable(data, c_environmentMultipliersTable));
+        generators.LoadGeneratorListData(GetTable(data, c_sectorsTable));
+        generators.LoadCurrencyGeneratorData(GetTable(data, c_roomsTable));
+
+        UpgradesManager.Instance.Setup(GetTable(data, c_upgradesTable));
+        InvestorManager.Instance.Setup(GetTable(data, c_investorsTable));
+        PiggybankManager.Instance.LoadData(GetTable(data, c_piggybankTable));
+        FriendCapsuleManager.Instance.Setup(GetTable(data, c_friendCapsulesTable));
+        TutorialManager.Instance.Setup(GetTable(data, c_tutorialsTable));
+    }
+
+    private static List<object> GetTable(Dictionary<string, List<object>> data, string name)
+    {
+        List<object> table = null;
+        if (data != null)
+        {
+            data.TryGetValue(name, out table);
+        }
+        return table;
+    }
+
+    /// <summary>
+    /// Reads the saved profile into this controller and the managers, or starts a new one.
+    /// </summary>
+    private void LoadProfile()
+    {
+        Dictionary<string, object> profile = null;
+        string json;
+        if (KeyValueStorage.TryGetValue(c_profileKey, out json))
+        {
+            profile = MiniJsonEL.Json.Deserialize(json) as Dictionary<string, object>;
+        }
+
+        CurrencyGeneratorManager generators = CurrencyGeneratorManager.Instance;
+        if (profile == null)
+        {
+            NewProfile();
+            generators.OnNewProfile();
+            PiggybankManager.Instance.OnNewProfile();
+            FriendCapsuleManager.Instance.FirstConnect();
+            StartFirstRoom();
+        }
+        else
+        {
+            FromDictionary(profile);
+            generators.GeneratorListsFromDictionary(GetSection(profile, "GeneratorLists"));
+            generators.CurrencyGeneratorsFromDictionary(GetSection(profile, "CurrencyGenerators"));
+            UpgradesManager.Instance.FromDictionary(GetSection(profile, "Upgrades"));
+            InvestorManager.Instance.FromDictionary(GetSection(profile, "InvestorData"));
+            PiggybankManager.Instance.FromDictionary(GetSection(profile, "Piggybank"));
+            FriendCapsuleManager.Instance.FromDictionary(GetSection(profile, "FriendCapsules"));
+            TutorialManager.Instance.FromDictionary(GetSection(profile, "Tutorials"));
+        }
+
+        SingletonInstance<Sector>.Instance.OnProfileLoaded();
+    }
+
+    private static Dictionary<string, object> GetSection(Dictionary<string, object> profile, string key)
+    {
+        object section;
+        profile.TryGetValue(key, out section);
+        return section as Dictionary<string, object> ?? new Dictionary<string, object>();
+    }
+
+    /// <summary>
+    /// A new profile starts with its first room running.
+    /// </summary>
+    private void StartFirstRoom()
+    {
+        CurrencyGeneratorManager.Instance.GetGenerator(0, 0).DebugUnlock();
+    }
+
+    private void NewProfile()
+    {
+        ProfileGUID = Guid.NewGuid().ToString();
+        EvolutionManagerSeed = new System.Random().Next();
+        LastTimeStamp = DateTime.Now;
+    }
+
+    private void FromDictionary(Dictionary<string, object> data)
+    {
+        object value;
+        if (data.TryGetValue("CurrentCashTotal", out value))
+        {
+            CurrentCashTotal = JSONTools.ReadDouble(value);
+            CurrentCashLerpTotal = CurrentCashTotal;
+        }
+        if (data.TryGetValue("CurrentGoldTotal", out value))
+        {
+            CurrentGoldTotal = JSONTools.ReadDouble(value);
+        }
+        if (data.TryGetValue("CurrentSessionCashTotal", out value))
+        {
+            CurrentSessionCashTotal = JSONTools.ReadDouble(value);
+        }
+        if (data.TryGetValue("LifeTimeEarnings", out value))
+        {
+            LifeTimeEarnings = JSONTools.ReadDouble(value);
+        }
+        if (data.TryGetValue("LifeTimeResets", out value))
+        {
+            LifeTimeResets = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("LifeTimeUpgrades", out value))
+        {
+            LifeTimeUpgrades = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("LifeTimeGoldPurchaseCount", out value))
+        {
+            LifeTimeGoldPurchaseCount = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("MaxUnlockedRoomsPrevious", out value))
+        {
+            MaxUnlockedRoomsPrevious = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("MaxSilverRoomsPrevious", out value))
+        {
+            MaxSilverRoomsPrevious = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("MaxGoldRoomsPrevious", out value))
+        {
+            MaxGoldRoomsPrevious = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("MaxPlatinumRoomsPrevious", out value))
+        {
+            MaxPlatinumRoomsPrevious = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("HasBoughtGold", out value))
+        {
+            HasBoughtGold = Convert.ToBoolean(value);
+        }
+        if (data.TryGetValue("HasBought4xWheel", out value))
+        {
+            HasBought4xWheel = Convert.ToBoolean(value);
+        }
+        if (data.TryGetValue("EverGotMutantPerk", out value))
+        {
+            EverGotMutantPerk = Convert.ToBoolean(value);
+        }
+        if (data.TryGetValue("SaveableActions", out value))
+        {
+            SaveableActions = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("ProfileGUID", out value))
+        {
+            ProfileGUID = value.ToString();
+        }
+        if (data.TryGetValue("EvolutionManagerSeed", out value))
+        {
+            EvolutionManagerSeed = JSONTools.ReadInt(value);
+        }
+        if (data.TryGetValue("TimeStamp", out value))
+        {
+            LastTimeStamp = Convert.ToDateTime(value.ToString());
+        }
+        if (data.TryGetValue("WelcomeBackVideoNextAvailable", out value))
+        {
+            WelcomeBackVideoNextAvailable = Convert.ToDateTime(value.ToString());
+        }
+        if (data.TryGetValue("IVIDroneNextSeen", out value))
+        {
+            IVIDroneNextSeen = Convert.ToDateTime(value.ToString());
+        }
     }
 
     #endregion
 
     #region Saving and earnings
 
+    /// <summary>
+    /// Writes the profile, stamped with the current time, to local storage. Nothing is written
+    /// before GoodToGo, so a save asked for while loading cannot overwrite the profile.
+    /// </summary>
     public void SaveData(bool bForceCloudSave = true, bool thenUpload = true)
     {
-        throw new NotImplementedException("Step 7 of 19: game core: ClickerGameController, ClickerConstants, game_data and the scene \"Game\"");
+        if (!GoodToGo)
+        {
+            return;
+        }
+
+        LastTimeStamp = DateTime.Now;
+        KeyValueStorage.SetValue(c_profileKey, JSON.Serialise(ToDictionary()));
+        KeyValueStorage.Flush();
+    }
+
+    private Dictionary<string, object> ToDictionary()
+    {
+        CurrencyGeneratorManager generators = CurrencyGeneratorManager.Instance;
+        Dictionary<string, object> data = new Dictionary<string, object>();
+
+        // Pending lerped cash is already earned, so the total it moves toward is kept.
+        data.Add("CurrentCashTotal", CurrentCashLerpTotal);
+        data.Add("CurrentGoldTotal", CurrentGoldTotal);
+        data.Add("CurrentSessionCashTotal", CurrentSessionCashTotal);
+        data.Add("LifeTimeEarnings", LifeTimeEarnings);
+        data.Add("LifeTimeResets", LifeTimeResets);
+        data.Add("LifeTimeUpgrades", LifeTimeUpgrades);
+        data.Add("LifeTimeGoldPurchaseCount", LifeTimeGoldPurchaseCount);
+        data.Add("MaxUnlockedRoomsPrevious", MaxUnlockedRoomsPrevious);
+        data.Add("MaxSilverRoomsPrevious", MaxSilverRoomsPrevious);
+        data.Add("MaxGoldRoomsPrevious", MaxGoldRoomsPrevious);
+        data.Add("MaxPlatinumRoomsPrevious", MaxPlatinumRoomsPrevious);
+        data.Add("HasBoughtGold", HasBoughtGold);
+        data.Add("HasBought4xWheel", HasBought4xWheel);
+        data.Add("EverGotMutantPerk", EverGotMutantPerk);
+        data.Add("SaveableActions", SaveableActions);
+        data.Add("ProfileGUID", ProfileGUID);
+        data.Add("EvolutionManagerSeed", EvolutionManagerSeed);
+        data.Add("TimeStamp", LastTimeStamp);
+        data.Add("WelcomeBackVideoNextAvailable", WelcomeBackVideoNextAvailable);
+        data.Add("IVIDroneNextSeen", IVIDroneNextSeen);
+
+        data.Add("GeneratorLists", generators.GeneratorListsToDictionary());
+        data.Add("CurrencyGenerators", generators.CurrencyGeneratorsToDictionary());
+        data.Add("Upgrades", UpgradesManager.Instance.ToDictionary());
+        data.Add("InvestorData", InvestorManager.Instance.ToDictionary());
+        data.Add("Piggybank", PiggybankManager.Instance.ToDictionary());
+        data.Add("FriendCapsules", FriendCapsuleManager.Instance.ToDictionary());
+        data.Add("Tutorials", TutorialManager.Instance.ToDictionary());
+        return data;
+    }
+
+    /// <summary>
+    /// Saved when the app goes to the background; on return the earnings of the time away are
+    /// credited.
+    /// </summary>
+    private void OnApplicationPause(bool paused)
+    {
+        if (!GoodToGo)
+        {
+            return;
+        }
+
+        if (paused)
+        {
+            SaveData();
+        }
+        else
+        {
+            OnApplicationActive();
+        }
+    }
+
+    private void OnApplicationActive()
+    {
+        if (ApplicationActiveEvent != null)
+        {
+            ApplicationActiveEvent();
+        }
+
+        // The welcome back credits the earnings since the last save; saving moves that time on.
+        _clickerUIController.ShowWelcomeBack();
+        SaveData(false);
     }
 
     public double SecondsSinceLastSave()
     {
-        throw new NotImplementedException("Step 7 of 19: game core: ClickerGameController, ClickerConstants, game_data and the scene \"Game\"");
+        return Math.Max(0, (DateTime.Now - LastTimeStamp).TotalSeconds);
     }
 
+    /// <summary>
+    /// What the rooms earned since the last save; offline counts the part-done cycles too, as
+    /// for time the game was not running.
+    /// </summary>
     public double EarningsSinceLastSave(bool offline)
     {
-        throw new NotImplementedException("Step 7 of 19: game core: ClickerGameController, ClickerConstants, game_data and the scene \"Game\"");
+        return CurrencyGeneratorManager.Instance.AmountEarned(SecondsSinceLastSave(), offline);
     }
 
+    /// <summary>
+    /// What the rooms owned now earn in the given seconds.
+    /// </summary>
     public double EarningsInTimePeriod(double seconds)
     {
-        throw new NotImplementedException("Step 7 of 19: game core: ClickerGameController, ClickerConstants, game_data and the scene \"Game\"");
+        return CurrencyGeneratorManager.Instance.AmountEarned(seconds, true);
     }
 
     #endregion
@@ -308,12 +678,12 @@ public class ClickerGameController : MonoBehaviour
 
     public void ReportAchievement(string achievementId, double progress)
     {
-        throw new NotImplementedException("Step 15 of 19: cloud save and Google Play Games: CloudSaveManager_Android, the Play Games stand-in, achievements");
+        Social.ReportProgress(achievementId, progress, null);
     }
 
     public void DoSocialSignIn(bool silent, Action<bool> onComplete)
     {
-        throw new NotImplementedException("Step 15 of 19: cloud save and Google Play Games: CloudSaveManager_Android, the Play Games stand-in, achievements");
+        Social.localUser.Authenticate(onComplete);
     }
 
     #endregion

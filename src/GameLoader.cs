@@ -36,6 +36,7 @@ public class GameLoader : Singleton<GameLoader>
             if (m_loadPhase != value)
             {
                 m_loadPhase = value;
+                Log.Debug("GameLoader: " + m_loadPhase);
 
                 foreach (var obj in m_loadingObjectsToBeDisabled)
                 {

@@ -85,7 +85,20 @@ public class OddballManager : MonoBehaviour
     /// </summary>
     public void GetUniqueOddballCount(out int unique, out int total)
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        unique = 0;
+        total = 0;
+        for (int i = 0; i < m_oddballs.Count; i++)
+        {
+            Oddball oddball = m_oddballs[i];
+            if (oddball != null && oddball.IsValid)
+            {
+                total++;
+                if (oddball.IsUnlocked)
+                {
+                    unique++;
+                }
+            }
+        }
     }
 
     public bool IsAllUnlocked()

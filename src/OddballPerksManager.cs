@@ -40,6 +40,12 @@ public class OddballPerksManager
     /// </summary>
     public RoomPerk GetRoomPerk(int environment, int room)
     {
+        Oddball oddball = OddballManager.Instance.GetOddballForRoom(environment, room);
+        if (oddball == null || !oddball.IsUnlocked)
+        {
+            return null;
+        }
+
         throw new System.NotImplementedException(c_stepMessage);
     }
 

@@ -44,9 +44,25 @@ public class RoomIncident : MonoBehaviour
     /// <summary>
     /// Picks up the incident at the room's new location after its sector changes.
     /// </summary>
+    /// <summary>
+    /// Takes up the incident of the room at the sector's new index, if one is running there, and
+    /// reports the room's incident starting or ending.
+    /// </summary>
     public void OnSectorIndexChangedEventFired()
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        Room room = GetComponentInParent<Room>();
+        Incident = SingletonInstance<IncidentsManager>.Instance.GetIncidentForLocation(room.Sector.SectorIndex, room.RoomIndex);
+
+        bool active = Incident != null && Incident.CurrentState != Incident.State.Ended;
+        if (active != Active)
+        {
+            Active = active;
+            System.Action changed = active ? OnIncidentStarted : OnIncidentEnded;
+            if (changed != null)
+            {
+                changed();
+            }
+        }
     }
 
     /// <summary>

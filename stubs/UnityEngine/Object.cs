@@ -122,14 +122,16 @@ namespace UnityEngine
 				if (type == typeof(RectTransform) && !(m_transform is RectTransform)) ReplaceTransform(new RectTransform());
 				return m_transform;
 			}
+			var c = (Component)Activator.CreateInstance(type, true);
+			c.m_gameObject = this;
+			m_components.Add(c);
+			// Required components are added after this one is listed, so two that require each other
+			// (Room and RoomUI) each find the other; they wake first, as in Unity.
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (rt != null && !rt.IsAbstract && GetComponent(rt) == null) AddComponent(rt);
 			}
-			var c = (Component)Activator.CreateInstance(type, true);
-			c.m_gameObject = this;
-			m_components.Add(c);
 			Engine.ComponentAdded(c);
 			return c;
 		}

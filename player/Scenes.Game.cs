@@ -1,0 +1,300 @@
+// The scene "Game": the game controller and its managers, the sector with its ten rooms, the main
+// screen UI and the popups the code opens by name. Built under one inactive root that is switched
+// on at the end, so every Awake finds the whole scene with its fields set, as a scene file loads.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		public const int RoomsPerSector = 10;
+
+		static partial void AddGame()
+		{
+			var root = new GameObject("Game");
+			root.SetActive(false);
+			var canvas = Obj("Canvas", root.transform);
+			canvas.AddComponent<RectTransform>();
+			canvas.AddComponent<Canvas>();
+			var popups = Obj("Popups", canvas.transform);
+			var templates = Obj("Templates", root.transform);
+			templates.SetActive(false);
+
+			var game = Add<ClickerGameController>("ClickerGameController", root.transform);
+			Add<CurrencyGeneratorManager>("CurrencyGeneratorManager", root.transform);
+			var settings = Add<SettingsManager>("SettingsManager", root.transform);
+			settings.StartingInvestorBonus = 2;
+			settings.WelcomeBackVideoCooldown = 3600;
+			settings.AdBoostExpirationMinutes = 240;
+
+			var popupManager = Add<PopupManager>("PopupManager", popups.transform);
+			var ui = AddClickerUI(canvas.transform, popups.transform, popupManager);
+			game._clickerUIController = ui;
+			game.arrowSelector = AddArrowSelector(canvas.transform);
+
+			var upgrades = Add<UpgradesManager>("UpgradesManager", root.transform);
+			upgrades.listController = AddList<DCUpgradeObjectController>("UpgradesList", canvas.transform, 5);
+			var investors = Add<InvestorManager>("InvestorManager", root.transform);
+			investors.listController = AddList<DCInvestorObjectController>("InvestorsList", canvas.transform, 3);
+			Add<PiggybankManager>("PiggybankManager", root.transform);
+			Add<FriendCapsuleManager>("FriendCapsuleManager", root.transform);
+
+			var tutorials = Add<TutorialManager>("TutorialManager", root.transform);
+			tutorials.Tutorials = new List<Tutorial>();
+			tutorials.ClickerUIController = ui;
+			tutorials.Popup = AddPopup("TutorialPopup", popups.transform, popupManager).gameObject.AddComponent<TutorialPopupController>();
+
+			Add<OddballManager>("OddballManager", root.transform);
+			Add<IncidentsManager>("IncidentsManager", root.transform);
+			Add<AdBoostManager>("AdBoostManager", root.transform);
+			Add<DogCompanionManager>("DogCompanionManager", root.transform);
+			Add<FairieManager>("FairieManager", root.transform);
+			Add<ClickerAnalytics>("ClickerAnalytics", root.transform);
+			var achievements = Add<Achievements.AchievementManager>("AchievementManager", root.transform);
+			achievements.Enabled = true;
+			achievements.Data = new Achievements.AchievementData[0];
+			// No clips: nothing is played.
+			Add<SoundManager>("SoundManager", root.transform).soundList = new SoundList();
+			var shop = Add<ShopManager>("ShopManager", root.transform);
+			shop.iapController = AddIAPStore(popups.transform, popupManager);
+
+			// One blank effect stands for every unlock and upgrade effect.
+			var effects = Add<UpgradeEffectsPool>("UpgradeEffectsPool", root.transform);
+			effects.Container = effects.transform;
+			var effect = Add<RoomPurchaseEffect>("RoomPurchaseEffect", templates.transform);
+			effect.RootNode = effect.transform;
+			effects.UnlockEffect = effects.BronzeUpgradeEffect = effects.SilverUpgradeEffect = effects.GoldUpgradeEffect = effects.PlatinumUpgradeEffect = effect.gameObject;
+
+			AddSector(canvas.transform, templates.transform);
+
+			root.SetActive(true);
+			FinishOnlineStepOffline();
+		}
+
+		static ClickerUIController AddClickerUI(Transform canvas, Transform popups, PopupManager popupManager)
+		{
+			var ui = Add<ClickerUIController>("ClickerUI", canvas);
+			// ClickerUIController.Update reaches two children by index: 3/0/0/7/2 (a Text) and 4/0/4.
+			for (int i = 0; i < 5; i++) Obj("Panel" + i, ui.transform);
+			var row = Obj("Row", Obj("Top", ui.transform.GetChild(3)).transform);
+			for (int i = 0; i < 8; i++) Obj("Item" + i, row.transform);
+			for (int i = 0; i < 3; i++) Obj("Label" + i, row.transform.GetChild(7));
+			row.transform.GetChild(7).GetChild(2).gameObject.AddComponent<Text>();
+			var bottom = Obj("Bottom", ui.transform.GetChild(4));
+			for (int i = 0; i < 5; i++) Obj("Item" + i, bottom.transform);
+
+			ui.mainCashLabel = Add<Text>("Cash", canvas);
+			ui.mainCashLabel.gameObject.AddComponent<RectTransform>();
+			ui.suffixCashLabel = Add<Text>("CashSuffix", canvas);
+			ui.cashAnimation = Add<Animation>("CashAnimation", canvas);
+			ui.InputShield = Add<Touchable>("InputShield", canvas);
+			ui.InputShield.enabled = false;
+			ui.ConnectButton = Add<DCButton>("ConnectButton", canvas);
+			ui.MainScreenAnimation = Add<MainScreenAnimation>("MainScreen", canvas);
+			ui.Buttons = new List<PopupLauncher>();
+			foreach (var name in new[] { "Settings", "AdBoost", "Upgrades", "Shares", "IAPStore" })
+			{
+				var launcher = Add<PopupLauncher>(name + "Button", canvas);
+				launcher.PopupName = name;
+				launcher.Button = launcher.gameObject.AddComponent<DCToggle>();
+				ui.Buttons.Add(launcher);
+			}
+
+			var multiplier = Add<BuyMultiplierButton>("BuyMultiplierButton", canvas);
+			multiplier.MultiplierLabel = Add<Text>("Label", multiplier.transform);
+			multiplier.multibuyButton = multiplier.gameObject.AddComponent<DCButton>();
+			ui.buyMultiplierButton = multiplier;
+
+			var welcome = AddPopup("WelcomeBack", popups, popupManager);
+			var welcomeBack = welcome.gameObject.AddComponent<WelcomeBackController>();
+			welcomeBack.ContinueButton = Add<Button>("Continue", welcome.transform);
+			welcomeBack.offlineTimeLabel = Add<Text>("OfflineTime", welcome.transform);
+			welcomeBack.earnedAmountLabel = Add<Text>("Earned", welcome.transform);
+			welcomeBack.DoubleUpButton = Add<DCButton>("DoubleUp", Obj("DoubleUpHolder", welcome.transform).transform);
+			ui.WelcomeBackObject = welcomeBack;
+			return ui;
+		}
+
+		static CasinoUISelector AddArrowSelector(Transform canvas)
+		{
+			var selector = Add<CasinoUISelector>("ArrowSelector", canvas);
+			var scroll = Add<ItemScrollAnimation>("ScrollingContent", canvas);
+			scroll.ScreenAnimation = scroll.gameObject.AddComponent<Animation>();
+			scroll.SpaceBase = Obj("SpaceBase", canvas);
+			scroll.Environment = Obj("Environment", canvas);
+			selector.ScrollingContent = scroll;
+			selector.PreviousButton = Add<DCButton>("Previous", selector.transform);
+			selector.NextButton = Add<DCButton>("Next", selector.transform);
+			selector.RocketButton = Add<DCButton>("Rocket", selector.transform);
+			selector.RightRocketButton = Add<DCButton>("RightRocket", selector.transform);
+			selector.MonkeyMissionsButton = Add<DCButton>("MonkeyMissions", selector.transform);
+			return selector;
+		}
+
+		static DCListController AddList<TCell>(string name, Transform canvas, int cells) where TCell : DCListObjectController
+		{
+			var list = Add<DCListController>(name, canvas);
+			list.grid = list.transform;
+			for (int i = 0; i < cells; i++)
+			{
+				var cell = Add<TCell>("Cell" + i, list.transform);
+				cell.NameLabel = Add<Text>("Name", cell.transform);
+				cell.DescriptionLabel = Add<Text>("Description", cell.transform);
+				cell.CostLabels = new[] { Add<Text>("Cost", cell.transform) };
+				cell.PurchaseButton = Add<Button>("Buy", cell.transform);
+				cell.PiggybankGoldIcon = Obj("PiggybankGold", cell.transform);
+				var investor = cell as DCInvestorObjectController;
+				if (investor != null)
+				{
+					investor.Locked = Obj("Locked", cell.transform);
+					investor.Unlocked = Obj("Unlocked", cell.transform);
+					investor.LockedCost = Add<Text>("LockedCost", cell.transform);
+				}
+			}
+			return list;
+		}
+
+		static void AddSector(Transform canvas, Transform templates)
+		{
+			var environment = canvas.Find("Environment");
+			var sector = Add<Sector>("Sector", environment);
+			var sectorUI = sector.GetComponent<SectorUI>();
+			sector.SectorUI = sectorUI;
+			sectorUI.Sector = sector;
+			sectorUI.Animation = sector.gameObject.AddComponent<Animation>();
+			sectorUI.PurchasedContainer = Obj("Purchased", sector.transform);
+			sectorUI.PurchasableVisibleContainer = Obj("PurchasableVisible", sector.transform);
+			sectorUI.PurchasableInvisibleContainer = Obj("PurchasableInvisible", sector.transform);
+			sectorUI.PurchaseButton = Add<Button>("BuySector", sectorUI.PurchasableVisibleContainer.transform);
+			sectorUI.Costs = new[] { Add<Text>("Cost", sectorUI.PurchasableVisibleContainer.transform) };
+			sectorUI.Names = new[] { Add<Text>("Name", sectorUI.PurchasableVisibleContainer.transform) };
+			sectorUI.PurchasableInvisibleName = Add<Text>("Name", sectorUI.PurchasableInvisibleContainer.transform);
+			sectorUI.Description = Add<Text>("Description", sectorUI.PurchasableVisibleContainer.transform);
+			sectorUI.IncidentAlertBorder = Obj("IncidentAlertBorder", sector.transform);
+
+			sector.ScrollRect = Add<SproingyScrollRect>("Scroll", sector.transform);
+			sector.PresentLocators = new Transform[6];
+			for (int i = 0; i < sector.PresentLocators.Length; i++) sector.PresentLocators[i] = Obj("PresentLocator" + i, sector.transform).transform;
+			sector.SpecialPresentLocator = Obj("SpecialPresentLocator", sector.transform).transform;
+			sector.PresentParticlesContainer = Obj("PresentParticles", sector.transform).transform;
+			sector.IviLocator = Obj("IviLocator", sector.transform).transform;
+
+			var trophies = Add<RarityTrophyController>("Trophies", sector.transform);
+			trophies.silverTrophy = Obj("Silver", trophies.transform);
+			trophies.goldTrophy = Obj("Gold", trophies.transform);
+			trophies.platinumTrophy = Obj("Platinum", trophies.transform);
+			trophies.dirt = Add<Image>("Dirt", trophies.transform);
+			trophies.dirt_colors = new[] { Color.white, Color.white, Color.white, Color.white, Color.white, Color.white };
+			sector.trophyController = trophies;
+
+			var dog = Add<DogIAPController>("Dog", sector.transform);
+			dog.gameObject.AddComponent<RectTransform>();
+			dog.DogContainer = Obj("DogContainer", dog.transform);
+			dog.KennelContainer = Obj("Kennel", dog.transform);
+			Obj("char_present_dog_house", Obj("DogHouse", dog.transform).transform);
+			dog.RoomCuller = dog.gameObject.AddComponent<RoomCullIfOffscreen>();
+			dog.RoomCuller.Nodes = new GameObject[0];
+			dog.DogAnimator = dog.gameObject.AddComponent<Animator>();
+			dog.DogHouseAnimator = dog.DogContainer.AddComponent<Animator>();
+			sector.DogIAPController = dog;
+
+			var builder = Add<SectorBuilder>("SectorBuilder", sector.transform);
+			sector.Builder = builder;
+			var art = Obj("RoomArt", templates);
+			builder.Rooms = new List<Room>();
+			builder.Room3DTemplatesHighSpec = new ResourcesObject[RoomsPerSector];
+			builder.Room3DTemplatesLowSpec = new ResourcesObject[RoomsPerSector];
+			for (int i = 0; i < RoomsPerSector; i++)
+			{
+				builder.Room3DTemplatesHighSpec[i] = Set(new ResourcesObject(), "m_loadedObject", art);
+				builder.Room3DTemplatesLowSpec[i] = builder.Room3DTemplatesHighSpec[i];
+				builder.Rooms.Add(AddRoom(sector, i));
+			}
+		}
+
+		static Room AddRoom(Sector sector, int index)
+		{
+			var room = Add<Room>("Room" + index, sector.transform);
+			room.Initialise(sector, index);
+			room.Locator = Obj("Locator", room.transform).transform;
+			room.AnimatorUI = room.gameObject.AddComponent<Animator>();
+			room.RoomIncident = room.gameObject.AddComponent<RoomIncident>();
+			room.EnvironmentOverlay = Obj("EnvironmentOverlay", room.transform).transform;
+
+			var ui = room.GetComponent<RoomUI>();
+			room.RoomUI = ui;
+			ui.Room = room;
+			ui.purchasedView = Obj("Purchased", room.transform);
+			ui.timerSliders = new[] { Add<Image>("Timer", ui.purchasedView.transform) };
+			ui.timerLabel = Add<Text>("TimerLabel", ui.purchasedView.transform);
+			ui.purchasedCountLabel = Add<Text>("Count", ui.purchasedView.transform);
+			ui.purchasedValueLabel = Add<Text>("Value", ui.purchasedView.transform);
+			ui.purchasedPriceLabel = new[] { Add<Text>("Price", ui.purchasedView.transform) };
+			ui.purchasedBuyMoreItems = Add<Button>("BuyMore", ui.purchasedView.transform);
+			ui.purchasedBuyMoreItems.onClick.AddListener(room.OnPurchaseMoreButtonClicked);
+			ui.stars = new GameObject[4];
+			for (int i = 0; i < ui.stars.Length; i++) ui.stars[i] = Obj("Star" + i, ui.purchasedView.transform);
+			ui.expSlider = Add<Image>("Exp", ui.purchasedView.transform);
+			ui.unpurchasedView = Obj("Unpurchased", room.transform);
+			ui.unpurchasedCostLabel = new[] { Add<Text>("Cost", ui.unpurchasedView.transform) };
+			ui.unpurchasedBuyItems = Add<Button>("Buy", ui.unpurchasedView.transform);
+			ui.unpurchasedBuyItems.onClick.AddListener(room.OnPurchaseButtonClicked);
+			ui.oddballNotificationIcon = Add<Image>("OddballIcon", ui.unpurchasedView.transform);
+			ui.oddballNotificationText = Obj("OddballText", ui.unpurchasedView.transform);
+			ui.titleLabels = new[] { Add<Text>("Title", room.transform) };
+			ui.effectLocator = Obj("Effects", room.transform);
+			return room;
+		}
+
+		static IAPStoreController AddIAPStore(Transform popups, PopupManager manager)
+		{
+			// Awake hides the store, so it starts active as in the scene file.
+			var popup = AddPopup("IAPStore", popups, manager);
+			popup.gameObject.SetActive(true);
+			var store = popup.gameObject.AddComponent<IAPStoreController>();
+			var graphics = Obj("Graphics", popup.transform).transform;
+			var list = Obj("IAPList", Obj("IAPScrollContainer", Obj("IAP", Obj("Content", graphics).transform).transform).transform).transform;
+			Obj("TopItem", list);
+			Obj("IAPgrid", list);
+			Obj("Offerwall", list);
+			Obj("Gold", Obj("TabsGroup", Obj("ScreenTabs", graphics).transform).transform);
+			return store;
+		}
+
+		static Popup AddPopup(string name, Transform popups, PopupManager manager)
+		{
+			var popup = Add<Popup>(name, popups);
+			popup.gameObject.SetActive(false);
+			manager.Popups.Add(popup);
+			return popup;
+		}
+
+		// Until the online client is built into the first scene, GameLoader's online step stops at
+		// Connect and its data never counts as loaded; this ends that step as a failed download
+		// does, with the bundled game_data. It does nothing once the loader has its FenbeLioManager.
+		static void FinishOnlineStepOffline()
+		{
+			var loader = GameLoader.Instance;
+			if (loader.GetComponent<MelriLor.FenbeLio.FenbeLioManager>() != null) return;
+			var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+			typeof(GameLoader).GetMethod("GetLocalParseData", flags).Invoke(loader, null);
+			Set(loader, "m_dataLoaded", true);
+			typeof(GameLoader).GetMethod("RefreshLoadingState", flags).Invoke(loader, null);
+		}
+
+		static GameObject Obj(string name, Transform parent)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		static T Add<T>(string name, Transform parent) where T : Component
+		{
+			return Obj(name, parent).AddComponent<T>();
+		}
+	}
+}

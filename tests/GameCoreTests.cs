@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MelriLor.Core;
+using MelriLor.Core.Storage;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The game core: rooms earning, buying and levelling rooms, the saved profile.</summary>
+	public class GameCoreTests
+	{
+		/// <summary>Starts the game and runs frames until the controller is playing.</summary>
+		static ClickerGameController Play(string dir)
+		{
+			Player.Scenes.Start(dir);
+			Engine.Run(20);
+			Assert.Equal(GameLoader.GameLoadPhase.GameReady, GameLoader.Instance.LoadPhase);
+			return ClickerGameController.Instance;
+		}
+
+		static Room Room(int index)
+		{
+			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
+		}
+
+		[Fact]
+		public void FirstRoomEarnsCashOverTime()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				var first = Room(0).Controller;
+				Assert.True(first.IsPurchased);
+				double before = game.CurrentCashTotal;
+				Engine.Run(100);
+				// Ten seconds at the room's rate, give or take the cycle in progress.
+				Assert.InRange(game.CurrentCashTotal - before, 10 * first.ValuePerSecond - first.ModifiedValue, 10 * first.ValuePerSecond + first.ModifiedValue);
+			});
+		}
+
+		[Fact]
+		public void BuyingAndLevellingARoomTakesItsPrice()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				var room = Room(1);
+				var multiplier = game._clickerUIController.buyMultiplierButton;
+				game.AddCash(20000);
+				Engine.Run(1);
+
+				double cash = game.CurrentCashTotal;
+				double price = room.Controller.Price;
+				room.OnPurchaseButtonClicked();
+				Assert.True(room.Controller.IsPurchased);
+				Assert.Equal(cash - price, game.CurrentCashTotal);
+
+				// x10 and then the most at once (x50): each unit costs 1.1 times the one before.
+				foreach (int units in new[] { 10, 50 })
+				{
+					multiplier.OnClick();
+					Assert.Equal(units, game.PurchaseMulitplier);
+					double count = room.Controller.CurrentCount;
+					double unit = 40 * Math.Pow(1.1, count - 1), expected = 0;
+					for (int i = 0; i < units; i++) expected += unit *= 1.1;
+					Assert.Equal(expected, room.Controller.Price, 6);
+					cash = game.CurrentCashTotal;
+					price = room.Controller.Price;
+					if (price > cash)
+					{
+						room.OnPurchaseMoreButtonClicked();
+						Assert.Equal(count, room.Controller.CurrentCount);
+						Assert.Equal(cash, game.CurrentCashTotal);
+						game.AddCash(price - cash);
+						cash = game.CurrentCashTotal;
+					}
+					room.OnPurchaseMoreButtonClicked();
+					Assert.Equal(count + units, room.Controller.CurrentCount);
+					Assert.Equal(cash - price, game.CurrentCashTotal, 6);
+				}
+				// 61 rooms: the level whose threshold is 50.
+				Assert.Equal(3, room.Controller.CurrentLevel.Level);
+			});
+		}
+
+		[Fact]
+		public void SecondStartLoadsTheSaveAndCreditsTheTimeAway()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				game.AddCash(1000);
+				Engine.Run(1);
+				Room(1).OnPurchaseButtonClicked();
+				Room(2).OnPurchaseButtonClicked();
+				game._clickerUIController.buyMultiplierButton.OnClick();
+				Room(0).OnPurchaseMoreButtonClicked();
+				Engine.Run(30);
+				Engine.SendApplicationMessage("OnApplicationPause", true);
+			});
+			Fresh.Run(() =>
+			{
+				// An hour away: the save is moved an hour back before the game starts.
+				Engine.Start(dir);
+				string json;
+				Assert.True(KeyValueStorage.TryGetValue("Profile", out json));
+				var profile = (Dictionary<string, object>)JSON.Deserialise(json);
+				profile["TimeStamp"] = DateTime.Now.AddHours(-1);
+				KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));
+				KeyValueStorage.Flush();
+				double saved = Convert.ToDouble(profile["CurrentCashTotal"]);
+
+				var game = Play(dir);
+				Assert.Equal(new[] { 11.0, 1, 1, 0 }, new[] { 0, 1, 2, 3 }.Select(i => Room(i).Controller.CurrentCount));
+				Assert.Equal(1, Room(0).Controller.CurrentLevel.Level);
+				double perSecond = CurrencyGeneratorManager.Instance.TotalValuePerSecond();
+				Engine.Run(100);
+				// The hour's earnings, plus what the rooms made while the game ran.
+				Assert.InRange(game.CurrentCashTotal - saved, 3600 * perSecond, 3612 * perSecond);
+			});
+		}
+	}
+}
