@@ -60,6 +60,10 @@ namespace Player
 			Add<SoundManager>("SoundManager", root.transform).soundList = new SoundList();
 			var shop = Add<ShopManager>("ShopManager", root.transform);
 			shop.iapController = AddIAPStore(popups.transform, popupManager);
+			AddMessagePopups(popups.transform, popupManager);
+			Add<CloudSaveManagerInstancer>("CloudSaveManager", root.transform);
+			Add<TimeLockManager>("TimeLockManager", root.transform).events = new TimedEvent[0];
+			AddMusic(root.transform);
 
 			// One blank effect stands for every unlock and upgrade effect.
 			var effects = Add<UpgradeEffectsPool>("UpgradeEffectsPool", root.transform);
@@ -94,6 +98,10 @@ namespace Player
 			ui.InputShield.enabled = false;
 			ui.ConnectButton = Add<DCButton>("ConnectButton", canvas);
 			ui.MainScreenAnimation = Add<MainScreenAnimation>("MainScreen", canvas);
+			ui.MainScreenAnimation.Content = Obj("Content", ui.MainScreenAnimation.transform);
+			ui.MainScreenAnimation.Curve = AnimationCurve.Linear(0, 0, 1, 1);
+			ui.MainScreenAnimation.MaxTime = 0.3f;
+			ui.MainScreenAnimation.Distance = 1000;
 			ui.Buttons = new List<PopupLauncher>();
 			foreach (var name in new[] { "Settings", "AdBoost", "Upgrades", "Shares", "IAPStore" })
 			{
@@ -257,11 +265,58 @@ namespace Player
 			var store = popup.gameObject.AddComponent<IAPStoreController>();
 			var graphics = Obj("Graphics", popup.transform).transform;
 			var list = Obj("IAPList", Obj("IAPScrollContainer", Obj("IAP", Obj("Content", graphics).transform).transform).transform).transform;
-			Obj("TopItem", list);
-			Obj("IAPgrid", list);
+			store.Container = list;
+			store.Images = new List<IAPStoreController.IAPImage>();
+			store.TopStoreItem = AddStoreItem<IAPPurchaseObjectController>("TopItem", list);
+			var grid = Obj("IAPgrid", list).transform;
+			store.StoreItems = new List<IAPPurchaseObjectController>();
+			for (int i = 0; i < 5; i++) store.StoreItems.Add(AddStoreItem<IAPPurchaseObjectController>("Pack" + i, grid));
+			store.GridVaultItem = AddStoreItem<PiggyBankPurchaseObjectController>("Vault", grid);
 			Obj("Offerwall", list);
 			Obj("Gold", Obj("TabsGroup", Obj("ScreenTabs", graphics).transform).transform);
+			store.RegularBanner = Obj("RegularBanner", graphics);
+			store.SalesBanner = Obj("SalesBanner", graphics);
+			store.SalesTitle = Add<Text>("SalesTitle", store.SalesBanner.transform);
 			return store;
+		}
+
+		static T AddStoreItem<T>(string name, Transform parent) where T : IAPPurchaseObjectController
+		{
+			var item = Add<T>(name, parent);
+			item.RegularTitle = Add<Text>("Title", item.transform);
+			item.Price = Add<Text>("Price", item.transform);
+			item.GetTitles = new[] { Add<Text>("Get", item.transform) };
+			item.SalesContainer = Obj("Sale", item.transform);
+			item.HotDealContainer = Obj("HotDeal", item.transform);
+			return item;
+		}
+
+		static void AddMessagePopups(Transform popups, PopupManager manager)
+		{
+			// The dialogs sit on objects that stay active, holding their popups as children.
+			var message = Add<MessagePopup>("Messages", popups);
+			message.Popup = AddPopup("MessagePopup", message.transform, manager);
+			message.TitleText = Add<Text>("Title", message.Popup.transform);
+			message.MessageText = Add<Text>("Message", message.Popup.transform);
+			message.YesButton = Obj("Yes", message.Popup.transform);
+			message.NoButton = Obj("No", message.Popup.transform);
+			message.YesText = new[] { Add<Text>("Text", message.YesButton.transform) };
+			message.NoText = new[] { Add<Text>("Text", message.NoButton.transform) };
+
+			var purchase = Add<PurchasePopup>("Purchases", popups);
+			purchase.Popup = AddPopup("PurchasePopup", purchase.transform, manager);
+			purchase.Popup.gameObject.AddComponent<Animator>();
+			purchase.BuyGoldAmount = Add<Text>("Amount", purchase.Popup.transform);
+		}
+
+		static void AddMusic(Transform root)
+		{
+			// One silent event stands for every track.
+			var track = ScriptableObject.CreateInstance<AudioEvent>();
+			track.Sample = new AudioClip();
+			var list = new MusicList();
+			foreach (var field in typeof(MusicList).GetFields()) field.SetValue(list, track);
+			Add<MusicManager>("MusicManager", root).MusicList = list;
 		}
 
 		static Popup AddPopup(string name, Transform popups, PopupManager manager)

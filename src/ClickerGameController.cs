@@ -349,7 +349,8 @@ public class ClickerGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Empties the rooms, sectors and upgrades and the cash of this round.
+    /// Empties the rooms, sectors and upgrades and the cash of this round, and shows the first
+    /// sector again.
     /// </summary>
     private void ResetRound()
     {
@@ -360,6 +361,7 @@ public class ClickerGameController : MonoBehaviour
         CurrencyGeneratorManager.Instance.ResetData();
         UpgradesManager.Instance.Reset();
         _clickerUIController.Reset();
+        arrowSelector.ResetToStartingPosition();
     }
 
     #endregion
@@ -378,6 +380,7 @@ public class ClickerGameController : MonoBehaviour
 
         LoadGameData(loader.GameConfigData);
         LoadProfile();
+        ShopManager.Instance.iapController.RegisterToStoreEvents();
 
         GoodToGo = true;
 

@@ -66,6 +66,11 @@ public class IncidentsManager : SingletonInstance<IncidentsManager>
     /// </summary>
     public IncidentConfig GetIncidentForLocation(int location)
     {
+        if (CheckIncidentForEnvironment(location) == 0)
+        {
+            return null;
+        }
+
         throw new System.NotImplementedException(c_stepMessage);
     }
 

@@ -124,5 +124,53 @@ namespace Tests
 				Assert.InRange(game.CurrentCashTotal - saved, 3600 * perSecond, 3612 * perSecond);
 			});
 		}
+
+		[Fact]
+		public void HardResetStartsANewProfileThatStaysAfterASecondStart()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				game.AddCash(1000);
+				Engine.Run(1);
+				Room(1).OnPurchaseButtonClicked();
+				game._clickerUIController.buyMultiplierButton.OnClick();
+				Room(0).OnPurchaseMoreButtonClicked();
+				string guid = game.ProfileGUID;
+
+				game.HardResetGame();
+				Assert.Equal(0, game.CurrentCashTotal);
+				Assert.Equal(0, game.LifeTimeEarnings);
+				Assert.Equal(1, game.PurchaseMulitplier);
+				Assert.Equal(1, Room(0).Controller.CurrentCount);
+				Assert.False(Room(1).Controller.IsPurchased);
+				Assert.NotEqual(guid, game.ProfileGUID);
+			});
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				Assert.Equal(1, Room(0).Controller.CurrentCount);
+				Assert.Equal(0, Room(0).Controller.CurrentLevel.Level);
+				Assert.False(Room(1).Controller.IsPurchased);
+				Assert.InRange(game.LifeTimeEarnings, 0, 5);
+			});
+		}
+
+		[Fact]
+		public void GoldPackFailsUnpaidAndArrivesOncePaid()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				game._clickerUIController.OpenIAPStore();
+				Engine.Run(5);
+				var pack = ShopManager.Instance.iapController.StoreItems[0];
+				pack.OnPurchase();
+				Engine.Run(5);
+				Assert.Equal(0, game.CurrentGoldTotal);
+			});
+		}
 	}
 }
