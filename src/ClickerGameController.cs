@@ -343,14 +343,13 @@ public class ClickerGameController : MonoBehaviour
         EverGotMutantPerk = false;
         SaveableActions = 0;
         NewProfile();
-        StartFirstRoom();
 
         SaveData();
     }
 
     /// <summary>
-    /// Empties the rooms, sectors and upgrades and the cash of this round, and shows the first
-    /// sector again.
+    /// Empties the rooms, sectors and upgrades and the cash of this round, starts it again from the
+    /// first room and shows the first sector.
     /// </summary>
     private void ResetRound()
     {
@@ -361,6 +360,7 @@ public class ClickerGameController : MonoBehaviour
         CurrencyGeneratorManager.Instance.ResetData();
         UpgradesManager.Instance.Reset();
         _clickerUIController.Reset();
+        StartFirstRoom();
         arrowSelector.ResetToStartingPosition();
     }
 
@@ -436,6 +436,7 @@ public class ClickerGameController : MonoBehaviour
         {
             NewProfile();
             generators.OnNewProfile();
+            InvestorManager.Instance.HardReset();
             PiggybankManager.Instance.OnNewProfile();
             FriendCapsuleManager.Instance.FirstConnect();
             StartFirstRoom();
@@ -463,7 +464,7 @@ public class ClickerGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// A new profile starts with its first room running.
+    /// A new profile, and each round after a reset, starts with its first room running.
     /// </summary>
     private void StartFirstRoom()
     {

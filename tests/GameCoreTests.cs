@@ -15,7 +15,7 @@ namespace Tests
 		static ClickerGameController Play(string dir)
 		{
 			Player.Scenes.Start(dir);
-			Engine.Run(20);
+			for (int i = 0; i < 600 && GameLoader.Instance.LoadPhase != GameLoader.GameLoadPhase.GameReady; i++) Engine.RunFrame();
 			Assert.Equal(GameLoader.GameLoadPhase.GameReady, GameLoader.Instance.LoadPhase);
 			return ClickerGameController.Instance;
 		}
@@ -67,9 +67,11 @@ namespace Tests
 					double count = room.Controller.CurrentCount;
 					double unit = 40 * Math.Pow(1.1, count - 1), expected = 0;
 					for (int i = 0; i < units; i++) expected += unit *= 1.1;
-					Assert.Equal(expected, room.Controller.Price, 6);
+					Assert.Equal(expected, room.Controller.Price, expected * 1e-9);
 					cash = game.CurrentCashTotal;
 					price = room.Controller.Price;
+					// Fifty are more than the cash left: the buy changes nothing until it is there.
+					Assert.Equal(units == 50, price > cash);
 					if (price > cash)
 					{
 						room.OnPurchaseMoreButtonClicked();
@@ -80,7 +82,7 @@ namespace Tests
 					}
 					room.OnPurchaseMoreButtonClicked();
 					Assert.Equal(count + units, room.Controller.CurrentCount);
-					Assert.Equal(cash - price, game.CurrentCashTotal, 6);
+					Assert.Equal(cash - price, game.CurrentCashTotal, price * 1e-9);
 				}
 				// 61 rooms: the level whose threshold is 50.
 				Assert.Equal(3, room.Controller.CurrentLevel.Level);
@@ -122,6 +124,16 @@ namespace Tests
 				Engine.Run(100);
 				// The hour's earnings, plus what the rooms made while the game ran.
 				Assert.InRange(game.CurrentCashTotal - saved, 3600 * perSecond, 3612 * perSecond);
+			});
+			Fresh.Run(() =>
+			{
+				// Started again at once: the hour was credited and saved, so it is not paid twice.
+				Engine.Start(dir);
+				string json;
+				KeyValueStorage.TryGetValue("Profile", out json);
+				double saved = Convert.ToDouble(((Dictionary<string, object>)JSON.Deserialise(json))["CurrentCashTotal"]);
+				var game = Play(dir);
+				Assert.InRange(game.CurrentCashLerpTotal - saved, 0, 60 * CurrencyGeneratorManager.Instance.TotalValuePerSecond());
 			});
 		}
 
