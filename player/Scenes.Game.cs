@@ -10,7 +10,7 @@ namespace Player
 {
 	public static partial class Scenes
 	{
-		public const int RoomsPerSector = 10;
+		const int RoomsPerSector = 10;
 
 		static partial void AddGame()
 		{
