@@ -41,6 +41,7 @@ namespace Player
 			investors.listController = AddList<DCInvestorObjectController>("InvestorsList", canvas.transform, 3);
 			Add<PiggybankManager>("PiggybankManager", root.transform);
 			Add<FriendCapsuleManager>("FriendCapsuleManager", root.transform);
+			Add<OddballSocialManager>("OddballSocialManager", root.transform).ValidFriendFenbeLioID = new List<long>();
 
 			var tutorials = Add<TutorialManager>("TutorialManager", root.transform);
 			tutorials.Tutorials = new List<Tutorial>();
@@ -329,11 +330,11 @@ namespace Player
 
 		// Until the online client is built into the first scene, GameLoader's online step stops at
 		// Connect and its data never counts as loaded; this ends that step as a failed download
-		// does, with the bundled game_data. It does nothing once the loader has its FenbeLioManager.
+		// does, with the bundled game_data. It does nothing once a FenbeLioManager is there.
 		static void FinishOnlineStepOffline()
 		{
 			var loader = GameLoader.Instance;
-			if (loader.GetComponent<MelriLor.FenbeLio.FenbeLioManager>() != null) return;
+			if (Object.FindObjectOfType<MelriLor.FenbeLio.FenbeLioManager>() != null) return;
 			var flags = BindingFlags.Instance | BindingFlags.NonPublic;
 			typeof(GameLoader).GetMethod("GetLocalParseData", flags).Invoke(loader, null);
 			Set(loader, "m_dataLoaded", true);

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The game core: rooms earning, buying and levelling rooms, the saved profile.</summary>
-	public class GameCoreTests
+	public partial class GameCoreTests
 	{
 		/// <summary>Starts the game and runs frames until the controller is playing.</summary>
 		static ClickerGameController Play(string dir)
@@ -166,22 +166,6 @@ namespace Tests
 				Assert.Equal(0, Room(0).Controller.CurrentLevel.Level);
 				Assert.False(Room(1).Controller.IsPurchased);
 				Assert.InRange(game.LifeTimeEarnings, 0, 5);
-			});
-		}
-
-		[Fact]
-		public void GoldPackFailsUnpaidAndArrivesOncePaid()
-		{
-			var dir = Fresh.NewDataFolder();
-			Fresh.Run(() =>
-			{
-				var game = Play(dir);
-				game._clickerUIController.OpenIAPStore();
-				Engine.Run(5);
-				var pack = ShopManager.Instance.iapController.StoreItems[0];
-				pack.OnPurchase();
-				Engine.Run(5);
-				Assert.Equal(0, game.CurrentGoldTotal);
 			});
 		}
 	}

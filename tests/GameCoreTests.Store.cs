@@ -1,0 +1,32 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public partial class GameCoreTests
+	{
+		[Fact]
+		public void GoldPackFromTheStoreFailsUnpaidAndArrivesOncePaid()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				game._clickerUIController.OpenIAPStore();
+				Engine.Run(5);
+				// The first pack of the store screen: 100 gold.
+				var pack = ShopManager.Instance.iapController.StoreItems[0];
+				pack.OnPurchase();
+				Engine.Run(10);
+				Assert.Equal(0, game.CurrentGoldTotal);
+				Assert.False(game.HasBoughtGold);
+
+				com.melrilor.AndroidStore.Pay = true;
+				pack.OnPurchase();
+				Engine.Run(10);
+				Assert.Equal(100, game.CurrentGoldTotal);
+				Assert.True(game.HasBoughtGold);
+			});
+		}
+	}
+}
