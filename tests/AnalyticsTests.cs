@@ -16,23 +16,13 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				Player.Scenes.Start(dir);
+				var game = GameCoreTests.Play(dir);
+				game.AddCash(1000);
 				Engine.Run(1);
-				// The Game scene's objects the reports read, until that scene is built.
-				var game = new GameObject("Game");
-				game.AddComponent<ClickerGameController>();
-				var generators = game.AddComponent<CurrencyGeneratorManager>();
-				Player.Scenes.AddAnalytics(game);
-				Engine.Run(1);
-
-				// The second room of the first location, as game_data describes it; buying it
-				// (CurrencyGenerator's purchase handler) reports it with this call.
-				var room = generators.GetGenerator(0, 1);
-				room.ItemTopic = ClickerConstants.TopicType.Game2;
-				ClickerAnalytics.Instance.ReportMachineFunnel(room);
-				var amazon = MobileAnalyticsManager.RecordedEvents.Last();
-				var appsFlyer = AppsFlyer.TrackedEvents.Last();
-				Assert.Equal(("funnel.room", "funnel.room"), (amazon.EventType, appsFlyer.Name));
+				// The second room of the first location: its purchase handler reports it.
+				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				var amazon = MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "funnel.room");
+				var appsFlyer = AppsFlyer.TrackedEvents.Last(e => e.Name == "funnel.room");
 				Assert.Equal((1.0, 1.0), (amazon.Metrics["Progression"], amazon.Metrics["ov:WorldProgress"]));
 				Assert.Equal("0", amazon.Attributes["ov:PurchaseCount"]);
 				Assert.Equal(("1", "1", "0"), (appsFlyer.Values["Progression"], appsFlyer.Values["ov:PlayerProgress"], appsFlyer.Values["ov:PurchaseCount"]));
