@@ -62,6 +62,7 @@ namespace Player
 			shop.iapController = AddIAPStore(popups.transform, popupManager);
 			AddMessagePopups(popups.transform, popupManager);
 			Add<CloudSaveManagerInstancer>("CloudSaveManager", root.transform);
+			AddCloudSave(popups.transform, popupManager);
 			Add<TimeLockManager>("TimeLockManager", root.transform).events = new TimedEvent[0];
 			AddMusic(root.transform);
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Facebook.Unity;
+using GooglePlayGames;
 using MelriLor.Core;
 using MelriLor.Core.Storage;
 using UnityEngine;
@@ -99,6 +100,7 @@ public class ClickerGameController : MonoBehaviour
 
     private int m_purchaseMultiplier = 1;
     private double m_currentGoldTotal;
+    private bool m_resolvingCloudConflict;
 
     //State
 
@@ -371,10 +373,12 @@ public class ClickerGameController : MonoBehaviour
     /// <summary>
     /// Waits until GameLoader has both the scene and the game data, then loads the data and the
     /// saved profile (or starts a new one), credits the earnings of the time away and sets
-    /// GoodToGo.
+    /// GoodToGo. Sign-in and achievements go through Unity's Social API to Google Play Games, and
+    /// the cloud save is read once the player signs in.
     /// </summary>
     private IEnumerator Start()
     {
+        PlayGamesPlatform.Activate();
         GameLoader loader = GameLoader.Instance;
         yield return new WaitUntil(() => loader.LoadPhase == GameLoader.GameLoadPhase.WaitingForClickerManager);
 
@@ -383,6 +387,10 @@ public class ClickerGameController : MonoBehaviour
         ShopManager.Instance.iapController.RegisterToStoreEvents();
 
         GoodToGo = true;
+
+        CloudSaveManager cloudSaveManager = SingletonInstance<CloudSaveManager>.Instance;
+        cloudSaveManager.OnCloudConflictResolved += OnCloudConflictResolved;
+        StartCoroutine(cloudSaveManager.Load());
 
         if (ApplicationRunningEvent != null)
         {
@@ -569,8 +577,9 @@ public class ClickerGameController : MonoBehaviour
     #region Saving and earnings
 
     /// <summary>
-    /// Writes the profile, stamped with the current time, to local storage. Nothing is written
-    /// before GoodToGo, so a save asked for while loading cannot overwrite the profile.
+    /// Writes the profile, stamped with the current time, to local storage, and with
+    /// bForceCloudSave to the cloud save too while signed in. Nothing is written before GoodToGo,
+    /// so a save asked for while loading cannot overwrite the profile.
     /// </summary>
     public void SaveData(bool bForceCloudSave = true, bool thenUpload = true)
     {
@@ -580,8 +589,46 @@ public class ClickerGameController : MonoBehaviour
         }
 
         LastTimeStamp = DateTime.Now;
-        KeyValueStorage.SetValue(c_profileKey, JSON.Serialise(ToDictionary()));
+        string profile = JSON.Serialise(ToDictionary());
+        KeyValueStorage.SetValue(c_profileKey, profile);
         KeyValueStorage.Flush();
+
+        if (bForceCloudSave && Social.localUser.authenticated)
+        {
+            InvestorManager investors = InvestorManager.Instance;
+            CloudSaveManager.Stats stats = new CloudSaveManager.Stats(LifeTimeEarnings, investors.LifeTimeInvestorsEarned,
+                investors.InvestorsGainedOnRestart, CurrentSessionCashTotal, LifeTimeResets, SaveableActions);
+            SingletonInstance<CloudSaveManager>.Instance.Save(profile, stats, ClickerHelpers.PrettyPrintDouble(LifeTimeEarnings));
+        }
+    }
+
+    /// <summary>
+    /// The cloud save offers a profile ahead of the running one: the player picks one of the two in
+    /// CloudConflictResolutionPopup, and the cloud one, when chosen, replaces the running profile
+    /// and the local save. Offers made while the popup is up are dropped.
+    /// </summary>
+    private void OnCloudConflictResolved(string cloudProfile)
+    {
+        if (!m_resolvingCloudConflict)
+        {
+            StartCoroutine(ResolveCloudConflict(cloudProfile));
+        }
+    }
+
+    private IEnumerator ResolveCloudConflict(string cloudProfile)
+    {
+        m_resolvingCloudConflict = true;
+        CloudConflictResolutionPopup popup = SingletonInstance<CloudConflictResolutionPopup>.Instance;
+        CloudConflictResolutionPopup.Profile server = new CloudConflictResolutionPopup.Profile(cloudProfile, false);
+        yield return StartCoroutine(popup.ShowModalPopup(new CloudConflictResolutionPopup.Profile(JSON.Serialise(ToDictionary()), true), server));
+
+        if (popup.ChosenProfile == server)
+        {
+            KeyValueStorage.SetValue(c_profileKey, cloudProfile);
+            KeyValueStorage.Flush();
+            LoadProfile();
+        }
+        m_resolvingCloudConflict = false;
     }
 
     private Dictionary<string, object> ToDictionary()

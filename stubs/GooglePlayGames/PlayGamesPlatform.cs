@@ -1,14 +1,37 @@
-// Stand-in for Google Play Games for Unity: PlayGamesPlatform, the entry point the game calls. Sign-in
-// and saved games (files in the data folder) belong to step 15.
+// Stand-in for Google Play Games for Unity: PlayGamesPlatform, the entry point the game calls and,
+// once activated, Unity's Social platform. Sign-in succeeds at once for one local player;
+// achievements reported while signed in are kept; saved games are files in a cloud folder shared
+// by every data folder, as the Play Games servers are shared by a player's phones.
+using System;
+using System.Collections.Generic;
+using System.IO;
 using GooglePlayGames.BasicApi.SavedGame;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
 {
-	public class PlayGamesPlatform
+	public class PlayGamesPlatform : ISocialPlatform
 	{
 		private static PlayGamesPlatform s_instance;
 
-		private ISavedGameClient m_savedGameClient = new SavedGameClient();
+		private readonly PlayGamesLocalUser m_localUser;
+		private readonly ISavedGameClient m_savedGameClient = new SavedGameClient();
+
+		/// <summary>
+		/// Where the saved games live, standing for the Play Games servers; a second data folder
+		/// (a new phone) given the same folder sees the same saved games. Unset, it is the folder
+		/// "cloud" beside the data folder.
+		/// </summary>
+		public static string CloudFolder;
+
+		/// <summary>Each achievement's progress as last reported while signed in.</summary>
+		public readonly Dictionary<string, double> Reported = new Dictionary<string, double>();
+
+		private PlayGamesPlatform()
+		{
+			m_localUser = new PlayGamesLocalUser(this);
+		}
 
 		public static PlayGamesPlatform Instance
 		{
@@ -20,15 +43,92 @@ namespace GooglePlayGames
 			}
 		}
 
+		/// <summary>Makes Play Games the platform behind Unity's Social API.</summary>
+		public static PlayGamesPlatform Activate()
+		{
+			Social.Active = Instance;
+			return Instance;
+		}
+
+		internal static string SavedGamesFolder
+		{
+			get
+			{
+				string folder = CloudFolder ?? Path.Combine(Path.GetDirectoryName(Engine.DataPath ?? Path.GetFullPath("data")), "cloud");
+				Directory.CreateDirectory(folder);
+				return folder;
+			}
+		}
+
 		public ISavedGameClient SavedGame { get { return m_savedGameClient; } }
 
-		/// <summary>
-		/// Nothing signs in through this stand-in yet (sign-in comes with step 15), so no one is
-		/// signed in.
-		/// </summary>
 		public bool IsAuthenticated()
 		{
-			return false;
+			return m_localUser.authenticated;
+		}
+
+		public ILocalUser localUser { get { return m_localUser; } }
+
+		public void Authenticate(ILocalUser user, Action<bool> callback)
+		{
+			m_localUser.authenticated = true;
+			Debug.Log("PlayGamesPlatform: signed in as " + m_localUser.userName);
+			callback?.Invoke(true);
+		}
+
+		public void Authenticate(ILocalUser user, Action<bool, string> callback)
+		{
+			Authenticate(user, success => callback?.Invoke(success, null));
+		}
+
+		/// <summary>
+		/// Kept only while signed in; progress 100 unlocks the achievement, and a report that
+		/// changes nothing is not kept again.
+		/// </summary>
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (!IsAuthenticated())
+			{
+				callback?.Invoke(false);
+				return;
+			}
+
+			double old;
+			if (!Reported.TryGetValue(achievementID, out old) || old < progress)
+			{
+				Reported[achievementID] = progress;
+				Debug.Log("PlayGamesPlatform: achievement " + achievementID + (progress >= 100 ? " unlocked" : " at " + progress));
+			}
+			callback?.Invoke(true);
+		}
+
+		public void LoadAchievements(Action<IAchievement[]> callback)
+		{
+			var list = new List<IAchievement>();
+			foreach (var p in Reported) list.Add(new Achievement { id = p.Key, percentCompleted = p.Value });
+			callback?.Invoke(list.ToArray());
+		}
+
+		public IAchievement CreateAchievement() { return new Achievement(); }
+		public void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback) { callback?.Invoke(new IUserProfile[0]); }
+		public void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback) { callback?.Invoke(new IAchievementDescription[0]); }
+		public void ReportScore(long score, string board, Action<bool> callback) { callback?.Invoke(IsAuthenticated()); }
+		public void LoadScores(string leaderboardID, Action<IScore[]> callback) { callback?.Invoke(new IScore[0]); }
+		public ILeaderboard CreateLeaderboard() { return null; }
+		public void ShowAchievementsUI() { Debug.Log("PlayGamesPlatform: achievements shown, " + Reported.Count + " reported"); }
+		public void ShowLeaderboardUI() { Debug.Log("PlayGamesPlatform: leaderboards shown"); }
+		public void LoadFriends(ILocalUser user, Action<bool> callback) { callback?.Invoke(IsAuthenticated()); }
+		public void LoadScores(ILeaderboard board, Action<bool> callback) { callback?.Invoke(IsAuthenticated()); }
+		public bool GetLoading(ILeaderboard board) { return false; }
+
+		private class Achievement : IAchievement
+		{
+			public string id { get; set; }
+			public double percentCompleted { get; set; }
+			public bool completed { get { return percentCompleted >= 100.0; } }
+			public bool hidden { get { return false; } }
+			public DateTime lastReportedDate { get { return DateTime.Now; } }
+			public void ReportProgress(Action<bool> callback) { Instance.ReportProgress(id, percentCompleted, callback); }
 		}
 	}
 }

@@ -42,11 +42,15 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
 	public enum SavedGameRequestStatus
 	{
-		Success = 1
+		Success = 1,
+		AuthenticationError = -3,
+		BadInputError = -4
 	}
 
 	public enum SelectUIStatus
 	{
-		SavedGameSelected = 1
+		SavedGameSelected = 1,
+		UserClosedUI = 2,
+		AuthenticationError = -3
 	}
 }
