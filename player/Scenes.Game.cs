@@ -73,6 +73,7 @@ namespace Player
 			effects.UnlockEffect = effects.BronzeUpgradeEffect = effects.SilverUpgradeEffect = effects.GoldUpgradeEffect = effects.PlatinumUpgradeEffect = effect.gameObject;
 
 			AddSector(canvas.transform, templates.transform);
+			AddPresents(root.transform, templates.transform);
 
 			root.SetActive(true);
 		}

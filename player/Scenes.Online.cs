@@ -1,7 +1,7 @@
 // The online part of the first scene: TIRPCubedManager, FenbeLioManager and the inbox's
 // DCInboxHandler on one object under GameLoader (TIRPCubedManager and StoreMessaging find
-// FenbeLioManager with GetComponent), with the connection config pointed at the game server's
-// loopback port.
+// FenbeLioManager with GetComponent) and SpecialEnemyMessageHandler, with the connection config
+// pointed at the game server's loopback port.
 using System;
 using MelriLor.Core;
 using MelriLor.FenbeLio;
@@ -33,6 +33,8 @@ namespace Player
 
 			// The inbox beside them: its StoreMessaging (added with it) finds FenbeLioManager with GetComponent.
 			online.AddComponent<DCInboxHandler>();
+			// RemoteConfigManager hands the special enemy payload to it here.
+			online.AddComponent<SpecialEnemyMessageHandler>();
 
 			online.SetActive(true);
 		}

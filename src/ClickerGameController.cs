@@ -53,6 +53,9 @@ public class ClickerGameController : MonoBehaviour
     private const string c_piggybankTable = "Piggybank";
     private const string c_friendCapsulesTable = "FriendCapsules";
     private const string c_tutorialsTable = "Tutorials";
+    private const string c_presentSettingsTable = "PresentSettings";
+    private const string c_incidentsTable = "Incidents";
+    private const string c_incidentSettingsTable = "IncidentSettings";
 
     /// <summary>
     /// Looked up lazily with FindObjectOfType and cached; stays null while no controller is in the
@@ -407,6 +410,8 @@ public class ClickerGameController : MonoBehaviour
         PiggybankManager.Instance.LoadData(GetTable(data, c_piggybankTable));
         FriendCapsuleManager.Instance.Setup(GetTable(data, c_friendCapsulesTable));
         TutorialManager.Instance.Setup(GetTable(data, c_tutorialsTable));
+        FairieManager.Instance.LoadData(GetTable(data, c_presentSettingsTable));
+        IncidentsManager.Instance.LoadData(GetTable(data, c_incidentsTable), GetTable(data, c_incidentSettingsTable));
     }
 
     private static List<object> GetTable(Dictionary<string, List<object>> data, string name)
@@ -451,6 +456,7 @@ public class ClickerGameController : MonoBehaviour
             PiggybankManager.Instance.FromDictionary(GetSection(profile, "Piggybank"));
             FriendCapsuleManager.Instance.FromDictionary(GetSection(profile, "FriendCapsules"));
             TutorialManager.Instance.FromDictionary(GetSection(profile, "Tutorials"));
+            IncidentsManager.Instance.FromDictionary(GetSection(profile, "Incidents"));
         }
 
         SingletonInstance<Sector>.Instance.OnProfileLoaded();
@@ -618,6 +624,7 @@ public class ClickerGameController : MonoBehaviour
         data.Add("Piggybank", PiggybankManager.Instance.ToDictionary());
         data.Add("FriendCapsules", FriendCapsuleManager.Instance.ToDictionary());
         data.Add("Tutorials", TutorialManager.Instance.ToDictionary());
+        data.Add("Incidents", IncidentsManager.Instance.ToDictionary());
         return data;
     }
 

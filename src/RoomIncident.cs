@@ -7,13 +7,22 @@ using UnityEngine;
 /// </summary>
 public class RoomIncident : MonoBehaviour
 {
-    private const string c_stepMessage = "Step 11 of 19: presents, drones, special enemies and room incidents: FairieManager, IncidentsManager";
+    /// <summary>
+    /// Seconds an ended incident's view stays, so its prize shows.
+    /// </summary>
+    private const float c_prizeSeconds = 2f;
 
     public System.Action OnIncidentStarted;
     public System.Action OnIncidentEnded;
 
     private List<RoomCharacterRigHolder> m_roomCharacters = new List<RoomCharacterRigHolder>();
     private List<GameObject> m_disabledObjects = new List<GameObject>();
+
+    /// <summary>
+    /// The copy of the incident's resource object shown in the room while it runs: its health, the
+    /// button that taps it down and its prize.
+    /// </summary>
+    private GameObject m_view;
 
     /// <summary>
     /// The room's character holders, which register themselves on Start.
@@ -42,21 +51,46 @@ public class RoomIncident : MonoBehaviour
     public bool Active { get; private set; }
 
     /// <summary>
-    /// Picks up the incident at the room's new location after its sector changes.
-    /// </summary>
-    /// <summary>
-    /// Takes up the incident of the room at the sector's new index, if one is running there, and
-    /// reports the room's incident starting or ending.
+    /// Takes up the incident of the room at the sector's new index, if one is running there, shows
+    /// it in place of the room's disabled objects, and reports the room's incident starting or
+    /// ending.
     /// </summary>
     public void OnSectorIndexChangedEventFired()
     {
         Room room = GetComponentInParent<Room>();
-        Incident = SingletonInstance<IncidentsManager>.Instance.GetIncidentForLocation(room.Sector.SectorIndex, room.RoomIndex);
+        Incident incident = SingletonInstance<IncidentsManager>.Instance.GetIncidentForLocation(room.Sector.SectorIndex, room.RoomIndex);
+        if (incident != Incident && m_view != null)
+        {
+            Destroy(m_view, Incident.CurrentState == Incident.State.Ended ? c_prizeSeconds : 0f);
+            m_view = null;
+        }
+        Incident = incident;
 
         bool active = Incident != null && Incident.CurrentState != Incident.State.Ended;
+        if (active && m_view == null)
+        {
+            m_view = Instantiate(Incident.ResourceObject, transform);
+            RoomIncidentPrize prize = m_view.GetComponentInChildren<RoomIncidentPrize>(true);
+            if (prize != null)
+            {
+                prize.Incident = Incident;
+            }
+            RoomIncidentUI ui = m_view.GetComponentInChildren<RoomIncidentUI>(true);
+            if (ui != null)
+            {
+                ui.Refresh(Incident.CurrencyGenerator);
+                ui.RefreshHealth(Incident);
+            }
+        }
+
         if (active != Active)
         {
             Active = active;
+            for (int i = 0; i < m_disabledObjects.Count; i++)
+            {
+                m_disabledObjects[i].SetActive(!active);
+            }
+
             System.Action changed = active ? OnIncidentStarted : OnIncidentEnded;
             if (changed != null)
             {
@@ -66,10 +100,20 @@ public class RoomIncident : MonoBehaviour
     }
 
     /// <summary>
-    /// A tap on the incident's button.
+    /// A tap on the incident's button: one health off, shown at once.
     /// </summary>
     public void OnTap()
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        if (Active)
+        {
+            // Kept before the tap, since the last one ends the incident and lets go of the view.
+            Incident incident = Incident;
+            RoomIncidentUI ui = m_view.GetComponentInChildren<RoomIncidentUI>(true);
+            incident.OnIncidentTapped();
+            if (ui != null)
+            {
+                ui.RefreshHealth(incident);
+            }
+        }
     }
 }

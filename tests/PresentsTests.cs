@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Presents (pests) and the drone over the rooms, and room incidents.</summary>
+	public class PresentsTests
+	{
+		/// <summary>Runs frames until FairieManager has spawned a pest in the first sector (SpawnSeconds, 10).</summary>
+		static FairiePresent WaitForPresent()
+		{
+			FairiePresent present = null;
+			for (int i = 0; i < 150 && present == null; i++)
+			{
+				Engine.RunFrame();
+				present = FairieManager.Instance.GetEarliestSpawnedFairy(0);
+			}
+			Assert.NotNull(present);
+			return present;
+		}
+
+		/// <summary>Runs frames until IncidentsManager has broken out an incident (SpawnSeconds, 20).</summary>
+		static Incident WaitForIncident()
+		{
+			var incidents = IncidentsManager.Instance;
+			for (int i = 0; i < 250 && incidents.Incidents.Count == 0; i++) Engine.RunFrame();
+			Assert.NotEmpty(incidents.Incidents);
+			return incidents.Incidents[0];
+		}
+
+		static Room RoomOf(Incident incident)
+		{
+			return SingletonInstance<Sector>.Instance.Builder.Rooms[incident.Room];
+		}
+
+		[Fact]
+		public void TappedPresentPaysItsRewardAndIsRemoved()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				var present = WaitForPresent();
+				bool gold = present.prizeType == ClickerConstants.Prize.Gold;
+				double cashBefore = game.CurrentCashLerpTotal, goldBefore = game.CurrentGoldTotal;
+				present.OnTapPrize();
+				// A cash pest pays CashSeconds (30) of the rooms' earnings, a gold pest its amount.
+				Assert.Equal(gold ? 0 : game.EarningsInTimePeriod(30), game.CurrentCashLerpTotal - cashBefore, 1e-6);
+				Assert.Equal(goldBefore + (gold ? present.prizeAmount : 0), game.CurrentGoldTotal);
+				Assert.Null(FairieManager.Instance.GetEarliestSpawnedFairy(0));
+				// Gone once its death clip has played.
+				Engine.Run(15);
+				Assert.True(present == null);
+			});
+		}
+
+		[Fact]
+		public void OnlyASquashedPestCountsForTheMissions()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				var squashed = new List<string>();
+				FairieManager.Instance.PestDestroyed += (type, sector) => squashed.Add(type + " in " + sector);
+				var first = WaitForPresent();
+				double gold = game.CurrentGoldTotal;
+				// Left alone for its AliveSeconds (20), it walks off unpaid.
+				Engine.Run(215);
+				Assert.True(first == null);
+				Assert.Empty(squashed);
+				Assert.Equal(gold, game.CurrentGoldTotal);
+
+				var next = FairieManager.Instance.GetEarliestSpawnedFairy(0);
+				next.OnTapPrize();
+				Assert.Equal(new[] { next.name + " in 0" }, squashed);
+			});
+		}
+
+		[Fact]
+		public void TappedDownIncidentEndsAndPaysItsPrize()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				var incident = WaitForIncident();
+				var config = IncidentsManager.Instance.GetIncidentForLocation(incident.Environment);
+				var room = RoomOf(incident);
+				// The room earns nothing while the incident runs.
+				Assert.False(room.Controller.IsActive);
+				Assert.True(room.RoomIncident.Active);
+				var trigger = room.GetComponentInChildren<RoomIncidentTrigger>();
+				var prize = room.GetComponentInChildren<RoomIncidentPrize>();
+				for (int i = 1; i < incident.MaxHealth; i++) trigger.OnButtonPressed();
+				Assert.Equal(1, incident.Health);
+
+				double cashBefore = game.CurrentCashLerpTotal, goldBefore = game.CurrentGoldTotal;
+				trigger.OnButtonPressed();
+				Assert.Equal(Incident.State.Ended, incident.CurrentState);
+				Assert.Empty(IncidentsManager.Instance.Incidents);
+				Assert.True(room.Controller.IsActive);
+				Assert.False(room.RoomIncident.Active);
+				// A cash prize is Amount seconds of the rooms' earnings, counting the room set free.
+				bool cash = config.Prize == ClickerConstants.Prize.Cash;
+				double expected = cash ? game.EarningsInTimePeriod(config.Amount) : config.Amount;
+				Assert.Equal(expected, cash ? game.CurrentCashLerpTotal - cashBefore : game.CurrentGoldTotal - goldBefore, 1e-6);
+				Assert.Equal(ClickerHelpers.PrettyPrintDouble(expected), (cash ? prize.CashText : prize.GoldText).text);
+				Assert.True((cash ? prize.CashContainer : prize.GoldContainer).activeSelf);
+				// The prize shows for a moment, then the incident's view goes.
+				Engine.Run(25);
+				Assert.True(prize == null);
+			});
+		}
+
+		[Fact]
+		public void RunningIncidentIsKeptOverASecondStart()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				GameCoreTests.Play(dir);
+				var incident = WaitForIncident();
+				RoomOf(incident).GetComponentInChildren<RoomIncidentTrigger>().OnButtonPressed();
+				Engine.SendApplicationMessage("OnApplicationPause", true);
+			});
+			Fresh.Run(() =>
+			{
+				GameCoreTests.Play(dir);
+				var incident = Assert.Single(IncidentsManager.Instance.Incidents);
+				Assert.Equal(incident.MaxHealth - 1, incident.Health);
+				var room = RoomOf(incident);
+				Assert.False(room.Controller.IsActive);
+				Assert.True(room.RoomIncident.Active);
+				Assert.NotNull(room.GetComponentInChildren<RoomIncidentTrigger>());
+			});
+		}
+
+		[Fact(Skip = "Needs step 10 (OddballPerksManager.GetDroneMultiplierBonus) and step 12 (AdvertisingManager.VideoAvailable, IviPopup in the scene)")]
+		public void DestroyedDroneStartsItsMultiplierForItsDurationAndItEndsAfter()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				GameCoreTests.Play(dir);
+				var fairies = FairieManager.Instance;
+				fairies.MinUnlocksForIviDrone = 1;
+				fairies.IVIDroneMultiplierDuration = 1;
+				Engine.Run(1);
+				var drone = SingletonInstance<Sector>.Instance.IviLocator.GetComponentInChildren<IVIPresent>();
+				Assert.NotNull(drone);
+				// Tapped, it offers its video; the ad network reports it watched.
+				drone.OnTapPrize();
+				SingletonInstance<IviPopup>.Instance.VideoAdsIviSuccess("");
+				var boost = AdBoostManager.Instance;
+				Assert.Equal(fairies.IVIDroneMultiplierValue, boost.ExtraMultiplier);
+				Assert.InRange(boost.ExtraBoostTimeRemaining, 0.5, 1);
+				Engine.Run(2);
+				Assert.True(drone == null);
+				Assert.Equal(fairies.IVIDroneMultiplierValue, boost.ExtraMultiplier);
+				Thread.Sleep(1000);
+				Engine.Run(1);
+				Assert.Equal(1, boost.ExtraMultiplier);
+			});
+		}
+	}
+}
