@@ -157,7 +157,8 @@ namespace Tests
 				var boost = AdBoostManager.Instance;
 				Assert.Equal(fairies.IVIDroneMultiplierValue, boost.ExtraMultiplier);
 				Assert.InRange(boost.ExtraBoostTimeRemaining, 0.5, 1);
-				Engine.Run(2);
+				// It blows up and is gone once its death clip has played.
+				Engine.Run(15);
 				Assert.True(drone == null);
 				Assert.Equal(fairies.IVIDroneMultiplierValue, boost.ExtraMultiplier);
 				Thread.Sleep(1000);
