@@ -335,7 +335,11 @@ namespace UnityEngine
 					if (f.IsInitOnly || f.Name == "m_gameObject" || f.Name == "m_parent" || f.Name == "m_children") continue;
 					var v = f.GetValue(target);
 					if (v == null) continue;
-					if (v is Object o)
+					if (v is Events.UnityEventBase ev)
+					{
+						f.SetValue(target, ev.CloneFor(x => x is Object xo && map.TryGetValue(xo, out var m) ? m : x));
+					}
+					else if (v is Object o)
 					{
 						Object mapped;
 						if (map.TryGetValue(o, out mapped)) f.SetValue(target, mapped);

@@ -21,6 +21,24 @@ namespace UnityEngine.Events
 	[Serializable]
 	public abstract class UnityEventBase
 	{
+		/// <summary>A copy for an instantiated object: listeners on the copied tree call the copies.</summary>
+		internal UnityEventBase CloneFor(Func<object, object> remap)
+		{
+			var copy = (UnityEventBase)MemberwiseClone();
+			System.Reflection.FieldInfo field = null;
+			for (var t = GetType(); field == null; t = t.BaseType)
+				field = t.GetField("m_calls", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			var calls = (System.Collections.IList)field.GetValue(this);
+			var list = (System.Collections.IList)Activator.CreateInstance(calls.GetType());
+			foreach (Delegate d in calls)
+			{
+				var target = d.Target == null ? null : remap(d.Target);
+				list.Add(ReferenceEquals(target, d.Target) ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method));
+			}
+			field.SetValue(copy, list);
+			return copy;
+		}
+
 		public int GetPersistentEventCount() { return 0; }
 		public string GetPersistentMethodName(int index) { return null; }
 		public Object GetPersistentTarget(int index) { return null; }
