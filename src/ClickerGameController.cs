@@ -53,6 +53,7 @@ public class ClickerGameController : MonoBehaviour
     private const string c_piggybankTable = "Piggybank";
     private const string c_friendCapsulesTable = "FriendCapsules";
     private const string c_tutorialsTable = "Tutorials";
+    private const string c_oddballsTable = "Oddballs";
 
     /// <summary>
     /// Looked up lazily with FindObjectOfType and cached; stays null while no controller is in the
@@ -407,6 +408,7 @@ public class ClickerGameController : MonoBehaviour
         PiggybankManager.Instance.LoadData(GetTable(data, c_piggybankTable));
         FriendCapsuleManager.Instance.Setup(GetTable(data, c_friendCapsulesTable));
         TutorialManager.Instance.Setup(GetTable(data, c_tutorialsTable));
+        OddballManager.Instance.Setup(GetTable(data, c_oddballsTable));
     }
 
     private static List<object> GetTable(Dictionary<string, List<object>> data, string name)
@@ -444,6 +446,7 @@ public class ClickerGameController : MonoBehaviour
         else
         {
             FromDictionary(profile);
+            OddballManager.Instance.FromDictionary(GetSection(profile, "Oddballs"));
             generators.GeneratorListsFromDictionary(GetSection(profile, "GeneratorLists"));
             generators.CurrencyGeneratorsFromDictionary(GetSection(profile, "CurrencyGenerators"));
             UpgradesManager.Instance.FromDictionary(GetSection(profile, "Upgrades"));
@@ -618,6 +621,7 @@ public class ClickerGameController : MonoBehaviour
         data.Add("Piggybank", PiggybankManager.Instance.ToDictionary());
         data.Add("FriendCapsules", FriendCapsuleManager.Instance.ToDictionary());
         data.Add("Tutorials", TutorialManager.Instance.ToDictionary());
+        data.Add("Oddballs", OddballManager.Instance.ToDictionary());
         return data;
     }
 

@@ -6,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public class OddballPerksManager
 {
-    private const string c_stepMessage = "Step 10 of 19: oddballs: OddballManager, OddballPool, OddballPerksManager";
-
     public System.Action<OddballPerksManager, Oddball> OnPerkAdded;
     public System.Action<OddballPerksManager, Oddball> OnPerkRemoved;
 
@@ -32,7 +30,12 @@ public class OddballPerksManager
     /// </summary>
     public RoomPerk GetRoomPerk(Room room)
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        if (room.Controller == null)
+        {
+            return null;
+        }
+
+        return GetRoomPerk(room.Controller.GeneratorListIndex, (int)room.Controller.ItemTopic);
     }
 
     /// <summary>
@@ -46,7 +49,18 @@ public class OddballPerksManager
             return null;
         }
 
-        throw new System.NotImplementedException(c_stepMessage);
+        // Only the room perk types touch the room; the others leave both bonuses at zero.
+        RoomPerk perk = new RoomPerk();
+        OddballData.OddballPerk perkData = oddball.Data.PerkData;
+        if (perkData.Type == OddballData.OddballPerkType.GlobalRoomPerkBoost)
+        {
+            perk.BonusUpgrade = perkData.Parameter;
+        }
+        else if (perkData.Type == OddballData.OddballPerkType.BaseOutputIncrease)
+        {
+            perk.BonusOutput = perkData.Parameter;
+        }
+        return perk;
     }
 
     /// <summary>
@@ -54,6 +68,14 @@ public class OddballPerksManager
     /// </summary>
     public int GetDroneMultiplierBonus()
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        int bonus = 0;
+        foreach (Oddball oddball in OddballManager.Instance.Oddballs)
+        {
+            if (oddball != null && oddball.IsValid && oddball.IsUnlocked && oddball.Data.PerkData.Type == OddballData.OddballPerkType.IVIDroneMultiplier)
+            {
+                bonus += Mathf.RoundToInt(oddball.Data.PerkData.Parameter);
+            }
+        }
+        return bonus;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -5,7 +6,10 @@ using UnityEngine;
 /// </summary>
 public class OddballPool : VisualsPool<OddballPool>
 {
-    private const string c_stepMessage = "Step 10 of 19: oddballs: OddballManager, OddballPool, OddballPerksManager";
+    /// <summary>
+    /// One visual per oddball ID, built the first time its room asks for it.
+    /// </summary>
+    private Dictionary<int, OddballVisual> m_visuals = new Dictionary<int, OddballVisual>();
 
     /// <summary>
     /// The visual for the oddball of the given sector and room index, or null when that room shows
@@ -13,7 +17,20 @@ public class OddballPool : VisualsPool<OddballPool>
     /// </summary>
     public OddballVisual GetResource(int sectorIndex, int roomIndex)
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        Oddball oddball = OddballManager.Instance.GetOddballForRoom(sectorIndex, roomIndex);
+        if (oddball == null || !oddball.IsUnlocked)
+        {
+            return null;
+        }
+
+        OddballVisual visual;
+        if (!m_visuals.TryGetValue(oddball.OddballID, out visual))
+        {
+            visual = new OddballVisual();
+            visual.Object = new OddballRigCreationWizard().EnableAnimation().Build(Container, oddball.Data.Resource);
+            m_visuals.Add(oddball.OddballID, visual);
+        }
+        return visual;
     }
 
     /// <summary>

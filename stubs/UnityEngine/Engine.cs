@@ -19,6 +19,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly List<ScriptableObject> s_assets = new List<ScriptableObject>();
 		static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
+		internal static readonly Dictionary<string, Object> s_prefabs = new Dictionary<string, Object>();
 		static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 
 		/// <summary>Game seconds each frame advances.</summary>
@@ -40,6 +41,9 @@ namespace UnityEngine
 		}
 
 		public static void RegisterScene(string name, Action builder) { s_sceneBuilders[name] = builder; }
+
+		/// <summary>Makes a prefab built by the player (kept under an inactive object) what Resources.Load gives for path.</summary>
+		public static void RegisterPrefab(string path, GameObject prefab) { s_prefabs[path] = prefab; }
 
 		internal static void BuildScene(string name)
 		{

@@ -412,7 +412,8 @@ namespace UnityEngine
 		public void SetLayerWeight(int layer, float weight) { }
 		public float GetLayerWeight(int layer) { return 1f; }
 
-		public void Play(string stateName) { Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f); }
+		// A null state name is a state that can't be found: nothing is played, as in Unity.
+		public void Play(string stateName) { if (stateName != null) Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName); }
 		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { m_stateHash = stateNameHash; m_stateStart = Time.time - normalizedTime; }

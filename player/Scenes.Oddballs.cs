@@ -1,0 +1,114 @@
+// The oddballs part of the "Game" scene: the hatch cost, the pool of room oddballs and one
+// RoomOddball per room, the oddball rig prefab (a template registered as the Resources prefab),
+// the individual, result and collection popups, the friend tanks at the space base, and the room
+// perks screen.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		/// <summary>Adds the oddball objects; called after the sector is built, as it reaches the rooms.</summary>
+		static void AddOddballs(GameObject root, Transform canvas, Transform popups, PopupManager manager, Transform templates)
+		{
+			root.GetComponentInChildren<OddballManager>(true).GatchaCost = 20;
+
+			var pool = Add<OddballPool>("OddballPool", root.transform);
+			pool.Container = pool.transform;
+			foreach (var room in canvas.GetComponentInChildren<Sector>(true).Builder.Rooms) Add<RoomOddball>("Oddball", room.Locator);
+
+			// The rig a character is built on: a root for its parts, its animation and its voice button.
+			var rig = Obj(CharacterBuilder.OddballRigAssetHighSpec, templates);
+			rig.AddComponent<CharacterBuilder>().Root = Obj("Root", rig.transform).transform;
+			rig.AddComponent<CharacterAnimation>().Animation = rig.AddComponent<Animation>();
+			var voice = rig.AddComponent<CharacterAudio>();
+			voice.Button = Obj("VoiceButton", rig.transform);
+			voice.Button.AddComponent<BoxCollider>();
+			Engine.RegisterPrefab(CharacterBuilder.OddballRigAssetHighSpec, rig);
+			Engine.RegisterPrefab(CharacterBuilder.OddballRigAssetLowSpec, rig);
+
+			AddOddballTexts(AddPopup("OddballIndividualPopup", popups, manager).gameObject.AddComponent<OddballUIIndividualPopup>());
+			var result = AddOddballTexts(AddPopup("OddballResultPopUp", popups, manager).gameObject.AddComponent<OddballUIResultPopup>());
+			result.Title = Add<Text>("Title", result.transform);
+			result.Button = Add<Text>("Button", result.transform);
+			result.ButtonPressed = Add<Text>("ButtonPressed", result.transform);
+			result.ButtonDisabled = Add<Text>("ButtonDisabled", result.transform);
+			result.TryAgainButton = Add<Text>("TryAgain", result.transform);
+			result.TryAgainButtonPressed = Add<Text>("TryAgainPressed", result.transform);
+			result.TryAgainButtonDisabled = Add<Text>("TryAgainDisabled", result.transform);
+			result.Duplicate = Add<Text>("Duplicate", result.transform);
+			result.NewParticles = Obj("NewParticles", result.transform);
+			result.ShareButton = Obj("Share", result.transform);
+			result.VideoButton = Obj("Video", result.transform);
+			result.SuccessTitle = "New Roomie!";
+			result.SuccessButton = "Great";
+			result.FailureTitle = "Roomie Duplicate";
+			result.FailureButton = "OK";
+			result.DuplicateText = "You already have this Roomie.";
+			result.DuplicateUnlockMoreLocations = "Unlock more locations to find new Roomies.";
+			result.DuplicateCaughtThemAll = "You have every Roomie!";
+			result.TryAgainString = "Try Again";
+			result.ChargingString = "Charging";
+			result.VideoFailedString = "No video";
+
+			// The collection sits on an object that stays active, holding its popup as a child.
+			var collection = Add<OddballUICollectionPopup>("OddballCollection", popups);
+			collection.Popup = AddPopup("OddballCollectionPopup", collection.transform, manager);
+			collection.TitleText = Add<Text>("Title", collection.Popup.transform);
+			collection.TitleString = "Roomies";
+			collection.EnvironmentText = Add<Text>("Environment", collection.Popup.transform);
+			collection.ItemContainer = Obj("Items", collection.Popup.transform).transform;
+			collection.PreviousButton = Add<DCButton>("Previous", collection.Popup.transform);
+			collection.NextButton = Add<DCButton>("Next", collection.Popup.transform);
+			collection.Animation = collection.gameObject.AddComponent<Animation>();
+			collection.PreviousAnimation = new AnimationClip { name = "collection_previous" };
+			collection.NextAnimation = new AnimationClip { name = "collection_next" };
+			var item = Add<OddballUICollectionItem>("CollectionItem", templates);
+			item.NonExistentContainer = Obj("NonExistent", item.transform);
+			item.NotOwnedContainer = Obj("NotOwned", item.transform);
+			item.NotOwnedImage = Add<Image>("Image", item.NotOwnedContainer.transform);
+			item.OwnedContainer = Obj("Owned", item.transform);
+			item.OwnedImage = Add<Image>("Image", item.OwnedContainer.transform);
+			collection.ItemTemplate = item.gameObject;
+
+			// One tank and one name plate per friend capsule.
+			var tanks = Add<TanksController>("Tanks", canvas.Find("SpaceBase"));
+			Obj("ConnectFacebookBtn", Obj("2D", tanks.transform).transform);
+			var tank = Add<TankPopulator>("Tank", templates);
+			tank.gameObject.AddComponent<Animator>();
+			tank.ParticlesLocator = Obj("Particles", tank.transform).transform;
+			tank.GoopControl = Obj("Goop", tank.transform).transform;
+			tank.profileImage = Add<MeshRenderer>("ProfileImage", tank.transform);
+			tanks.tankPrefab = tank.gameObject;
+			tanks.TankLocators = new Transform[FriendCapsuleManager.MaxNumFriends];
+			tanks.NamePlates = new GameObject[FriendCapsuleManager.MaxNumFriends];
+			for (int i = 0; i < tanks.TankLocators.Length; i++)
+			{
+				tanks.TankLocators[i] = Obj("TankLocator" + i, tanks.transform).transform;
+				tanks.NamePlates[i] = Obj("NamePlate" + i, tanks.transform);
+				Add<Text>("Name", tanks.NamePlates[i].transform);
+			}
+
+			// The room perks screen the Upgrades button opens, listing the upgrades list's cells.
+			var perks = AddPopup("Upgrades", popups, manager).gameObject.AddComponent<RoomPerksController>();
+			var content = Obj("Content", Obj("Graphics", perks.transform).transform).transform;
+			var slideout = Add<PiggybankSlideoutAnimation>("PiggybankSlideout", content);
+			Obj("Panel", slideout.transform).AddComponent<RectTransform>();
+			slideout.SlideAnimation = slideout.GoldAnimation = slideout.gameObject.AddComponent<Animation>();
+			perks.SlideOutAnimation = slideout;
+			perks.BuyAllButton = Add<DCButton>("BuyAll", content);
+			perks.List = canvas.Find("UpgradesList").GetComponent<DCListController>();
+		}
+
+		static T AddOddballTexts<T>(T popup) where T : OddballUIIndividualPopup
+		{
+			popup.Name = Add<Text>("Name", popup.transform);
+			popup.Location = Add<Text>("Location", popup.transform);
+			popup.Perk = Add<Text>("Perk", popup.transform);
+			popup.Description = Add<Text>("Description", popup.transform);
+			popup.Locator = Obj("Locator", popup.transform).transform;
+			return popup;
+		}
+	}
+}

@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Oddballs: hatching them, the perks they give rooms, the saved collection.</summary>
+	public class OddballTests
+	{
+		static OddballUIResultPopup ResultPopup()
+		{
+			return SingletonInstance<PopupManager>.Instance.Get("OddballResultPopUp").GetComponent<OddballUIResultPopup>();
+		}
+
+		static int Unique()
+		{
+			int unique, total;
+			OddballManager.Instance.GetUniqueOddballCount(out unique, out total);
+			return unique;
+		}
+
+		[Fact]
+		public void HatchingAddsAnOddballAndShowsTheResult()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				var oddballs = OddballManager.Instance;
+				var popup = ResultPopup();
+				var gatched = new List<bool>();
+				oddballs.OnOddballGatched += gatched.Add;
+
+				// Short of gold: nothing is taken or hatched.
+				game.AddGold(oddballs.GatchaCost - 1);
+				oddballs.OnGatchaClicked();
+				Assert.Empty(gatched);
+				Assert.False(popup.gameObject.activeSelf);
+
+				// Gold for two, but a second press while the result shows is ignored.
+				game.AddGold(oddballs.GatchaCost + 1);
+				oddballs.OnGatchaClicked();
+				oddballs.OnGatchaClicked();
+				Engine.Run(1);
+				Assert.Equal(new[] { false }, gatched);
+				Assert.Equal(1, Unique());
+				Assert.Equal(oddballs.GatchaCost, game.CurrentGoldTotal);
+				var won = oddballs.Oddballs.Single(o => o.IsUnlocked);
+				Assert.True(popup.gameObject.activeSelf);
+				Assert.Equal(popup.SuccessTitle, popup.Title.text);
+				Assert.Equal(won.Data.Name(), popup.Name.text);
+			});
+		}
+
+		[Fact]
+		public void PerkBoughtForARoomRaisesItsIncome()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				var oddballs = OddballManager.Instance;
+				var popup = ResultPopup();
+				game.AddCash(40);
+				Engine.Run(1);
+				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				var first = GameCoreTests.Room(0).Controller;
+				var second = GameCoreTests.Room(1).Controller;
+				double firstValue = first.ModifiedValue, secondValue = second.ModifiedValue;
+
+				// Hatched until the first location's three are won; the second location isn't
+				// bought, so its oddball never comes up. Every later win of one is a duplicate.
+				var gatched = new List<bool>();
+				oddballs.OnOddballGatched += gatched.Add;
+				while (!oddballs.IsAllUnlockedUpToEnvironment() && gatched.Count < 50)
+				{
+					game.AddGold(oddballs.GatchaCost);
+					oddballs.OnGatchaClicked();
+					popup.OnCloseClicked();
+					Engine.Run(1);
+				}
+				Assert.Equal(new[] { true, true, true, false }, oddballs.Oddballs.Select(o => o.IsUnlocked));
+				Assert.Equal(3, gatched.Count(d => !d));
+				Assert.Equal(gatched.Count, oddballs.Oddballs.Sum(o => o.NumOwned));
+				// Each lives in its room once the room is bought.
+				Assert.Equal(new[] { true, true, false }, new[] { 0, 1, 2 }.Select(i => GameCoreTests.Room(i).GetComponentInChildren<RoomOddball>().HasCharacter));
+
+				// The second room's oddball doubles its output; the first room's boosts only bought perks.
+				Assert.Equal(2 * secondValue, second.ModifiedValue, 1e-9);
+				Assert.Equal(firstValue, first.ModifiedValue);
+				game._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades].OpenPopup();
+				game.AddCash(1000);
+				SingletonInstance<PopupManager>.Instance.Get("Upgrades").GetComponent<RoomPerksController>().OnBuyAllClicked();
+				// The perk's +100% made +150% by the oddball.
+				Assert.Equal(2.5 * firstValue, first.ModifiedValue, 1e-9);
+			});
+		}
+
+		[Fact]
+		public void CollectionSurvivesSaveAndLoad()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				game.AddGold(OddballManager.Instance.GatchaCost);
+				OddballManager.Instance.OnGatchaClicked();
+			});
+			Fresh.Run(() =>
+			{
+				// The hatch saved at once; no pause came before the game ended.
+				GameCoreTests.Play(dir);
+				var won = OddballManager.Instance.Oddballs.Single(o => o.IsUnlocked);
+				Assert.Equal(1, won.NumOwned);
+				var collection = Object.FindObjectOfType<OddballUICollectionPopup>();
+				collection.Open();
+				Assert.EndsWith("1/4", collection.TitleText.text);
+				var item = collection.ItemContainer.GetChild((int)won.Data.Room).GetComponent<OddballUICollectionItem>();
+				Assert.True(item.OwnedContainer.activeSelf);
+			});
+		}
+	}
+}
