@@ -75,6 +75,7 @@ namespace Player
 
 			AddSector(canvas.transform, templates.transform);
 			AddPresents(root.transform, templates.transform);
+			AddOddballs(root, canvas.transform, popups.transform, popupManager, templates.transform);
 
 			root.SetActive(true);
 		}

@@ -57,6 +57,7 @@ public class ClickerGameController : MonoBehaviour
     private const string c_presentSettingsTable = "PresentSettings";
     private const string c_incidentsTable = "Incidents";
     private const string c_incidentSettingsTable = "IncidentSettings";
+    private const string c_oddballsTable = "Oddballs";
 
     /// <summary>
     /// Looked up lazily with FindObjectOfType and cached; stays null while no controller is in the
@@ -420,6 +421,7 @@ public class ClickerGameController : MonoBehaviour
         TutorialManager.Instance.Setup(GetTable(data, c_tutorialsTable));
         FairieManager.Instance.LoadData(GetTable(data, c_presentSettingsTable));
         IncidentsManager.Instance.LoadData(GetTable(data, c_incidentsTable), GetTable(data, c_incidentSettingsTable));
+        OddballManager.Instance.Setup(GetTable(data, c_oddballsTable));
     }
 
     private static List<object> GetTable(Dictionary<string, List<object>> data, string name)
@@ -457,6 +459,7 @@ public class ClickerGameController : MonoBehaviour
         else
         {
             FromDictionary(profile);
+            OddballManager.Instance.FromDictionary(GetSection(profile, "Oddballs"));
             generators.GeneratorListsFromDictionary(GetSection(profile, "GeneratorLists"));
             generators.CurrencyGeneratorsFromDictionary(GetSection(profile, "CurrencyGenerators"));
             UpgradesManager.Instance.FromDictionary(GetSection(profile, "Upgrades"));
@@ -672,6 +675,7 @@ public class ClickerGameController : MonoBehaviour
         data.Add("FriendCapsules", FriendCapsuleManager.Instance.ToDictionary());
         data.Add("Tutorials", TutorialManager.Instance.ToDictionary());
         data.Add("Incidents", IncidentsManager.Instance.ToDictionary());
+        data.Add("Oddballs", OddballManager.Instance.ToDictionary());
         return data;
     }
 
