@@ -122,8 +122,9 @@ namespace Tests
 				Assert.Equal(1, Room(0).Controller.CurrentLevel.Level);
 				double perSecond = CurrencyGeneratorManager.Instance.TotalValuePerSecond();
 				Engine.Run(100);
-				// The hour's earnings, plus what the rooms made while the game ran.
-				Assert.InRange(game.CurrentCashTotal - saved, 3600 * perSecond, 3612 * perSecond);
+				// The hour's earnings, plus what the rooms made while the game ran and the real seconds
+				// the load took (time away is measured on the real clock).
+				Assert.InRange(game.CurrentCashTotal - saved, 3600 * perSecond, 3640 * perSecond);
 			});
 			Fresh.Run(() =>
 			{
