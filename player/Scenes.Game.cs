@@ -55,7 +55,7 @@ namespace Player
 			AddAnalytics(root);
 			var achievements = Add<Achievements.AchievementManager>("AchievementManager", root.transform);
 			achievements.Enabled = true;
-			achievements.Data = new Achievements.AchievementData[0];
+			AddMissions(root, achievements);
 			// No clips: nothing is played.
 			Add<SoundManager>("SoundManager", root.transform).soundList = new SoundList();
 			var shop = Add<ShopManager>("ShopManager", root.transform);

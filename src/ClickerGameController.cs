@@ -306,6 +306,7 @@ public class ClickerGameController : MonoBehaviour
         InvestorManager.Instance.AwardInvestors();
         InvestorManager.Instance.Reset();
         LifeTimeResets++;
+        Achievements.AchievementManager.Instance.OnDoomsdayCaused();
         ResetRound();
 
         SaveableActions++;
@@ -451,6 +452,7 @@ public class ClickerGameController : MonoBehaviour
             PiggybankManager.Instance.FromDictionary(GetSection(profile, "Piggybank"));
             FriendCapsuleManager.Instance.FromDictionary(GetSection(profile, "FriendCapsules"));
             TutorialManager.Instance.FromDictionary(GetSection(profile, "Tutorials"));
+            MissionManager.Instance.FromDictionary(GetSection(profile, "Missions"));
         }
 
         SingletonInstance<Sector>.Instance.OnProfileLoaded();
@@ -618,6 +620,7 @@ public class ClickerGameController : MonoBehaviour
         data.Add("Piggybank", PiggybankManager.Instance.ToDictionary());
         data.Add("FriendCapsules", FriendCapsuleManager.Instance.ToDictionary());
         data.Add("Tutorials", TutorialManager.Instance.ToDictionary());
+        data.Add("Missions", MissionManager.Instance.ToDictionary());
         return data;
     }
 

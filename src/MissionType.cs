@@ -5,11 +5,24 @@
 public abstract class MissionType
 {
     /// <summary>
-    /// Stored in saves as its int value (see Mission.AddCommonDictionary), so the values must not
-    /// be renumbered. No line of src/ names a member yet; the manager's step adds them.
+    /// One per mission type. Stored in saves as its int value (see Mission.AddCommonDictionary),
+    /// so the values must not be renumbered.
     /// </summary>
     public enum MissionCategory
     {
+        BleepBorpBoom,
+        ChargeItUp,
+        ClearThemOut,
+        GoldenPest,
+        HighConversion,
+        Humanitarian,
+        Incidental,
+        MovingIn,
+        PerkedUp,
+        PestProblem,
+        Redecorating,
+        RoomToMove,
+        UpgradeToRarity,
     }
 
     protected MissionManager m_manager;

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Linq;
+using MelriLor.Core;
+using MelriLor.Core.Storage;
+using UnityEngine;
+using Xunit;
+using static Tests.GameCoreTests;
+
+namespace Tests
+{
+	/// <summary>Missions offered, counted, paid and saved; achievements reported.</summary>
+	public class MissionsTests
+	{
+		/// <summary>Runs frames until a mission is on offer; at the start only Humanitarian can be had.</summary>
+		static MissionManager Offered()
+		{
+			var missions = MissionManager.Instance;
+			for (int i = 0; i < 300 && missions.Missions.Count == 0; i++) Engine.RunFrame();
+			Assert.Equal(MissionType.MissionCategory.Humanitarian, Assert.Single(missions.Missions).Category);
+			return missions;
+		}
+
+		[Fact]
+		public void MissionCompletesFromItsEventsAndPaysOnce()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				var missions = Offered();
+				var mission = missions.Missions[0];
+				double gold = game.CurrentGoldTotal;
+				missions.CollectMission(mission);
+				Assert.Equal(gold, game.CurrentGoldTotal);
+
+				// A second room: the humans a restart gives pass the target.
+				game.AddCash(1000);
+				Engine.Run(1);
+				Room(1).OnPurchaseButtonClicked();
+				Assert.True(mission.Complete);
+				Assert.True(missions.DoCTA);
+				Assert.Equal(gold, game.CurrentGoldTotal);
+
+				missions.CollectMission(mission);
+				missions.CollectMission(mission);
+				Assert.Equal(gold + mission.GoldReward, game.CurrentGoldTotal);
+				Assert.DoesNotContain(mission, missions.Missions);
+				Assert.False(missions.DoCTA);
+			});
+		}
+
+		[Fact]
+		public void ActiveMissionsSurviveSaveAndLoad()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				Offered();
+				game.AddCash(1000);
+				Engine.Run(1);
+				Room(1).OnPurchaseButtonClicked();
+				// The next offer adds Room to Move, which the room bought allows.
+				Engine.Run(60);
+				Engine.SendApplicationMessage("OnApplicationPause", true);
+			});
+			Fresh.Run(() =>
+			{
+				Engine.Start(dir);
+				string json;
+				Assert.True(KeyValueStorage.TryGetValue("Profile", out json));
+				var saved = (List<object>)((Dictionary<string, object>)((Dictionary<string, object>)JSON.Deserialise(json))["Missions"])["Missions"];
+
+				var game = Play(dir);
+				var missions = MissionManager.Instance.Missions;
+				Assert.Equal(new[] { MissionType.MissionCategory.Humanitarian, MissionType.MissionCategory.RoomToMove }, missions.Take(2).Select(m => m.Category));
+				Assert.Equal(saved.Select(m => JSON.Serialise(m)), missions.Take(saved.Count).Select(m => JSON.Serialise(m.ToDictionary())));
+				Assert.True(MissionManager.Instance.DoCTA);
+
+				// The loaded missions go on counting, and the completed one still pays.
+				game.AddCash(10000);
+				Engine.Run(1);
+				Room(2).OnPurchaseButtonClicked();
+				Assert.StartsWith("1 / ", missions[1].GetProgress());
+				double gold = game.CurrentGoldTotal;
+				var done = missions[0];
+				MissionManager.Instance.CollectMission(done);
+				Assert.Equal(gold + done.GoldReward, game.CurrentGoldTotal);
+			});
+		}
+
+		[Fact]
+		public void AchievementMetIsReportedOnceWithItsId()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				var reports = new List<string>();
+				Debug.Logged += (type, text) => { if (text.StartsWith("Social.ReportProgress " + GPGSIds.achievement_share_seller)) reports.Add(text); };
+				// The doomsday reset, twice: the first meets the one reset asked for.
+				game.SharesSold();
+				game.SharesSold();
+				Assert.Equal(new[] { "Social.ReportProgress " + GPGSIds.achievement_share_seller + " 100" }, reports);
+				Assert.Equal(100, ((UnityEngine.SocialPlatforms.Local)Social.Active).Reported[GPGSIds.achievement_share_seller]);
+			});
+		}
+	}
+}
