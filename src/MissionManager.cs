@@ -149,13 +149,12 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     public void CollectMission(Mission mission)
     {
-        if (!mission.Complete || mission.Collected || !m_missions.Contains(mission))
+        if (!mission.Complete || !m_missions.Remove(mission))
         {
             return;
         }
 
         mission.Collect();
-        m_missions.Remove(mission);
         ClickerGameController.Instance.AddGold(mission.GoldReward);
         DoCTA = m_missions.Exists(m => m.Complete);
         ClickerGameController.Instance.SaveData();
