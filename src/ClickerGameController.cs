@@ -312,6 +312,7 @@ public class ClickerGameController : MonoBehaviour
         InvestorManager.Instance.AwardInvestors();
         InvestorManager.Instance.Reset();
         LifeTimeResets++;
+        Achievements.AchievementManager.Instance.OnDoomsdayCaused();
         ResetRound();
 
         SaveableActions++;
@@ -468,6 +469,7 @@ public class ClickerGameController : MonoBehaviour
             FriendCapsuleManager.Instance.FromDictionary(GetSection(profile, "FriendCapsules"));
             TutorialManager.Instance.FromDictionary(GetSection(profile, "Tutorials"));
             IncidentsManager.Instance.FromDictionary(GetSection(profile, "Incidents"));
+            MissionManager.Instance.FromDictionary(GetSection(profile, "Missions"));
         }
 
         SingletonInstance<Sector>.Instance.OnProfileLoaded();
@@ -676,6 +678,7 @@ public class ClickerGameController : MonoBehaviour
         data.Add("Tutorials", TutorialManager.Instance.ToDictionary());
         data.Add("Incidents", IncidentsManager.Instance.ToDictionary());
         data.Add("Oddballs", OddballManager.Instance.ToDictionary());
+        data.Add("Missions", MissionManager.Instance.ToDictionary());
         return data;
     }
 
