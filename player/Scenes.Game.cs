@@ -60,6 +60,7 @@ namespace Player
 			Add<SoundManager>("SoundManager", root.transform).soundList = new SoundList();
 			var shop = Add<ShopManager>("ShopManager", root.transform);
 			shop.iapController = AddIAPStore(popups.transform, popupManager);
+			AddShop(shop, popups.transform, popupManager);
 			AddMessagePopups(popups.transform, popupManager);
 			Add<CloudSaveManagerInstancer>("CloudSaveManager", root.transform);
 			Add<TimeLockManager>("TimeLockManager", root.transform).events = new TimedEvent[0];

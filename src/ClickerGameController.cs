@@ -53,6 +53,7 @@ public class ClickerGameController : MonoBehaviour
     private const string c_piggybankTable = "Piggybank";
     private const string c_friendCapsulesTable = "FriendCapsules";
     private const string c_tutorialsTable = "Tutorials";
+    private const string c_shopTable = "Shop";
 
     /// <summary>
     /// Looked up lazily with FindObjectOfType and cached; stays null while no controller is in the
@@ -407,6 +408,7 @@ public class ClickerGameController : MonoBehaviour
         PiggybankManager.Instance.LoadData(GetTable(data, c_piggybankTable));
         FriendCapsuleManager.Instance.Setup(GetTable(data, c_friendCapsulesTable));
         TutorialManager.Instance.Setup(GetTable(data, c_tutorialsTable));
+        ShopManager.Instance.Setup(GetTable(data, c_shopTable));
     }
 
     private static List<object> GetTable(Dictionary<string, List<object>> data, string name)
@@ -451,6 +453,7 @@ public class ClickerGameController : MonoBehaviour
             PiggybankManager.Instance.FromDictionary(GetSection(profile, "Piggybank"));
             FriendCapsuleManager.Instance.FromDictionary(GetSection(profile, "FriendCapsules"));
             TutorialManager.Instance.FromDictionary(GetSection(profile, "Tutorials"));
+            ShopManager.Instance.FromDictionary(GetSection(profile, "Shop"));
         }
 
         SingletonInstance<Sector>.Instance.OnProfileLoaded();
@@ -618,6 +621,7 @@ public class ClickerGameController : MonoBehaviour
         data.Add("Piggybank", PiggybankManager.Instance.ToDictionary());
         data.Add("FriendCapsules", FriendCapsuleManager.Instance.ToDictionary());
         data.Add("Tutorials", TutorialManager.Instance.ToDictionary());
+        data.Add("Shop", ShopManager.Instance.ToDictionary());
         return data;
     }
 

@@ -15,9 +15,13 @@ public class DogCompanionManager : SingletonInstance<DogCompanionManager>
     public bool IsPuchased { get; private set; }
 
     /// <summary>
-    /// True while the dog companion is offered; false until it is switched on.
+    /// True while the dog companion is offered: once the shop screen is unlocked, which also
+    /// refreshes the kennel.
     /// </summary>
-    public bool IsEnabled { get; private set; }
+    public bool IsEnabled
+    {
+        get { return TutorialManager.Instance.IsUnlocked(TutorialManager.Unlockable.ShopScreen); }
+    }
 
     /// <summary>
     /// Grants the dog after a purchase or a reward.

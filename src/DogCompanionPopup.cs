@@ -1,22 +1,43 @@
 using System.Collections;
+using MelriLor.Core;
+using MelriLor.Store;
+using UnityEngine;
 
 /// <summary>
 /// The dog house popup that offers the dog companion for sale.
 /// </summary>
 public class DogCompanionPopup : SingletonInstance<DogCompanionPopup>
 {
-    private const string c_stepMessage = "Step 13 of 19: boost store, casino wheel, piggy bank and dog companion";
+    public Popup Popup;
+
+    private bool m_closed = true;
 
     /// <summary>
     /// Opens the popup and ends when it closes.
     /// </summary>
     public IEnumerator OpenModalPopup()
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        m_closed = false;
+        Popup.OpenPopup();
+        yield return new WaitUntil(() => m_closed);
     }
 
     public void Close()
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        m_closed = true;
+        Popup.ClosePopup();
+    }
+
+    /// <summary>
+    /// The buy button: the dog is bought through the store, and IAPStoreController grants it and
+    /// closes this popup once the purchase succeeds.
+    /// </summary>
+    public void Buy()
+    {
+        StoreProduct product;
+        if (Singleton<StoreManager>.Instance.Catalogue.TryGetProduct(DogCompanionManager.DogCompanionProductID, out product))
+        {
+            Singleton<StoreManager>.Instance.PurchaseProduct(product);
+        }
     }
 }
