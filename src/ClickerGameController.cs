@@ -58,6 +58,7 @@ public class ClickerGameController : MonoBehaviour
     private const string c_incidentsTable = "Incidents";
     private const string c_incidentSettingsTable = "IncidentSettings";
     private const string c_oddballsTable = "Oddballs";
+    private const string c_shopTable = "Shop";
 
     /// <summary>
     /// Looked up lazily with FindObjectOfType and cached; stays null while no controller is in the
@@ -423,6 +424,7 @@ public class ClickerGameController : MonoBehaviour
         FairieManager.Instance.LoadData(GetTable(data, c_presentSettingsTable));
         IncidentsManager.Instance.LoadData(GetTable(data, c_incidentsTable), GetTable(data, c_incidentSettingsTable));
         OddballManager.Instance.Setup(GetTable(data, c_oddballsTable));
+        ShopManager.Instance.Setup(GetTable(data, c_shopTable));
     }
 
     private static List<object> GetTable(Dictionary<string, List<object>> data, string name)
@@ -470,6 +472,7 @@ public class ClickerGameController : MonoBehaviour
             TutorialManager.Instance.FromDictionary(GetSection(profile, "Tutorials"));
             IncidentsManager.Instance.FromDictionary(GetSection(profile, "Incidents"));
             MissionManager.Instance.FromDictionary(GetSection(profile, "Missions"));
+            ShopManager.Instance.FromDictionary(GetSection(profile, "Shop"));
         }
 
         SingletonInstance<Sector>.Instance.OnProfileLoaded();
@@ -679,6 +682,7 @@ public class ClickerGameController : MonoBehaviour
         data.Add("Incidents", IncidentsManager.Instance.ToDictionary());
         data.Add("Oddballs", OddballManager.Instance.ToDictionary());
         data.Add("Missions", MissionManager.Instance.ToDictionary());
+        data.Add("Shop", ShopManager.Instance.ToDictionary());
         return data;
     }
 

@@ -96,13 +96,14 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(dir);
+				game.DoSocialSignIn(false, null);
 				var reports = new List<string>();
-				Debug.Logged += (type, text) => { if (text.StartsWith("Social.ReportProgress " + GPGSIds.achievement_share_seller)) reports.Add(text); };
+				Debug.Logged += (type, text) => { if (text.Contains("achievement " + GPGSIds.achievement_share_seller)) reports.Add(text); };
 				// The doomsday reset, twice: the first meets the one reset asked for.
 				game.SharesSold();
 				game.SharesSold();
-				Assert.Equal(new[] { "Social.ReportProgress " + GPGSIds.achievement_share_seller + " 100" }, reports);
-				Assert.Equal(100, ((UnityEngine.SocialPlatforms.Local)Social.Active).Reported[GPGSIds.achievement_share_seller]);
+				Assert.Equal(new[] { "PlayGamesPlatform: achievement " + GPGSIds.achievement_share_seller + " unlocked" }, reports);
+				Assert.Equal(100, GooglePlayGames.PlayGamesPlatform.Instance.Reported[GPGSIds.achievement_share_seller]);
 			});
 		}
 	}
