@@ -50,6 +50,7 @@ namespace Player
 			Add<OddballManager>("OddballManager", root.transform);
 			Add<IncidentsManager>("IncidentsManager", root.transform);
 			Add<AdBoostManager>("AdBoostManager", root.transform);
+			AddAds(root.transform, canvas.transform, popups.transform, popupManager, ui);
 			Add<DogCompanionManager>("DogCompanionManager", root.transform);
 			Add<FairieManager>("FairieManager", root.transform);
 			AddAnalytics(root);

@@ -1,6 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using MelriLor.Core;
+using MelriLor.FenbeLio;
+using MelriLor.FenbeLio.Services;
 
 /// <summary>
 /// Owns the Roomies (oddballs): the list indexed by oddball ID, the perks they grant, the gatcha
@@ -122,11 +125,25 @@ public class OddballManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Run as a coroutine after a Facebook login, a doomsday reset or a welcome back.
+    /// Run as a coroutine after a Facebook login, a doomsday reset or a welcome back: publishes the
+    /// investors, resets and lifetime earnings that friends read from the player's public state.
+    /// Nothing is sent while no online user is signed in.
     /// </summary>
     public IEnumerator UpdateUserState()
     {
-        throw new System.NotImplementedException(c_stepMessage);
+        FenbeLioManager fenbelio = Singleton<TIRPCubedManager>.Instance.FenbeLioManager;
+        UserService users = fenbelio != null ? fenbelio.GetService<UserService>() : null;
+        if (users == null || users.CurrentUser == null)
+        {
+            yield break;
+        }
+
+        ClickerGameController game = ClickerGameController.Instance;
+        Dictionary<string, object> state = new Dictionary<string, object>();
+        state.Add("investors", InvestorManager.Instance.CurrentInvestorTotal.ToString());
+        state.Add("resets", game.LifeTimeResets.ToString());
+        state.Add("earnings", game.LifeTimeEarnings.ToString());
+        yield return fenbelio.GetService<PublicUserStateService>().SetCurrentUserState(JSON.Serialise(state)).Wait();
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace MelriLor.Advertising
 {
@@ -8,6 +9,11 @@ namespace MelriLor.Advertising
     /// </summary>
     public static class Advertising
     {
+        /// <summary>
+        /// The loaded video of each placement; a placement with none has no entry.
+        /// </summary>
+        private static Dictionary<string, Video> s_videos = new Dictionary<string, Video>();
+
         /// <summary>
         /// Raised with the credit just earned and the total the network says it owes.
         /// </summary>
@@ -19,7 +25,7 @@ namespace MelriLor.Advertising
 
         public static bool IsVideoAvailable(string placementId)
         {
-            throw new NotImplementedException("Step 12 of 19: ads: MelriLor.Advertising.Advertising and the ad network's Java side");
+            return s_videos.ContainsKey(placementId);
         }
 
         /// <summary>
@@ -27,26 +33,41 @@ namespace MelriLor.Advertising
         /// </summary>
         public static void CacheVideo(string placementId)
         {
-            throw new NotImplementedException("Step 12 of 19: ads: MelriLor.Advertising.Advertising and the ad network's Java side");
+            // The network loads a video as soon as it is asked, so it is ready at once.
+            if (!s_videos.ContainsKey(placementId))
+            {
+                Video video = new Video();
+                video.PlacementId = placementId;
+                video.State = Video.AdState.Ready;
+                s_videos.Add(placementId, video);
+            }
         }
 
         public static bool CanRequestVideos()
         {
-            throw new NotImplementedException("Step 12 of 19: ads: MelriLor.Advertising.Advertising and the ad network's Java side");
+            // Requests are answered at once, so none is ever pending and a new one may be made.
+            return true;
         }
 
         public static Video GetVideo(string placementId)
         {
-            throw new NotImplementedException("Step 12 of 19: ads: MelriLor.Advertising.Advertising and the ad network's Java side");
+            // The video is handed over to be shown; the placement must be cached again for the
+            // next one.
+            Video video;
+            if (s_videos.TryGetValue(placementId, out video))
+            {
+                s_videos.Remove(placementId);
+            }
+            return video;
         }
 
         /// <summary>
-        /// Asks the network for the offerwall credits; the answer arrives through
+        /// Asks the network for the offerwall credits; any credit owed arrives through
         /// OfferwallAdCredited.
         /// </summary>
         public static void LoadOfferCredits()
         {
-            throw new NotImplementedException("Step 12 of 19: ads: MelriLor.Advertising.Advertising and the ad network's Java side");
+            // The network has no offerwall, so no credit is ever owed and nothing is raised.
         }
     }
 }

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using MelriLor.Core;
+using MelriLor.Core.Storage;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Rewarded videos: the ad boost wheel and the welcome back's double up.</summary>
+	public class AdsTests
+	{
+		static double Income()
+		{
+			return CurrencyGeneratorManager.Instance.TotalValuePerSecond();
+		}
+
+		[Fact]
+		public void AWatchedVideoSpinsTheWheelAndItsBoostMultipliesIncomeUntilItExpires()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				var boost = AdBoostManager.Instance;
+				double income = Income();
+				var wheel = game._clickerUIController.Buttons[1].OpenPopup().GetComponent<AdBoostController>();
+				// The first spin is free and lands on 4x.
+				wheel.OnSpinClicked();
+				Engine.Run(46);
+				Assert.Equal(4, boost.CurrentMultiplier);
+				Assert.Equal(4 * income, Income(), 1e-9);
+				Assert.Equal("4<size=40>x</size>", UnityEngine.Object.FindObjectOfType<AdBoostMultiplier>().CurrentMultiplierText.text);
+
+				// The boost's time passes: it ends.
+				Assert.InRange(boost.EndingStamp, DateTime.Now.AddMinutes(239.9), DateTime.Now.AddMinutes(240));
+				boost.EndingStamp = DateTime.Now.AddSeconds(-1);
+				Engine.Run(1);
+				Assert.Equal(1, boost.CurrentMultiplier);
+				Assert.Equal(income, Income(), 1e-9);
+
+				// From then on a spin takes a video; once watched, the wheel spins.
+				Engine.Run(20);
+				wheel.OnCloseClicked();
+				game._clickerUIController.Buttons[1].OpenPopup();
+				Assert.False(wheel.SpinButton.gameObject.activeSelf);
+				Assert.True(wheel.WatchAdButton.gameObject.activeSelf);
+				wheel.OnWatchAdClicked();
+				Engine.Run(1);
+				Assert.True(wheel.IsSpinning);
+				Engine.Run(45);
+				int multiplier = wheel.PressureGauge.ChosenZone.Multiplier;
+				Assert.Equal(multiplier, boost.CurrentMultiplier);
+				Assert.Equal(multiplier * income, Income(), 1e-9);
+			});
+		}
+
+		[Fact]
+		public void SecondStartShowsTheTimeAwayEarningsAndAWatchedVideoPaysThemOnceMore()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				GameCoreTests.Play(dir);
+				Engine.SendApplicationMessage("OnApplicationPause", true);
+			});
+			Fresh.Run(() =>
+			{
+				// An hour away.
+				Engine.Start(dir);
+				string json;
+				KeyValueStorage.TryGetValue("Profile", out json);
+				var profile = (Dictionary<string, object>)JSON.Deserialise(json);
+				var left = DateTime.Now.AddHours(-1);
+				profile["TimeStamp"] = left;
+				KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));
+				KeyValueStorage.Flush();
+				double saved = Convert.ToDouble(profile["CurrentCashTotal"]);
+
+				// The welcome back waits for a player past the doomsday lessons.
+				Player.Scenes.Start(dir);
+				for (int i = 0; i < 600 && TutorialManager.Instance == null; i++) Engine.RunFrame();
+				var lessons = TutorialManager.Instance;
+				foreach (var type in new[] { Tutorial.TutorialType.CauseDoomsday, Tutorial.TutorialType.DoomsdayIntro })
+				{
+					var lesson = lessons.Tutorials.Find(t => t.Type == type);
+					if (lesson == null)
+					{
+						lesson = ScriptableObject.CreateInstance<Tutorial>();
+						lesson.Type = type;
+						lesson.ObjectID = type.ToString();
+						lessons.Tutorials.Add(lesson);
+					}
+					lesson.ForceComplete(lessons);
+				}
+				var welcome = lessons.ClickerUIController.WelcomeBackObject;
+				for (int i = 0; i < 600 && !welcome.gameObject.activeSelf; i++) Engine.RunFrame();
+				Assert.True(welcome.gameObject.activeSelf);
+
+				var game = ClickerGameController.Instance;
+				double earned = game.CurrentCashLerpTotal - saved;
+				Assert.InRange(earned, 3600 * Income(), ((DateTime.Now - left).TotalSeconds + 2) * Income());
+				Assert.Equal(ClickerHelpers.PrettyPrintDouble(earned), welcome.earnedAmountLabel.text);
+
+				welcome.OnDoubleUpClicked();
+				double before = game.CurrentCashLerpTotal;
+				Engine.Run(1);
+				// Paid once more, give or take a room's payout in that frame.
+				Assert.InRange(game.CurrentCashLerpTotal, before + earned, before + earned + Income());
+				Assert.True(welcome.gameObject.activeSelf);
+				Assert.Equal(ClickerHelpers.PrettyPrintDouble(2 * earned), welcome.earnedAmountLabel.text);
+				// The offer is gone: the double up is paid once.
+				Assert.False(welcome.DoubleUpButton.transform.parent.gameObject.activeSelf);
+				Assert.True(game.WelcomeBackVideoNextAvailable > DateTime.Now.AddMinutes(59));
+			});
+		}
+	}
+}
