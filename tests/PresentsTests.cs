@@ -138,7 +138,7 @@ namespace Tests
 			});
 		}
 
-		[Fact(Skip = "Needs step 10 (OddballPerksManager.GetDroneMultiplierBonus) and step 12 (AdvertisingManager.VideoAvailable, IviPopup in the scene)")]
+		[Fact]
 		public void DestroyedDroneStartsItsMultiplierForItsDurationAndItEndsAfter()
 		{
 			var dir = Fresh.NewDataFolder();

@@ -65,7 +65,7 @@ namespace Tests
 			});
 		}
 
-		[Fact(Skip = "Reaches AdvertisingManager.VideoAvailable (step 12: not in the scene, Advertising throws) and WelcomeBackController.Show's OddballManager.UpdateUserState (step 10)")]
+		[Fact]
 		public void DaySkipBoughtWithGoldPaysAWeekOfEarnings()
 		{
 			var dir = Fresh.NewDataFolder();
