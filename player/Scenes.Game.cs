@@ -73,6 +73,7 @@ namespace Player
 			effects.UnlockEffect = effects.BronzeUpgradeEffect = effects.SilverUpgradeEffect = effects.GoldUpgradeEffect = effects.PlatinumUpgradeEffect = effect.gameObject;
 
 			AddSector(canvas.transform, templates.transform);
+			AddScreens(root.transform, popups.transform, popupManager);
 
 			root.SetActive(true);
 		}

@@ -439,7 +439,8 @@ public class ClickerGameController : MonoBehaviour
             InvestorManager.Instance.HardReset();
             PiggybankManager.Instance.OnNewProfile();
             FriendCapsuleManager.Instance.FirstConnect();
-            StartFirstRoom();
+            // The first lesson has the player buy the first room, so a new game holds its price.
+            CurrentCashTotal = CurrentCashLerpTotal = generators.GetGenerator(0, 0).Price;
         }
         else
         {
@@ -464,7 +465,7 @@ public class ClickerGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// A new profile, and each round after a reset, starts with its first room running.
+    /// Each round after a reset starts with its first room running.
     /// </summary>
     private void StartFirstRoom()
     {

@@ -141,6 +141,15 @@ public class TutorialManager : MonoBehaviour
    /// </summary>
    private void Update()
     {
+        // A new game opens with the first room for sale; its lesson ends once the room is bought.
+        if (ClickerGameController.Instance.GoodToGo && !IsComplete(Tutorial.TutorialType.FirstRoom))
+        {
+            if (CurrencyGeneratorManager.Instance.GetGenerator(0, 0).IsPurchased)
+                StopTutorial(Tutorial.TutorialType.FirstRoom);
+            else
+                StartTutorial(Tutorial.TutorialType.FirstRoom);
+        }
+
         if (ClickerGameController.Instance.CurrentCashTotal >= 20)
         {
             StartTutorial(Tutorial.TutorialType.UpgradeRoom1);

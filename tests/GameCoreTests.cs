@@ -12,7 +12,7 @@ namespace Tests
 	public partial class GameCoreTests
 	{
 		/// <summary>Starts the game and runs frames until the controller is playing.</summary>
-		static ClickerGameController Play(string dir)
+		internal static ClickerGameController Play(string dir)
 		{
 			Player.Scenes.Start(dir);
 			for (int i = 0; i < 600 && GameLoader.Instance.LoadPhase != GameLoader.GameLoadPhase.GameReady; i++) Engine.RunFrame();
@@ -20,7 +20,7 @@ namespace Tests
 			return ClickerGameController.Instance;
 		}
 
-		static Room Room(int index)
+		internal static Room Room(int index)
 		{
 			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
 		}
@@ -33,6 +33,7 @@ namespace Tests
 			{
 				var game = Play(dir);
 				var first = Room(0).Controller;
+				Room(0).OnPurchaseButtonClicked();
 				Assert.True(first.IsPurchased);
 				double before = game.CurrentCashTotal;
 				Engine.Run(100);
@@ -98,6 +99,7 @@ namespace Tests
 				var game = Play(dir);
 				game.AddCash(1000);
 				Engine.Run(1);
+				Room(0).OnPurchaseButtonClicked();
 				Room(1).OnPurchaseButtonClicked();
 				Room(2).OnPurchaseButtonClicked();
 				game._clickerUIController.buyMultiplierButton.OnClick();

@@ -473,7 +473,7 @@ namespace UnityEngine
 			return s_behaviours.Where(mb => !mb.m_destroyed && mb.enabled && mb.gameObject.activeInHierarchy).ToArray();
 		}
 
-		/// <summary>Runs one frame: time, Start, Update, coroutines, LateUpdate, end of frame, destroys.</summary>
+		/// <summary>Runs one frame: time, Start, Update, coroutines, animation events, LateUpdate, end of frame, destroys.</summary>
 		public static void RunFrame()
 		{
 			FrameCount++;
@@ -491,6 +491,7 @@ namespace UnityEngine
 			}
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "Update");
 			ResumeCoroutines(false);
+			Animation.FireEvents();
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "LateUpdate");
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "OnGUI");
 			ResumeCoroutines(true);

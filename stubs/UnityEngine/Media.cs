@@ -271,12 +271,14 @@ namespace UnityEngine
 		public AnimationBlendMode blendMode { get; set; }
 	}
 
-	/// <summary>Legacy animation: keeps its clips and which one plays; a clip plays for its length in game time.</summary>
+	/// <summary>Legacy animation: keeps its clips and which one plays; a clip plays for its length in game time,
+	/// and its events are sent to the object's behaviours by name as the frames pass their times.</summary>
 	public class Animation : Behaviour, IEnumerable
 	{
+		static readonly List<Animation> s_withEvents = new List<Animation>();
 		readonly List<AnimationState> m_states = new List<AnimationState>();
 		string m_playing;
-		float m_playEnd;
+		float m_playEnd, m_playStart, m_eventsDone;
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
@@ -309,7 +311,10 @@ namespace UnityEngine
 			if (s == null && clip != null && clip.name == name) { AddClip(clip, name); s = State(name); }
 			if (s == null) return false;
 			m_playing = name;
-			m_playEnd = Time.time + s.length / Math.Max(0.0001f, Math.Abs(s.speed));
+			m_playStart = Time.time;
+			m_playEnd = m_playStart + s.length / Math.Max(0.0001f, Math.Abs(s.speed));
+			m_eventsDone = -1f;
+			if (s.clip != null && s.clip.events.Length > 0 && !s_withEvents.Contains(this)) s_withEvents.Add(this);
 			s.enabled = true;
 			s.time = 0f;
 			return true;
@@ -328,6 +333,21 @@ namespace UnityEngine
 		public void Rewind(string name) { }
 		public void Sample() { }
 		public void Blend(string name) { }
+
+		/// <summary>Called each frame by the engine after Update: sends the events the playing clips have reached.</summary>
+		internal static void FireEvents()
+		{
+			foreach (var a in s_withEvents.ToArray())
+			{
+				var s = a == null || a.m_playing == null ? null : a.State(a.m_playing);
+				if (s == null || s.clip == null) { s_withEvents.Remove(a); continue; }
+				if (!a.enabled || !a.gameObject.activeInHierarchy) continue;
+				float t = (Time.time - a.m_playStart) * Math.Abs(s.speed), done = a.m_eventsDone;
+				a.m_eventsDone = t;
+				foreach (var e in s.clip.events.Where(e => e.time > done && e.time <= t).OrderBy(e => e.time)) a.gameObject.SendMessage(e.functionName);
+				if (t >= s.length) s_withEvents.Remove(a);
+			}
+		}
 	}
 
 	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }

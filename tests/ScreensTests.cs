@@ -1,0 +1,146 @@
+using System.Linq;
+using MelriLor.Core;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The first-run lessons, the settings (about) screen, sound and music, moving between the areas.</summary>
+	public class ScreensTests
+	{
+		/// <summary>Taps the lesson's text on, once its button shows and can be tapped.</summary>
+		static void TapLesson()
+		{
+			var button = TutorialManager.Instance.Popup.TapToContinueButton.GetComponent<Button>();
+			for (int i = 0; i < 20 && !button.IsInteractable(); i++) Engine.RunFrame();
+			button.onClick.Invoke();
+		}
+
+		static Button SettingsButton(Popup screen, string name)
+		{
+			return screen.GetComponentsInChildren<Button>(true).First(b => b.name == name);
+		}
+
+		[Fact]
+		public void FirstLessonStartsOnANewGameEndsWhenTheFirstRoomIsBoughtAndStaysDone()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				GameCoreTests.Play(dir);
+				Engine.Run(5);
+				var lessons = TutorialManager.Instance;
+				Assert.Equal(Tutorial.TutorialType.FirstRoom, lessons.CurrentTutorial.Type);
+				Assert.True(lessons.Popup.gameObject.activeSelf);
+				Assert.False(GameCoreTests.Room(0).Controller.IsPurchased);
+
+				// Its two lines read, the lesson waits for the room.
+				TapLesson();
+				TapLesson();
+				Engine.Run(1);
+				Assert.False(lessons.Popup.gameObject.activeSelf);
+				Assert.False(lessons.IsComplete(Tutorial.TutorialType.FirstRoom));
+
+				GameCoreTests.Room(0).OnPurchaseButtonClicked();
+				Engine.Run(1);
+				Assert.True(lessons.IsComplete(Tutorial.TutorialType.FirstRoom));
+				Assert.Null(lessons.CurrentTutorial);
+			});
+			Fresh.Run(() =>
+			{
+				GameCoreTests.Play(dir);
+				Engine.Run(3);
+				Assert.True(TutorialManager.Instance.IsComplete(Tutorial.TutorialType.FirstRoom));
+				Assert.Null(TutorialManager.Instance.CurrentTutorial);
+				Assert.False(TutorialManager.Instance.Popup.gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void SoundAndMusicSettingsSurviveARestart()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var settings = GameCoreTests.Play(dir)._clickerUIController.Buttons[0].OpenPopup();
+				var toggles = settings.GetComponentsInChildren<AudioToggle>().Select(t => t.GetComponent<Toggle>()).ToArray();
+				Assert.True(toggles.All(t => t.isOn));
+				foreach (var toggle in toggles) toggle.OnPointerClick(null);
+				Assert.False(SoundManager.Instance.IsSoundEnabled());
+				Assert.True(MusicManager.Instance.CurrentPlayingEvent.Source.mute);
+			});
+			Fresh.Run(() =>
+			{
+				var settings = GameCoreTests.Play(dir)._clickerUIController.Buttons[0].OpenPopup();
+				Assert.False(SoundManager.Instance.IsSoundEnabled());
+				Assert.True(MusicManager.Instance.CurrentPlayingEvent.Source.mute);
+				var toggles = settings.GetComponentsInChildren<AudioToggle>().Select(t => t.GetComponent<Toggle>()).ToArray();
+				Assert.True(toggles.All(t => !t.isOn));
+
+				foreach (var toggle in toggles) toggle.OnPointerClick(null);
+				Assert.True(SoundManager.Instance.IsSoundEnabled());
+				Assert.False(MusicManager.Instance.CurrentPlayingEvent.Source.mute);
+			});
+		}
+
+		[Fact]
+		public void AboutScreenShowsTheEarningsAndTheHardResetAsksFirst()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				game.AddCash(1234.5);
+				var settings = game._clickerUIController.Buttons[0].OpenPopup();
+				Engine.Run(1);
+				var about = settings.GetComponent<AboutController>();
+				Assert.Equal("1,234.50", about.SessionEarnings.text);
+				Assert.Equal("1,234.50", about.LifetimeEarnings.text);
+				Assert.Equal("1", about.TotalResets.text);
+
+				var confirm = SingletonInstance<PopupManager>.Instance.Get("HardReset");
+				SettingsButton(settings, "Reset").onClick.Invoke();
+				Assert.True(confirm.gameObject.activeSelf);
+				SettingsButton(confirm, "No").onClick.Invoke();
+				Assert.False(confirm.gameObject.activeSelf);
+				Assert.Equal(1234.5, game.LifeTimeEarnings);
+
+				SettingsButton(settings, "Reset").onClick.Invoke();
+				SettingsButton(confirm, "Yes").onClick.Invoke();
+				Engine.Run(1);
+				Assert.False(confirm.gameObject.activeSelf);
+				Assert.Equal("0.00", about.LifetimeEarnings.text);
+			});
+		}
+
+		[Fact]
+		public void ArrowsShiftRightThenLeftBackToTheFirstArea()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				GameCoreTests.Room(0).OnPurchaseButtonClicked();
+				// The arrows show once the lesson that this many rooms bought brings on is read.
+				game.LifeTimeUpgrades = 400;
+				var lessons = TutorialManager.Instance;
+				for (int i = 0; i < 5 && !lessons.IsUnlocked(TutorialManager.Unlockable.Enviroments); i++) TapLesson();
+				var selector = game.arrowSelector;
+				Assert.True(selector.gameObject.activeInHierarchy);
+
+				var sector = SingletonInstance<Sector>.Instance;
+				selector.NextButton.onClick.Invoke();
+				Engine.Run(10);
+				Assert.Equal(1, sector.SectorIndex);
+				Assert.True(selector.PreviousButton.gameObject.activeSelf);
+
+				selector.PreviousButton.onClick.Invoke();
+				Engine.Run(10);
+				Assert.Equal(0, sector.SectorIndex);
+				Assert.Equal(selector.ScrollingContent.DefaultIndex, selector.ScrollingContent.CurrentIndex);
+				Assert.False(game._clickerUIController.InputShield.enabled);
+			});
+		}
+	}
+}
