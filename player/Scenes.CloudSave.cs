@@ -1,6 +1,6 @@
-// The cloud save part of the "Game" scene: the "Settings" popup with AboutController, whose
-// buttons sign in to Google Play and open the saved games, and CloudConflictResolutionPopup, which
-// asks the player to keep the local or the cloud profile.
+// The cloud save part of the "Game" scene: CloudConflictResolutionPopup, which asks the player to
+// keep the local or the cloud profile. The "Settings" popup, whose buttons sign in to Google Play
+// and open the saved games, is built with the other screens (Scenes.Screens.cs).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,24 +8,9 @@ namespace Player
 {
 	public static partial class Scenes
 	{
-		/// <summary>Adds the Settings popup and the cloud conflict popup under popups.</summary>
+		/// <summary>Adds the cloud conflict popup under popups.</summary>
 		static void AddCloudSave(Transform popups, PopupManager manager)
 		{
-			var settings = AddPopup("Settings", popups, manager);
-			var about = settings.gameObject.AddComponent<AboutController>();
-			// AboutController reaches these by name: the title's text, the buttons it hides, and
-			// the third background child.
-			var content = Obj("Content", Obj("Graphics", settings.transform).transform).transform;
-			Add<Text>("Text", Obj("Title", content).transform);
-			var buttons = Obj("Buttons", content).transform;
-			foreach (var name in new[] { "GameThing", "RateGame", "Credits", "MoreGames", "BottomRow" }) Obj(name, buttons);
-			var background = Obj("Background", content).transform;
-			for (int i = 0; i < 3; i++) Obj("Layer" + i, background);
-			about.SessionEarnings = Add<Text>("SessionEarnings", content);
-			about.LifetimeEarnings = Add<Text>("LifetimeEarnings", content);
-			about.TotalInvestors = Add<Text>("TotalInvestors", content);
-			about.TotalResets = Add<Text>("TotalResets", content);
-
 			// The dialog sits on an object that stays active, holding its popup as a child.
 			var conflict = Add<CloudConflictResolutionPopup>("CloudConflictResolution", popups);
 			conflict.Popup = AddPopup("CloudConflictPopup", conflict.transform, manager);

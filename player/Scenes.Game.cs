@@ -78,6 +78,7 @@ namespace Player
 			AddSector(canvas.transform, templates.transform);
 			AddPresents(root.transform, templates.transform);
 			AddOddballs(root, canvas.transform, popups.transform, popupManager, templates.transform);
+			AddScreens(root.transform, popups.transform, popupManager);
 
 			root.SetActive(true);
 		}

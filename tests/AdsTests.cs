@@ -21,7 +21,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var boost = AdBoostManager.Instance;
 				double income = Income();
 				var wheel = game._clickerUIController.Buttons[1].OpenPopup().GetComponent<AdBoostController>();
@@ -61,7 +61,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				GameCoreTests.Play(dir);
+				GameCoreTests.PlayBought(dir);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
 			Fresh.Run(() =>

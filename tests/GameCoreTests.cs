@@ -20,6 +20,14 @@ namespace Tests
 			return ClickerGameController.Instance;
 		}
 
+		/// <summary>Starts the game as Play does, with the first room bought as the first lesson has it.</summary>
+		internal static ClickerGameController PlayBought(string dir)
+		{
+			var game = Play(dir);
+			if (!Room(0).Controller.IsPurchased) Room(0).OnPurchaseButtonClicked();
+			return game;
+		}
+
 		internal static Room Room(int index)
 		{
 			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
@@ -33,6 +41,7 @@ namespace Tests
 			{
 				var game = Play(dir);
 				var first = Room(0).Controller;
+				Room(0).OnPurchaseButtonClicked();
 				Assert.True(first.IsPurchased);
 				double before = game.CurrentCashTotal;
 				Engine.Run(100);
@@ -98,6 +107,7 @@ namespace Tests
 				var game = Play(dir);
 				game.AddCash(1000);
 				Engine.Run(1);
+				Room(0).OnPurchaseButtonClicked();
 				Room(1).OnPurchaseButtonClicked();
 				Room(2).OnPurchaseButtonClicked();
 				game._clickerUIController.buyMultiplierButton.OnClick();

@@ -26,7 +26,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = Play(dir);
+				var game = PlayBought(dir);
 				var missions = Offered();
 				var mission = missions.Missions[0];
 				double gold = game.CurrentGoldTotal;
@@ -55,7 +55,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = Play(dir);
+				var game = PlayBought(dir);
 				Offered();
 				game.AddCash(1000);
 				Engine.Run(1);
@@ -71,7 +71,7 @@ namespace Tests
 				Assert.True(KeyValueStorage.TryGetValue("Profile", out json));
 				var saved = (List<object>)((Dictionary<string, object>)((Dictionary<string, object>)JSON.Deserialise(json))["Missions"])["Missions"];
 
-				var game = Play(dir);
+				var game = PlayBought(dir);
 				var missions = MissionManager.Instance.Missions;
 				Assert.Equal(new[] { MissionType.MissionCategory.Humanitarian, MissionType.MissionCategory.RoomToMove }, missions.Take(2).Select(m => m.Category));
 				Assert.Equal(saved.Select(m => JSON.Serialise(m)), missions.Take(saved.Count).Select(m => JSON.Serialise(m.ToDictionary())));
@@ -95,7 +95,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = Play(dir);
+				var game = PlayBought(dir);
 				game.DoSocialSignIn(false, null);
 				var reports = new List<string>();
 				Debug.Logged += (type, text) => { if (text.Contains("achievement " + GPGSIds.achievement_share_seller)) reports.Add(text); };

@@ -26,7 +26,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var oddballs = OddballManager.Instance;
 				var popup = ResultPopup();
 				var gatched = new List<bool>();
@@ -59,7 +59,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var oddballs = OddballManager.Instance;
 				var popup = ResultPopup();
 				game.AddCash(40);
@@ -103,14 +103,14 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				game.AddGold(OddballManager.Instance.GatchaCost);
 				OddballManager.Instance.OnGatchaClicked();
 			});
 			Fresh.Run(() =>
 			{
 				// The hatch saved at once; no pause came before the game ended.
-				GameCoreTests.Play(dir);
+				GameCoreTests.PlayBought(dir);
 				var won = OddballManager.Instance.Oddballs.Single(o => o.IsUnlocked);
 				Assert.Equal(1, won.NumOwned);
 				var collection = Object.FindObjectOfType<OddballUICollectionPopup>();

@@ -41,7 +41,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var present = WaitForPresent();
 				bool gold = present.prizeType == ClickerConstants.Prize.Gold;
 				double cashBefore = game.CurrentCashLerpTotal, goldBefore = game.CurrentGoldTotal;
@@ -62,7 +62,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var squashed = new List<string>();
 				FairieManager.Instance.PestDestroyed += (type, sector) => squashed.Add(type + " in " + sector);
 				var first = WaitForPresent();
@@ -85,7 +85,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var incident = WaitForIncident();
 				var config = IncidentsManager.Instance.GetIncidentForLocation(incident.Environment);
 				var room = RoomOf(incident);
@@ -121,14 +121,14 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				GameCoreTests.Play(dir);
+				GameCoreTests.PlayBought(dir);
 				var incident = WaitForIncident();
 				RoomOf(incident).GetComponentInChildren<RoomIncidentTrigger>().OnButtonPressed();
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
 			Fresh.Run(() =>
 			{
-				GameCoreTests.Play(dir);
+				GameCoreTests.PlayBought(dir);
 				var incident = Assert.Single(IncidentsManager.Instance.Incidents);
 				Assert.Equal(incident.MaxHealth - 1, incident.Health);
 				var room = RoomOf(incident);
@@ -144,7 +144,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				GameCoreTests.Play(dir);
+				GameCoreTests.PlayBought(dir);
 				var fairies = FairieManager.Instance;
 				fairies.MinUnlocksForIviDrone = 1;
 				fairies.IVIDroneMultiplierDuration = 1;

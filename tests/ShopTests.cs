@@ -27,7 +27,7 @@ namespace Tests
 			};
 			KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));
 			KeyValueStorage.Flush();
-			return GameCoreTests.Play(dir);
+			return GameCoreTests.PlayBought(dir);
 		}
 
 		[Fact]
@@ -36,7 +36,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var store = ShopManager.Instance.iapController;
 				var cloner = OpenBoost(game, 0);
 				game.AddGold(299);
@@ -59,7 +59,7 @@ namespace Tests
 			});
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				Assert.Equal(3, ShopManager.Instance.CoinClonerMultiplier);
 				Assert.Equal(600, OpenBoost(game, 0).Cost);
 			});
@@ -71,7 +71,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var skip = OpenBoost(game, 1);
 				game.AddGold(200);
 				double cash = game.CurrentCashTotal, week = game.EarningsInTimePeriod(604800);
