@@ -25,6 +25,11 @@ namespace Player
 				var game = ClickerGameController.Instance;
 				if (game != null && game.GoodToGo) Debug.Log("Player: cash " + game.CurrentCashTotal.ToString("F2") + " at " + Time.time.ToString("F1") + " s");
 			}
+			if (ClickerGameController.Instance != null && ClickerGameController.Instance.GoodToGo)
+			{
+				Debug.Log("Player: upgrades list: " + Scenes.ShownCells(UpgradesManager.Instance.listController));
+				Debug.Log("Player: investors list: " + Scenes.ShownCells(InvestorManager.Instance.listController));
+			}
 			Debug.Log("Player: ran " + Engine.FrameCount + " frames, " + Time.time.ToString("F1") + " s of game time");
 			return 0;
 		}

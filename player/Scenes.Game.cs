@@ -38,6 +38,7 @@ namespace Player
 			upgrades.listController = AddList<DCUpgradeObjectController>("UpgradesList", canvas.transform, 5);
 			var investors = Add<InvestorManager>("InvestorManager", root.transform);
 			investors.listController = AddList<DCInvestorObjectController>("InvestorsList", canvas.transform, 3);
+			AddProgression(root.transform, canvas.transform, popups.transform, popupManager);
 			Add<PiggybankManager>("PiggybankManager", root.transform);
 			Add<FriendCapsuleManager>("FriendCapsuleManager", root.transform);
 			Add<OddballSocialManager>("OddballSocialManager", root.transform).ValidFriendFenbeLioID = new List<long>();

@@ -281,18 +281,21 @@ public class ClickerGameController : MonoBehaviour
     public void UpdateMaximumRoomRarity()
     {
         CurrencyGeneratorManager manager = CurrencyGeneratorManager.Instance;
+        int unlocked = 0;
         int silver = 0;
         int gold = 0;
         int platinum = 0;
 
+        // Counted here: a room bought just now is not in NumGeneratorsUnlocked yet.
         for (int i = 0; manager.GetGeneratorList(i) != null; i++)
         {
+            unlocked += manager.GetNumGeneratorsUnlocked(i);
             silver += manager.CountCurrencyGeneratorOfRarity(ClickerConstants.Rarity.Silver, i, true);
             gold += manager.CountCurrencyGeneratorOfRarity(ClickerConstants.Rarity.Gold, i, true);
             platinum += manager.CountCurrencyGeneratorOfRarity(ClickerConstants.Rarity.Platinum, i, true);
         }
 
-        MaxUnlockedRoomsPrevious = Math.Max(MaxUnlockedRoomsPrevious, manager.NumGeneratorsUnlocked);
+        MaxUnlockedRoomsPrevious = Math.Max(MaxUnlockedRoomsPrevious, unlocked);
         MaxSilverRoomsPrevious = Math.Max(MaxSilverRoomsPrevious, silver);
         MaxGoldRoomsPrevious = Math.Max(MaxGoldRoomsPrevious, gold);
         MaxPlatinumRoomsPrevious = Math.Max(MaxPlatinumRoomsPrevious, platinum);
@@ -454,6 +457,7 @@ public class ClickerGameController : MonoBehaviour
         }
 
         SingletonInstance<Sector>.Instance.OnProfileLoaded();
+        ApocalypseDataManager.Instance.OnProfileLoaded();
     }
 
     private static Dictionary<string, object> GetSection(Dictionary<string, object> profile, string key)

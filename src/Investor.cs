@@ -17,9 +17,21 @@ public class Investor
     public double StartingPrice { get; private set; }
     public bool IsPurchased { get; set; }
 
+    /// <summary>
+    /// Reads the row's columns as DCListItem does; Cost is the starting price.
+    /// </summary>
     public Investor(Dictionary<string, object> data)
     {
-        throw new NotImplementedException("Step 8 of 19: upgrades, room rarity, investors and the doomsday reset");
+        var item = new DCListItem();
+        item.SetData(data);
+        ObjectId = item.ObjectId;
+        ItemName = item.ItemName;
+        ItemTopic = item.ItemTopic;
+        UpgradeType = item.UpgradeType;
+        CashType = item.CashType;
+        Reward = item.Reward;
+        StartingPrice = item.Price;
+        Price = StartingPrice;
     }
 
     /// <summary>
@@ -27,21 +39,28 @@ public class Investor
     /// </summary>
     public bool IsPurchasable
     {
-        get { throw new NotImplementedException("Step 8 of 19: upgrades, room rarity, investors and the doomsday reset"); }
+        get { return InvestorManager.Instance.CurrentInvestorTotal >= Price; }
     }
 
+    /// <summary>
+    /// Unlocked once the shares held reach four times the price, as the share-shop rows are.
+    /// </summary>
     public bool IsUnlocked
     {
-        get { throw new NotImplementedException("Step 8 of 19: upgrades, room rarity, investors and the doomsday reset"); }
+        get { return InvestorManager.Instance.CurrentInvestorTotal >= Price * 4.0; }
     }
 
+    /// <summary>
+    /// The price stays the starting price.
+    /// </summary>
     public void UpdateCost()
     {
-        throw new NotImplementedException("Step 8 of 19: upgrades, room rarity, investors and the doomsday reset");
+        Price = StartingPrice;
     }
 
     public void ResetData()
     {
-        throw new NotImplementedException("Step 8 of 19: upgrades, room rarity, investors and the doomsday reset");
+        IsPurchased = false;
+        UpdateCost();
     }
 }

@@ -12,7 +12,7 @@ namespace Tests
 	public partial class GameCoreTests
 	{
 		/// <summary>Starts the game and runs frames until the controller is playing.</summary>
-		static ClickerGameController Play(string dir)
+		internal static ClickerGameController Play(string dir)
 		{
 			Player.Scenes.Start(dir);
 			for (int i = 0; i < 600 && GameLoader.Instance.LoadPhase != GameLoader.GameLoadPhase.GameReady; i++) Engine.RunFrame();

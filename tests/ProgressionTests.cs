@@ -1,0 +1,128 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Topic = ClickerConstants.TopicType;
+using Profit = ClickerConstants.UpgradeType;
+
+namespace Tests
+{
+	/// <summary>Upgrades, room rarity, investors and the doomsday reset.</summary>
+	public class ProgressionTests
+	{
+		static Room Room(int index)
+		{
+			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
+		}
+
+		static PopupLauncher Launcher(ClickerUIController.ClickerButtonType button)
+		{
+			return ClickerGameController.Instance._clickerUIController.Buttons[(int)button];
+		}
+
+		[Fact]
+		public void BoughtUpgradeRaisesItsMultiplierAndTakesItsCost()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				var generators = CurrencyGeneratorManager.Instance;
+				var perks = Launcher(ClickerUIController.ClickerButtonType.Upgrades).OpenPopup().GetComponent<RoomPerksController>();
+				var cells = UpgradesManager.Instance.listController.Items.Cast<DCListObjectController>().ToList();
+				game.AddCash(1000);
+				Engine.Run(1);
+
+				// Upgrade1: Break Room (the first room) profits +100% for 1000.
+				double cash = game.CurrentCashTotal, value = Room(0).Controller.ModifiedValue;
+				cells[0].PurchaseButton.onClick.Invoke();
+				Assert.Equal(cash - 1000, game.CurrentCashTotal);
+				Assert.Equal(100, generators.GetMultiplier(Topic.Game1, Profit.Profit));
+				Assert.Equal(2 * value, Room(0).Controller.ModifiedValue);
+
+				// Upgrade2 costs 10000: refused, nothing taken.
+				cash = game.CurrentCashTotal;
+				cells[1].PurchaseButton.onClick.Invoke();
+				Assert.Equal(cash, game.CurrentCashTotal);
+				Assert.Equal(0, generators.GetMultiplier(Topic.Game2, Profit.Profit));
+
+				// Once the cell has slid away the list shows the unbought upgrades.
+				Engine.Run(5);
+				Assert.Equal(new[] { "Upgrade2", "Upgrade3", "Upgrade4", "Upgrade5" }, cells.Where(c => c.gameObject.activeSelf).Select(c => c.ObjectId));
+
+				// Buy all: Upgrade2 and Upgrade3 (110000) are affordable, Upgrade4 (1000000) is not.
+				game.AddCash(110000);
+				cash = game.CurrentCashTotal;
+				perks.BuyAllButton.onClick.Invoke();
+				Assert.Equal(cash - 110000, game.CurrentCashTotal);
+				Assert.Equal(new[] { 100.0, 100, 0 }, new[] { Topic.Game2, Topic.Game3, Topic.Game4 }.Select(t => generators.GetMultiplier(t, Profit.Profit)));
+			});
+		}
+
+		[Fact]
+		public void RaisingTheSectorsRarityMultipliesItsRoomsIncome()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				game.AddCash(1e14);
+				Engine.Run(1);
+				for (int i = 1; i < 10; i++) Room(i).OnPurchaseButtonClicked();
+				Assert.Equal(10, game.MaxUnlockedRoomsPrevious);
+				// x10, then x50: each room goes from 1 to 51, the gold level (50).
+				game._clickerUIController.buyMultiplierButton.OnClick();
+				game._clickerUIController.buyMultiplierButton.OnClick();
+				for (int i = 0; i < 9; i++) Room(i).OnPurchaseMoreButtonClicked();
+				var list = Room(0).Controller.GeneratorList;
+				Assert.Equal(ClickerConstants.Rarity.Bronze, list.EnvironmentRarity);
+
+				// The last room turns gold, so the whole sector does: every room earns 4 times.
+				double value = Room(0).Controller.ModifiedValue;
+				Room(9).OnPurchaseMoreButtonClicked();
+				Assert.Equal(ClickerConstants.Rarity.Gold, list.EnvironmentRarity);
+				Assert.Equal(4 * value, Room(0).Controller.ModifiedValue, value * 1e-9);
+				Assert.Equal(10, game.MaxGoldRoomsPrevious);
+				Engine.Run(1);
+				Assert.True(EnvironmentRarityPopup.Instance.GoldRarityContainer.Container.activeSelf);
+				Assert.Equal("Every room here earns 100% more!", EnvironmentRarityPopup.Instance.GoldRarityContainer.BonusText.text);
+			});
+		}
+
+		[Fact]
+		public void DoomsdayClearsTheRunAndItsSharesRaiseIncomeAfter()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				var investors = InvestorManager.Instance;
+				double value = Room(0).Controller.ModifiedValue;
+				game.AddCash(1e15);
+				Engine.Run(1);
+				Room(1).OnPurchaseButtonClicked();
+
+				// Declining the sell-shares dialog keeps the run.
+				investors.OnSellShares();
+				PopupDialog.Instance.OnNoPressed();
+				Assert.Equal(0, game.LifeTimeResets);
+				Assert.True(Room(1).Controller.IsPurchased);
+
+				// The red button: the first press opens its cover, the second causes the doomsday.
+				var screen = Launcher(ClickerUIController.ClickerButtonType.Shares).OpenPopup().GetComponent<DoomsdayScreenController>();
+				Engine.Run(1);
+				double shares = investors.InvestorsGainedOnRestart;
+				Assert.InRange(shares, 1500, 1503);
+				screen.OnRedButtonClicked();
+				screen.OnRedButtonClicked();
+
+				Assert.Equal(1, game.LifeTimeResets);
+				Assert.Equal(0, game.CurrentCashTotal);
+				Assert.False(Room(1).Controller.IsPurchased);
+				Assert.Equal(1, Room(0).Controller.CurrentCount);
+				Assert.Equal(shares, investors.CurrentInvestorTotal);
+				// Each share adds the starting bonus, 2%.
+				Assert.Equal(value * (1 + shares * 2 / 100), Room(0).Controller.ModifiedValue, value * 1e-9);
+			});
+		}
+	}
+}
