@@ -89,16 +89,6 @@ namespace Player
 				tanks.NamePlates[i] = Obj("NamePlate" + i, tanks.transform);
 				Add<Text>("Name", tanks.NamePlates[i].transform);
 			}
-
-			// The room perks screen the Upgrades button opens, listing the upgrades list's cells.
-			var perks = AddPopup("Upgrades", popups, manager).gameObject.AddComponent<RoomPerksController>();
-			var content = Obj("Content", Obj("Graphics", perks.transform).transform).transform;
-			var slideout = Add<PiggybankSlideoutAnimation>("PiggybankSlideout", content);
-			Obj("Panel", slideout.transform).AddComponent<RectTransform>();
-			slideout.SlideAnimation = slideout.GoldAnimation = slideout.gameObject.AddComponent<Animation>();
-			perks.SlideOutAnimation = slideout;
-			perks.BuyAllButton = Add<DCButton>("BuyAll", content);
-			perks.List = canvas.Find("UpgradesList").GetComponent<DCListController>();
 		}
 
 		static T AddOddballTexts<T>(T popup) where T : OddballUIIndividualPopup

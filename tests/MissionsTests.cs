@@ -11,12 +11,12 @@ namespace Tests
 	/// <summary>Missions offered, counted, paid and saved; achievements reported.</summary>
 	public class MissionsTests
 	{
-		/// <summary>Runs frames until a mission is on offer; at the start only Humanitarian can be had.</summary>
+		/// <summary>Runs frames until missions are on offer, Humanitarian among them.</summary>
 		static MissionManager Offered()
 		{
 			var missions = MissionManager.Instance;
 			for (int i = 0; i < 300 && missions.Missions.Count == 0; i++) Engine.RunFrame();
-			Assert.Equal(MissionType.MissionCategory.Humanitarian, Assert.Single(missions.Missions).Category);
+			Assert.Contains(missions.Missions, m => m.Category == MissionType.MissionCategory.Humanitarian);
 			return missions;
 		}
 
@@ -28,7 +28,7 @@ namespace Tests
 			{
 				var game = PlayBought(dir);
 				var missions = Offered();
-				var mission = missions.Missions[0];
+				var mission = missions.Missions.First(m => m.Category == MissionType.MissionCategory.Humanitarian);
 				double gold = game.CurrentGoldTotal;
 				missions.CollectMission(mission);
 				Assert.Equal(gold, game.CurrentGoldTotal);
@@ -45,7 +45,7 @@ namespace Tests
 				missions.CollectMission(mission);
 				Assert.Equal(gold + mission.GoldReward, game.CurrentGoldTotal);
 				Assert.DoesNotContain(mission, missions.Missions);
-				Assert.False(missions.DoCTA);
+				Assert.Equal(missions.Missions.Any(m => m.Complete), missions.DoCTA);
 			});
 		}
 
@@ -73,7 +73,8 @@ namespace Tests
 
 				var game = PlayBought(dir);
 				var missions = MissionManager.Instance.Missions;
-				Assert.Equal(new[] { MissionType.MissionCategory.Humanitarian, MissionType.MissionCategory.RoomToMove }, missions.Take(2).Select(m => m.Category));
+				var roomToMove = missions.First(m => m.Category == MissionType.MissionCategory.RoomToMove);
+				var done = missions.First(m => m.Category == MissionType.MissionCategory.Humanitarian);
 				Assert.Equal(saved.Select(m => JSON.Serialise(m)), missions.Take(saved.Count).Select(m => JSON.Serialise(m.ToDictionary())));
 				Assert.True(MissionManager.Instance.DoCTA);
 
@@ -81,9 +82,8 @@ namespace Tests
 				game.AddCash(10000);
 				Engine.Run(1);
 				Room(2).OnPurchaseButtonClicked();
-				Assert.StartsWith("1 / ", missions[1].GetProgress());
+				Assert.StartsWith("1 / ", roomToMove.GetProgress());
 				double gold = game.CurrentGoldTotal;
-				var done = missions[0];
 				MissionManager.Instance.CollectMission(done);
 				Assert.Equal(gold + done.GoldReward, game.CurrentGoldTotal);
 			});

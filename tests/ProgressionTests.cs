@@ -25,7 +25,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var generators = CurrencyGeneratorManager.Instance;
 				var perks = Launcher(ClickerUIController.ClickerButtonType.Upgrades).OpenPopup().GetComponent<RoomPerksController>();
 				var cells = UpgradesManager.Instance.listController.Items.Cast<DCListObjectController>().ToList();
@@ -64,7 +64,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				game.AddCash(1e14);
 				Engine.Run(1);
 				for (int i = 1; i < 10; i++) Room(i).OnPurchaseButtonClicked();
@@ -94,7 +94,7 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				var investors = InvestorManager.Instance;
 				double value = Room(0).Controller.ModifiedValue;
 				game.AddCash(1e15);

@@ -91,10 +91,13 @@ namespace Tests
 				var piggybank = SingletonInstance<PiggybankManager>.Instance;
 				game.AddCash(1000);
 				Engine.Run(1);
-				// The first upgrade carries piggy bank gold.
+				// The first upgrade carries piggy bank gold; its cell is on the Upgrades screen.
+				var upgrades = game._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades].OpenPopup();
+				Engine.Run(1);
 				var upgrade = (DCUpgradeObjectController)UpgradesManager.Instance.listController.Items.Find(i => i.ObjectId == "Upgrade1");
 				upgrade.OnPurchaseCell();
 				Assert.Equal(101, piggybank.Gold);
+				upgrades.ClosePopup();
 
 				game._clickerUIController.OpenIAPStore();
 				Engine.Run(5);
