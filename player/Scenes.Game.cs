@@ -76,6 +76,7 @@ namespace Player
 			AddSector(canvas.transform, templates.transform);
 			AddPresents(root.transform, templates.transform);
 			AddOddballs(root, canvas.transform, popups.transform, popupManager, templates.transform);
+			AddSocial(root.transform, canvas.transform, popups.transform, popupManager);
 
 			root.SetActive(true);
 		}

@@ -73,7 +73,9 @@ namespace Player
 			collection.ItemTemplate = item.gameObject;
 
 			// One tank and one name plate per friend capsule.
-			var tanks = Add<TanksController>("Tanks", canvas.Find("SpaceBase"));
+			// Beside the space base screen rather than in it: the capsules update the tanks every
+			// frame, whichever screen shows.
+			var tanks = Add<TanksController>("Tanks", canvas);
 			Obj("ConnectFacebookBtn", Obj("2D", tanks.transform).transform);
 			var tank = Add<TankPopulator>("Tank", templates);
 			tank.gameObject.AddComponent<Animator>();

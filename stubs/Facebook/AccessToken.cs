@@ -9,7 +9,8 @@ namespace Facebook.Unity
 		}
 
 		/// <summary>
-		/// The local user's token after FB.LogInWithReadPermissions; null before it and after FB.LogOut.
+		/// The user's token after FB.LogInWithReadPermissions (or FB.Init restoring a kept login); null
+		/// before it and after FB.LogOut.
 		/// </summary>
 		public static AccessToken CurrentAccessToken { get; internal set; }
 

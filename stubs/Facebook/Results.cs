@@ -37,20 +37,21 @@ namespace Facebook.Unity
 	}
 
 	/// <summary>
-	/// The one result type the stand-in hands out, for login and graph calls.
+	/// The one result type the stand-in hands out, for every call.
 	/// </summary>
-	internal class FacebookResult : ILoginResult, IGraphResult
+	internal class FacebookResult : ILoginResult, IGraphResult, IAppRequestResult, IShareResult
 	{
-		public FacebookResult(string rawResult, string error)
+		public FacebookResult(string rawResult, string error, Texture2D texture = null)
 		{
 			RawResult = rawResult;
 			Error = error;
+			Texture = texture;
 		}
 
 		public string Error { get; private set; }
 
 		public string RawResult { get; private set; }
 
-		public Texture2D Texture { get { return null; } }
+		public Texture2D Texture { get; private set; }
 	}
 }

@@ -1,5 +1,6 @@
-// Stand-in for Android's android.content.Context: the package name, the permissions the user
-// granted or denied, and the activities started (kept in a list and logged).
+// Stand-in for Android's android.content.Context: the package name, the cache folder (the engine's
+// temporaryCachePath), the permissions the user granted or denied, and the activities started (kept
+// in a list and logged).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,6 +18,11 @@ namespace android.content
 		public string getPackageName()
 		{
 			return Application.identifier;
+		}
+
+		public java.io.File getCacheDir()
+		{
+			return new java.io.File(Application.temporaryCachePath);
 		}
 
 		public int checkSelfPermission(string permission)
