@@ -80,6 +80,7 @@ namespace Player
 			AddPresents(root.transform, templates.transform);
 			AddOddballs(root, canvas.transform, popups.transform, popupManager, templates.transform);
 			AddScreens(root.transform, popups.transform, popupManager);
+			AddSocial(root.transform, canvas.transform, popups.transform, popupManager);
 
 			root.SetActive(true);
 		}
