@@ -26,6 +26,16 @@ namespace Tests
 			}
 		}
 
+		/// <summary>A loopback port nothing listens on (until a test's server takes it).</summary>
+		public static int FreePort()
+		{
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
 		/// <summary>A new empty data folder.</summary>
 		public static string NewDataFolder()
 		{

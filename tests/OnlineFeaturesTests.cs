@@ -17,15 +17,6 @@ namespace Tests
 	/// <summary>The online features against the game-server stand-in (stubs/GameServer) on a free loopback port.</summary>
 	public class OnlineFeaturesTests
 	{
-		static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		static T Service<T>() where T : OnlineService
 		{
 			return CoreObjectManager.ServiceManager.GetService<T>();
@@ -55,7 +46,7 @@ namespace Tests
 		public void AnAnonymousUserIsCreatedAndTheNextStartLogsInWithIt()
 		{
 			var dir = Fresh.NewDataFolder();
-			int port = FreePort();
+			int port = Fresh.FreePort();
 			using (Server.Start(port))
 			{
 				Fresh.Run(() =>
@@ -87,7 +78,7 @@ namespace Tests
 		public void TheServersGameDataReplacesTheBundledOneOverlappingRequestsCompleteAndAFailedDownloadKeepsIt()
 		{
 			var dir = Fresh.NewDataFolder();
-			int port = FreePort();
+			int port = Fresh.FreePort();
 			var gameData = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "game_data.json")));
 			gameData["results"].AsArray().Add(new JsonObject { ["name"] = "ServerOnly", ["pattern"] = new JsonArray(new JsonArray("Key"), new JsonArray("x")) });
 			var file = Path.Combine(dir, "server_game_data.json");
@@ -121,7 +112,7 @@ namespace Tests
 		public void AnInboxRewardIsFetchedOnResumeMarkedReadAndNotServedAgain()
 		{
 			var dir = Fresh.NewDataFolder();
-			int port = FreePort();
+			int port = Fresh.FreePort();
 			Fresh.Run(() =>
 			{
 				using (var server = Server.Start(port))
@@ -151,7 +142,7 @@ namespace Tests
 		public void TheInboxEventTakesAScoreAndReadsBackItsRankAndReward()
 		{
 			var dir = Fresh.NewDataFolder();
-			int port = FreePort();
+			int port = Fresh.FreePort();
 			Fresh.Run(() =>
 			{
 				using (var server = Server.Start(port))
@@ -191,7 +182,7 @@ namespace Tests
 			var friendDir = Fresh.NewDataFolder();
 			var dir = Fresh.NewDataFolder();
 			var idFile = Path.Combine(friendDir, "id");
-			int port = FreePort();
+			int port = Fresh.FreePort();
 			using (Server.Start(port))
 			{
 				Fresh.Run(() =>
@@ -219,7 +210,7 @@ namespace Tests
 		public void TheServerTimeIsTakenAtStart()
 		{
 			var dir = Fresh.NewDataFolder();
-			int port = FreePort();
+			int port = Fresh.FreePort();
 			Fresh.Run(() =>
 			{
 				using (Server.Start(port))

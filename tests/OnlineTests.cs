@@ -11,20 +11,11 @@ namespace Tests
 	/// <summary>The online client in the first scene (TIRPCubedManager, FenbeLioManager).</summary>
 	public class OnlineTests
 	{
-		static int ClosedPort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		[Fact]
 		public void WithNoServerLoadingFallsBackToTheBundledData()
 		{
 			var dir = Fresh.NewDataFolder();
-			int port = ClosedPort();
+			int port = Fresh.FreePort();
 			Fresh.Run(() =>
 			{
 				var log = new List<string>();

@@ -18,15 +18,6 @@ namespace Tests
 	/// <summary>Facebook sign-in, the friends who play with their capsules, invites and sharing.</summary>
 	public class SocialTests
 	{
-		static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		/// <summary>Writes a data folder's Facebook user and the friends listed with it.</summary>
 		static void FacebookUser(string dir, string id, string name, string friendId)
 		{
@@ -69,7 +60,7 @@ namespace Tests
 			var friendDir = Fresh.NewDataFolder();
 			var dir = Fresh.NewDataFolder();
 			var idFile = Path.Combine(friendDir, "id");
-			int port = FreePort();
+			int port = Fresh.FreePort();
 			FacebookUser(friendDir, "2", "Bo Friend", "1");
 			FacebookUser(dir, "1", "Al Player", "2");
 			using (Server.Start(port))
@@ -154,7 +145,7 @@ namespace Tests
 		public void ACancelledLoginLeavesTheGameSignedOutAndTheNextConnects()
 		{
 			var dir = Fresh.NewDataFolder();
-			int port = FreePort();
+			int port = Fresh.FreePort();
 			using (Server.Start(port))
 			{
 				Fresh.Run(() =>
