@@ -3,7 +3,7 @@ using System;
 
 /// <summary>
 /// Tappable drone that wanders left and right until its time runs out or video ads become
-/// unavailable, then flies off the left edge. The state is driven from UpdatePresent: Active, then
+/// unavailable, then flies off the left edge. The state is driven from UpdatePresent: Ready, then
 /// Leaving, then Left; a tap moves it to Idle, and Kill ends in Done.
 /// </summary>
 public class IVIPresent : FairiePresent
@@ -44,7 +44,7 @@ public class IVIPresent : FairiePresent
         
         m_currentTimer += Time.deltaTime;
 
-        // Only an Active drone times out. Idle (popup open) and the terminal states are never
+        // Only a Ready (flying) drone times out. Idle (popup open) and the terminal states are never
         // pushed back to Leaving by this timer.
         if ((m_currentTimer >= AliveTime) && (m_state == IVIState.Ready))
         {
