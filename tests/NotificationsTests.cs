@@ -19,10 +19,17 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				Player.Scenes.Start(dir);
+				var game = GameCoreTests.PlayBought(dir);
+				// The first ad boost starts the EnableNotifications lesson; reading it through registers.
+				game._clickerUIController.Buttons[1].OpenPopup().GetComponent<AdBoostController>().OnSpinClicked();
+				Engine.Run(46);
+				Assert.Equal(Tutorial.TutorialType.EnableNotifications, TutorialManager.Instance.CurrentTutorial.Type);
+				Assert.True(string.IsNullOrEmpty(PushNotifications.Instance.PushToken));
+				var tap = TutorialManager.Instance.Popup.TapToContinueButton.GetComponent<UnityEngine.UI.Button>();
+				for (int i = 0; i < 20 && !tap.IsInteractable(); i++) Engine.RunFrame();
+				tap.onClick.Invoke();
 				Engine.Run(2);
-				// What TutorialManager.OnTutorialStopped calls when the EnableNotifications step ends.
-				Singleton<TIRPCubedManager>.Instance.RegisterForPushNotifications();
+				Assert.True(TutorialManager.Instance.IsComplete(Tutorial.TutorialType.EnableNotifications));
 				Assert.False(string.IsNullOrEmpty(PushNotifications.Instance.PushToken));
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
