@@ -111,7 +111,6 @@ namespace UnityEngine
 		public T Get<T>(string fieldName) { return (T)Wrap(Field(false, fieldName), typeof(T)); }
 		public void Set<T>(string fieldName, T val) { SetField(false, fieldName, val); }
 		public T GetStatic<T>(string fieldName) { return (T)Wrap(Field(true, fieldName), typeof(T)); }
-		public void SetStatic<T>(string fieldName, T val) { SetField(true, fieldName, val); }
 
 		public IntPtr GetRawObject()
 		{
@@ -119,7 +118,6 @@ namespace UnityEngine
 			s_handles[handle] = m_instance;
 			return handle;
 		}
-		public IntPtr GetRawClass() { return IntPtr.Zero; }
 		internal static object FromHandle(IntPtr handle) { object o; s_handles.TryGetValue(handle, out o); return o; }
 
 		public void Dispose() { }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's static services: Time (from the Engine loop), Debug (to the console),
 // Application (Android, the data folder), PlayerPrefs (a JSON file in the data folder), Screen,
-// Input (no devices), SystemInfo, and the inspector attributes (no effect).
+// Input (no devices) and the inspector attributes (no effect).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,15 +11,11 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get { return Engine.s_time; } }
-		public static float unscaledTime { get { return Engine.s_realtime; } }
-		public static float timeSinceLevelLoad { get { return Engine.s_time; } }
 		public static float realtimeSinceStartup { get { return Engine.s_realtime; } }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get { return Engine.FrameCount; } }
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -45,8 +41,6 @@ namespace UnityEngine
 	{
 		static readonly ILogger s_logger = new ConsoleLogger();
 		public static ILogger logger { get { return s_logger; } }
-		public static ILogger unityLogger { get { return s_logger; } }
-		public static bool isDebugBuild { get { return true; } }
 
 		/// <summary>Raised for each line logged, with its level (the tests read the log through it).</summary>
 		public static event Action<LogType, string> Logged;
@@ -64,20 +58,16 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
 		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
 		public static void Break() { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
 	public enum SystemLanguage
 	{
@@ -92,24 +82,14 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static bool isFocused { get; internal set; } = true;
-		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; } = -1;
 		public static string version { get { return "1.0.0"; } }
 		public static string identifier { get { return "com.melrilor.clicker"; } }
-		public static string bundleIdentifier { get { return identifier; } }
-		public static string productName { get { return "Clicker"; } }
-		public static string companyName { get { return "MelriLor"; } }
-		public static string unityVersion { get { return "5.6.0f3"; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static StackTraceLogType stackTraceLogType { get; set; }
 		public static string persistentDataPath { get { return Folder("persistent"); } }
 		public static string temporaryCachePath { get { return Folder("cache"); } }
 		public static string dataPath { get { return Folder("app"); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
 		static string Folder(string name)
 		{
@@ -117,9 +97,6 @@ namespace UnityEngine
 			Directory.CreateDirectory(path);
 			return path;
 		}
-
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
 
 		public static void Quit()
 		{
@@ -133,7 +110,6 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); OpenedUrls.Add(url); }
 		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot " + filename); }
 		public static void CaptureScreenshot(string filename, int superSize) { CaptureScreenshot(filename); }
-		public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name); }
 	}
 
 	/// <summary>Kept in PlayerPrefs.json in the data folder, written on every change.</summary>
@@ -181,9 +157,6 @@ namespace UnityEngine
 			JsonElement e;
 			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
@@ -191,50 +164,21 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-
-	public struct Resolution { public int width, height, refreshRate; }
-
 	public static class Screen
 	{
 		public static int width { get; set; } = 1080;
 		public static int height { get; set; } = 1920;
-		public static float dpi { get { return 440f; } }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; } = true;
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
 	}
 
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public enum DeviceType { Unknown, Handheld, Console }
 
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
-
-	public static class SystemInfo
-	{
-		public static string deviceUniqueIdentifier { get { return "0123456789abcdef"; } }
-		public static string deviceModel { get { return "Android Stand-in"; } }
-		public static string deviceName { get { return "Android"; } }
-		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
-		public static string operatingSystem { get { return "Android OS 8.0.0 / API-26"; } }
-		public static int systemMemorySize { get { return 4096; } }
-		public static int graphicsMemorySize { get { return 1024; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
-		public static bool supportsGyroscope { get { return false; } }
-	}
-
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Mouse0 = 323, Mouse1, Mouse2 }
+	public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 		public float pressure;
 		public float maximumPossiblePressure;
 	}
@@ -246,52 +190,28 @@ namespace UnityEngine
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool touchPressureSupported { get { return false; } }
-		public static bool multiTouchEnabled { get; set; }
-		public static bool anyKey { get { return false; } }
 		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
-		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
-		public static float GetAxis(string axis) { return 0f; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class NonReorderableAttribute : Attribute { }
 	public class PropertyAttribute : Attribute { }
 	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
 	public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { } public SpaceAttribute(float height) { this.height = height; } }
+	public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute(float height) { this.height = height; } }
 	public class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	public class MinAttribute : PropertyAttribute { public readonly float min; public MinAttribute(float min) { this.min = min; } }
-	public class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-	public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-	public class ContextMenuItemAttribute : PropertyAttribute { public ContextMenuItemAttribute(string name, string function) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 	public class ExecuteInEditMode : Attribute { }
-	public class DisallowMultipleComponent : Attribute { }
-	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-	public class ContextMenu : Attribute { public ContextMenu(string itemName) { } public ContextMenu(string itemName, bool isValidateFunction) { } }
-	public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
-	public class SelectionBaseAttribute : Attribute { }
-	public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
-	public class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
-	public class DelayedAttribute : PropertyAttribute { }
-}
-
-namespace UnityEngine.Serialization
-{
-	public class FormerlySerializedAsAttribute : System.Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+	public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 }
 
 namespace UnityEngine.Assertions
@@ -300,12 +220,7 @@ namespace UnityEngine.Assertions
 	{
 		public static bool raiseExceptions = true;
 		static void Fail(string message) { if (raiseExceptions) throw new AssertionException(message ?? "Assertion failed"); Debug.LogError(message); }
-		public static void IsTrue(bool condition, string message = null) { if (!condition) Fail(message); }
-		public static void IsFalse(bool condition, string message = null) { if (condition) Fail(message); }
 		public static void IsNull(object value, string message = null) { if (value != null && !(value is Object o && o == null)) Fail(message); }
-		public static void IsNotNull(object value, string message = null) { if (value == null || (value is Object o && o == null)) Fail(message); }
-		public static void AreEqual<T>(T expected, T actual, string message = null) { if (!Equals(expected, actual)) Fail(message); }
-		public static void AreNotEqual<T>(T expected, T actual, string message = null) { if (Equals(expected, actual)) Fail(message); }
 	}
 
 	public class AssertionException : System.Exception { public AssertionException(string message) : base(message) { } }

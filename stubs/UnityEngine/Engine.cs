@@ -395,11 +395,6 @@ namespace UnityEngine
 				if (co.m_owner == owner && which(co)) { co.m_done = true; s_coroutines.Remove(co); }
 		}
 
-		internal static bool HasCoroutine(MonoBehaviour owner, Func<Coroutine, bool> which)
-		{
-			return s_coroutines.Any(co => co.m_owner == owner && !co.m_done && which(co));
-		}
-
 		internal static IEnumerator InvokeLater(MonoBehaviour mb, string method, float delay, float repeat)
 		{
 			yield return new WaitForSeconds(delay);
@@ -535,7 +530,7 @@ namespace UnityEngine
 		internal float m_until;
 		internal int m_waitFrame;
 		internal bool m_done;
-		internal string m_methodName, m_invoke;
+		internal string m_methodName;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
@@ -590,7 +585,6 @@ namespace UnityEngine
 		internal Action m_work;
 		public bool isDone { get; internal set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
 

@@ -9,8 +9,6 @@ using UnityEngine.SocialPlatforms;
 namespace UnityEngine.SocialPlatforms
 {
 	public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
-	public enum UserScope { Global, FriendsOnly }
-	public enum TimeScope { Today, Week, AllTime }
 
 	public struct Range
 	{
@@ -164,7 +162,6 @@ namespace UnityEngine
 		public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }
 	}
 
-	public class GUIStyle { }
 	public class GUILayoutOption { }
 
 	public static class GUILayout
@@ -176,8 +173,6 @@ namespace UnityEngine
 		public static void Press(string text) { s_pressed.Add(text); }
 		public static void BeginVertical(params GUILayoutOption[] options) { Labels.Clear(); }
 		public static void EndVertical() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void EndHorizontal() { }
 		public static void Label(string text, params GUILayoutOption[] options) { Labels.Add(text); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return s_pressed.Remove(text); }
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }

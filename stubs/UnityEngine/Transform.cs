@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public bool hasChanged { get; set; }
 
@@ -25,10 +24,6 @@ namespace UnityEngine
 			set { localPosition = m_parent == null ? value : value - m_parent.position; }
 		}
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-		public Vector3 lossyScale
-		{
-			get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); }
-		}
 		public Vector3 forward { get { return Vector3.forward; } }
 		public Vector3 up { get { return Vector3.up; } }
 		public Vector3 right { get { return Vector3.right; } }
@@ -64,9 +59,6 @@ namespace UnityEngine
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
 		}
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void DetachChildren() { foreach (var c in new List<Transform>(m_children)) c.SetParent(null); }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
 		public Transform Find(string path)
 		{
@@ -82,17 +74,6 @@ namespace UnityEngine
 		}
 		public Transform FindChild(string path) { return Find(path); }
 
-		public void Translate(Vector3 translation) { localPosition += translation; }
-		public void Translate(Vector3 translation, Space relativeTo) { localPosition += translation; }
-		public void Rotate(Vector3 eulers) { localRotation = Quaternion.Euler(localEulerAngles + eulers); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis * angle); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void LookAt(Transform target) { }
-		public void LookAt(Vector3 worldPosition) { }
-		public Vector3 TransformPoint(Vector3 p) { return position + p; }
-		public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
-		public Vector3 TransformDirection(Vector3 d) { return d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return d; }
 
 		internal virtual void CopyFrom(Transform o)
 		{
@@ -107,33 +88,23 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public enum Axis { Horizontal, Vertical }
-		public enum Edge { Left, Right, Top, Bottom }
 
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 offsetMin { get; set; }
-		public Vector2 offsetMax { get; set; }
 		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{
 			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
 		}
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size) { }
 		public void GetWorldCorners(Vector3[] corners)
 		{
 			var r = rect; var p = position;
 			corners[0] = p + new Vector3(r.xMin, r.yMin); corners[1] = p + new Vector3(r.xMin, r.yMax);
 			corners[2] = p + new Vector3(r.xMax, r.yMax); corners[3] = p + new Vector3(r.xMax, r.yMin);
-		}
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			var r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-			corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
 		}
 
 		internal override void CopyFrom(Transform o)
@@ -147,7 +118,7 @@ namespace UnityEngine
 namespace UnityEngine
 {
 	[System.Flags]
-	public enum DrivenTransformProperties { None = 0, AnchoredPositionX = 2, AnchoredPositionY = 4, ScaleX = 0x400, ScaleY = 0x800, ScaleZ = 0x1000 }
+	public enum DrivenTransformProperties { None = 0, ScaleX = 0x400, ScaleY = 0x800, ScaleZ = 0x1000 }
 
 	/// <summary>Records which properties of which RectTransforms a component drives; no editor here.</summary>
 	public struct DrivenRectTransformTracker

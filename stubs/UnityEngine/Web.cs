@@ -40,14 +40,11 @@ namespace UnityEngine
 		public bool isDone { get { return m_task == null || m_done; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? m_error : null; } }
 		public byte[] bytes { get { Wait(); return m_bytes; } }
 		public string text { get { Wait(); return Encoding.UTF8.GetString(m_bytes); } }
-		public int bytesDownloaded { get { return isDone ? m_bytes.Length : 0; } }
 		public Dictionary<string, string> responseHeaders { get { return isDone ? m_headers : new Dictionary<string, string>(); } }
 		public Texture2D texture { get { Wait(); return new Texture2D(4, 4); } }
-		public AudioClip audioClip { get { return new AudioClip(); } }
 		public AssetBundle assetBundle
 		{
 			get
@@ -120,8 +117,6 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 		public void Dispose() { }
 	}
 
@@ -144,10 +139,7 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		public static AssetBundle LoadFromMemory(byte[] binary) { return FromBytes(binary); }
-		public Object mainAsset { get { return m_assets.Count == 0 ? null : new TextAsset(m_assets.Values.First()); } }
 		public bool Contains(string name) { return m_assets.ContainsKey(name); }
-		public string[] GetAllAssetNames() { return m_assets.Keys.ToArray(); }
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 		public Object LoadAsset(string name) { return LoadAsset(name, typeof(TextAsset)); }
 		public Object LoadAsset(string name, Type type)
@@ -167,8 +159,6 @@ namespace UnityEngine
 	public static class Caching
 	{
 		public static bool ready { get { return true; } }
-		public static bool ClearCache() { return true; }
-		public static bool IsVersionCached(string url, int version) { return false; }
 	}
 }
 
