@@ -68,9 +68,7 @@ namespace Tests
 			{
 				// An hour away.
 				Engine.Start(dir);
-				string json;
-				KeyValueStorage.TryGetValue("Profile", out json);
-				var profile = (Dictionary<string, object>)JSON.Deserialise(json);
+				var profile = GameCoreTests.SavedProfile();
 				var left = DateTime.Now.AddHours(-1);
 				profile["TimeStamp"] = left;
 				KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));

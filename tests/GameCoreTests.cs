@@ -28,6 +28,14 @@ namespace Tests
 			return game;
 		}
 
+		/// <summary>The profile the last save left in storage.</summary>
+		internal static Dictionary<string, object> SavedProfile()
+		{
+			string json;
+			Assert.True(KeyValueStorage.TryGetValue("Profile", out json));
+			return (Dictionary<string, object>)JSON.Deserialise(json);
+		}
+
 		internal static Room Room(int index)
 		{
 			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
@@ -119,9 +127,7 @@ namespace Tests
 			{
 				// An hour away: the save is moved an hour back before the game starts.
 				Engine.Start(dir);
-				string json;
-				Assert.True(KeyValueStorage.TryGetValue("Profile", out json));
-				var profile = (Dictionary<string, object>)JSON.Deserialise(json);
+				var profile = SavedProfile();
 				profile["TimeStamp"] = DateTime.Now.AddHours(-1);
 				KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));
 				KeyValueStorage.Flush();
@@ -140,9 +146,7 @@ namespace Tests
 			{
 				// Started again at once: the hour was credited and saved, so it is not paid twice.
 				Engine.Start(dir);
-				string json;
-				KeyValueStorage.TryGetValue("Profile", out json);
-				double saved = Convert.ToDouble(((Dictionary<string, object>)JSON.Deserialise(json))["CurrentCashTotal"]);
+				double saved = Convert.ToDouble(SavedProfile()["CurrentCashTotal"]);
 				var game = Play(dir);
 				Assert.InRange(game.CurrentCashLerpTotal - saved, 0, 60 * CurrencyGeneratorManager.Instance.TotalValuePerSecond());
 			});

@@ -67,9 +67,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				Engine.Start(dir);
-				string json;
-				Assert.True(KeyValueStorage.TryGetValue("Profile", out json));
-				var saved = (List<object>)((Dictionary<string, object>)((Dictionary<string, object>)JSON.Deserialise(json))["Missions"])["Missions"];
+				var saved = (List<object>)((Dictionary<string, object>)SavedProfile()["Missions"])["Missions"];
 
 				var game = PlayBought(dir);
 				var missions = MissionManager.Instance.Missions;
