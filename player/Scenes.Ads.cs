@@ -21,10 +21,14 @@ namespace Player
 			var wheel = popup.gameObject.AddComponent<AdBoostController>();
 			wheel.Popup = popup;
 			wheel.WatchAdButton = Add<DCButton>("WatchAd", popup.transform);
+			wheel.WatchAdButton.onClick.AddListener(wheel.OnWatchAdClicked);
 			wheel.WatchAdText = Add<Text>("Text", wheel.WatchAdButton.transform);
 			wheel.NoVideoText = Add<Text>("NoVideo", popup.transform);
 			wheel.LoadingBar = Obj("LoadingBar", popup.transform);
-			wheel.SpinButton = Add<Button>("Spin", popup.transform);
+			wheel.SpinButton = AddButton(popup.transform, "Spin", wheel.OnSpinClicked);
+			wheel.UpgradeButtonContainer = Obj("Upgrade", popup.transform);
+			wheel.UpgradeButton = Add<DCButton>("UpgradeButton", wheel.UpgradeButtonContainer.transform);
+			wheel.UpgradeButton.onClick.AddListener(wheel.OnUpgradeClicked);
 			wheel.welcomeBack = ui.WelcomeBackObject;
 
 			// Three zones of 60 degrees: 2x, 3x and 4x (one more each on the bought 4x wheel).
@@ -73,6 +77,8 @@ namespace Player
 			ivi.DroneCharacter = Obj("Drone", ivi.Popup.transform);
 			ivi.DroneText = Add<Text>("Text", ivi.Popup.transform);
 			ivi.Buttons = Obj("Buttons", ivi.Popup.transform);
+			AddButton(ivi.Buttons.transform, "Watch", ivi.WatchVideoClick);
+			AddButton(ivi.Buttons.transform, "Later", ivi.OnLaterPressed);
 			ivi.Activate = Obj("Activate", ivi.Popup.transform);
 		}
 	}

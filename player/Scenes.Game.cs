@@ -41,7 +41,9 @@ namespace Player
 			AddProgression(root.transform, canvas.transform, popups.transform, popupManager);
 			Add<PiggybankManager>("PiggybankManager", root.transform);
 			Add<FriendCapsuleManager>("FriendCapsuleManager", root.transform);
-			Add<OddballSocialManager>("OddballSocialManager", root.transform).ValidFriendFenbeLioID = new List<long>();
+			var social = Add<OddballSocialManager>("OddballSocialManager", root.transform);
+			social.ValidFriendFenbeLioID = new List<long>();
+			ui.ConnectButton.onClick.AddListener(social.OnFBConnectPressed);
 
 			var tutorials = Add<TutorialManager>("TutorialManager", root.transform);
 			tutorials.Tutorials = new List<Tutorial>();
@@ -112,23 +114,29 @@ namespace Player
 			ui.Buttons = new List<PopupLauncher>();
 			foreach (var name in new[] { "Settings", "AdBoost", "Upgrades", "Shares", "IAPStore" })
 			{
-				var launcher = Add<PopupLauncher>(name + "Button", canvas);
+				PopupLauncher launcher = name == "AdBoost" ? Add<AdBoostPopupLauncher>(name + "Button", canvas) : Add<PopupLauncher>(name + "Button", canvas);
 				launcher.PopupName = name;
 				launcher.Button = launcher.gameObject.AddComponent<DCToggle>();
+				// Turned on, the toggle opens its popup; turned off, it closes it.
+				launcher.Button.onValueChanged.AddListener(launcher.ShowPopup);
 				ui.Buttons.Add(launcher);
 			}
+			var home = Add<HomeButton>("HomeButton", canvas);
+			home.gameObject.AddComponent<Button>().onClick.AddListener(home.OnHomePressed);
 
 			var multiplier = Add<BuyMultiplierButton>("BuyMultiplierButton", canvas);
 			multiplier.MultiplierLabel = Add<Text>("Label", multiplier.transform);
 			multiplier.multibuyButton = multiplier.gameObject.AddComponent<DCButton>();
+			multiplier.multibuyButton.onClick.AddListener(multiplier.OnClick);
 			ui.buyMultiplierButton = multiplier;
 
 			var welcome = AddPopup("WelcomeBack", popups, popupManager);
 			var welcomeBack = welcome.gameObject.AddComponent<WelcomeBackController>();
-			welcomeBack.ContinueButton = Add<Button>("Continue", welcome.transform);
+			welcomeBack.ContinueButton = AddButton(welcome.transform, "Continue", welcome.ClosePopup);
 			welcomeBack.offlineTimeLabel = Add<Text>("OfflineTime", welcome.transform);
 			welcomeBack.earnedAmountLabel = Add<Text>("Earned", welcome.transform);
 			welcomeBack.DoubleUpButton = Add<DCButton>("DoubleUp", Obj("DoubleUpHolder", welcome.transform).transform);
+			welcomeBack.DoubleUpButton.onClick.AddListener(welcomeBack.OnDoubleUpClicked);
 			ui.WelcomeBackObject = welcomeBack;
 			return ui;
 		}
@@ -183,7 +191,7 @@ namespace Player
 			sectorUI.PurchasedContainer = Obj("Purchased", sector.transform);
 			sectorUI.PurchasableVisibleContainer = Obj("PurchasableVisible", sector.transform);
 			sectorUI.PurchasableInvisibleContainer = Obj("PurchasableInvisible", sector.transform);
-			sectorUI.PurchaseButton = Add<Button>("BuySector", sectorUI.PurchasableVisibleContainer.transform);
+			sectorUI.PurchaseButton = AddButton(sectorUI.PurchasableVisibleContainer.transform, "BuySector", sectorUI.OnPurchaseButtonClicked);
 			sectorUI.Costs = new[] { Add<Text>("Cost", sectorUI.PurchasableVisibleContainer.transform) };
 			sectorUI.Names = new[] { Add<Text>("Name", sectorUI.PurchasableVisibleContainer.transform) };
 			sectorUI.PurchasableInvisibleName = Add<Text>("Name", sectorUI.PurchasableInvisibleContainer.transform);

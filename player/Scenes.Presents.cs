@@ -36,7 +36,8 @@ namespace Player
 				var ui = Add<RoomIncidentUI>("Health", resource.transform);
 				ui.HealthValue = Add<Text>("Value", ui.transform);
 				ui.HealthSlider = Add<Image>("Slider", ui.transform);
-				Add<RoomIncidentTrigger>("Trigger", resource.transform);
+				var trigger = Add<RoomIncidentTrigger>("Trigger", resource.transform);
+				trigger.gameObject.AddComponent<Button>().onClick.AddListener(trigger.OnButtonPressed);
 				var prize = Add<RoomIncidentPrize>("Prize", resource.transform);
 				prize.CashContainer = Obj("Cash", prize.transform);
 				prize.CashText = Add<Text>("Text", prize.CashContainer.transform);
@@ -53,6 +54,8 @@ namespace Player
 		{
 			var present = Add<T>(name, templates);
 			present.gameObject.AddComponent<RectTransform>();
+			// Tapped, each copy calls its own handler.
+			present.gameObject.AddComponent<Button>().onClick.AddListener(present.OnTapPrize);
 			present.ParticlesLocator = present.transform;
 			present.EnvironmentVisuals = new FairiePresent.EnvironmentVisual[0];
 			present.Animation = present.gameObject.AddComponent<Animation>();

@@ -79,7 +79,10 @@ namespace Player
 			screen.DetonationGainAttaboy = Add<Text>("DetonationGainAttaboy", popup.transform);
 			var redButton = Add<Button>("RedButton", popup.transform);
 			redButton.onClick.AddListener(screen.OnRedButtonClicked);
-			AddScroll(root.GetComponentInChildren<InvestorManager>(true).listController, popup.transform);
+			AddButton(popup.transform, "CloseCover", screen.OnRedButtonClosed);
+			var investors = root.GetComponentInChildren<InvestorManager>(true);
+			AddButton(popup.transform, "SellShares", investors.OnSellShares);
+			AddScroll(investors.listController, popup.transform);
 
 			var share = Add<SocialSharePanel>("SharePanel", popup.transform);
 			share.DoomsdayCountText = Add<Text>("Doomsdays", share.transform);

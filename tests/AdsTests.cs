@@ -24,9 +24,9 @@ namespace Tests
 				var game = GameCoreTests.PlayBought(dir);
 				var boost = AdBoostManager.Instance;
 				double income = Income();
-				var wheel = game._clickerUIController.Buttons[1].OpenPopup().GetComponent<AdBoostController>();
+				var wheel = GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost).GetComponent<AdBoostController>();
 				// The first spin is free and lands on 4x.
-				wheel.OnSpinClicked();
+				wheel.SpinButton.onClick.Invoke();
 				Engine.Run(46);
 				Assert.Equal(4, boost.CurrentMultiplier);
 				Assert.Equal(4 * income, Income(), 1e-9);
@@ -41,17 +41,23 @@ namespace Tests
 
 				// From then on a spin takes a video; once watched, the wheel spins.
 				Engine.Run(20);
-				wheel.OnCloseClicked();
-				game._clickerUIController.Buttons[1].OpenPopup();
+				// Tapped off and on again, the launcher closes and reopens the wheel.
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost);
+				Assert.False(wheel.gameObject.activeSelf);
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost);
 				Assert.False(wheel.SpinButton.gameObject.activeSelf);
 				Assert.True(wheel.WatchAdButton.gameObject.activeSelf);
-				wheel.OnWatchAdClicked();
+				wheel.WatchAdButton.onClick.Invoke();
 				Engine.Run(1);
 				Assert.True(wheel.IsSpinning);
 				Engine.Run(45);
 				int multiplier = wheel.PressureGauge.ChosenZone.Multiplier;
 				Assert.Equal(multiplier, boost.CurrentMultiplier);
 				Assert.Equal(multiplier * income, Income(), 1e-9);
+
+				// The upgrade to the 4x wheel is sold in the boosts store.
+				wheel.UpgradeButton.onClick.Invoke();
+				Assert.True(SingletonInstance<PopupManager>.Instance.Get("IAPStore").gameObject.activeSelf);
 			});
 		}
 
@@ -100,7 +106,7 @@ namespace Tests
 				Assert.InRange(earned, 3600 * Income(), ((DateTime.Now - left).TotalSeconds + 2) * Income());
 				Assert.Equal(ClickerHelpers.PrettyPrintDouble(earned), welcome.earnedAmountLabel.text);
 
-				welcome.OnDoubleUpClicked();
+				welcome.DoubleUpButton.onClick.Invoke();
 				double before = game.CurrentCashLerpTotal;
 				Engine.Run(1);
 				// Paid once more, give or take a room's payout in that frame.
@@ -110,6 +116,8 @@ namespace Tests
 				// The offer is gone: the double up is paid once.
 				Assert.False(welcome.DoubleUpButton.transform.parent.gameObject.activeSelf);
 				Assert.True(game.WelcomeBackVideoNextAvailable > DateTime.Now.AddMinutes(59));
+				welcome.ContinueButton.onClick.Invoke();
+				Assert.False(welcome.gameObject.activeSelf);
 			});
 		}
 	}

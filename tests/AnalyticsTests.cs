@@ -20,7 +20,7 @@ namespace Tests
 				game.AddCash(1000);
 				Engine.Run(1);
 				// The second room of the first location: its purchase handler reports it.
-				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				var amazon = MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "funnel.room");
 				var appsFlyer = AppsFlyer.TrackedEvents.Last(e => e.Name == "funnel.room");
 				Assert.Equal((1.0, 1.0), (amazon.Metrics["Progression"], amazon.Metrics["ov:WorldProgress"]));

@@ -21,7 +21,7 @@ namespace Tests
 		/// <summary>Taps Settings and returns the screen's controller.</summary>
 		static AboutController OpenSettings(ClickerGameController game)
 		{
-			return game._clickerUIController.Buttons[0].OpenPopup().GetComponent<AboutController>();
+			return GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings).GetComponent<AboutController>();
 		}
 
 		/// <summary>The profile in the cloud save, read as the game reads it.</summary>
@@ -60,7 +60,7 @@ namespace Tests
 				game.AddCash(1000);
 				Engine.Run(1);
 				// Buying a room saves, to the cloud too.
-				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Engine.Run(3);
 			});
 			Fresh.Run(() =>
@@ -100,7 +100,7 @@ namespace Tests
 				game.arrowSelector.ScrollingContent.OnAnimationComplete();
 				Engine.Run(3);
 				Assert.Equal(1, SingletonInstance<Sector>.Instance.SectorIndex);
-				SingletonInstance<Sector>.Instance.SectorUI.OnPurchaseButtonClicked();
+				SingletonInstance<Sector>.Instance.SectorUI.PurchaseButton.onClick.Invoke();
 				Engine.Run(3);
 				Assert.Equal(new[] { "ACHIEVEMENT_ID_ENVIRONMENT_1" }, PlayGamesPlatform.Instance.Reported.Keys.ToArray());
 				Assert.Equal(100, PlayGamesPlatform.Instance.Reported["ACHIEVEMENT_ID_ENVIRONMENT_1"]);
@@ -123,14 +123,14 @@ namespace Tests
 					OpenSettings(other).OnGooglePlayClicked();
 					other.AddCash(5000);
 					Engine.Run(1);
-					GameCoreTests.Room(1).OnPurchaseButtonClicked();
-					GameCoreTests.Room(2).OnPurchaseButtonClicked();
+					GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+					GameCoreTests.Room(2).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 					Engine.Run(3);
 				});
 				string guid = game.ProfileGUID;
 				game.AddCash(1000);
 				Engine.Run(1);
-				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Engine.Run(3);
 				// The next save opens the saved game again and finds both versions.
 				Engine.SendApplicationMessage("OnApplicationPause", true);
@@ -165,7 +165,7 @@ namespace Tests
 				var game = Play(newPhone, cloud);
 				game.AddCash(5000);
 				Engine.Run(1);
-				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				OpenSettings(game).OnGooglePlayClicked();
 				Engine.Run(3);
 				Engine.SendApplicationMessage("OnApplicationPause", true);

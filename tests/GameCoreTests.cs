@@ -24,8 +24,18 @@ namespace Tests
 		internal static ClickerGameController PlayBought(string dir)
 		{
 			var game = Play(dir);
-			if (!Room(0).Controller.IsPurchased) Room(0).OnPurchaseButtonClicked();
+			if (!Room(0).Controller.IsPurchased) Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 			return game;
+		}
+
+		/// <summary>Taps a main-screen launcher and returns its popup. A launcher stays locked until its
+		/// lesson, which these tests don't play: the one tapped is unlocked first.</summary>
+		internal static Popup Open(ClickerUIController.ClickerButtonType button)
+		{
+			var launcher = ClickerGameController.Instance._clickerUIController.Buttons[(int)button];
+			launcher.Button.interactable = true;
+			launcher.Button.OnPointerClick(null);
+			return launcher.GetPopup();
 		}
 
 		/// <summary>The profile the last save left in storage.</summary>
@@ -49,7 +59,7 @@ namespace Tests
 			{
 				var game = Play(dir);
 				var first = Room(0).Controller;
-				Room(0).OnPurchaseButtonClicked();
+				Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Assert.True(first.IsPurchased);
 				double before = game.CurrentCashTotal;
 				Engine.Run(100);
@@ -72,14 +82,14 @@ namespace Tests
 
 				double cash = game.CurrentCashTotal;
 				double price = room.Controller.Price;
-				room.OnPurchaseButtonClicked();
+				room.RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Assert.True(room.Controller.IsPurchased);
 				Assert.Equal(cash - price, game.CurrentCashTotal);
 
 				// x10 and then the most at once (x50): each unit costs 1.1 times the one before.
 				foreach (int units in new[] { 10, 50 })
 				{
-					multiplier.OnClick();
+					multiplier.multibuyButton.onClick.Invoke();
 					Assert.Equal(units, game.PurchaseMulitplier);
 					double count = room.Controller.CurrentCount;
 					double unit = 40 * Math.Pow(1.1, count - 1), expected = 0;
@@ -91,13 +101,13 @@ namespace Tests
 					Assert.Equal(units == 50, price > cash);
 					if (price > cash)
 					{
-						room.OnPurchaseMoreButtonClicked();
+						room.RoomUI.purchasedBuyMoreItems.onClick.Invoke();
 						Assert.Equal(count, room.Controller.CurrentCount);
 						Assert.Equal(cash, game.CurrentCashTotal);
 						game.AddCash(price - cash);
 						cash = game.CurrentCashTotal;
 					}
-					room.OnPurchaseMoreButtonClicked();
+					room.RoomUI.purchasedBuyMoreItems.onClick.Invoke();
 					Assert.Equal(count + units, room.Controller.CurrentCount);
 					Assert.Equal(cash - price, game.CurrentCashTotal, price * 1e-9);
 				}
@@ -115,11 +125,11 @@ namespace Tests
 				var game = Play(dir);
 				game.AddCash(1000);
 				Engine.Run(1);
-				Room(0).OnPurchaseButtonClicked();
-				Room(1).OnPurchaseButtonClicked();
-				Room(2).OnPurchaseButtonClicked();
-				game._clickerUIController.buyMultiplierButton.OnClick();
-				Room(0).OnPurchaseMoreButtonClicked();
+				Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				Room(2).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				game._clickerUIController.buyMultiplierButton.multibuyButton.onClick.Invoke();
+				Room(0).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
 				Engine.Run(30);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
@@ -161,9 +171,9 @@ namespace Tests
 				var game = Play(dir);
 				game.AddCash(1000);
 				Engine.Run(1);
-				Room(1).OnPurchaseButtonClicked();
-				game._clickerUIController.buyMultiplierButton.OnClick();
-				Room(0).OnPurchaseMoreButtonClicked();
+				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				game._clickerUIController.buyMultiplierButton.multibuyButton.onClick.Invoke();
+				Room(0).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
 				string guid = game.ProfileGUID;
 
 				game.HardResetGame();

@@ -36,7 +36,7 @@ namespace Tests
 				// A second room: the humans a restart gives pass the target.
 				game.AddCash(1000);
 				Engine.Run(1);
-				Room(1).OnPurchaseButtonClicked();
+				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Assert.True(mission.Complete);
 				Assert.True(missions.DoCTA);
 				Assert.Equal(gold, game.CurrentGoldTotal);
@@ -59,7 +59,7 @@ namespace Tests
 				Offered();
 				game.AddCash(1000);
 				Engine.Run(1);
-				Room(1).OnPurchaseButtonClicked();
+				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				// The next offer adds Room to Move, which the room bought allows.
 				Engine.Run(60);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
@@ -79,7 +79,7 @@ namespace Tests
 				// The loaded missions go on counting, and the completed one still pays.
 				game.AddCash(10000);
 				Engine.Run(1);
-				Room(2).OnPurchaseButtonClicked();
+				Room(2).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Assert.StartsWith("1 / ", roomToMove.GetProgress());
 				double gold = game.CurrentGoldTotal;
 				MissionManager.Instance.CollectMission(done);

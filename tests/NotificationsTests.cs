@@ -21,7 +21,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.PlayBought(dir);
 				// The first ad boost starts the EnableNotifications lesson; reading it through registers.
-				game._clickerUIController.Buttons[1].OpenPopup().GetComponent<AdBoostController>().OnSpinClicked();
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost).GetComponent<AdBoostController>().SpinButton.onClick.Invoke();
 				Engine.Run(46);
 				Assert.Equal(Tutorial.TutorialType.EnableNotifications, TutorialManager.Instance.CurrentTutorial.Type);
 				Assert.True(string.IsNullOrEmpty(PushNotifications.Instance.PushToken));

@@ -64,7 +64,7 @@ namespace Tests
 				var popup = ResultPopup();
 				game.AddCash(40);
 				Engine.Run(1);
-				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				var first = GameCoreTests.Room(0).Controller;
 				var second = GameCoreTests.Room(1).Controller;
 				double firstValue = first.ModifiedValue, secondValue = second.ModifiedValue;
@@ -89,9 +89,9 @@ namespace Tests
 				// The second room's oddball doubles its output; the first room's boosts only bought perks.
 				Assert.Equal(2 * secondValue, second.ModifiedValue, 1e-9);
 				Assert.Equal(firstValue, first.ModifiedValue);
-				game._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades].OpenPopup();
+				var perks = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades).GetComponent<RoomPerksController>();
 				game.AddCash(1000);
-				SingletonInstance<PopupManager>.Instance.Get("Upgrades").GetComponent<RoomPerksController>().OnBuyAllClicked();
+				perks.BuyAllButton.onClick.Invoke();
 				// The perk's +100% made +150% by the oddball.
 				Assert.Equal(2.5 * firstValue, first.ModifiedValue, 1e-9);
 			});

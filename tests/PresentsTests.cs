@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -30,6 +31,12 @@ namespace Tests
 			return incidents.Incidents[0];
 		}
 
+		/// <summary>Taps the element a present or an incident's trigger carries.</summary>
+		static void Tap(Component tapped)
+		{
+			tapped.GetComponent<Button>().onClick.Invoke();
+		}
+
 		static Room RoomOf(Incident incident)
 		{
 			return SingletonInstance<Sector>.Instance.Builder.Rooms[incident.Room];
@@ -45,7 +52,7 @@ namespace Tests
 				var present = WaitForPresent();
 				bool gold = present.prizeType == ClickerConstants.Prize.Gold;
 				double cashBefore = game.CurrentCashLerpTotal, goldBefore = game.CurrentGoldTotal;
-				present.OnTapPrize();
+				Tap(present);
 				// A cash pest pays CashSeconds (30) of the rooms' earnings, a gold pest its amount.
 				Assert.Equal(gold ? 0 : game.EarningsInTimePeriod(30), game.CurrentCashLerpTotal - cashBefore, 1e-6);
 				Assert.Equal(goldBefore + (gold ? present.prizeAmount : 0), game.CurrentGoldTotal);
@@ -74,7 +81,7 @@ namespace Tests
 				Assert.Equal(gold, game.CurrentGoldTotal);
 
 				var next = FairieManager.Instance.GetEarliestSpawnedFairy(0);
-				next.OnTapPrize();
+				Tap(next);
 				Assert.Equal(new[] { next.name + " in 0" }, squashed);
 			});
 		}
@@ -94,11 +101,11 @@ namespace Tests
 				Assert.True(room.RoomIncident.Active);
 				var trigger = room.GetComponentInChildren<RoomIncidentTrigger>();
 				var prize = room.GetComponentInChildren<RoomIncidentPrize>();
-				for (int i = 1; i < incident.MaxHealth; i++) trigger.OnButtonPressed();
+				for (int i = 1; i < incident.MaxHealth; i++) Tap(trigger);
 				Assert.Equal(1, incident.Health);
 
 				double cashBefore = game.CurrentCashLerpTotal, goldBefore = game.CurrentGoldTotal;
-				trigger.OnButtonPressed();
+				Tap(trigger);
 				Assert.Equal(Incident.State.Ended, incident.CurrentState);
 				Assert.Empty(IncidentsManager.Instance.Incidents);
 				Assert.True(room.Controller.IsActive);
@@ -123,7 +130,7 @@ namespace Tests
 			{
 				GameCoreTests.PlayBought(dir);
 				var incident = WaitForIncident();
-				RoomOf(incident).GetComponentInChildren<RoomIncidentTrigger>().OnButtonPressed();
+				Tap(RoomOf(incident).GetComponentInChildren<RoomIncidentTrigger>());
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
 			Fresh.Run(() =>
@@ -151,9 +158,12 @@ namespace Tests
 				Engine.Run(1);
 				var drone = SingletonInstance<Sector>.Instance.IviLocator.GetComponentInChildren<IVIPresent>();
 				Assert.NotNull(drone);
-				// Tapped, it offers its video; the ad network reports it watched.
-				drone.OnTapPrize();
-				SingletonInstance<IviPopup>.Instance.VideoAdsIviSuccess("");
+				// Tapped, it offers its video; watched, the ad network reports it.
+				Tap(drone);
+				var offer = SingletonInstance<IviPopup>.Instance;
+				Assert.True(offer.Popup.gameObject.activeSelf);
+				offer.Buttons.transform.Find("Watch").GetComponent<Button>().onClick.Invoke();
+				Engine.Run(1);
 				var boost = AdBoostManager.Instance;
 				Assert.Equal(fairies.IVIDroneMultiplierValue, boost.ExtraMultiplier);
 				Assert.InRange(boost.ExtraBoostTimeRemaining, 0.5, 1);

@@ -14,9 +14,9 @@ namespace Tests
 			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
 		}
 
-		static PopupLauncher Launcher(ClickerUIController.ClickerButtonType button)
+		static void Tap(Component screen, string button)
 		{
-			return ClickerGameController.Instance._clickerUIController.Buttons[(int)button];
+			screen.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		}
 
 		[Fact]
@@ -27,7 +27,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.PlayBought(dir);
 				var generators = CurrencyGeneratorManager.Instance;
-				var perks = Launcher(ClickerUIController.ClickerButtonType.Upgrades).OpenPopup().GetComponent<RoomPerksController>();
+				var perks = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades).GetComponent<RoomPerksController>();
 				var cells = UpgradesManager.Instance.listController.Items.Cast<DCListObjectController>().ToList();
 				game.AddCash(1000);
 				Engine.Run(1);
@@ -67,18 +67,18 @@ namespace Tests
 				var game = GameCoreTests.PlayBought(dir);
 				game.AddCash(1e14);
 				Engine.Run(1);
-				for (int i = 1; i < 10; i++) Room(i).OnPurchaseButtonClicked();
+				for (int i = 1; i < 10; i++) Room(i).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Assert.Equal(10, game.MaxUnlockedRoomsPrevious);
 				// x10, then x50: each room goes from 1 to 51, the gold level (50).
-				game._clickerUIController.buyMultiplierButton.OnClick();
-				game._clickerUIController.buyMultiplierButton.OnClick();
-				for (int i = 0; i < 9; i++) Room(i).OnPurchaseMoreButtonClicked();
+				game._clickerUIController.buyMultiplierButton.multibuyButton.onClick.Invoke();
+				game._clickerUIController.buyMultiplierButton.multibuyButton.onClick.Invoke();
+				for (int i = 0; i < 9; i++) Room(i).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
 				var list = Room(0).Controller.GeneratorList;
 				Assert.Equal(ClickerConstants.Rarity.Bronze, list.EnvironmentRarity);
 
 				// The last room turns gold, so the whole sector does: every room earns 4 times.
 				double value = Room(0).Controller.ModifiedValue;
-				Room(9).OnPurchaseMoreButtonClicked();
+				Room(9).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
 				Assert.Equal(ClickerConstants.Rarity.Gold, list.EnvironmentRarity);
 				Assert.Equal(4 * value, Room(0).Controller.ModifiedValue, value * 1e-9);
 				Assert.Equal(10, game.MaxGoldRoomsPrevious);
@@ -99,21 +99,24 @@ namespace Tests
 				double value = Room(0).Controller.ModifiedValue;
 				game.AddCash(1e15);
 				Engine.Run(1);
-				Room(1).OnPurchaseButtonClicked();
+				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 
 				// Declining the sell-shares dialog keeps the run.
-				investors.OnSellShares();
-				PopupDialog.Instance.OnNoPressed();
+				var screen = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Shares);
+				Engine.Run(1);
+				Tap(screen, "SellShares");
+				Tap(PopupDialog.Instance.Popup, "No");
 				Assert.Equal(0, game.LifeTimeResets);
 				Assert.True(Room(1).Controller.IsPurchased);
 
-				// The red button: the first press opens its cover, the second causes the doomsday.
-				var screen = Launcher(ClickerUIController.ClickerButtonType.Shares).OpenPopup().GetComponent<DoomsdayScreenController>();
-				Engine.Run(1);
+				// The red button: a press opens its cover, which can be closed again; opened, the next press causes the doomsday.
 				double shares = investors.InvestorsGainedOnRestart;
 				Assert.InRange(shares, 1500, 1503);
-				screen.OnRedButtonClicked();
-				screen.OnRedButtonClicked();
+				Tap(screen, "RedButton");
+				Tap(screen, "CloseCover");
+				Tap(screen, "RedButton");
+				Assert.Equal(0, game.LifeTimeResets);
+				Tap(screen, "RedButton");
 
 				Assert.Equal(1, game.LifeTimeResets);
 				Assert.Equal(0, game.CurrentCashTotal);

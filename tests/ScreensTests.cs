@@ -42,7 +42,7 @@ namespace Tests
 				Assert.False(lessons.Popup.gameObject.activeSelf);
 				Assert.False(lessons.IsComplete(Tutorial.TutorialType.FirstRoom));
 
-				GameCoreTests.Room(0).OnPurchaseButtonClicked();
+				GameCoreTests.Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Engine.Run(1);
 				Assert.True(lessons.IsComplete(Tutorial.TutorialType.FirstRoom));
 				Assert.Null(lessons.CurrentTutorial);
@@ -63,7 +63,8 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var settings = GameCoreTests.Play(dir)._clickerUIController.Buttons[0].OpenPopup();
+				GameCoreTests.Play(dir);
+				var settings = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings);
 				var toggles = settings.GetComponentsInChildren<AudioToggle>().Select(t => t.GetComponent<Toggle>()).ToArray();
 				Assert.True(toggles.All(t => t.isOn));
 				foreach (var toggle in toggles) toggle.OnPointerClick(null);
@@ -72,7 +73,8 @@ namespace Tests
 			});
 			Fresh.Run(() =>
 			{
-				var settings = GameCoreTests.Play(dir)._clickerUIController.Buttons[0].OpenPopup();
+				GameCoreTests.Play(dir);
+				var settings = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings);
 				Assert.False(SoundManager.Instance.IsSoundEnabled());
 				Assert.True(MusicManager.Instance.CurrentPlayingEvent.Source.mute);
 				var toggles = settings.GetComponentsInChildren<AudioToggle>().Select(t => t.GetComponent<Toggle>()).ToArray();
@@ -92,7 +94,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.Play(dir);
 				game.AddCash(1234.5);
-				var settings = game._clickerUIController.Buttons[0].OpenPopup();
+				var settings = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings);
 				Engine.Run(1);
 				var about = settings.GetComponent<AboutController>();
 				Assert.Equal("1,234.50", about.SessionEarnings.text);
@@ -115,13 +117,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ALauncherOpensItsPopupHomeClosesItAndTheBackKeyQuits()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var launcher = GameCoreTests.PlayBought(dir)._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades];
+				var upgrades = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades);
+				Assert.True(upgrades.gameObject.activeSelf);
+				Object.FindObjectOfType<HomeButton>().GetComponent<Button>().onClick.Invoke();
+				Assert.False(upgrades.gameObject.activeSelf);
+				Assert.False(launcher.Button.isOn);
+
+				// The phone's back key asks the Java side to quit; it confirms and the game quits.
+				Input.PressKey(KeyCode.Escape);
+				Engine.Run(2);
+				Assert.True(Engine.QuitRequested);
+			});
+		}
+
+		[Fact]
 		public void ArrowsShiftRightThenLeftBackToTheFirstArea()
 		{
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.Play(dir);
-				GameCoreTests.Room(0).OnPurchaseButtonClicked();
+				GameCoreTests.Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				// The arrows show once the lesson that this many rooms bought brings on is read.
 				game.LifeTimeUpgrades = 400;
 				var lessons = TutorialManager.Instance;

@@ -92,10 +92,10 @@ namespace Tests
 				game.AddCash(1000);
 				Engine.Run(1);
 				// The first upgrade carries piggy bank gold; its cell is on the Upgrades screen.
-				var upgrades = game._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades].OpenPopup();
+				var upgrades = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades);
 				Engine.Run(1);
 				var upgrade = (DCUpgradeObjectController)UpgradesManager.Instance.listController.Items.Find(i => i.ObjectId == "Upgrade1");
-				upgrade.OnPurchaseCell();
+				upgrade.PurchaseButton.onClick.Invoke();
 				Assert.Equal(101, piggybank.Gold);
 				upgrades.ClosePopup();
 

@@ -34,7 +34,7 @@ namespace Tests
 		{
 			Player.Scenes.ServerPort = port;
 			GameCoreTests.Play(dir);
-			OddballSocialManager.Instance.OnFBConnectPressed();
+			ClickerGameController.Instance._clickerUIController.ConnectButton.onClick.Invoke();
 			Engine.Run(10);
 		}
 
@@ -158,7 +158,7 @@ namespace Tests
 					Assert.Equal("Could not connect to Facebook.", MessagePopup.Instance.MessageText.text);
 
 					FB.CancelLogins = false;
-					OddballSocialManager.Instance.OnFBConnectPressed();
+					ClickerGameController.Instance._clickerUIController.ConnectButton.onClick.Invoke();
 					Engine.Run(10);
 					Assert.True(FacebookManager.Instance.IsLoggedIn && OddballSocialManager.Instance.FacebookLoggedIn);
 					Assert.Equal("facebook", CurrentUser().PrimaryAuthService.Type);

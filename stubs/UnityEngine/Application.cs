@@ -1,6 +1,6 @@
 // Stand-in for Unity's static services: Time (from the Engine loop), Debug (to the console),
 // Application (Android, the data folder), PlayerPrefs (a JSON file in the data folder), Screen,
-// Input (no devices) and the inspector attributes (no effect).
+// Input (no devices: a run presses a key for one frame) and the inspector attributes (no effect).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -183,15 +183,21 @@ namespace UnityEngine
 		public float maximumPossiblePressure;
 	}
 
-	/// <summary>No input devices: nothing is ever pressed.</summary>
+	/// <summary>No input devices: nothing is pressed but the key a run presses for one frame.</summary>
 	public static class Input
 	{
+		static KeyCode s_key;
+		static int s_frame = -1;
+
+		/// <summary>Presses key during the next frame (the phone's back key is Escape).</summary>
+		public static void PressKey(KeyCode key) { s_key = key; s_frame = Engine.FrameCount + 1; }
+
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool touchPressureSupported { get { return false; } }
 		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return key == s_key && Engine.FrameCount == s_frame; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
