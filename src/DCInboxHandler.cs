@@ -130,6 +130,14 @@ public class DCInboxHandler : MonoBehaviour
 	}
 
 	private IEnumerator PollInbox() {
+		// Login and resume both start a poll: one already running handles the messages, so a
+		// second one would pay them again.
+		if (m_isQuerying) {
+			yield break;
+		}
+
+		m_isQuerying = true;
+
 		// Wait till this is valid.
 		yield return new WaitUntil(() => FenbeLio.CoreObjectManager.ServerConnection != null && FenbeLio.CoreObjectManager.ServerConnection.IsReady);
 
@@ -172,6 +180,8 @@ public class DCInboxHandler : MonoBehaviour
 				message.MarkMessageRead();
 			}
 		}
+
+		m_isQuerying = false;
 	}
 
 	private IEnumerator HandleOddballRewardMessage(FenbeLio.Services.Message message) {

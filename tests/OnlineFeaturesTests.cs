@@ -138,6 +138,27 @@ namespace Tests
 			});
 		}
 
+		/// <summary>Two resumes in a row start two polls of the inbox: the message is paid once.</summary>
+		[Fact]
+		public void TwoInboxPollsTogetherPayAMessageOnce()
+		{
+			var dir = Fresh.NewDataFolder();
+			int port = Fresh.FreePort();
+			Fresh.Run(() =>
+			{
+				using (var server = Server.Start(port))
+				{
+					Player.Scenes.ServerPort = port;
+					var game = GameCoreTests.Play(dir);
+					server.SendMessage(LoggedIn().FenbeLioID, "CurrencyReward", new JsonObject { ["PC"] = 25 });
+					double gold = game.CurrentGoldTotal;
+					foreach (bool paused in new[] { true, false, true, false }) Engine.SendApplicationMessage("OnApplicationPause", paused);
+					Engine.Run(5);
+					Assert.Equal(gold + 25, game.CurrentGoldTotal);
+				}
+			});
+		}
+
 		[Fact]
 		public void TheInboxEventTakesAScoreAndReadsBackItsRankAndReward()
 		{
