@@ -112,11 +112,18 @@ public class TimedEvent
             endDateTime = endDateTime.AddDays(LunarNewYearDay - 1);
         }
 
-        // A window that wraps past December, such as Dec 20 to Jan 5, pushes its end into the next
-        // year.
+        // A window that wraps past December, such as Dec 20 to Jan 5, began last year while today
+        // is before its end (Jan 2), and otherwise pushes its end into the next year.
         if(endDateTime.Month < m_cachedStart.Month)
         {
-            endDateTime = endDateTime.AddYears(1);
+            if(now < endDateTime)
+            {
+                m_cachedStart = m_cachedStart.AddYears(-1);
+            }
+            else
+            {
+                endDateTime = endDateTime.AddYears(1);
+            }
         }
         m_cachedEnd = endDateTime;
     }

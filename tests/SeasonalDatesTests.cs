@@ -34,5 +34,22 @@ namespace Tests
 			};
 			Assert.True(past.ShouldLockEvent());
 		}
+
+		/// <summary>A window wrapping past December (from the 2nd of the month after tomorrow's to tomorrow) holds today, as Jan 2 is inside Dec 20 – Jan 5;
+		/// one ending yesterday does not. In December no day is after such a window's New Year, so the first case then holds anyway.</summary>
+		[Fact]
+		public void AWindowWrappingPastDecemberHoldsTheDaysAfterNewYear()
+		{
+			foreach (int days in new[] { 1, -1 })
+			{
+				var end = DateTime.Now.AddDays(days);
+				var wrapping = new TimedEvent
+				{
+					startTimeInclusive = new TimedEvent.DateSpecifier { Month = end.Month % 12 + 1, DayOfMonth = 2 },
+					endTimeExclusive = new TimedEvent.DateSpecifier { Year = end.Year, Month = end.Month, DayOfMonth = end.Day },
+				};
+				Assert.Equal(days < 0, wrapping.ShouldLockEvent());
+			}
+		}
 	}
 }
