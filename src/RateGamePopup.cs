@@ -22,7 +22,16 @@ public class RateGamePopup : SingletonInstance<RateGamePopup>
 	
 	public void ShowRateGame()
 	{
-		
+		// Asked on the calls that ShowPopupOnCount lists (the 1st, 3rd, 5th...), m_RateGameNext
+		// indexing the next; never again once the player has rated, now or in an earlier session.
+		if (m_RateGameShown || (bool)KeyValueStorage.GetValue("HasRatedGame", false) || m_RateGameNext >= ShowPopupOnCount.Length)
+			return;
+
+		if (++m_RateGameCounter == ShowPopupOnCount[m_RateGameNext])
+		{
+			m_RateGameNext++;
+			Popup.OpenPopup();
+		}
 	}
 	
 	public void DoRateGame()

@@ -83,7 +83,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BuyingASectorUnlocksItsAchievementOnGooglePlay()
+		public void BuyingASectorUnlocksItsAchievementOnGooglePlayAndAsksForARating()
 		{
 			string dir = Fresh.NewDataFolder(), cloud = Fresh.NewDataFolder();
 			Fresh.Run(() =>
@@ -104,6 +104,11 @@ namespace Tests
 				Engine.Run(3);
 				Assert.Equal(new[] { "ACHIEVEMENT_ID_ENVIRONMENT_1" }, PlayGamesPlatform.Instance.Reported.Keys.ToArray());
 				Assert.Equal(100, PlayGamesPlatform.Instance.Reported["ACHIEVEMENT_ID_ENVIRONMENT_1"]);
+				// Two seconds after the first sector bought, the game asks for a rating.
+				var rate = SingletonInstance<RateGamePopup>.Instance.Popup;
+				Assert.False(rate.gameObject.activeSelf);
+				Engine.Run(20);
+				Assert.True(rate.gameObject.activeSelf);
 			});
 		}
 
