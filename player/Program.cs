@@ -1,5 +1,5 @@
 // The start: plays Unity's part. It sets the data folder, loads the first scene, then runs
-// frames until Application.Quit or for --frames N, printing the log.
+// frames until Application.Quit or for --frames N, printing the log, and ends with the application quit.
 using System;
 using UnityEngine;
 
@@ -30,6 +30,8 @@ namespace Player
 				Debug.Log("Player: upgrades list: " + Scenes.ShownCells(UpgradesManager.Instance.listController));
 				Debug.Log("Player: investors list: " + Scenes.ShownCells(InvestorManager.Instance.listController));
 			}
+			// The end is an application quit, whether the frames ran out or the game called Application.Quit.
+			Engine.Quit();
 			Debug.Log("Player: ran " + Engine.FrameCount + " frames, " + Time.time.ToString("F1") + " s of game time");
 			return 0;
 		}

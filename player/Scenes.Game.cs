@@ -121,6 +121,7 @@ namespace Player
 			var multiplier = Add<BuyMultiplierButton>("BuyMultiplierButton", canvas);
 			multiplier.MultiplierLabel = Add<Text>("Label", multiplier.transform);
 			multiplier.multibuyButton = multiplier.gameObject.AddComponent<DCButton>();
+			multiplier.multibuyButton.onClick.AddListener(multiplier.OnClick);
 			ui.buyMultiplierButton = multiplier;
 
 			var welcome = AddPopup("WelcomeBack", popups, popupManager);

@@ -152,6 +152,30 @@ namespace Tests
 			});
 		}
 
+		/// <summary>The multiplier is written when the player ends (its quit disables the button).</summary>
+		[Fact]
+		public void TheBuyMultiplierIsKeptOverARestart()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				TutorialManager.Instance.Unlock(TutorialManager.Unlockable.MultiBuyButton);
+				game._clickerUIController.RefreshButtons();
+				var button = game._clickerUIController.buyMultiplierButton.multibuyButton;
+				Assert.True(button.IsInteractable());
+				button.onClick.Invoke();
+				Assert.Equal(10, game.PurchaseMulitplier);
+				Engine.Quit();
+			});
+			Fresh.Run(() =>
+			{
+				var game = Play(dir);
+				Engine.Run(1);
+				Assert.Equal(10, game.PurchaseMulitplier);
+			});
+		}
+
 		[Fact]
 		public void HardResetStartsANewProfileThatStaysAfterASecondStart()
 		{

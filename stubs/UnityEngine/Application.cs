@@ -100,8 +100,8 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
+			// The player's loop ends and the player's end quits (Engine.Quit).
 			Debug.Log("Application.Quit");
-			Engine.SendApplicationMessage("OnApplicationQuit");
 			Engine.QuitRequested = true;
 		}
 

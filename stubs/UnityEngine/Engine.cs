@@ -1,7 +1,7 @@
 // Stand-in for Unity's player loop: the list of live objects, the component lifecycle (Awake,
 // OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Destroy at the end of
 // the frame, Instantiate as a copy of the object tree, and the fixed-step game time. The start
-// program (player/) calls Engine.Start and then Engine.RunFrame in a loop.
+// program (player/) calls Engine.Start, then Engine.RunFrame in a loop, and Engine.Quit at its end.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -510,6 +510,15 @@ namespace UnityEngine
 		public static void Run(int frames)
 		{
 			for (int i = 0; i < frames && !QuitRequested; i++) RunFrame();
+		}
+
+		/// <summary>The application quit that ends the player, as in Unity: OnApplicationQuit to every object,
+		/// then every object destroyed (OnDisable, OnDestroy), and PlayerPrefs written.</summary>
+		public static void Quit()
+		{
+			SendApplicationMessage("OnApplicationQuit");
+			foreach (var go in Roots()) DestroyNow(go);
+			PlayerPrefs.Save();
 		}
 
 		/// <summary>Sends OnApplicationPause/Focus/Quit to every live behaviour.</summary>
