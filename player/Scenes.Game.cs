@@ -40,7 +40,7 @@ namespace Player
 			investors.listController = AddList<DCInvestorObjectController>("InvestorsList", canvas.transform, 3);
 			AddProgression(root.transform, canvas.transform, popups.transform, popupManager);
 			Add<PiggybankManager>("PiggybankManager", root.transform);
-			Add<FriendCapsuleManager>("FriendCapsuleManager", root.transform);
+			Add<FriendCapsuleManager>("FriendCapsuleManager", root.transform).FriendCapsuleParticlesTemplate = Obj("FriendCapsuleParticles", templates.transform);
 			Add<OddballSocialManager>("OddballSocialManager", root.transform).ValidFriendFenbeLioID = new List<long>();
 
 			var tutorials = Add<TutorialManager>("TutorialManager", root.transform);
@@ -69,12 +69,21 @@ namespace Player
 			Add<TimeLockManager>("TimeLockManager", root.transform).events = new TimedEvent[0];
 			AddMusic(root.transform);
 
-			// One blank effect stands for every unlock and upgrade effect.
+			// Two blank effects: the unlock effect's tap clip tells the room it has unlocked and destroys the
+			// effect; the upgrade effect (every rarity) tells it the level-up shows, or on a new rarity starts the
+			// rarity clip that tells it then, and goes back to the pool at the end.
 			var effects = Add<UpgradeEffectsPool>("UpgradeEffectsPool", root.transform);
 			effects.Container = effects.transform;
-			var effect = Add<RoomPurchaseEffect>("RoomPurchaseEffect", templates.transform);
-			effect.RootNode = effect.transform;
-			effects.UnlockEffect = effects.BronzeUpgradeEffect = effects.SilverUpgradeEffect = effects.GoldUpgradeEffect = effects.PlatinumUpgradeEffect = effect.gameObject;
+			var unlock = Add<RoomPurchaseEffect>("UnlockEffect", templates.transform);
+			unlock.RootNode = unlock.transform;
+			unlock.gameObject.AddComponent<Animator>().AddClip(Clip("unlock", 1, "OnUnlockEvent", "OnDestroyEvent"), "tap");
+			effects.UnlockEffect = unlock.gameObject;
+			var upgrade = Add<RoomPurchaseEffect>("UpgradeEffect", templates.transform);
+			upgrade.RootNode = upgrade.transform;
+			var upgradeAnimator = upgrade.gameObject.AddComponent<Animator>();
+			upgradeAnimator.AddClip(Clip("upgrade", 1, "OnUpgradeEvent", "OnFinishEvent"), "tap");
+			upgradeAnimator.AddClip(Clip("upgrade_rarity", 1, "OnRarityChangeEvent", "OnFinishEvent"), "upgrade_rarity");
+			effects.BronzeUpgradeEffect = effects.SilverUpgradeEffect = effects.GoldUpgradeEffect = effects.PlatinumUpgradeEffect = upgrade.gameObject;
 
 			AddSector(canvas.transform, templates.transform);
 			AddPresents(root.transform, templates.transform);
@@ -212,7 +221,10 @@ namespace Player
 			Obj("char_present_dog_house", Obj("DogHouse", dog.transform).transform);
 			dog.RoomCuller = dog.gameObject.AddComponent<RoomCullIfOffscreen>();
 			dog.RoomCuller.Nodes = new GameObject[0];
+			// The dog idles until its attack clip bites the present it leapt at and returns it to idle.
 			dog.DogAnimator = dog.gameObject.AddComponent<Animator>();
+			dog.DogAnimator.AddClip(Clip("Attack", 1, "AttackFairy"), "Attack");
+			dog.DogAnimator.Play("Idle1");
 			dog.DogHouseAnimator = dog.DogContainer.AddComponent<Animator>();
 			sector.DogIAPController = dog;
 
@@ -251,7 +263,12 @@ namespace Player
 			ui.purchasedBuyMoreItems = Add<Button>("BuyMore", ui.purchasedView.transform);
 			ui.purchasedBuyMoreItems.onClick.AddListener(room.OnPurchaseMoreButtonClicked);
 			ui.stars = new GameObject[4];
-			for (int i = 0; i < ui.stars.Length; i++) ui.stars[i] = Obj("Star" + i, ui.purchasedView.transform);
+			for (int i = 0; i < ui.stars.Length; i++)
+			{
+				ui.stars[i] = Obj("Star" + i, ui.purchasedView.transform);
+				Obj("PipUpgradeVFXLocator", ui.stars[i].transform);
+			}
+			ui.starEffectTemplate = Obj("StarEffect", sector.transform.root.Find("Templates"));
 			ui.expSlider = Add<Image>("Exp", ui.purchasedView.transform);
 			ui.unpurchasedView = Obj("Unpurchased", room.transform);
 			ui.unpurchasedCostLabel = new[] { Add<Text>("Cost", ui.unpurchasedView.transform) };

@@ -62,8 +62,10 @@ namespace Player
 			collection.PreviousButton = Add<DCButton>("Previous", collection.Popup.transform);
 			collection.NextButton = Add<DCButton>("Next", collection.Popup.transform);
 			collection.Animation = collection.gameObject.AddComponent<Animation>();
-			collection.PreviousAnimation = new AnimationClip { name = "collection_previous" };
-			collection.NextAnimation = new AnimationClip { name = "collection_next" };
+			// Each scroll clip changes the area shown at its end.
+			collection.PreviousAnimation = Clip("collection_previous", 0.5f, "OnScrollAnimationChangeEnvironment");
+			collection.NextAnimation = Clip("collection_next", 0.5f, "OnScrollAnimationChangeEnvironment");
+			foreach (var clip in new[] { collection.PreviousAnimation, collection.NextAnimation }) collection.Animation.AddClip(clip, clip.name);
 			var item = Add<OddballUICollectionItem>("CollectionItem", templates);
 			item.NonExistentContainer = Obj("NonExistent", item.transform);
 			item.NotOwnedContainer = Obj("NotOwned", item.transform);

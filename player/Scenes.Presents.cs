@@ -28,6 +28,8 @@ namespace Player
 			};
 			fairies.PresentTemplates[2].prizeAmount = 1;
 			fairies.IviTemplate = AddPresent<IVIPresent>("char_ivi_drone", ClickerConstants.Prize.Video, templates);
+			// The drone's explosion shows its particles halfway.
+			fairies.IviTemplate.Animation.GetClip("death").AddEvent(new AnimationEvent { functionName = "EnableDeathParticles", time = 0.5f });
 
 			var incidents = root.GetComponentInChildren<IncidentsManager>(true);
 			foreach (var name in s_incidentResources)

@@ -66,7 +66,15 @@ namespace Player
 			var popup = AddPopup("Investors", popups, popupManager);
 			var screen = popup.gameObject.AddComponent<DoomsdayScreenController>();
 			screen.Popup = popup;
+			// The second press starts the apocalypse, whose own clip swaps the areas and ends it; then the
+			// screen's clip resets the button, applies the mutants and, leaving its state, gives input back.
 			screen.Animator = popup.gameObject.AddComponent<Animator>();
+			var shield = ScriptableObject.CreateInstance<DoomsdayScreenBehaviour>();
+			shield.DisableInputOnEnter = shield.EnableInputOnExit = true;
+			var unblock = ScriptableObject.CreateInstance<DoomsdaySequenceBehaviour>();
+			unblock.UnblockInputOnExit = true;
+			screen.Animator.AddClip(Clip("doomsday_press", 1, "OnDoomsdayApocalypseStart"), "press_02", shield);
+			screen.Animator.AddClip(Clip("doomsday_complete", 1, "OnButtonSequenceComplete", "OnMutantsApplied"), "apocalypse_complete", unblock);
 			screen.InputShield = popup.gameObject.AddComponent<CanvasGroup>();
 			screen.TutorialNodes = screen.NonTutorialNodes = new GameObject[0];
 			screen.TutorialBackgroundNodes = screen.NonTutorialBackgroundNodes = new GameObject[0];
@@ -94,6 +102,8 @@ namespace Player
 
 			var apocalypses = Add<ApocalypseDataManager>("ApocalypseDataManager", root);
 			var effect = Add<ApocalypseEffect>(ApocalypseName, root.Find("Templates"));
+			effect.gameObject.AddComponent<AnimEvent>();
+			effect.gameObject.AddComponent<Animation>().clip = Clip("apocalypse", 2, "SwapEnvironments", "OnAnimationComplete", "DestroySelf");
 			apocalypses.NUFApocalypseName = ApocalypseName;
 			apocalypses.MaxNumLoadedApocalypses = 1;
 			apocalypses.TimedDoomsdays = new ApocalypseDataManager.TimedApocalypse[0];
@@ -125,17 +135,20 @@ namespace Player
 		{
 			var rarity = Add<EnvironmentRarityPopup>("EnvironmentRarityPopup", canvas);
 			rarity.RarityTextKey = "Environment_Rarity_Bonus";
-			rarity.SilverRarityContainer = AddTrophy("Silver", rarity.transform);
-			rarity.GoldRarityContainer = AddTrophy("Gold", rarity.transform);
-			rarity.PlatinumRarityContainer = AddTrophy("Platinum", rarity.transform);
+			// One animation on the popup plays each trophy; its clip ends the popup.
+			var animation = rarity.gameObject.AddComponent<Animation>();
+			animation.AddClip(Clip("rarity_bonus_trophy", 2, "OnAnimationEnd"), "rarity_bonus_trophy");
+			rarity.SilverRarityContainer = AddTrophy("Silver", animation);
+			rarity.GoldRarityContainer = AddTrophy("Gold", animation);
+			rarity.PlatinumRarityContainer = AddTrophy("Platinum", animation);
 		}
 
-		static EnvironmentRarityPopup.RarityContainer AddTrophy(string name, Transform parent)
+		static EnvironmentRarityPopup.RarityContainer AddTrophy(string name, Animation animation)
 		{
 			var container = new EnvironmentRarityPopup.RarityContainer();
-			container.Container = Obj(name, parent);
+			container.Container = Obj(name, animation.transform);
 			container.Container.SetActive(false);
-			container.Animation = container.Container.AddComponent<Animation>();
+			container.Animation = animation;
 			container.BonusText = Add<Text>("Bonus", container.Container.transform);
 			return container;
 		}

@@ -48,12 +48,7 @@ namespace Player
 			selector.NextButton.onClick.AddListener(selector.ShiftRight);
 			// Each swipe clip calls the scroller back halfway, to swap the areas, and at its end.
 			foreach (var name in new[] { "screen_left_to_right", "screen_right_to_left" })
-			{
-				var clip = new AnimationClip { name = name, length = 0.5f };
-				clip.AddEvent(new AnimationEvent { functionName = "SwapScreens", time = 0.25f });
-				clip.AddEvent(new AnimationEvent { functionName = "OnAnimationComplete", time = 0.5f });
-				selector.ScrollingContent.ScreenAnimation.AddClip(clip, name);
-			}
+				selector.ScrollingContent.ScreenAnimation.AddClip(Clip(name, 0.5f, "SwapScreens", "OnAnimationComplete"), name);
 			Add<SwipeManager>("SwipeManager", root).casinoSelector = selector;
 		}
 

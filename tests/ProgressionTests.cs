@@ -89,6 +89,44 @@ namespace Tests
 		}
 
 		[Fact]
+		public void StarsFollowTheLevelAsTheUpgradeClipsEndAndTheRarityPopupGivesInputBack()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.PlayBought(dir);
+				game.AddCash(1e15);
+				Engine.Run(1);
+				// The other nine rooms at 25, silver, by tapping at x1.
+				for (int i = 1; i < 10; i++)
+				{
+					Room(i).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+					for (int n = 1; n < 25; n++) Room(i).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
+				}
+				Engine.Run(30);
+				var ui = Room(0).RoomUI;
+				System.Func<int> stars = () => ui.stars.Count(s => s.activeSelf);
+
+				// A dozen buys: 13 rooms, the first star, shown with its effect once the clips have played.
+				for (int n = 0; n < 12; n++) ui.purchasedBuyMoreItems.onClick.Invoke();
+				Engine.Run(30);
+				Assert.Equal(1, stars());
+				Assert.Equal(1, ui.stars[0].transform.Find("PipUpgradeVFXLocator").childCount);
+
+				// A dozen more: 25, silver, and so the whole sector. The second star waits for its clip, and the
+				// rarity popup blocks input until its own clip ends.
+				for (int n = 0; n < 12; n++) ui.purchasedBuyMoreItems.onClick.Invoke();
+				Assert.Equal(ClickerConstants.Rarity.Silver, Room(0).Controller.GeneratorList.EnvironmentRarity);
+				Assert.Equal(1, stars());
+				Assert.True(game._clickerUIController.InputShield.enabled);
+				Engine.Run(30);
+				Assert.Equal(2, stars());
+				Assert.False(EnvironmentRarityPopup.Instance.SilverRarityContainer.Container.activeSelf);
+				Assert.False(game._clickerUIController.InputShield.enabled);
+			});
+		}
+
+		[Fact]
 		public void DoomsdayClearsTheRunAndItsSharesRaiseIncomeAfter()
 		{
 			var dir = Fresh.NewDataFolder();
@@ -122,6 +160,12 @@ namespace Tests
 				Assert.Equal(shares, investors.CurrentInvestorTotal);
 				// Each share adds the starting bonus, 2%.
 				Assert.Equal(value * (1 + shares * 2 / 100), Room(0).Controller.ModifiedValue, value * 1e-9);
+
+				// Input comes back once the doomsday's clips have played out.
+				Assert.True(game._clickerUIController.InputShield.enabled);
+				Engine.Run(50);
+				Assert.False(game._clickerUIController.InputShield.enabled);
+				Assert.True(game.GetComponent<CanvasGroup>().interactable);
 			});
 		}
 	}

@@ -185,6 +185,7 @@ namespace UnityEngine
 			foreach (var g in Subtree(go, true).ToArray())
 			{
 				if (g != go && !g.m_activeSelf) continue;
+				if (active && g.activeInHierarchy) foreach (var a in g.m_components.OfType<Animation>().ToArray()) a.PlayAutomatically();
 				foreach (var mb in g.m_components.OfType<MonoBehaviour>().ToArray())
 				{
 					if (mb.m_destroyed) continue;
@@ -495,6 +496,7 @@ namespace UnityEngine
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "Update");
 			ResumeCoroutines(false);
 			Animation.FireEvents();
+			Animator.FireEvents();
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "LateUpdate");
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "OnGUI");
 			ResumeCoroutines(true);

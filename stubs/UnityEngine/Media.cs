@@ -1,5 +1,6 @@
 // Stand-in for Unity's art, animation and sound types: they hold their state (triggers, bools,
-// isPlaying, sprites) and draw or play nothing. Missing art is a blank placeholder.
+// isPlaying, sprites) and draw or play nothing; the clips the scene gives an Animation or Animator
+// send their events as the frames pass their times. Missing art is a blank placeholder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -161,6 +162,13 @@ namespace UnityEngine
 		public AnimationEvent[] events { get { return m_events.ToArray(); } set { m_events.Clear(); m_events.AddRange(value); } }
 		public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
 		public void SampleAnimation(GameObject go, float time) { }
+
+		/// <summary>Sends the events after from up to to, in time order, to the object's behaviours by name, while still holds.</summary>
+		internal void SendEvents(GameObject go, float from, float to, Func<bool> still)
+		{
+			foreach (var e in m_events.Where(e => e.time > from && e.time <= to).OrderBy(e => e.time).ToArray())
+				if (still()) go.SendMessage(e.functionName);
+		}
 	}
 
 	public class AnimationEvent
@@ -184,7 +192,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>Legacy animation: keeps its clips and which one plays; a clip plays for its length in game time,
-	/// and its events are sent to the object's behaviours by name as the frames pass their times.</summary>
+	/// and its events are sent to the object's behaviours by name as the frames pass their times. Its clip plays
+	/// when its object becomes active, as Play Automatically does.</summary>
 	public class Animation : Behaviour, IEnumerable
 	{
 		static readonly List<Animation> s_withEvents = new List<Animation>();
@@ -229,6 +238,7 @@ namespace UnityEngine
 		public void Stop() { m_playing = null; }
 		public void Stop(string name) { if (m_playing == name) m_playing = null; }
 		public void Sample() { }
+		internal void PlayAutomatically() { if (clip != null) Play(); }
 
 		/// <summary>Called each frame by the engine after Update: sends the events the playing clips have reached.</summary>
 		internal static void FireEvents()
@@ -240,8 +250,11 @@ namespace UnityEngine
 				if (!a.enabled || !a.gameObject.activeInHierarchy) continue;
 				float t = (Time.time - a.m_playStart) * Math.Abs(s.speed), done = a.m_eventsDone;
 				a.m_eventsDone = t;
-				foreach (var e in s.clip.events.Where(e => e.time > done && e.time <= t).OrderBy(e => e.time)) a.gameObject.SendMessage(e.functionName);
-				if (t >= s.length) s_withEvents.Remove(a);
+				string playing = a.m_playing;
+				float start = a.m_playStart;
+				Func<bool> still = () => a.m_playing == playing && a.m_playStart == start;
+				s.clip.SendEvents(a.gameObject, done, t, still);
+				if (t >= s.length && still()) s_withEvents.Remove(a);
 			}
 		}
 	}
@@ -264,13 +277,26 @@ namespace UnityEngine
 		public bool IsName(string name) { return Animator.StringToHash(name) == m_hash || m_hash == Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)); }
 	}
 
-	/// <summary>Keeps its parameters, the triggers set and the state last played; no state machine runs.</summary>
+	/// <summary>Keeps its parameters, the triggers set and the state last played. The scene gives it a clip per trigger
+	/// or state name (AddClip), as its controller would: Play plays a state's clip at once, SetTrigger plays a trigger's
+	/// clip once no clip plays (a transition at exit time). A clip plays in the state named after it: the state's
+	/// behaviours are told when it is entered and left, the clip's events are sent to the object's behaviours by name as
+	/// the frames pass their times, and at its end the Animator goes back to the state it came from.</summary>
 	public class Animator : Behaviour
 	{
+		class ClipState
+		{
+			internal AnimationClip m_clip;
+			internal StateMachineBehaviour[] m_behaviours;
+		}
+
+		static readonly List<Animator> s_playing = new List<Animator>();
 		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
 		readonly HashSet<int> m_triggers = new HashSet<int>();
-		int m_stateHash;
-		float m_stateStart;
+		readonly Dictionary<int, ClipState> m_clips = new Dictionary<int, ClipState>();
+		ClipState m_playing;
+		int m_stateHash, m_returnHash, m_queued;
+		float m_stateStart, m_clipTime, m_eventsDone;
 
 		public float speed { get; set; } = 1f;
 		public bool isInitialized { get { return true; } }
@@ -278,10 +304,19 @@ namespace UnityEngine
 
 		public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name) h = h * 31 + c; return h; } }
 
-		public void SetTrigger(string name) { m_triggers.Add(StringToHash(name)); }
-		public void SetTrigger(int id) { m_triggers.Add(id); }
-		public void ResetTrigger(string name) { m_triggers.Remove(StringToHash(name)); }
-		public void ResetTrigger(int id) { m_triggers.Remove(id); }
+		/// <summary>Gives the trigger or state name its clip and the behaviours of the state it plays in.</summary>
+		public void AddClip(AnimationClip clip, string name, params StateMachineBehaviour[] behaviours) { m_clips[StringToHash(name)] = new ClipState { m_clip = clip, m_behaviours = behaviours }; }
+
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id)
+		{
+			m_triggers.Add(id);
+			if (!m_clips.ContainsKey(id)) return;
+			m_queued = id;
+			if (!s_playing.Contains(this)) s_playing.Add(this);
+		}
+		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+		public void ResetTrigger(int id) { m_triggers.Remove(id); if (m_queued == id) m_queued = 0; }
 		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { m_params[id] = value; }
 		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
@@ -294,13 +329,63 @@ namespace UnityEngine
 		public void Play(string stateName) { if (stateName != null) Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName); }
 		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime); }
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { m_stateHash = stateNameHash; m_stateStart = Time.time - normalizedTime; }
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
+		{
+			if (m_playing != null) Leave();
+			m_stateHash = stateNameHash;
+			m_stateStart = Time.time - normalizedTime;
+			if (m_clips.ContainsKey(stateNameHash)) Enter(stateNameHash);
+		}
 		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 		public void Update(float deltaTime) { }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_hash = m_stateHash, m_time = Time.time - m_stateStart }; }
+
+		void Enter(int id)
+		{
+			var state = m_clips[id];
+			m_triggers.Remove(id);
+			if (m_queued == id) m_queued = 0;
+			if (m_playing == null) m_returnHash = m_stateHash;
+			m_playing = state;
+			m_stateHash = StringToHash(state.m_clip.name ?? "");
+			m_stateStart = Time.time;
+			m_clipTime = 0f;
+			m_eventsDone = -1f;
+			if (!s_playing.Contains(this)) s_playing.Add(this);
+			foreach (var b in state.m_behaviours) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
+		}
+
+		void Leave()
+		{
+			var state = m_playing;
+			var info = GetCurrentAnimatorStateInfo(0);
+			m_playing = null;
+			m_stateHash = m_returnHash;
+			m_stateStart = Time.time;
+			foreach (var b in state.m_behaviours) b.OnStateExit(this, info, 0);
+		}
+
+		/// <summary>Called each frame by the engine after Update: starts the waiting trigger's clip when none plays,
+		/// sends the events the playing clip has reached and leaves its state at its end.</summary>
+		internal static void FireEvents()
+		{
+			foreach (var a in s_playing.ToArray())
+			{
+				if (a == null || (a.m_playing == null && a.m_queued == 0)) { s_playing.Remove(a); continue; }
+				if (!a.enabled || !a.gameObject.activeInHierarchy) continue;
+				if (a.m_playing == null) a.Enter(a.m_queued);
+				var state = a.m_playing;
+				float done = a.m_eventsDone, t = a.m_eventsDone = a.m_clipTime;
+				Func<bool> still = () => a.m_playing == state && a.m_eventsDone == t;
+				state.m_clip.SendEvents(a.gameObject, done, t, still);
+				if (!still()) continue;
+				if (t >= state.m_clip.length) a.Leave();
+				else a.m_clipTime += Time.deltaTime * a.speed;
+			}
+		}
 	}
 
-	/// <summary>Behaviours on animator states: nothing enters states here, so their callbacks run only when called.</summary>
+	/// <summary>Behaviours on animator states: the Animator tells them when the state of a clip it plays is entered and left.</summary>
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
