@@ -61,7 +61,7 @@ namespace Player
 			// No clips: nothing is played.
 			Add<SoundManager>("SoundManager", root.transform).soundList = new SoundList();
 			var shop = Add<ShopManager>("ShopManager", root.transform);
-			shop.iapController = AddIAPStore(popups.transform, popupManager);
+			shop.iapController = ui.iAPStoreController = AddIAPStore(popups.transform, popupManager);
 			AddShop(shop, popups.transform, popupManager);
 			AddMessagePopups(popups.transform, popupManager);
 			Add<CloudSaveManagerInstancer>("CloudSaveManager", root.transform);
@@ -112,7 +112,7 @@ namespace Player
 			ui.Buttons = new List<PopupLauncher>();
 			foreach (var name in new[] { "Settings", "AdBoost", "Upgrades", "Shares", "IAPStore" })
 			{
-				var launcher = Add<PopupLauncher>(name + "Button", canvas);
+				var launcher = name == "AdBoost" ? Add<AdBoostPopupLauncher>(name + "Button", canvas) : Add<PopupLauncher>(name + "Button", canvas);
 				launcher.PopupName = name;
 				launcher.Button = launcher.gameObject.AddComponent<DCToggle>();
 				ui.Buttons.Add(launcher);
@@ -207,9 +207,12 @@ namespace Player
 
 			var dog = Add<DogIAPController>("Dog", sector.transform);
 			dog.gameObject.AddComponent<RectTransform>();
-			dog.DogContainer = Obj("DogContainer", dog.transform);
+			dog.DogContainer = AddButton(dog.transform, "DogContainer", dog.DogClicked).gameObject;
 			dog.KennelContainer = Obj("Kennel", dog.transform);
-			Obj("char_present_dog_house", Obj("DogHouse", dog.transform).transform);
+			// A tap on the dog house barks and offers the dog.
+			var house = AddButton(dog.transform, "DogHouse", dog.OnDogHouseClicked);
+			house.onClick.AddListener(dog.OpenDoghousePopup);
+			Obj("char_present_dog_house", house.transform);
 			dog.RoomCuller = dog.gameObject.AddComponent<RoomCullIfOffscreen>();
 			dog.RoomCuller.Nodes = new GameObject[0];
 			dog.DogAnimator = dog.gameObject.AddComponent<Animator>();
@@ -279,7 +282,10 @@ namespace Player
 			store.StoreItems = new List<IAPPurchaseObjectController>();
 			for (int i = 0; i < 5; i++) store.StoreItems.Add(AddStoreItem<IAPPurchaseObjectController>("Pack" + i, grid));
 			store.GridVaultItem = AddStoreItem<PiggyBankPurchaseObjectController>("Vault", grid);
-			Obj("Offerwall", list);
+			store.GridVaultItem.PurchaseButton = store.GridVaultItem.GetComponentInChildren<DCButton>();
+			// The free gold: a rewarded video.
+			AddButton(list, "Offerwall", store.OpenOfferwall);
+			AddButton(graphics, "Close", store.OnCloseClicked);
 			Obj("Gold", Obj("TabsGroup", Obj("ScreenTabs", graphics).transform).transform);
 			store.RegularBanner = Obj("RegularBanner", graphics);
 			store.SalesBanner = Obj("SalesBanner", graphics);
@@ -295,6 +301,7 @@ namespace Player
 			item.GetTitles = new[] { Add<Text>("Get", item.transform) };
 			item.SalesContainer = Obj("Sale", item.transform);
 			item.HotDealContainer = Obj("HotDeal", item.transform);
+			Add<DCButton>("Buy", item.transform).onClick.AddListener(item.OnPurchase);
 			return item;
 		}
 
@@ -309,11 +316,30 @@ namespace Player
 			message.NoButton = Obj("No", message.Popup.transform);
 			message.YesText = new[] { Add<Text>("Text", message.YesButton.transform) };
 			message.NoText = new[] { Add<Text>("Text", message.NoButton.transform) };
+			message.YesButton.AddComponent<Button>().onClick.AddListener(message.OnYesPressed);
+			message.NoButton.AddComponent<Button>().onClick.AddListener(message.OnNoPressed);
 
 			var purchase = Add<PurchasePopup>("Purchases", popups);
 			purchase.Popup = AddPopup("PurchasePopup", purchase.transform, manager);
 			purchase.Popup.gameObject.AddComponent<Animator>();
 			purchase.BuyGoldAmount = Add<Text>("Amount", purchase.Popup.transform);
+			AddButton(purchase.Popup.transform, "Close", purchase.Close);
+
+			// An inbox message shows its title, text and reward; the reward is paid once it closes.
+			var inbox = Add<DCInboxPopup>("Inbox", popups);
+			inbox.Popup = AddPopup("InboxPopup", inbox.transform, manager);
+			inbox.TitleText = Add<Text>("Title", inbox.Popup.transform);
+			inbox.MessageText = Add<Text>("Message", inbox.Popup.transform);
+			inbox.DefaultTitleText = inbox.DefaultMessageText = string.Empty;
+			inbox.CurrencyContainer = Obj("Currency", inbox.Popup.transform);
+			inbox.SoftCurrencyContainer = Obj("Cash", inbox.CurrencyContainer.transform);
+			inbox.SoftCurrencyText = Add<Text>("Text", inbox.SoftCurrencyContainer.transform);
+			inbox.PremiumCurrencyContainer = Obj("Gold", inbox.CurrencyContainer.transform);
+			inbox.PremiumCurrencyText = Add<Text>("Text", inbox.PremiumCurrencyContainer.transform);
+			inbox.MutantContainer = Obj("Mutants", inbox.CurrencyContainer.transform);
+			inbox.MutantText = Add<Text>("Text", inbox.MutantContainer.transform);
+			inbox.IAPContainer = Obj("IAP", inbox.Popup.transform);
+			AddButton(inbox.Popup.transform, "Close", inbox.Popup.ClosePopup);
 		}
 
 		static void AddMusic(Transform root)

@@ -40,6 +40,13 @@ namespace Player
 			perks.SlideOutAnimation = Add<PiggybankSlideoutAnimation>("PiggybankSlideout", content);
 			perks.SlideOutAnimation.SlideAnimation = perks.SlideOutAnimation.GoldAnimation = perks.SlideOutAnimation.gameObject.AddComponent<Animation>();
 			Obj("Panel", perks.SlideOutAnimation.transform).AddComponent<RectTransform>();
+			// The slideout's break button opens the piggy bank popup.
+			var slideout = perks.SlideOutAnimation.gameObject.AddComponent<PiggybankSlideout>();
+			slideout.SlideoutAnimation = perks.SlideOutAnimation;
+			slideout.GoldLabel = Add<Text>("Gold", slideout.transform);
+			slideout.PlusGoldTextLabel = Add<Text>("PlusGold", slideout.transform);
+			slideout.BreakButton = Add<DCButton>("Break", slideout.transform);
+			slideout.BreakButton.onClick.AddListener(slideout.OnBreakButtonClicked);
 
 			AddDoomsdayScreen(root, popups, popupManager);
 			AddDialog(popups, popupManager);

@@ -31,6 +31,7 @@ namespace Player
 				item.Type = types[i];
 				item.Name = names[i];
 				item.CostLabels = new[] { Add<Text>("Cost", item.transform) };
+				AddButton(item.transform, "Buy", item.Purchase);
 				boosts.BoostItems.Add(item);
 			}
 			boosts.CoinClonerDescriptionText = Add<Text>("Description", boosts.BoostItems[0].transform);
@@ -50,9 +51,13 @@ namespace Player
 			piggybank.Reward = Add<Text>("Reward", piggybank.Popup.transform);
 			piggybank.BuyGoldAmount = Add<Text>("BuyGoldAmount", piggybank.Popup.transform);
 			piggybank.BuyButton = Add<DCButton>("Buy", piggybank.Popup.transform);
+			piggybank.BuyButton.onClick.AddListener(piggybank.Buy);
+			AddButton(piggybank.Popup.transform, "Close", piggybank.Close);
 
 			var dog = Add<DogCompanionPopup>("DogHouse", popups);
 			dog.Popup = AddPopup("DogCompanionPopup", dog.transform, manager);
+			AddButton(dog.Popup.transform, "Buy", dog.Buy);
+			AddButton(dog.Popup.transform, "Close", dog.Close);
 		}
 
 		static Toggle AddTab(string name, Transform tabs, ToggleGroup group, GameObject tabContent, bool on)

@@ -16,13 +16,13 @@ namespace Tests
 				Engine.Run(5);
 				// The first pack of the store screen: 100 gold.
 				var pack = ShopManager.Instance.iapController.StoreItems[0];
-				pack.OnPurchase();
+				Tap(pack, "Buy");
 				Engine.Run(10);
 				Assert.Equal(0, game.CurrentGoldTotal);
 				Assert.False(game.HasBoughtGold);
 
 				com.melrilor.AndroidStore.Pay = true;
-				pack.OnPurchase();
+				Tap(pack, "Buy");
 				Engine.Run(10);
 				Assert.Equal(100, game.CurrentGoldTotal);
 				Assert.True(game.HasBoughtGold);

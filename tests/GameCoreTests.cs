@@ -41,6 +41,12 @@ namespace Tests
 			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
 		}
 
+		/// <summary>Taps the button of that name under parent, as the user does.</summary>
+		internal static void Tap(Component parent, string name)
+		{
+			parent.GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == name).onClick.Invoke();
+		}
+
 		[Fact]
 		public void FirstRoomEarnsCashOverTime()
 		{

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using Amazon.MobileAnalytics.MobileAnalyticsManager;
 using MelriLor.Core;
 using MelriLor.Core.Storage;
 using UnityEngine;
@@ -30,6 +32,18 @@ namespace Tests
 			return GameCoreTests.PlayBought(dir);
 		}
 
+		/// <summary>Buys the first upgrade, which puts 100 gold in the piggy bank, on the Upgrades screen it leaves open.</summary>
+		static Popup FillPiggybank(ClickerGameController game)
+		{
+			game.AddCash(1000);
+			Engine.Run(1);
+			var upgrades = game._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades].OpenPopup();
+			Engine.Run(1);
+			((DCListObjectController)UpgradesManager.Instance.listController.Items.Find(i => i.ObjectId == "Upgrade1")).PurchaseButton.onClick.Invoke();
+			Assert.Equal(101, SingletonInstance<PiggybankManager>.Instance.Gold);
+			return upgrades;
+		}
+
 		[Fact]
 		public void CoinClonerBoughtWithGoldMultipliesIncomeAndIsRefusedWhenUnaffordable()
 		{
@@ -40,7 +54,7 @@ namespace Tests
 				var store = ShopManager.Instance.iapController;
 				var cloner = OpenBoost(game, 0);
 				game.AddGold(299);
-				cloner.Purchase();
+				GameCoreTests.Tap(cloner, "Buy");
 				Assert.Equal(299, game.CurrentGoldTotal);
 				Assert.Equal(1, ShopManager.Instance.CoinClonerMultiplier);
 				// Refused: the store switches to its IAP tab, which lists the store's gold packs.
@@ -52,7 +66,7 @@ namespace Tests
 				game.AddGold(301);
 				var room = SingletonInstance<Sector>.Instance.Builder.Rooms[0].Controller;
 				double value = room.ModifiedValue;
-				cloner.Purchase();
+				GameCoreTests.Tap(cloner, "Buy");
 				Assert.Equal(300, game.CurrentGoldTotal);
 				Assert.Equal(3 * value, room.ModifiedValue, 1e-9);
 				Assert.Equal(600, cloner.Cost);
@@ -75,9 +89,24 @@ namespace Tests
 				var skip = OpenBoost(game, 1);
 				game.AddGold(200);
 				double cash = game.CurrentCashTotal, week = game.EarningsInTimePeriod(604800);
-				skip.Purchase();
+				GameCoreTests.Tap(skip, "Buy");
 				Assert.Equal(0, game.CurrentGoldTotal);
 				Assert.Equal(cash + week, game.CurrentCashTotal, week * 1e-9);
+			});
+		}
+
+		[Fact]
+		public void TheOfferwallsVideoGivesFreeGold()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.PlayBought(dir);
+				game._clickerUIController.OpenIAPStore();
+				Engine.Run(5);
+				GameCoreTests.Tap(ShopManager.Instance.iapController, "Offerwall");
+				Engine.Run(2);
+				Assert.Equal(2, game.CurrentGoldTotal);
 			});
 		}
 
@@ -89,30 +118,47 @@ namespace Tests
 			{
 				var game = PlayWithShopUnlocked(dir);
 				var piggybank = SingletonInstance<PiggybankManager>.Instance;
-				game.AddCash(1000);
-				Engine.Run(1);
-				// The first upgrade carries piggy bank gold; its cell is on the Upgrades screen.
-				var upgrades = game._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades].OpenPopup();
-				Engine.Run(1);
-				var upgrade = (DCUpgradeObjectController)UpgradesManager.Instance.listController.Items.Find(i => i.ObjectId == "Upgrade1");
-				upgrade.OnPurchaseCell();
-				Assert.Equal(101, piggybank.Gold);
-				upgrades.ClosePopup();
-
+				FillPiggybank(game).ClosePopup();
 				game._clickerUIController.OpenIAPStore();
 				Engine.Run(5);
 				// The store's top item sells the piggy bank.
 				var item = ShopManager.Instance.iapController.TopStoreItem;
-				item.OnPurchase();
+				GameCoreTests.Tap(item, "Buy");
 				Engine.Run(10);
 				Assert.Equal(101, piggybank.Gold);
 				Assert.Equal(0, game.CurrentGoldTotal);
 
 				com.melrilor.AndroidStore.Pay = true;
-				item.OnPurchase();
+				GameCoreTests.Tap(item, "Buy");
 				Engine.Run(10);
 				Assert.Equal(101, game.CurrentGoldTotal);
 				Assert.Equal(PiggybankManager.DefaultGoldAmount, piggybank.Gold);
+			});
+		}
+
+		[Fact]
+		public void PiggybankPopupsBuyBreaksTheBankForAWatchedVideo()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = PlayWithShopUnlocked(dir);
+				var piggybank = SingletonInstance<PiggybankManager>.Instance;
+				// The Upgrades screen's slideout opens the piggy bank popup; its Buy plays a rewarded video.
+				var popup = SingletonInstance<PiggybankPopup>.Instance;
+				GameCoreTests.Tap(FillPiggybank(game), "Break");
+				Engine.Run(2);
+				Assert.True(popup.Popup.gameObject.activeSelf);
+				GameCoreTests.Tap(popup.Popup, "Buy");
+				Engine.Run(2);
+				Assert.Equal(101, game.CurrentGoldTotal);
+				Assert.Equal(PiggybankManager.DefaultGoldAmount, piggybank.Gold);
+				Assert.False(popup.Popup.gameObject.activeSelf);
+				Assert.Equal(101, MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "PiggyBankBroken").Metrics["GoldInBank"]);
+				// The purchase popup holds the input until it is closed.
+				GameCoreTests.Tap(SingletonInstance<PurchasePopup>.Instance.Popup, "Close");
+				Engine.Run(10);
+				Assert.False(game._clickerUIController.InputShield.enabled);
 			});
 		}
 
@@ -125,16 +171,21 @@ namespace Tests
 				PlayWithShopUnlocked(dir);
 				var dog = SingletonInstance<Sector>.Instance.DogIAPController;
 				var popup = SingletonInstance<DogCompanionPopup>.Instance;
-				dog.OpenDoghousePopup();
+				GameCoreTests.Tap(dog, "DogHouse");
 				Engine.Run(2);
 				Assert.True(popup.Popup.gameObject.activeSelf);
-				popup.Buy();
+				GameCoreTests.Tap(popup.Popup, "Close");
+				Engine.Run(1);
+				Assert.False(popup.Popup.gameObject.activeSelf);
+				GameCoreTests.Tap(dog, "DogHouse");
+				Engine.Run(2);
+				GameCoreTests.Tap(popup.Popup, "Buy");
 				Engine.Run(10);
 				Assert.False(SingletonInstance<DogCompanionManager>.Instance.IsPuchased);
 				Assert.False(dog.DogContainer.activeSelf);
 
 				com.melrilor.AndroidStore.Pay = true;
-				popup.Buy();
+				GameCoreTests.Tap(popup.Popup, "Buy");
 				Engine.Run(10);
 				Assert.True(SingletonInstance<DogCompanionManager>.Instance.IsPuchased);
 				Assert.True(dog.DogContainer.activeSelf);
