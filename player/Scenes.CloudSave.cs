@@ -1,6 +1,7 @@
 // The cloud save part of the "Game" scene: CloudConflictResolutionPopup, which asks the player to
-// keep the local or the cloud profile. The "Settings" popup, whose buttons sign in to Google Play
-// and open the saved games, is built with the other screens (Scenes.Screens.cs).
+// keep the local or the cloud profile (a Keep button on each side). The "Settings" popup, whose
+// buttons sign in to Google Play and open the saved games, is built with the other screens
+// (Scenes.Screens.cs).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,6 +17,8 @@ namespace Player
 			conflict.Popup = AddPopup("CloudConflictPopup", conflict.transform, manager);
 			conflict.LocalProfile = AddProfileUI("Local", conflict.Popup.transform);
 			conflict.ServerProfile = AddProfileUI("Server", conflict.Popup.transform);
+			AddButton(conflict.Popup.transform.Find("Local"), "Keep", conflict.ChooseLocal);
+			AddButton(conflict.Popup.transform.Find("Server"), "Keep", conflict.ChooseServer);
 		}
 
 		static CloudConflictResolutionPopup.ProfileUI AddProfileUI(string name, Transform popup)

@@ -12,7 +12,8 @@ namespace Player
 		/// <summary>Adds the oddball objects; called after the sector is built, as it reaches the rooms.</summary>
 		static void AddOddballs(GameObject root, Transform canvas, Transform popups, PopupManager manager, Transform templates)
 		{
-			root.GetComponentInChildren<OddballManager>(true).GatchaCost = 20;
+			var oddballs = root.GetComponentInChildren<OddballManager>(true);
+			oddballs.GatchaCost = 20;
 
 			var pool = Add<OddballPool>("OddballPool", root.transform);
 			pool.Container = pool.transform;
@@ -39,8 +40,10 @@ namespace Player
 			result.TryAgainButtonDisabled = Add<Text>("TryAgainDisabled", result.transform);
 			result.Duplicate = Add<Text>("Duplicate", result.transform);
 			result.NewParticles = Obj("NewParticles", result.transform);
-			result.ShareButton = Obj("Share", result.transform);
-			result.VideoButton = Obj("Video", result.transform);
+			result.ShareButton = AddButton(result.transform, "Share", result.OnShareClicked).gameObject;
+			result.ActualVideoButton = Add<DCButton>("Video", result.transform);
+			result.ActualVideoButton.onClick.AddListener(result.OnVideoClicked);
+			result.VideoButton = result.ActualVideoButton.gameObject;
 			result.SuccessTitle = "New Roomie!";
 			result.SuccessButton = "Great";
 			result.FailureTitle = "Roomie Duplicate";
@@ -60,7 +63,10 @@ namespace Player
 			collection.EnvironmentText = Add<Text>("Environment", collection.Popup.transform);
 			collection.ItemContainer = Obj("Items", collection.Popup.transform).transform;
 			collection.PreviousButton = Add<DCButton>("Previous", collection.Popup.transform);
+			collection.PreviousButton.onClick.AddListener(collection.PreviousEnvironment);
 			collection.NextButton = Add<DCButton>("Next", collection.Popup.transform);
+			collection.NextButton.onClick.AddListener(collection.NextEnvironment);
+			AddButton(collection.Popup.transform, "Close", collection.Close);
 			collection.Animation = collection.gameObject.AddComponent<Animation>();
 			collection.PreviousAnimation = new AnimationClip { name = "collection_previous" };
 			collection.NextAnimation = new AnimationClip { name = "collection_next" };
@@ -70,13 +76,22 @@ namespace Player
 			item.NotOwnedImage = Add<Image>("Image", item.NotOwnedContainer.transform);
 			item.OwnedContainer = Obj("Owned", item.transform);
 			item.OwnedImage = Add<Image>("Image", item.OwnedContainer.transform);
+			item.gameObject.AddComponent<Button>().onClick.AddListener(item.OnButtonClicked);
 			collection.ItemTemplate = item.gameObject;
+
+			// The space base screen hatches oddballs and opens the collection.
+			var spaceBase = canvas.Find("SpaceBase");
+			AddButton(spaceBase, "Hatch", oddballs.OnGatchaClicked);
+			AddButton(spaceBase, "Collection", collection.Open);
 
 			// One tank and one name plate per friend capsule.
 			// Beside the space base screen rather than in it: the capsules update the tanks every
 			// frame, whichever screen shows.
 			var tanks = Add<TanksController>("Tanks", canvas);
-			Obj("ConnectFacebookBtn", Obj("2D", tanks.transform).transform);
+			var social = root.GetComponentInChildren<OddballSocialManager>(true);
+			var buttons = Obj("2D", tanks.transform).transform;
+			AddButton(buttons, "ConnectFacebookBtn", social.OnFBConnectPressed);
+			AddButton(buttons, "InviteFriendsBtn", social.ReuqestInvitableFriends);
 			var tank = Add<TankPopulator>("Tank", templates);
 			tank.gameObject.AddComponent<Animator>();
 			tank.ParticlesLocator = Obj("Particles", tank.transform).transform;
@@ -85,10 +100,13 @@ namespace Player
 			tanks.tankPrefab = tank.gameObject;
 			tanks.TankLocators = new Transform[FriendCapsuleManager.MaxNumFriends];
 			tanks.NamePlates = new GameObject[FriendCapsuleManager.MaxNumFriends];
+			var capsules = root.GetComponentInChildren<FriendCapsuleManager>(true);
 			for (int i = 0; i < tanks.TankLocators.Length; i++)
 			{
 				tanks.TankLocators[i] = Obj("TankLocator" + i, tanks.transform).transform;
-				tanks.NamePlates[i] = Obj("NamePlate" + i, tanks.transform);
+				// Its name plate is the tank's button.
+				string tankId = i.ToString();
+				tanks.NamePlates[i] = AddButton(tanks.transform, "NamePlate" + i, () => capsules.OnTankClicked(tankId)).gameObject;
 				Add<Text>("Name", tanks.NamePlates[i].transform);
 			}
 		}
@@ -100,6 +118,7 @@ namespace Player
 			popup.Perk = Add<Text>("Perk", popup.transform);
 			popup.Description = Add<Text>("Description", popup.transform);
 			popup.Locator = Obj("Locator", popup.transform).transform;
+			AddButton(popup.transform, "Close", popup.OnCloseClicked);
 			return popup;
 		}
 	}

@@ -25,6 +25,8 @@ namespace Player
 			compare.UserData = AddCompareData("User", compare.Popup.transform);
 			compare.FriendData = AddCompareData("Friend", compare.Popup.transform);
 			compare.TimerText = Add<Text>("Timer", compare.Popup.transform);
+			AddButton(compare.Popup.transform, "Share", compare.ShareFriendCompare);
+			AddButton(compare.Popup.transform, "Close", compare.Close);
 
 			var share = Add<SocialShareManager>("SocialShareManager", canvas);
 			share.Canvas = canvas.GetComponent<Canvas>();

@@ -71,7 +71,7 @@ namespace Tests
 				Engine.Run(3);
 				var popup = CloudConflictResolutionPopup.Instance;
 				Assert.True(popup.Popup.gameObject.activeSelf);
-				popup.ChooseServer();
+				GameCoreTests.Tap(popup.Popup.transform.Find("Server"), "Keep");
 				Engine.Run(3);
 				Assert.NotEqual(guid, game.ProfileGUID);
 				Assert.True(GameCoreTests.Room(1).Controller.IsPurchased);
@@ -138,7 +138,7 @@ namespace Tests
 				var popup = CloudConflictResolutionPopup.Instance;
 				Assert.True(popup.Popup.gameObject.activeSelf);
 				Assert.True(popup.ServerProfile.Profile.LifetimeEarnings > popup.LocalProfile.Profile.LifetimeEarnings);
-				popup.ChooseLocal();
+				GameCoreTests.Tap(popup.Popup.transform.Find("Local"), "Keep");
 				Engine.Run(3);
 				Assert.Equal(guid, game.ProfileGUID);
 				Assert.False(GameCoreTests.Room(2).Controller.IsPurchased);

@@ -13,6 +13,12 @@ namespace Tests
 			return SingletonInstance<PopupManager>.Instance.Get("OddballResultPopUp").GetComponent<OddballUIResultPopup>();
 		}
 
+		/// <summary>Taps a button of the space base screen: "Hatch" or "Collection".</summary>
+		internal static void TapSpaceBase(string name)
+		{
+			GameCoreTests.Tap(ClickerGameController.Instance.arrowSelector.ScrollingContent.SpaceBase.transform, name);
+		}
+
 		static int Unique()
 		{
 			int unique, total;
@@ -34,14 +40,14 @@ namespace Tests
 
 				// Short of gold: nothing is taken or hatched.
 				game.AddGold(oddballs.GatchaCost - 1);
-				oddballs.OnGatchaClicked();
+				TapSpaceBase("Hatch");
 				Assert.Empty(gatched);
 				Assert.False(popup.gameObject.activeSelf);
 
 				// Gold for two, but a second press while the result shows is ignored.
 				game.AddGold(oddballs.GatchaCost + 1);
-				oddballs.OnGatchaClicked();
-				oddballs.OnGatchaClicked();
+				TapSpaceBase("Hatch");
+				TapSpaceBase("Hatch");
 				Engine.Run(1);
 				Assert.Equal(new[] { false }, gatched);
 				Assert.Equal(1, Unique());
@@ -76,8 +82,8 @@ namespace Tests
 				while (!oddballs.IsAllUnlockedUpToEnvironment() && gatched.Count < 50)
 				{
 					game.AddGold(oddballs.GatchaCost);
-					oddballs.OnGatchaClicked();
-					popup.OnCloseClicked();
+					TapSpaceBase("Hatch");
+					GameCoreTests.Tap(popup, "Close");
 					Engine.Run(1);
 				}
 				Assert.Equal(new[] { true, true, true, false }, oddballs.Oddballs.Select(o => o.IsUnlocked));
@@ -105,7 +111,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.PlayBought(dir);
 				game.AddGold(OddballManager.Instance.GatchaCost);
-				OddballManager.Instance.OnGatchaClicked();
+				TapSpaceBase("Hatch");
 			});
 			Fresh.Run(() =>
 			{
@@ -114,10 +120,17 @@ namespace Tests
 				var won = OddballManager.Instance.Oddballs.Single(o => o.IsUnlocked);
 				Assert.Equal(1, won.NumOwned);
 				var collection = Object.FindObjectOfType<OddballUICollectionPopup>();
-				collection.Open();
+				TapSpaceBase("Collection");
 				Assert.EndsWith("1/4", collection.TitleText.text);
 				var item = collection.ItemContainer.GetChild((int)won.Data.Room).GetComponent<OddballUICollectionItem>();
 				Assert.True(item.OwnedContainer.activeSelf);
+				// Its item opens the oddball's own popup.
+				item.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				var individual = SingletonInstance<PopupManager>.Instance.Get("OddballIndividualPopup").GetComponent<OddballUIIndividualPopup>();
+				Assert.Equal(won.Data.Name(), individual.Name.text);
+				GameCoreTests.Tap(individual, "Close");
+				GameCoreTests.Tap(collection.Popup, "Close");
+				Assert.False(individual.gameObject.activeSelf || collection.Popup.gameObject.activeSelf);
 			});
 		}
 	}

@@ -86,11 +86,11 @@ namespace Tests
 					Assert.Equal(friend.username.Split(' ')[0], tanks.NamePlates[0].GetComponentInChildren<Text>().text);
 
 					// Tapping the filling tank opens the comparison; its share names the friend.
-					FriendCapsuleManager.Instance.OnTankClicked("0");
+					GameCoreTests.Tap(tanks, "NamePlate0");
 					var compare = FriendComparePopup.Instance;
 					Assert.True(compare.Popup.gameObject.activeSelf);
 					Assert.Equal(friend.username, compare.FriendData.Name.text);
-					compare.ShareFriendCompare();
+					GameCoreTests.Tap(compare.Popup, "Share");
 					Engine.Run(5);
 					var shared = ShareFromPopup();
 					Assert.Equal("Can you beat my base, " + friend.username.Split(' ')[0] + "? " + Links.Share(), shared.Extras["android.intent.extra.TEXT"]);
@@ -115,9 +115,9 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.Play(dir);
-				OddballSocialManager.Instance.ReuqestInvitableFriends();
+				GameCoreTests.Tap(TanksController.Instance, "InviteFriendsBtn");
 				Assert.Equal("Come and join me! " + Links.Share(), ShareFromPopup().Extras["android.intent.extra.TEXT"]);
-				GetSocialPopup.Instance.ClosePopup();
+				GameCoreTests.Tap(GetSocialPopup.Instance, "Close");
 				Assert.False(GetSocialPopup.Instance.Popup.activeSelf);
 				Assert.False(game._clickerUIController.InputShield.enabled);
 			});
@@ -132,10 +132,10 @@ namespace Tests
 				var game = GameCoreTests.Play(dir);
 				var oddballs = OddballManager.Instance;
 				game.AddGold(oddballs.GatchaCost);
-				oddballs.OnGatchaClicked();
+				OddballTests.TapSpaceBase("Hatch");
 				Engine.Run(1);
 				var won = oddballs.Oddballs.Single(o => o.IsUnlocked);
-				SingletonInstance<PopupManager>.Instance.Get("OddballResultPopUp").GetComponent<OddballUIResultPopup>().OnShareClicked();
+				GameCoreTests.Tap(SingletonInstance<PopupManager>.Instance.Get("OddballResultPopUp"), "Share");
 				Engine.Run(5);
 				Assert.Equal("Meet " + won.Data.Name() + ", my new roomie! " + Links.Share(), ShareFromPopup().Extras["android.intent.extra.TEXT"]);
 			});
