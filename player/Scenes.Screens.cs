@@ -37,9 +37,12 @@ namespace Player
 			lesson.TapToContinueButton = AddButton(lesson.transform, "TapToContinueButton", lesson.OnTutorialButtonClicked).gameObject;
 			lesson.TapToContinueDelay = 0.5f;
 
-			// Lessons wait while the permissions popup is up.
+			// Lessons wait while the permissions popup is up; its Allow asks the system through PermissionsManager.
 			var permissions = Add<PermissionsPopup>("Permissions", popups);
 			permissions.Popup = AddPopup("PermissionsPopup", permissions.transform, manager);
+			AddButton(permissions.Popup.transform, "Allow", permissions.AllowPermissions);
+			AddButton(permissions.Popup.transform, "Deny", permissions.DenyPermissions);
+			Add<PermissionsManager>("PermissionsManager", tutorials.transform.parent);
 		}
 
 		static void AddNavigation(Transform root, CasinoUISelector selector)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using com.melrilor.notifications;
 using com.unity3d.player;
@@ -76,16 +75,13 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				Player.Scenes.Start(dir);
-				Engine.Run(1);
-				var popup = AddPermissionsPopup();
-				Engine.Run(1);
-				var ui = ClickerGameController.Instance._clickerUIController;
+				var ui = GameCoreTests.Play(dir)._clickerUIController;
+				var popup = PermissionsPopup.Instance;
 				var launcher = (AdBoostPopupLauncher)ui.Buttons[1];
 				launcher.Button.isOn = true;
 				popup.ShowPopup(launcher);
 
-				popup.AllowPermissions();
+				GameCoreTests.Tap(popup.Popup, "Allow");
 				var activity = UnityPlayer.currentActivity;
 				Assert.Equal(new[] { "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE" }, activity.PendingPermissions);
 				activity.AnswerPermissionRequest(allow);
@@ -97,35 +93,14 @@ namespace Tests
 				var recorded = MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "IVI_Permission");
 				Assert.Equal(1, recorded.Metrics["InternalPopupAllowed"]);
 				Assert.Equal(allow ? 1 : 0, recorded.Metrics["SystemPopupAllowed"]);
+
+				// Denied in the popup itself: the system is not asked.
+				popup.ShowPopup(launcher);
+				GameCoreTests.Tap(popup.Popup, "Deny");
+				Assert.Null(activity.PendingPermissions);
+				Assert.False(launcher.Button.isOn || popup.Popup.gameObject.activeSelf);
+				Assert.Equal(0, MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "IVI_Permission").Metrics["InternalPopupAllowed"]);
 			});
-		}
-
-		/// <summary>The Game scene's objects the permissions popup reaches, until that scene is built.</summary>
-		static PermissionsPopup AddPermissionsPopup()
-		{
-			var game = new GameObject("Game");
-			var controller = game.AddComponent<ClickerGameController>();
-			game.AddComponent<CurrencyGeneratorManager>();
-			Player.Scenes.AddAnalytics(game);
-			new GameObject("PermissionsManager").AddComponent<PermissionsManager>();
-			new GameObject("Popups").AddComponent<PopupManager>();
-
-			var uiObject = new GameObject("ClickerUI");
-			uiObject.SetActive(false);
-			var ui = uiObject.AddComponent<ClickerUIController>();
-			ui.InputShield = uiObject.AddComponent<Touchable>();
-			var launcher = new GameObject("AdBoostButton").AddComponent<AdBoostPopupLauncher>();
-			launcher.Button = launcher.gameObject.AddComponent<DCToggle>();
-			ui.Buttons = new List<PopupLauncher> { null, launcher };
-			controller._clickerUIController = ui;
-
-			var popupObject = new GameObject("PermissionsPopup");
-			popupObject.SetActive(false);
-			var popup = popupObject.AddComponent<Popup>();
-			popup.HideMainScreen = false;
-			var permissions = popupObject.AddComponent<PermissionsPopup>();
-			permissions.Popup = popup;
-			return permissions;
 		}
 	}
 }
