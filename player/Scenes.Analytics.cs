@@ -1,8 +1,10 @@
 // The analytics part of the "Game" scene: Analytics with its two providers (Amazon Mobile Analytics
 // and AppsFlyer, assets in the project, made here) and ClickerAnalytics, which reports the game's
-// events through it.
+// events through it; and in the first scene AppsFlyerManager, which starts the SDK with the
+// AppsFlyerConfig resource, beside "AppsFlyerTrackerCallbacks", the object the SDK answers.
 using System.Collections.Generic;
 using MelriLor.Analytics;
+using MelriLor.AppsFlyerCore;
 using UnityEngine;
 
 namespace Player
@@ -26,6 +28,12 @@ namespace Player
 			var clickerAnalytics = new GameObject("ClickerAnalytics");
 			clickerAnalytics.transform.SetParent(root.transform);
 			clickerAnalytics.AddComponent<ClickerAnalytics>();
+		}
+
+		static void AddAppsFlyer(GameObject loader)
+		{
+			Obj("AppsFlyerManager", loader.transform).AddComponent<AppsFlyerManager>();
+			Obj("AppsFlyerTrackerCallbacks", loader.transform).AddComponent<AppsFlyerMelriLorCallbacks>();
 		}
 	}
 }

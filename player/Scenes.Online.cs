@@ -1,7 +1,7 @@
-// The online part of the first scene: TIRPCubedManager, FenbeLioManager and the inbox's
-// DCInboxHandler on one object under GameLoader (TIRPCubedManager and StoreMessaging find
-// FenbeLioManager with GetComponent) and SpecialEnemyMessageHandler, with the connection config
-// pointed at the game server's loopback port.
+// The online part of the first scene: TIRPCubedManager, FenbeLioManager with its upgrade handler
+// and the inbox's DCInboxHandler on one object under GameLoader (TIRPCubedManager and
+// StoreMessaging find FenbeLioManager with GetComponent) and SpecialEnemyMessageHandler, with the
+// connection config pointed at the game server's loopback port.
 using System;
 using MelriLor.Core;
 using MelriLor.FenbeLio;
@@ -30,6 +30,8 @@ namespace Player
 			Set(fenbeLio, "m_connectionConfig", config);
 			Set(fenbeLio, "m_logLevel", NetworkLogLevel.Informational);
 			Set(fenbeLio, "m_servicesUsed", Resources.Load<ServiceVersionConfig>("ServiceVersionConfig"));
+			// A refused old app version shows the game's own upgrade dialog.
+			Set(fenbeLio, "m_upgradeHandler", online.AddComponent<TIRForcedUpgradeHandler>());
 
 			// The inbox beside them: its StoreMessaging (added with it) finds FenbeLioManager with GetComponent.
 			online.AddComponent<DCInboxHandler>();

@@ -20,6 +20,10 @@ public class TIRForcedUpgradeHandler : ForceUpgradeHandler
 		LocalizationReady = false;
 	}
 
+	void Awake() {
+		LocalizationManager.Instance.onLocalizationLoaded += OnLocalizationLoaded;
+	}
+
 	public override void HandleUpgradeError(Request request)
 	{
 		// Defers the error until localization is ready so the dialog texts are translated.
@@ -30,9 +34,7 @@ public class TIRForcedUpgradeHandler : ForceUpgradeHandler
 	{
 		yield return new WaitUntil(()=> LocalizationReady);
 		
-		// This re-enters the overridden method and starts another waiting coroutine rather than
-		// calling the base handler.
-		HandleUpgradeError(request);
+		base.HandleUpgradeError(request);
 	}
 
 	public override string Title

@@ -39,6 +39,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AppsFlyerStartsWithItsConfigAndHearsTheConversionData()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Engine.Run(2);
+				Assert.Equal("{\"af_status\":\"Organic\"}", Singleton<MelriLor.AppsFlyerCore.AppsFlyerManager>.Instance.ConversionData);
+			});
+		}
+
+		[Fact]
 		public void ADamagedSaveIsReportedToCrashlytics()
 		{
 			var dir = Fresh.NewDataFolder();

@@ -139,6 +139,56 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnAppOlderThanTheServerRequiresShowsTheUpgradeDialog()
+		{
+			var dir = Fresh.NewDataFolder();
+			int port = Fresh.FreePort();
+			using (var server = Server.Start(port))
+			{
+				server.RequiredAppVersion = new Version(99, 0);
+				Fresh.Run(() =>
+				{
+					var log = new List<string>();
+					Debug.Logged += (type, text) => log.Add(text);
+					Start(dir, port);
+					Engine.Run(20);
+					Assert.Contains("AlertView: Upgrade Required | You must upgrade this app to a new version. [Proceed]", log);
+				});
+			}
+		}
+
+		[Fact]
+		public void AnInboxRewardShowsItsMessageAndIsPaidOnceClosed()
+		{
+			var dir = Fresh.NewDataFolder();
+			var idFile = Path.Combine(dir, "id");
+			int port = Fresh.FreePort();
+			using (var server = Server.Start(port))
+			{
+				Fresh.Run(() =>
+				{
+					Player.Scenes.ServerPort = port;
+					GameCoreTests.Play(dir);
+					File.WriteAllText(idFile, LoggedIn().FenbeLioID.ToString());
+				});
+				server.SendMessage(long.Parse(File.ReadAllText(idFile)), "CurrencyReward", new JsonObject { ["title"] = "Gift", ["text"] = "For you", ["PC"] = 25 });
+				Fresh.Run(() =>
+				{
+					Player.Scenes.ServerPort = port;
+					var game = GameCoreTests.Play(dir);
+					LoggedIn();
+					var inbox = UnityEngine.Object.FindObjectOfType<DCInboxPopup>();
+					Assert.True(inbox.Popup.gameObject.activeSelf);
+					Assert.Equal(("Gift", "For you", "25"), (inbox.TitleText.text, inbox.MessageText.text, inbox.PremiumCurrencyText.text));
+					Assert.Equal(0, game.CurrentGoldTotal);
+					GameCoreTests.Tap(inbox.Popup, "Close");
+					Engine.Run(2);
+					Assert.Equal(25, game.CurrentGoldTotal);
+				});
+			}
+		}
+
+		[Fact]
 		public void TheInboxEventTakesAScoreAndReadsBackItsRankAndReward()
 		{
 			var dir = Fresh.NewDataFolder();

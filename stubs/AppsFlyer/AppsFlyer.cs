@@ -1,5 +1,6 @@
 // Stand-in for the AppsFlyer SDK for Unity: the AppsFlyer calls the game makes. Nothing is sent: rich
-// events and receipts are kept in lists and logged; no answer comes back to the callback object.
+// events and receipts are kept in lists and logged. The install's conversion data comes back to the
+// callback object, as for an install no campaign brought; receipt validations get no answer.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -68,11 +69,12 @@ public class AppsFlyer
 	}
 
 	/// <summary>
-	/// The named object's methods would hear the install's conversion data; the stand-in has none,
-	/// so none comes.
+	/// The named object's method hears the install's conversion data on the next frame, as the SDK
+	/// sends it: an organic install.
 	/// </summary>
 	public static void loadConversionData(string callbackObject, string callbackMethod, string callbackFailedMethod)
 	{
+		new AsyncOperation(() => com.unity3d.player.UnityPlayer.UnitySendMessage(callbackObject, callbackMethod, "{\"af_status\":\"Organic\"}"));
 	}
 
 	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
