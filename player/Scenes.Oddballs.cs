@@ -1,7 +1,7 @@
 // The oddballs part of the "Game" scene: the hatch cost, the pool of room oddballs and one
 // RoomOddball per room, the oddball rig prefab (a template registered as the Resources prefab),
-// the individual, result and collection popups, the friend tanks at the space base, and the room
-// perks screen.
+// the individual, result and collection popups, the space base's hatch and collection buttons, the
+// friend tanks with their name plate buttons, and the room perks screen.
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,8 @@
 // The screens part of the "Game" scene: the first-run lessons (assets in Resources/Tutorials) and
-// their popup, the settings (about) screen with the sound and music toggles, the sign-in buttons and
-// the hard reset that asks first, the credits, the rate-game popup, the arrows and swipes between
-// the areas, and the seasonal events with the store's and the music's timed assets.
+// their popup, the permissions popup and PermissionsManager, the settings (about) screen with the
+// sound and music toggles, the sign-in buttons and the hard reset that asks first, the credits, the
+// rate-game popup, the arrows and swipes between the areas, and the seasonal events with the
+// store's and the music's timed assets.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
