@@ -139,25 +139,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AnAppOlderThanTheServerRequiresShowsTheUpgradeDialog()
-		{
-			var dir = Fresh.NewDataFolder();
-			int port = Fresh.FreePort();
-			using (var server = Server.Start(port))
-			{
-				server.RequiredAppVersion = new Version(99, 0);
-				Fresh.Run(() =>
-				{
-					var log = new List<string>();
-					Debug.Logged += (type, text) => log.Add(text);
-					Start(dir, port);
-					Engine.Run(20);
-					Assert.Contains("AlertView: Upgrade Required | You must upgrade this app to a new version. [Proceed]", log);
-				});
-			}
-		}
-
-		[Fact]
 		public void AnInboxRewardShowsItsMessageAndIsPaidOnceClosed()
 		{
 			var dir = Fresh.NewDataFolder();

@@ -42,8 +42,8 @@ namespace Tests
 			{
 				Player.Scenes.Start(dir);
 				Engine.Run(1);
-				int alerts = 0;
-				Debug.Logged += (type, text) => { if (text.StartsWith("AlertView:")) alerts++; };
+				var alerts = new List<string>();
+				Debug.Logged += (type, text) => { if (text.StartsWith("AlertView:")) alerts.Add(text); };
 				IRequestErrorHandler errors = Object.FindObjectOfType<FenbeLioManager>();
 				for (int i = 0; i < 2; i++)
 				{
@@ -51,7 +51,9 @@ namespace Tests
 					request.Complete(new RequestStatus(new Dictionary<string, object> { { "code", (long)Error.OldAppVersion } }), null);
 					errors.HandleErrors(request);
 				}
-				Assert.Equal(1, alerts);
+				// The game's own dialog, in the loaded texts.
+				Engine.Run(1);
+				Assert.Equal("AlertView: Upgrade Required | You must upgrade this app to a new version. [Proceed]", Assert.Single(alerts));
 			});
 		}
 	}

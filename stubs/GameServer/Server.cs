@@ -2,9 +2,8 @@
 // (src/MelriLor/FenbeLio) posts on 127.0.0.1, each reply shaped as the client's parsers read it, and
 // keeps users, their states, blobs, messages, rewards, events and scores in memory. Request
 // signatures are not checked. A refusal is {"error": {"code": 1000, "message": ...}}, the client's
-// Error.Unknown, or code 1002 (Error.OldAppVersion) for an app older than RequiredAppVersion; the
-// remote config payload is served as the engine stand-in's AssetBundle, a JSON object of asset
-// name to text.
+// Error.Unknown; the remote config payload is served as the engine stand-in's AssetBundle, a JSON
+// object of asset name to text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +19,6 @@ namespace GameServer
 	public class Server : IDisposable
 	{
 		const int c_unknownError = 1000;
-		const int c_oldAppVersion = 1002;
 		const int c_userEventType = 258;
 		const string c_payloadPath = "/payload/GameData";
 
@@ -59,9 +57,6 @@ namespace GameServer
 		/// <summary>Each leaderboard's best score per user.</summary>
 		readonly Dictionary<string, Dictionary<long, long>> m_scores = new Dictionary<string, Dictionary<long, long>>();
 		long m_lastId;
-
-		/// <summary>When set, every request from an older app version, or one naming none, is refused with code 1002.</summary>
-		public Version RequiredAppVersion;
 
 		/// <summary>
 		/// Listens on 127.0.0.1:port and serves gameDataPath (default: Resources/game_data.json beside
@@ -192,9 +187,7 @@ namespace GameServer
 				{
 					string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
 					var msg = JsonNode.Parse(body)?["msg"] as JsonObject ?? new JsonObject();
-					if (RequiredAppVersion != null && !(Version.TryParse(Str(msg["app_version"]), out var version) && version >= RequiredAppVersion))
-						reply = Error("app version too old", c_oldAppVersion).ToJsonString();
-					else lock (m_accounts)
+					lock (m_accounts)
 					{
 						Account account = m_accounts.Find(a => a.Session != null && a.Session == Str(msg["session_id"]));
 						reply = (account == null && !s_open.Contains(path) ? Error("no such session") : route(account, msg)).ToJsonString();
@@ -413,9 +406,9 @@ namespace GameServer
 			return new JsonObject { ["leaderboard"] = Array(entries.Select(a => new JsonObject { ["user_id"] = a.Id, ["score"] = scores[a.Id], ["alias"] = a.Alias, ["rank"] = Rank(scores, a.Id) })) };
 		}
 
-		static JsonObject Error(string message, int code = c_unknownError)
+		static JsonObject Error(string message)
 		{
-			return new JsonObject { ["error"] = new JsonObject { ["code"] = code, ["message"] = message } };
+			return new JsonObject { ["error"] = new JsonObject { ["code"] = c_unknownError, ["message"] = message } };
 		}
 
 		static string Hash(string text)
