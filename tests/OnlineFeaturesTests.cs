@@ -108,8 +108,10 @@ namespace Tests
 		}
 
 		/// <summary>DCInboxHandler pays and marks read only with ClickerGameController (step 7): the mark is made here.</summary>
+		/// <summary>A reward sent while playing is fetched on resume and shown; closing its popup pays it
+		/// once and marks it read, so the next resume fetches nothing.</summary>
 		[Fact]
-		public void AnInboxRewardIsFetchedOnResumeMarkedReadAndNotServedAgain()
+		public void AnInboxRewardIsFetchedOnResumeShownAndPaidOnceClosed()
 		{
 			var dir = Fresh.NewDataFolder();
 			int port = Fresh.FreePort();
@@ -117,22 +119,24 @@ namespace Tests
 			{
 				using (var server = Server.Start(port))
 				{
-					var user = StartLoggedIn(dir, port);
-					server.SendMessage(user.FenbeLioID, "CurrencyReward", new JsonObject { ["title"] = "Gift", ["PC"] = 25 });
+					Player.Scenes.ServerPort = port;
+					var game = GameCoreTests.Play(dir);
+					server.SendMessage(LoggedIn().FenbeLioID, "CurrencyReward", new JsonObject { ["title"] = "Gift", ["text"] = "For you", ["PC"] = 25 });
 					var inbox = Service<MessagingService>();
 					Assert.Empty(inbox.AllMessages);
 					Engine.SendApplicationMessage("OnApplicationPause", true);
 					Engine.SendApplicationMessage("OnApplicationPause", false);
-					Engine.Run(2);
-					var message = Assert.Single(inbox.AllMessages);
-					Assert.Equal("CurrencyReward", message.Subtype);
-					Assert.Equal(25L, message.Data["PC"]);
+					Engine.Run(5);
+					Assert.Equal("CurrencyReward", Assert.Single(inbox.AllMessages).Subtype);
+					var popup = UnityEngine.Object.FindObjectOfType<DCInboxPopup>();
+					Assert.Equal(("Gift", "For you", "25"), (popup.TitleText.text, popup.MessageText.text, popup.PremiumCurrencyText.text));
+					Assert.Equal(0, game.CurrentGoldTotal);
 
-					var read = message.MarkMessageRead();
-					Engine.Run(2);
-					Assert.True(read.IsSuccessful);
+					GameCoreTests.Tap(popup.Popup, "Close");
+					Engine.Run(5);
+					Assert.Equal(25, game.CurrentGoldTotal);
 					Engine.SendApplicationMessage("OnApplicationPause", false);
-					Engine.Run(2);
+					Engine.Run(5);
 					Assert.Empty(inbox.AllMessages);
 				}
 			});
@@ -154,40 +158,13 @@ namespace Tests
 					double gold = game.CurrentGoldTotal;
 					foreach (bool paused in new[] { true, false, true, false }) Engine.SendApplicationMessage("OnApplicationPause", paused);
 					Engine.Run(5);
+					var popup = UnityEngine.Object.FindObjectOfType<DCInboxPopup>();
+					GameCoreTests.Tap(popup.Popup, "Close");
+					Engine.Run(5);
+					Assert.False(popup.Popup.gameObject.activeSelf);
 					Assert.Equal(gold + 25, game.CurrentGoldTotal);
 				}
 			});
-		}
-
-		[Fact]
-		public void AnInboxRewardShowsItsMessageAndIsPaidOnceClosed()
-		{
-			var dir = Fresh.NewDataFolder();
-			var idFile = Path.Combine(dir, "id");
-			int port = Fresh.FreePort();
-			using (var server = Server.Start(port))
-			{
-				Fresh.Run(() =>
-				{
-					Player.Scenes.ServerPort = port;
-					GameCoreTests.Play(dir);
-					File.WriteAllText(idFile, LoggedIn().FenbeLioID.ToString());
-				});
-				server.SendMessage(long.Parse(File.ReadAllText(idFile)), "CurrencyReward", new JsonObject { ["title"] = "Gift", ["text"] = "For you", ["PC"] = 25 });
-				Fresh.Run(() =>
-				{
-					Player.Scenes.ServerPort = port;
-					var game = GameCoreTests.Play(dir);
-					LoggedIn();
-					var inbox = UnityEngine.Object.FindObjectOfType<DCInboxPopup>();
-					Assert.True(inbox.Popup.gameObject.activeSelf);
-					Assert.Equal(("Gift", "For you", "25"), (inbox.TitleText.text, inbox.MessageText.text, inbox.PremiumCurrencyText.text));
-					Assert.Equal(0, game.CurrentGoldTotal);
-					GameCoreTests.Tap(inbox.Popup, "Close");
-					Engine.Run(2);
-					Assert.Equal(25, game.CurrentGoldTotal);
-				});
-			}
 		}
 
 		[Fact]
