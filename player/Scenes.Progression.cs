@@ -71,6 +71,8 @@ namespace Player
 			screen.TutorialNodes = screen.NonTutorialNodes = new GameObject[0];
 			screen.TutorialBackgroundNodes = screen.NonTutorialBackgroundNodes = new GameObject[0];
 			screen.ApocalypseCharacterController = Add<ApocalypseCharacters>("Characters", popup.transform);
+			// The first doomsday's people: none drawn (an empty list, as a scene serializes it).
+			screen.ApocalypseCharacterController.Characters = new Character[0];
 			screen.ApocalypseLocator = Obj("ApocalypseLocator", popup.transform).transform;
 			screen.MutationHeader = Add<Text>("MutationHeader", popup.transform);
 			screen.MutationBonus = Add<Text>("MutationBonus", popup.transform);

@@ -46,6 +46,9 @@ namespace Player
 		{
 			selector.PreviousButton.onClick.AddListener(selector.ShiftLeft);
 			selector.NextButton.onClick.AddListener(selector.ShiftRight);
+			// The rockets, shown at either end once space is unlocked, fly to the space base.
+			selector.RocketButton.onClick.AddListener(selector.ShiftLeft);
+			selector.RightRocketButton.onClick.AddListener(selector.ShiftRight);
 			// Each swipe clip calls the scroller back halfway, to swap the areas, and at its end.
 			foreach (var name in new[] { "screen_left_to_right", "screen_right_to_left" })
 			{

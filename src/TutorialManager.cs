@@ -184,6 +184,8 @@ public class TutorialManager : MonoBehaviour
 		if( upgradeCount >= 280 )
 		{
 			StartTutorial( Tutorial.TutorialType.UnlockDoomsday );
+			// Once that one is read, the lesson that needs it opens the doomsday screen for the first doomsday.
+			StartTutorial( Tutorial.TutorialType.CauseDoomsday );
 		}
 
 		if (upgradeCount >= 320 )

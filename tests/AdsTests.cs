@@ -62,6 +62,8 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				GameCoreTests.PlayBought(dir);
+				// The welcome back waits for a player past the doomsday lessons.
+				ScreensTests.PastTheDoomsdayLessons();
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
 			Fresh.Run(() =>
@@ -75,23 +77,9 @@ namespace Tests
 				KeyValueStorage.Flush();
 				double saved = Convert.ToDouble(profile["CurrentCashTotal"]);
 
-				// The welcome back waits for a player past the doomsday lessons.
 				Player.Scenes.Start(dir);
 				for (int i = 0; i < 600 && TutorialManager.Instance == null; i++) Engine.RunFrame();
-				var lessons = TutorialManager.Instance;
-				foreach (var type in new[] { Tutorial.TutorialType.CauseDoomsday, Tutorial.TutorialType.DoomsdayIntro })
-				{
-					var lesson = lessons.Tutorials.Find(t => t.Type == type);
-					if (lesson == null)
-					{
-						lesson = ScriptableObject.CreateInstance<Tutorial>();
-						lesson.Type = type;
-						lesson.ObjectID = type.ToString();
-						lessons.Tutorials.Add(lesson);
-					}
-					lesson.ForceComplete(lessons);
-				}
-				var welcome = lessons.ClickerUIController.WelcomeBackObject;
+				var welcome = TutorialManager.Instance.ClickerUIController.WelcomeBackObject;
 				for (int i = 0; i < 600 && !welcome.gameObject.activeSelf; i++) Engine.RunFrame();
 				Assert.True(welcome.gameObject.activeSelf);
 

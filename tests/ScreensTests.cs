@@ -17,6 +17,21 @@ namespace Tests
 			button.onClick.Invoke();
 		}
 
+		/// <summary>Taps the lessons on until the one of this type is read.</summary>
+		static void ReadLessonsUntil(Tutorial.TutorialType type)
+		{
+			for (int i = 0; i < 10 && !TutorialManager.Instance.IsComplete(type); i++) TapLesson();
+			Assert.True(TutorialManager.Instance.IsComplete(type));
+		}
+
+		/// <summary>Marks the doomsday lessons read, as a player past the first doomsday has them (its clips end them).</summary>
+		internal static void PastTheDoomsdayLessons()
+		{
+			var lessons = TutorialManager.Instance;
+			foreach (var type in new[] { Tutorial.TutorialType.CauseDoomsday, Tutorial.TutorialType.DoomsdayIntro })
+				lessons.Tutorials.Find(t => t.Type == type).ForceComplete(lessons);
+		}
+
 		static Button SettingsButton(Popup screen, string name)
 		{
 			return screen.GetComponentsInChildren<Button>(true).First(b => b.name == name);
@@ -54,6 +69,87 @@ namespace Tests
 				Assert.True(TutorialManager.Instance.IsComplete(Tutorial.TutorialType.FirstRoom));
 				Assert.Null(TutorialManager.Instance.CurrentTutorial);
 				Assert.False(TutorialManager.Instance.Popup.gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void ThreeRoomsBoughtOpenTheBoostScreen()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.Play(dir);
+				game.AddCash(500);
+				Engine.Run(1);
+				for (int i = 0; i < 3; i++) GameCoreTests.Room(i).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				Assert.Equal(3, CurrencyGeneratorManager.Instance.NumGeneratorsUnlocked);
+				ReadLessonsUntil(Tutorial.TutorialType.UnlockPressureGauge);
+				Assert.True(game._clickerUIController.Buttons[1].Button.interactable);
+			});
+		}
+
+		[Fact]
+		public void ReadingTheDoomsdayLessonOpensTheDoomsdayScreenForTheFirstDoomsday()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.PlayBought(dir);
+				game.LifeTimeUpgrades = 280;
+				var lessons = TutorialManager.Instance;
+				ReadLessonsUntil(Tutorial.TutorialType.UnlockDoomsday);
+				Engine.Run(5);
+				Assert.Equal(Tutorial.TutorialType.CauseDoomsday, lessons.CurrentTutorial.Type);
+				var screen = Object.FindObjectOfType<DoomsdayScreenController>();
+				Assert.True(screen.NUFEvent);
+
+				// Its two lines read, the lesson opens the cover; the red button's tap is the first doomsday.
+				TapLesson();
+				TapLesson();
+				Engine.Run(5);
+				screen.GetComponentsInChildren<Button>().First(b => b.name == "RedButton").onClick.Invoke();
+				Assert.False(game.GetComponent<CanvasGroup>().interactable);
+				// The lesson's own doomsday keeps the run; the doomsday's clips then end it and start DoomsdayIntro.
+				Assert.Equal(0, game.LifeTimeResets);
+				Assert.True(lessons.IsInProgress(Tutorial.TutorialType.CauseDoomsday));
+			});
+		}
+
+		[Fact]
+		public void ReadingTheSpaceLessonShowsTheRocketToTheSpaceBaseAndItsLesson()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.PlayBought(dir);
+				PastTheDoomsdayLessons();
+				game.LifeTimeUpgrades = 450;
+				ReadLessonsUntil(Tutorial.TutorialType.UnlockSpace);
+				var selector = game.arrowSelector;
+				Assert.True(selector.RocketButton.gameObject.activeSelf);
+
+				selector.RocketButton.onClick.Invoke();
+				Engine.Run(10);
+				Assert.Equal(ClickerGameController.GameMainState.SpaceBase, game.MainState);
+				Assert.True(selector.ScrollingContent.SpaceBase.activeSelf);
+				ReadLessonsUntil(Tutorial.TutorialType.GoToSpace);
+			});
+		}
+
+		[Fact]
+		public void ReadingTheMissionsLessonShowsTheMissionsButton()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.PlayBought(dir);
+				PastTheDoomsdayLessons();
+				var missions = game.arrowSelector.MonkeyMissionsButton.gameObject;
+				game.LifeTimeUpgrades = 700;
+				ReadLessonsUntil(Tutorial.TutorialType.UnlockEnvironment);
+				Assert.False(missions.activeInHierarchy);
+				ReadLessonsUntil(Tutorial.TutorialType.Missions);
+				Assert.True(missions.activeInHierarchy);
 			});
 		}
 
@@ -122,10 +218,10 @@ namespace Tests
 			{
 				var game = GameCoreTests.Play(dir);
 				GameCoreTests.Room(0).OnPurchaseButtonClicked();
+				PastTheDoomsdayLessons();
 				// The arrows show once the lesson that this many rooms bought brings on is read.
 				game.LifeTimeUpgrades = 400;
-				var lessons = TutorialManager.Instance;
-				for (int i = 0; i < 5 && !lessons.IsUnlocked(TutorialManager.Unlockable.Enviroments); i++) TapLesson();
+				ReadLessonsUntil(Tutorial.TutorialType.UnlockEnvironment);
 				var selector = game.arrowSelector;
 				Assert.True(selector.gameObject.activeInHierarchy);
 
