@@ -67,9 +67,8 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				GameCoreTests.PlayBought(dir);
 				// The welcome back waits for a player past the doomsday lessons.
-				ScreensTests.PastTheDoomsdayLessons();
+				ScreensTests.PlayFirstDoomsday(GameCoreTests.PlayBought(dir));
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
 			Fresh.Run(() =>

@@ -24,12 +24,31 @@ namespace Tests
 			Assert.True(TutorialManager.Instance.IsComplete(type));
 		}
 
-		/// <summary>Marks the doomsday lessons read, as a player past the first doomsday has them (its clips end them).</summary>
-		internal static void PastTheDoomsdayLessons()
+		/// <summary>Plays the lessons to the first doomsday: the red button's tap on the screen the
+		/// CauseDoomsday lesson opens, then the clips that end it and bring on DoomsdayIntro, read too.</summary>
+		internal static void PlayFirstDoomsday(ClickerGameController game)
 		{
 			var lessons = TutorialManager.Instance;
-			foreach (var type in new[] { Tutorial.TutorialType.CauseDoomsday, Tutorial.TutorialType.DoomsdayIntro })
-				lessons.Tutorials.Find(t => t.Type == type).ForceComplete(lessons);
+			game.LifeTimeUpgrades = System.Math.Max(game.LifeTimeUpgrades, 280);
+			ReadLessonsUntil(Tutorial.TutorialType.UnlockDoomsday);
+			Engine.Run(5);
+			Assert.Equal(Tutorial.TutorialType.CauseDoomsday, lessons.CurrentTutorial.Type);
+			var screen = Object.FindObjectOfType<DoomsdayScreenController>();
+			Assert.True(screen.NUFEvent);
+
+			// Its two lines read, the lesson opens the cover; the red button's tap is the first doomsday.
+			TapLesson();
+			TapLesson();
+			Engine.Run(5);
+			screen.GetComponentsInChildren<Button>().First(b => b.name == "RedButton").onClick.Invoke();
+			Assert.False(game.GetComponent<CanvasGroup>().interactable);
+			// The lesson's own doomsday keeps the run; the doomsday's clips then end it and start DoomsdayIntro.
+			Assert.Equal(0, game.LifeTimeResets);
+			for (int i = 0; i < 300 && !lessons.IsInProgress(Tutorial.TutorialType.DoomsdayIntro); i++) Engine.RunFrame();
+			Assert.True(lessons.IsComplete(Tutorial.TutorialType.CauseDoomsday));
+			ReadLessonsUntil(Tutorial.TutorialType.DoomsdayIntro);
+			Engine.Run(5);
+			Assert.True(game.GetComponent<CanvasGroup>().interactable);
 		}
 
 		static Button SettingsButton(Popup screen, string name)
@@ -89,29 +108,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ReadingTheDoomsdayLessonOpensTheDoomsdayScreenForTheFirstDoomsday()
+		public void TheDoomsdayLessonsLeadToTheFirstDoomsdayAndOpenTheSettings()
 		{
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.PlayBought(dir);
-				game.LifeTimeUpgrades = 280;
-				var lessons = TutorialManager.Instance;
-				ReadLessonsUntil(Tutorial.TutorialType.UnlockDoomsday);
-				Engine.Run(5);
-				Assert.Equal(Tutorial.TutorialType.CauseDoomsday, lessons.CurrentTutorial.Type);
-				var screen = Object.FindObjectOfType<DoomsdayScreenController>();
-				Assert.True(screen.NUFEvent);
-
-				// Its two lines read, the lesson opens the cover; the red button's tap is the first doomsday.
-				TapLesson();
-				TapLesson();
-				Engine.Run(5);
-				screen.GetComponentsInChildren<Button>().First(b => b.name == "RedButton").onClick.Invoke();
-				Assert.False(game.GetComponent<CanvasGroup>().interactable);
-				// The lesson's own doomsday keeps the run; the doomsday's clips then end it and start DoomsdayIntro.
-				Assert.Equal(0, game.LifeTimeResets);
-				Assert.True(lessons.IsInProgress(Tutorial.TutorialType.CauseDoomsday));
+				var settings = game._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Settings].Button;
+				Assert.False(settings.interactable);
+				PlayFirstDoomsday(game);
+				Assert.True(settings.interactable);
 			});
 		}
 
@@ -122,7 +128,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.PlayBought(dir);
-				PastTheDoomsdayLessons();
+				PlayFirstDoomsday(game);
 				game.LifeTimeUpgrades = 450;
 				ReadLessonsUntil(Tutorial.TutorialType.UnlockSpace);
 				var selector = game.arrowSelector;
@@ -143,7 +149,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.PlayBought(dir);
-				PastTheDoomsdayLessons();
+				PlayFirstDoomsday(game);
 				var missions = game.arrowSelector.MonkeyMissionsButton.gameObject;
 				game.LifeTimeUpgrades = 700;
 				ReadLessonsUntil(Tutorial.TutorialType.UnlockEnvironment);
@@ -240,7 +246,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.Play(dir);
 				GameCoreTests.Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
-				PastTheDoomsdayLessons();
+				PlayFirstDoomsday(game);
 				// The arrows show once the lesson that this many rooms bought brings on is read.
 				game.LifeTimeUpgrades = 400;
 				ReadLessonsUntil(Tutorial.TutorialType.UnlockEnvironment);
