@@ -59,7 +59,7 @@ namespace Player
 			AddAnalytics(root);
 			var achievements = Add<Achievements.AchievementManager>("AchievementManager", root.transform);
 			achievements.Enabled = true;
-			AddMissions(root, achievements);
+			AddMissions(root, achievements, popups.transform, popupManager);
 			// No clips: nothing is played.
 			Add<SoundManager>("SoundManager", root.transform).soundList = new SoundList();
 			var shop = Add<ShopManager>("ShopManager", root.transform);

@@ -49,8 +49,8 @@ public class HighConversionMission : Mission
 
     public override string GetProgress()
     {
-        // Progress is fixed text and does not track the real total.
-        return "0 / 1";
+        // The target is met in one step, so the progress is done or not.
+        return base.Complete ? "1 / 1" : "0 / 1";
     }
 
     public void OnMutantsChanged()

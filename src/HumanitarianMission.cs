@@ -56,8 +56,8 @@ public class HumanitarianMission : Mission
 
     public override string GetProgress()
     {
-        // Fixed progress text; the real value is not shown.
-        return "0 / 1";
+        // The target is met in one step, so the progress is done or not.
+        return base.Complete ? "1 / 1" : "0 / 1";
     }
 
     public override string GetDescription()
