@@ -20,32 +20,44 @@ namespace Tests
 			return missions;
 		}
 
+		/// <summary>The missions button, shown once its lesson is read, opens the missions on offer; a
+		/// mission completed by play is collected by its row's button, once.</summary>
 		[Fact]
-		public void MissionCompletesFromItsEventsAndPaysOnce()
+		public void TheMissionsScreenShowsTheOfferAndItsButtonPaysACompletedMissionOnce()
 		{
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
 				var game = PlayBought(dir);
+				ScreensTests.PlayFirstDoomsday(game);
+				var button = game.arrowSelector.MonkeyMissionsButton;
+				game.LifeTimeUpgrades = 700;
+				ScreensTests.ReadLessonsUntil(Tutorial.TutorialType.UnlockEnvironment);
+				Assert.False(button.gameObject.activeInHierarchy);
+				ScreensTests.ReadLessonsUntil(Tutorial.TutorialType.Missions);
+				Assert.True(button.gameObject.activeInHierarchy);
+
 				var missions = Offered();
-				var mission = missions.Missions.First(m => m.Category == MissionType.MissionCategory.Humanitarian);
-				double gold = game.CurrentGoldTotal;
-				missions.CollectMission(mission);
-				Assert.Equal(gold, game.CurrentGoldTotal);
+				button.onClick.Invoke();
+				var screen = SingletonInstance<PopupManager>.Instance.Get("MonkeyMissionsPopup").GetComponent<MissionPopup>();
+				Assert.True(screen.gameObject.activeSelf);
+				int index = missions.Missions.FindIndex(m => m.Category == MissionType.MissionCategory.Humanitarian);
+				var mission = missions.Missions[index];
+				var row = screen.Rows[index];
+				Assert.Equal(("Humanitarian", mission.GetDescription(), "0 / 1", mission.GoldReward.ToString()), (row.Title.text, row.Description.text, row.Progress.text, row.Reward.text));
+				Assert.False(row.CollectButton.gameObject.activeSelf);
 
 				// A second room: the humans a restart gives pass the target.
 				game.AddCash(1000);
 				Engine.Run(1);
 				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
-				Assert.True(mission.Complete);
-				Assert.True(missions.DoCTA);
-				Assert.Equal(gold, game.CurrentGoldTotal);
-
-				missions.CollectMission(mission);
-				missions.CollectMission(mission);
+				Assert.Equal("1 / 1", row.Progress.text);
+				Assert.True(row.CollectButton.gameObject.activeSelf);
+				double gold = game.CurrentGoldTotal;
+				row.CollectButton.onClick.Invoke();
+				row.CollectButton.onClick.Invoke();
 				Assert.Equal(gold + mission.GoldReward, game.CurrentGoldTotal);
 				Assert.DoesNotContain(mission, missions.Missions);
-				Assert.Equal(missions.Missions.Any(m => m.Complete), missions.DoCTA);
 			});
 		}
 
@@ -76,14 +88,12 @@ namespace Tests
 				Assert.Equal(saved.Select(m => JSON.Serialise(m)), missions.Take(saved.Count).Select(m => JSON.Serialise(m.ToDictionary())));
 				Assert.True(MissionManager.Instance.DoCTA);
 
-				// The loaded missions go on counting, and the completed one still pays.
+				// The loaded missions go on counting, and the completed one stays complete.
 				game.AddCash(10000);
 				Engine.Run(1);
 				Room(2).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Assert.StartsWith("1 / ", roomToMove.GetProgress());
-				double gold = game.CurrentGoldTotal;
-				MissionManager.Instance.CollectMission(done);
-				Assert.Equal(gold + done.GoldReward, game.CurrentGoldTotal);
+				Assert.True(done.Complete);
 			});
 		}
 

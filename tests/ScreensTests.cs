@@ -18,7 +18,7 @@ namespace Tests
 		}
 
 		/// <summary>Taps the lessons on until the one of this type is read.</summary>
-		static void ReadLessonsUntil(Tutorial.TutorialType type)
+		internal static void ReadLessonsUntil(Tutorial.TutorialType type)
 		{
 			for (int i = 0; i < 10 && !TutorialManager.Instance.IsComplete(type); i++) TapLesson();
 			Assert.True(TutorialManager.Instance.IsComplete(type));
@@ -139,23 +139,6 @@ namespace Tests
 				Assert.Equal(ClickerGameController.GameMainState.SpaceBase, game.MainState);
 				Assert.True(selector.ScrollingContent.SpaceBase.activeSelf);
 				ReadLessonsUntil(Tutorial.TutorialType.GoToSpace);
-			});
-		}
-
-		[Fact]
-		public void ReadingTheMissionsLessonShowsTheMissionsButton()
-		{
-			var dir = Fresh.NewDataFolder();
-			Fresh.Run(() =>
-			{
-				var game = GameCoreTests.PlayBought(dir);
-				PlayFirstDoomsday(game);
-				var missions = game.arrowSelector.MonkeyMissionsButton.gameObject;
-				game.LifeTimeUpgrades = 700;
-				ReadLessonsUntil(Tutorial.TutorialType.UnlockEnvironment);
-				Assert.False(missions.activeInHierarchy);
-				ReadLessonsUntil(Tutorial.TutorialType.Missions);
-				Assert.True(missions.activeInHierarchy);
 			});
 		}
 
