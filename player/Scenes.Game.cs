@@ -88,7 +88,7 @@ namespace Player
 			effects.BronzeUpgradeEffect = effects.SilverUpgradeEffect = effects.GoldUpgradeEffect = effects.PlatinumUpgradeEffect = upgrade.gameObject;
 
 			AddSector(canvas.transform, templates.transform);
-			AddPresents(root.transform, templates.transform);
+			AddPresents(root.transform, popups.transform, popupManager, templates.transform);
 			AddOddballs(root, canvas.transform, popups.transform, popupManager, templates.transform);
 			AddScreens(root.transform, popups.transform, popupManager);
 			AddSocial(root.transform, canvas.transform, popups.transform, popupManager);

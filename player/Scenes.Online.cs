@@ -35,7 +35,7 @@ namespace Player
 
 			// The inbox beside them: its StoreMessaging (added with it) finds FenbeLioManager with GetComponent.
 			online.AddComponent<DCInboxHandler>();
-			// RemoteConfigManager hands the special enemy payload to it here.
+			// RemoteConfigManager hands the special enemy payload to it here, DCInboxHandler its message.
 			online.AddComponent<SpecialEnemyMessageHandler>();
 
 			online.SetActive(true);

@@ -1,7 +1,8 @@
 // The presents part of the "Game" scene: FairieManager's tuning and templates (three pests named by
-// the pest types the missions count, the IVI drone, blank particles) and IncidentsManager's incident
-// resources, one per kind in the Incidents table, each holding its health display, the trigger that
-// taps it down and its prize display.
+// the pest types the missions count, the IVI drone, blank particles), the special enemy that the
+// remote config's bundle names with its popup, and IncidentsManager's incident resources, one per
+// kind in the Incidents table, each holding its health display, the trigger that taps it down and
+// its prize display.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,7 +13,7 @@ namespace Player
 		static readonly string[] s_incidentResources = { "incident_spiders", "incident_fire", "incident_zombies" };
 
 		/// <summary>Sets up the FairieManager and IncidentsManager under root, with their templates under templates.</summary>
-		static void AddPresents(Transform root, Transform templates)
+		static void AddPresents(Transform root, Transform popups, PopupManager manager, Transform templates)
 		{
 			var fairies = root.GetComponentInChildren<FairieManager>(true);
 			fairies.IVIDroneMultiplierValue = 2;
@@ -30,6 +31,26 @@ namespace Player
 			fairies.IviTemplate = AddPresent<IVIPresent>("char_ivi_drone", ClickerConstants.Prize.Video, templates);
 			// The drone's explosion shows its particles halfway.
 			fairies.IviTemplate.Animation.GetClip("death").AddEvent(new AnimationEvent { functionName = "EnableDeathParticles", time = 0.5f });
+
+			// The special enemy, a prefab of the remote config's bundle: each tap but the last plays its hit
+			// clip and pays; its death clip pays the last tap and opens its popup at the end.
+			var enemy = AddPresent<SpecialEnemy>("char_special_enemy", ClickerConstants.Prize.Gold, templates);
+			enemy.prizeAmount = 1;
+			enemy.m_numTaps = 3;
+			enemy.AnalyticsEventName = "SpecialEnemy";
+			enemy.PopupText = "A guest monster came by!";
+			enemy.PopupURL = "https://example.com/guest-monster";
+			enemy.Animator = enemy.gameObject.AddComponent<Animator>();
+			enemy.Animator.AddClip(Clip("hit", 0.5f), enemy.HitAnimation);
+			enemy.Animator.AddClip(Clip("death", 1, "OnDeathParticles", "OnDeathAnimationFinished"), enemy.DeathAnimation);
+			Engine.RegisterBundleAsset(enemy.name, enemy.gameObject);
+			// Its popup stays active to be found; the popup itself is a child.
+			var enemyPopup = Add<SpecialEnemyPopup>("SpecialEnemyPopup", popups);
+			enemyPopup.Popup = AddPopup("GuestMonsterPopup", enemyPopup.transform, manager);
+			enemyPopup.Text = Add<Text>("Text", enemyPopup.Popup.transform);
+			enemyPopup.Image = Add<Image>("Image", enemyPopup.Popup.transform);
+			AddButton(enemyPopup.Popup.transform, "Confirm", enemyPopup.OnConfirmClicked);
+			AddButton(enemyPopup.Popup.transform, "Cancel", enemyPopup.OnCancelClicked);
 
 			var incidents = root.GetComponentInChildren<IncidentsManager>(true);
 			foreach (var name in s_incidentResources)

@@ -14,6 +14,7 @@ public class DCInboxHandler : MonoBehaviour
 	{
 		CurrencyReward,
 		OddballReward,
+		SpecialEnemy,
 		MaxType
 	}
 	
@@ -174,6 +175,10 @@ public class DCInboxHandler : MonoBehaviour
 					
 					case MessageSubtype.OddballReward:
 						yield return StartCoroutine(HandleOddballRewardMessage(message));
+						break;
+
+					case MessageSubtype.SpecialEnemy:
+						yield return StartCoroutine(GetComponent<SpecialEnemyMessageHandler>().ProcessMessage(message));
 						break;
 				}
 			} else {

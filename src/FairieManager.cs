@@ -218,6 +218,7 @@ public class FairieManager : MonoBehaviour
                 SpecialEnemySector = sector.SectorIndex;
                 sector.SpecialPresentLocator.gameObject.SetActive(true);
                 m_specialEnemy.Initialise(this, SpecialEnemySector, 0f);
+                Debug.Log("Special enemy " + enemy.name + " spawned in sector " + SpecialEnemySector);
             }
         }
 

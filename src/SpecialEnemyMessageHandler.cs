@@ -66,7 +66,7 @@ public class SpecialEnemyMessageHandler : MonoBehaviour
 		SavePayloadData();
 	}
 
-	// Should never be called as remote config is a priority messages
+	// The inbox hands a SpecialEnemy message here: its frequency and expiry; the remote config brings the payload.
 	public IEnumerator ProcessMessage(Message message)
 	{	
 		// The expiry is stored as milliseconds since the Unix epoch, as read back in

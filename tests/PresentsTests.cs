@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -83,6 +84,50 @@ namespace Tests
 				var next = FairieManager.Instance.GetEarliestSpawnedFairy(0);
 				Tap(next);
 				Assert.Equal(new[] { next.name + " in 0" }, squashed);
+			});
+		}
+
+		/// <summary>The server's SpecialEnemy resource names the template and its inbox message gives the
+		/// frequency: the special enemy comes on it, takes its taps (each hit pays, the last through its
+		/// death clip, three times), pays once, and its popup opens.</summary>
+		[Fact]
+		public void SpecialEnemyFromTheServerSpawnsOnItsFrequencyIsTappedToDeathPaysOnceAndOpensItsPopup()
+		{
+			var dir = Fresh.NewDataFolder();
+			int port = Fresh.FreePort();
+			Fresh.Run(() =>
+			{
+				using (var server = GameServer.Server.Start(port))
+				{
+					server.SendAppMessage("SpecialEnemy", new JsonObject { ["frequency_timer"] = 0.5 }, 60);
+					Player.Scenes.ServerPort = port;
+					var game = GameCoreTests.PlayBought(dir);
+					// Its template and frequency are in once the game is ready; it comes 30 s after.
+					SpecialEnemy enemy = null;
+					int frames = 0;
+					for (; frames < 320 && enemy == null; frames++)
+					{
+						Engine.RunFrame();
+						enemy = Object.FindObjectOfType<SpecialEnemy>();
+					}
+					Assert.InRange(frames, 295, 310);
+					Assert.Equal(0, FairieManager.Instance.SpecialEnemySector);
+
+					// Two hits pay its 1 gold each; the third tap's death clip pays it three times, once.
+					double gold = game.CurrentGoldTotal;
+					for (int i = 0; i < 4; i++) Tap(enemy);
+					Assert.Equal(gold + 2, game.CurrentGoldTotal);
+					Engine.Run(20);
+					Assert.True(enemy == null);
+					Assert.Equal(gold + 5, game.CurrentGoldTotal);
+					Assert.Equal(-1, FairieManager.Instance.SpecialEnemySector);
+
+					var popup = SingletonInstance<SpecialEnemyPopup>.Instance;
+					Assert.True(popup.Popup.gameObject.activeSelf);
+					Assert.Equal("A guest monster came by!", popup.Text.text);
+					GameCoreTests.Tap(popup.Popup, "Confirm");
+					Assert.Contains("https://example.com/guest-monster", Application.OpenedUrls);
+				}
 			});
 		}
 

@@ -1,8 +1,10 @@
 // Stand-in for the game's online server, started from the command line:
 //   dotnet run --project stubs/GameServer -- --port P [--game-data FILE]
 // It listens on 127.0.0.1:P until Ctrl+C; FILE is the game_data served as the remote config
-// (default: the bundled src/Resources/game_data.json copied beside the build).
+// (default: the bundled src/Resources/game_data.json copied beside the build). Every user's inbox
+// holds a SpecialEnemy message for a day: the special enemy comes every minute.
 using System;
+using System.Text.Json.Nodes;
 using System.Threading;
 
 namespace GameServer
@@ -20,8 +22,9 @@ namespace GameServer
 			}
 			var stop = new ManualResetEventSlim();
 			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
-			using (Server.Start(port, gameData))
+			using (var server = Server.Start(port, gameData))
 			{
+				server.SendAppMessage("SpecialEnemy", new JsonObject { ["frequency_timer"] = 1 }, 24 * 60);
 				Console.WriteLine("GameServer: listening on http://127.0.0.1:" + port + " (Ctrl+C ends it)");
 				stop.Wait();
 			}

@@ -2,8 +2,9 @@
 // (src/MelriLor/FenbeLio) posts on 127.0.0.1, each reply shaped as the client's parsers read it, and
 // keeps users, their states, blobs, messages, rewards, events and scores in memory. Request
 // signatures are not checked. A refusal is {"error": {"code": 1000, "message": ...}}, the client's
-// Error.Unknown; the remote config payload is served as the engine stand-in's AssetBundle, a JSON
-// object of asset name to text.
+// Error.Unknown; each remote config payload is served as the engine stand-in's AssetBundle, a JSON
+// object of asset name to text: "GameData" holds game_data, "SpecialEnemy" names the special
+// enemy's template that the player registers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +21,8 @@ namespace GameServer
 	{
 		const int c_unknownError = 1000;
 		const int c_userEventType = 258;
-		const string c_payloadPath = "/payload/GameData";
+		const string c_payloadPath = "/payload/";
+		const string c_specialEnemyTemplate = "char_special_enemy";
 
 		/// <summary>URLs answered without a session.</summary>
 		static readonly HashSet<string> s_open = new HashSet<string>
@@ -47,8 +49,10 @@ namespace GameServer
 
 		readonly HttpListener m_listener = new HttpListener();
 		readonly string m_address;
-		readonly string m_bundle;
-		readonly string m_gameDataHash;
+		/// <summary>Each remote config resource's payload, by resource name.</summary>
+		readonly Dictionary<string, string> m_bundles;
+		/// <summary>Messages to every user, served in each inbox.</summary>
+		readonly List<JsonObject> m_appMessages = new List<JsonObject>();
 		readonly Dictionary<string, Func<Account, JsonObject, JsonNode>> m_routes;
 		readonly List<Account> m_accounts = new List<Account>();
 		readonly List<Blob> m_blobs = new List<Blob>();
@@ -86,6 +90,12 @@ namespace GameServer
 			lock (m_accounts) Deliver(m_accounts.Find(a => a.Id == userId), 0, subtype, data, 0, eventId);
 		}
 
+		/// <summary>Puts a message in every user's inbox until it expires.</summary>
+		public void SendAppMessage(string subtype, JsonObject data, long expiryMinutes)
+		{
+			lock (m_accounts) m_appMessages.Add(NewMessage(0, subtype, data, expiryMinutes, 0));
+		}
+
 		/// <summary>Adds a limited-time event with its own leaderboard; rewards go by lb_min_rank..lb_max_rank.</summary>
 		public long AddEvent(JsonObject data, DateTime start, DateTime end, JsonArray rewards = null)
 		{
@@ -110,8 +120,11 @@ namespace GameServer
 			m_address = "http://127.0.0.1:" + port;
 			m_listener.Prefixes.Add(m_address + "/");
 			string gameData = File.ReadAllText(gameDataPath);
-			m_bundle = new JsonObject { ["game_data"] = gameData }.ToJsonString();
-			m_gameDataHash = Hash(gameData);
+			m_bundles = new Dictionary<string, string>
+			{
+				["GameData"] = new JsonObject { ["game_data"] = gameData }.ToJsonString(),
+				["SpecialEnemy"] = new JsonObject { [c_specialEnemyTemplate] = "prefab" }.ToJsonString(),
+			};
 			m_routes = new Dictionary<string, Func<Account, JsonObject, JsonNode>>
 			{
 				["/handshake"] = (a, msg) => new JsonObject { ["address"] = m_address },
@@ -179,9 +192,9 @@ namespace GameServer
 			try
 			{
 				Func<Account, JsonObject, JsonNode> route;
-				if (context.Request.HttpMethod == "GET" && path == c_payloadPath)
+				if (context.Request.HttpMethod == "GET" && path.StartsWith(c_payloadPath))
 				{
-					reply = m_bundle;
+					if (!m_bundles.TryGetValue(path.Substring(c_payloadPath.Length), out reply)) status = 404;
 				}
 				else if (context.Request.HttpMethod == "POST" && m_routes.TryGetValue(path, out route))
 				{
@@ -213,13 +226,17 @@ namespace GameServer
 
 		JsonNode AppConfig(Account account, JsonObject msg)
 		{
+			return new JsonObject { ["resources"] = Array(m_bundles.Select(b => Resource(b.Key, Hash(b.Value)))) };
+		}
+
+		JsonObject Resource(string name, string hash)
+		{
 			var payload = new JsonObject
 			{
-				["guid"] = m_gameDataHash, ["id"] = 1, ["url"] = m_address + c_payloadPath, ["hash"] = m_gameDataHash,
-				["alias"] = "game_data", ["crc"] = Convert.ToUInt32(m_gameDataHash.Substring(0, 8), 16), ["version"] = 1,
+				["guid"] = hash, ["id"] = 1, ["url"] = m_address + c_payloadPath + name, ["hash"] = hash,
+				["alias"] = name, ["crc"] = Convert.ToUInt32(hash.Substring(0, 8), 16), ["version"] = 1,
 			};
-			var resource = new JsonObject { ["resource_name"] = "GameData", ["resource_version"] = m_gameDataHash, ["key_values"] = new JsonObject(), ["payload"] = payload };
-			return new JsonObject { ["resources"] = new JsonArray(resource) };
+			return new JsonObject { ["resource_name"] = name, ["resource_version"] = hash, ["key_values"] = new JsonObject(), ["payload"] = payload };
 		}
 
 		/// <summary>A guid login gets its token here; other logins bring theirs.</summary>
@@ -313,21 +330,27 @@ namespace GameServer
 		{
 			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			account.Messages.RemoveAll(m => Num(m["expires"]) != 0 && Num(m["expires"]) < now);
-			return new JsonObject { ["user"] = Array(account.Messages.Select(m => m.DeepClone())) };
+			m_appMessages.RemoveAll(m => Num(m["expires"]) != 0 && Num(m["expires"]) < now);
+			return new JsonObject { ["app"] = Array(m_appMessages.Select(m => m.DeepClone())), ["user"] = Array(account.Messages.Select(m => m.DeepClone())) };
 		}
 
-		/// <summary>Expiry is kept in milliseconds since the epoch, as DCInboxHandler reads it; 0 never expires.</summary>
 		JsonNode Deliver(Account to, long type, string subtype, JsonObject data, long expiryMinutes, long eventId)
 		{
 			if (to == null) return Error("no such user");
+			to.Messages.Add(NewMessage(type, subtype, data, expiryMinutes, eventId));
+			return new JsonObject();
+		}
+
+		/// <summary>Expiry is kept in milliseconds since the epoch, as DCInboxHandler reads it; 0 never expires.</summary>
+		JsonObject NewMessage(long type, string subtype, JsonObject data, long expiryMinutes, long eventId)
+		{
 			var message = new JsonObject
 			{
 				["guid"] = Guid.NewGuid().ToString("N"), ["id"] = ++m_lastId, ["type"] = type, ["data"] = data?.DeepClone() ?? new JsonObject(),
 				["expires"] = expiryMinutes > 0 ? DateTimeOffset.UtcNow.AddMinutes(expiryMinutes).ToUnixTimeMilliseconds() : 0, ["event_id"] = eventId,
 			};
 			if (subtype != null) message["subtype"] = subtype;
-			to.Messages.Add(message);
-			return new JsonObject();
+			return message;
 		}
 
 		JsonNode CreateReward(Account account, JsonObject msg)

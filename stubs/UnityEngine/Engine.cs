@@ -20,6 +20,7 @@ namespace UnityEngine
 		static readonly List<ScriptableObject> s_assets = new List<ScriptableObject>();
 		static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, Object> s_prefabs = new Dictionary<string, Object>();
+		internal static readonly Dictionary<string, Object> s_bundleAssets = new Dictionary<string, Object>();
 		static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 
 		/// <summary>Game seconds each frame advances.</summary>
@@ -44,6 +45,9 @@ namespace UnityEngine
 
 		/// <summary>Makes a prefab built by the player (kept under an inactive object) what Resources.Load gives for path.</summary>
 		public static void RegisterPrefab(string path, GameObject prefab) { s_prefabs[path] = prefab; }
+
+		/// <summary>Makes a template built by the player what an AssetBundle naming it gives (a bundle's prefab).</summary>
+		public static void RegisterBundleAsset(string name, GameObject template) { s_bundleAssets[name] = template; }
 
 		internal static void BuildScene(string name)
 		{

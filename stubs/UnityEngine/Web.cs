@@ -1,7 +1,8 @@
 // Stand-in for Unity's WWW, WWWForm, AssetBundle and Caching. WWW makes a real HTTP request
 // through HttpClient; isDone turns true at the first frame start after the answer (or the failure)
 // is in, never in the frame that made the request, as in Unity. An AssetBundle here
-// is the plainest form the remote config payload needs: a JSON object of asset name to text.
+// is the plainest form the remote config payload needs: a JSON object of asset name to text; a name
+// that the player registered (Engine.RegisterBundleAsset) stands for its template, a prefab.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -145,13 +146,14 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			string text;
-			if (!m_assets.TryGetValue(name, out text) || !type.IsAssignableFrom(typeof(TextAsset))) return null;
-			return new TextAsset(text) { name = name };
+			Object template;
+			if (!m_assets.TryGetValue(name, out text)) return null;
+			if (Engine.s_bundleAssets.TryGetValue(name, out template)) return type.IsInstanceOfType(template) ? template : null;
+			return type.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(text) { name = name } : null;
 		}
-		/// <summary>Bundles carry no prefabs here: only text assets.</summary>
 		public T[] LoadAllAssets<T>() where T : Object
 		{
-			return typeof(T).IsAssignableFrom(typeof(TextAsset)) ? m_assets.Keys.Select(k => LoadAsset<T>(k)).ToArray() : new T[0];
+			return m_assets.Keys.Select(k => LoadAsset<T>(k)).Where(a => !(a is null)).ToArray();
 		}
 		public void Unload(bool unloadAllLoadedObjects) { m_assets.Clear(); }
 	}
