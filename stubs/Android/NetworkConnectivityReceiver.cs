@@ -8,11 +8,8 @@ namespace com.melrilor
 {
 	public class NetworkConnectivityReceiver
 	{
-		public static string ReceiverName;
-
 		public static void SetReceiverName(string name)
 		{
-			ReceiverName = name;
 		}
 
 		public static bool IsConnected()

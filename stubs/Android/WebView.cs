@@ -1,5 +1,5 @@
 // Stand-in for the game's Java web view (com.melrilor.web.WebView). Nothing is drawn or fetched:
-// the page asked for and whether the view is shown are kept and logged.
+// the page asked for is kept and logged when the view is shown or hidden.
 using UnityEngine;
 
 namespace com.melrilor.web
@@ -7,7 +7,6 @@ namespace com.melrilor.web
 	public class WebView
 	{
 		public string Url;
-		public bool Visible;
 
 		public bool Initialise(string messageObject, string closedMethod, string loadedMethod, string errorMethod)
 		{
@@ -20,7 +19,6 @@ namespace com.melrilor.web
 
 		public void SetVisible(bool visible)
 		{
-			Visible = visible;
 			Debug.Log("WebView: " + (visible ? "shown " : "hidden ") + Url);
 		}
 

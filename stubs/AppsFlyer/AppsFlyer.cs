@@ -1,5 +1,5 @@
 // Stand-in for the AppsFlyer SDK for Unity: the AppsFlyer calls the game makes. Nothing is sent: rich
-// events and receipts are kept in lists and logged; no answer comes back to the callback object.
+// events are kept in a list and logged, receipts logged; no answer comes back to the callback object.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -15,48 +15,23 @@ public class AppsFlyer
 		public Dictionary<string, string> Values;
 	}
 
-	/// <summary>
-	/// One validateReceipt call.
-	/// </summary>
-	public class Receipt
-	{
-		public string PublicKey;
-		public string PurchaseData;
-		public string Signature;
-		public string Price;
-		public string Currency;
-		public Dictionary<string, string> AdditionalParameters;
-	}
-
 	private static List<RichEvent> s_trackedEvents = new List<RichEvent>();
-	private static List<Receipt> s_validatedReceipts = new List<Receipt>();
-	private static string s_devKey;
-	private static string s_appId;
-	private static bool s_isDebug;
 
 	/// <summary>
 	/// Every trackRichEvent call, oldest first.
 	/// </summary>
 	public static List<RichEvent> TrackedEvents { get { return s_trackedEvents; } }
 
-	/// <summary>
-	/// Every validateReceipt call, oldest first.
-	/// </summary>
-	public static List<Receipt> ValidatedReceipts { get { return s_validatedReceipts; } }
-
 	public static void init(string devKey)
 	{
-		s_devKey = devKey;
 	}
 
 	public static void setAppID(string appID)
 	{
-		s_appId = appID;
 	}
 
 	public static void setIsDebug(bool shouldEnable)
 	{
-		s_isDebug = shouldEnable;
 	}
 
 	/// <summary>
@@ -83,15 +58,6 @@ public class AppsFlyer
 
 	public static void validateReceipt(string publicKey, string purchaseData, string signature, string price, string currency, Dictionary<string, string> additionalParameters)
 	{
-		s_validatedReceipts.Add(new Receipt
-		{
-			PublicKey = publicKey,
-			PurchaseData = purchaseData,
-			Signature = signature,
-			Price = price,
-			Currency = currency,
-			AdditionalParameters = additionalParameters
-		});
 		Debug.Log("AppsFlyer: validate receipt " + purchaseData + " price " + price + " " + currency);
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for Fabric's Crashlytics SDK for Unity: nothing is sent; log lines and custom exceptions are
-// kept in lists and logged.
+// Stand-in for Fabric's Crashlytics SDK for Unity: nothing is sent; log lines are logged, custom
+// exceptions kept in a list and logged.
 using System.Collections.Generic;
 using System.Diagnostics;
 
@@ -14,16 +14,9 @@ namespace Fabric.Crashlytics
 		{
 			public string Name;
 			public string Reason;
-			public string StackTrace;
 		}
 
-		private static List<string> s_logLines = new List<string>();
 		private static List<CustomException> s_customExceptions = new List<CustomException>();
-
-		/// <summary>
-		/// Every Log call, oldest first.
-		/// </summary>
-		public static List<string> LogLines { get { return s_logLines; } }
 
 		/// <summary>
 		/// Every RecordCustomException call, oldest first.
@@ -32,13 +25,12 @@ namespace Fabric.Crashlytics
 
 		public static void Log(string message)
 		{
-			s_logLines.Add(message);
 			UnityEngine.Debug.Log("Crashlytics: " + message);
 		}
 
 		public static void RecordCustomException(string name, string reason, string stackTraceString)
 		{
-			s_customExceptions.Add(new CustomException { Name = name, Reason = reason, StackTrace = stackTraceString });
+			s_customExceptions.Add(new CustomException { Name = name, Reason = reason });
 			UnityEngine.Debug.Log("Crashlytics: custom exception " + name + ": " + reason + "\n" + stackTraceString);
 		}
 

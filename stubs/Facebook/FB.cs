@@ -2,7 +2,7 @@
 // who play come from facebook.json in the data folder ({"id", "name", "friends": [{"id", "name"}]});
 // without it a local user with no friends. Login succeeds for that user (unless a test cancels it)
 // and is kept in the data folder, so Init restores it on the next start as the SDK's cached token
-// does; app requests and feed shares are kept in lists and answered as sent.
+// does; app requests are kept in a list, and they and feed shares are answered as sent.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,21 +37,6 @@ namespace Facebook.Unity
 		public string Message;
 		public string[] To;
 		public string Data;
-		public string Title;
-		public string ObjectId;
-	}
-
-	/// <summary>
-	/// A feed post as the game sent it.
-	/// </summary>
-	public class FeedShareSent
-	{
-		public string ToId;
-		public Uri Link;
-		public string LinkName;
-		public string LinkCaption;
-		public string LinkDescription;
-		public Uri Picture;
 	}
 
 	/// <summary>
@@ -78,8 +63,6 @@ namespace Facebook.Unity
 		public static bool CancelLogins;
 
 		public static readonly List<AppRequestSent> AppRequests = new List<AppRequestSent>();
-
-		public static readonly List<FeedShareSent> FeedShares = new List<FeedShareSent>();
 
 		public static bool IsInitialized { get; private set; }
 
@@ -202,19 +185,19 @@ namespace Facebook.Unity
 		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds,
 			int? maxRecipients, string data, string title, Action<IAppRequestResult> callback)
 		{
-			SendAppRequest(new AppRequestSent { Message = message, To = ToArray(to), Data = data, Title = title }, callback);
+			SendAppRequest(new AppRequestSent { Message = message, To = ToArray(to), Data = data }, callback);
 		}
 
 		public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to,
 			string data, string title, Action<IAppRequestResult> callback)
 		{
-			SendAppRequest(new AppRequestSent { Message = message, To = ToArray(to), Data = data, Title = title, ObjectId = objectId }, callback);
+			SendAppRequest(new AppRequestSent { Message = message, To = ToArray(to), Data = data }, callback);
 		}
 
 		public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<object> filters,
 			IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, Action<IAppRequestResult> callback)
 		{
-			SendAppRequest(new AppRequestSent { Message = message, Data = data, Title = title, ObjectId = objectId }, callback);
+			SendAppRequest(new AppRequestSent { Message = message, Data = data }, callback);
 		}
 
 		/// <summary>
@@ -242,8 +225,7 @@ namespace Facebook.Unity
 			FacebookResult result = new FacebookResult(null, "No user is logged in");
 			if (IsLoggedIn)
 			{
-				FeedShares.Add(new FeedShareSent { ToId = toId, Link = link, LinkName = linkName, LinkCaption = linkCaption, LinkDescription = linkDescription, Picture = picture });
-				result = new FacebookResult(JsonSerializer.Serialize(new Dictionary<string, object> { { "id", UserId() + "_" + FeedShares.Count } }), null);
+				result = new FacebookResult(JsonSerializer.Serialize(new Dictionary<string, object> { { "id", UserId() + "_1" } }), null);
 			}
 			if (callback != null)
 				callback(result);

@@ -15,7 +15,7 @@ namespace GooglePlayGames
 	{
 		private static PlayGamesPlatform s_instance;
 
-		private readonly PlayGamesLocalUser m_localUser;
+		private readonly LocalUser m_localUser = new LocalUser();
 		private readonly ISavedGameClient m_savedGameClient = new SavedGameClient();
 
 		/// <summary>
@@ -28,10 +28,7 @@ namespace GooglePlayGames
 		/// <summary>Each achievement's progress as last reported while signed in.</summary>
 		public readonly Dictionary<string, double> Reported = new Dictionary<string, double>();
 
-		private PlayGamesPlatform()
-		{
-			m_localUser = new PlayGamesLocalUser(this);
-		}
+		private PlayGamesPlatform() { }
 
 		public static PlayGamesPlatform Instance
 		{
@@ -67,18 +64,13 @@ namespace GooglePlayGames
 			return m_localUser.authenticated;
 		}
 
-		public ILocalUser localUser { get { return m_localUser; } }
+		public LocalUser localUser { get { return m_localUser; } }
 
-		public void Authenticate(ILocalUser user, Action<bool> callback)
+		public void Authenticate(LocalUser user, Action<bool> callback)
 		{
 			m_localUser.authenticated = true;
-			Debug.Log("PlayGamesPlatform: signed in as " + m_localUser.userName);
+			Debug.Log("PlayGamesPlatform: signed in");
 			callback?.Invoke(true);
-		}
-
-		public void Authenticate(ILocalUser user, Action<bool, string> callback)
-		{
-			Authenticate(user, success => callback?.Invoke(success, null));
 		}
 
 		/// <summary>
@@ -102,33 +94,6 @@ namespace GooglePlayGames
 			callback?.Invoke(true);
 		}
 
-		public void LoadAchievements(Action<IAchievement[]> callback)
-		{
-			var list = new List<IAchievement>();
-			foreach (var p in Reported) list.Add(new Achievement { id = p.Key, percentCompleted = p.Value });
-			callback?.Invoke(list.ToArray());
-		}
-
-		public IAchievement CreateAchievement() { return new Achievement(); }
-		public void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback) { callback?.Invoke(new IUserProfile[0]); }
-		public void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback) { callback?.Invoke(new IAchievementDescription[0]); }
-		public void ReportScore(long score, string board, Action<bool> callback) { callback?.Invoke(IsAuthenticated()); }
-		public void LoadScores(string leaderboardID, Action<IScore[]> callback) { callback?.Invoke(new IScore[0]); }
-		public ILeaderboard CreateLeaderboard() { return null; }
 		public void ShowAchievementsUI() { Debug.Log("PlayGamesPlatform: achievements shown, " + Reported.Count + " reported"); }
-		public void ShowLeaderboardUI() { Debug.Log("PlayGamesPlatform: leaderboards shown"); }
-		public void LoadFriends(ILocalUser user, Action<bool> callback) { callback?.Invoke(IsAuthenticated()); }
-		public void LoadScores(ILeaderboard board, Action<bool> callback) { callback?.Invoke(IsAuthenticated()); }
-		public bool GetLoading(ILeaderboard board) { return false; }
-
-		private class Achievement : IAchievement
-		{
-			public string id { get; set; }
-			public double percentCompleted { get; set; }
-			public bool completed { get { return percentCompleted >= 100.0; } }
-			public bool hidden { get { return false; } }
-			public DateTime lastReportedDate { get { return DateTime.Now; } }
-			public void ReportProgress(Action<bool> callback) { Instance.ReportProgress(id, percentCompleted, callback); }
-		}
 	}
 }

@@ -36,8 +36,6 @@ namespace UnityEngine
 		/// <summary>Wraps a stand-in instance as the Java object the game sees.</summary>
 		public AndroidJavaObject(object instance) { m_instance = instance; m_class = instance.GetType(); }
 
-		public object Instance { get { return m_instance; } }
-
 		internal static Type FindClass(string className)
 		{
 			var name = className.Replace('/', '.').Replace('$', '+');
@@ -96,20 +94,11 @@ namespace UnityEngine
 			throw new AndroidJavaException("java.lang.NoSuchFieldError: " + m_class.FullName + "." + fieldName);
 		}
 
-		void SetField(bool isStatic, string fieldName, object value)
-		{
-			var flags = BindingFlags.Public | (isStatic ? BindingFlags.Static : BindingFlags.Instance);
-			var f = m_class.GetField(fieldName, flags);
-			if (f == null) throw new AndroidJavaException("java.lang.NoSuchFieldError: " + m_class.FullName + "." + fieldName);
-			f.SetValue(isStatic ? null : m_instance, value is AndroidJavaObject o ? o.m_instance : value);
-		}
-
 		public void Call(string methodName, params object[] args) { Invoke(false, methodName, args); }
 		public T Call<T>(string methodName, params object[] args) { return (T)Wrap(Invoke(false, methodName, args), typeof(T)); }
 		public void CallStatic(string methodName, params object[] args) { Invoke(true, methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return (T)Wrap(Invoke(true, methodName, args), typeof(T)); }
 		public T Get<T>(string fieldName) { return (T)Wrap(Field(false, fieldName), typeof(T)); }
-		public void Set<T>(string fieldName, T val) { SetField(false, fieldName, val); }
 		public T GetStatic<T>(string fieldName) { return (T)Wrap(Field(true, fieldName), typeof(T)); }
 
 		public IntPtr GetRawObject()
@@ -130,7 +119,6 @@ namespace UnityEngine
 
 	public static class AndroidJNIHelper
 	{
-		public static bool debug { get; set; }
 		public static T ConvertFromJNIArray<T>(IntPtr array)
 		{
 			var o = AndroidJavaObject.FromHandle(array);

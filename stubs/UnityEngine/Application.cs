@@ -19,21 +19,15 @@ namespace UnityEngine
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
-	public enum StackTraceLogType { None, ScriptOnly, Full }
+	public enum StackTraceLogType { ScriptOnly = 1 }
 
 	public interface ILogger
 	{
-		bool logEnabled { get; set; }
-		LogType filterLogType { get; set; }
-		void Log(object message);
 		void LogWarning(string tag, object message);
 	}
 
 	class ConsoleLogger : ILogger
 	{
-		public bool logEnabled { get; set; } = true;
-		public LogType filterLogType { get; set; } = LogType.Log;
-		public void Log(object message) { Debug.Log(message); }
 		public void LogWarning(string tag, object message) { Debug.LogWarning(tag + ": " + message); }
 	}
 
@@ -47,23 +41,18 @@ namespace UnityEngine
 
 		static void Write(LogType type, object message)
 		{
-			if (!s_logger.logEnabled) return;
 			string text = message == null ? "Null" : message.ToString();
 			Console.WriteLine("[" + type + "] " + text);
 			Logged?.Invoke(type, text);
 		}
 
 		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
 		public static void Break() { }
 	}
 
@@ -82,14 +71,11 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isFocused { get; internal set; } = true;
-		public static string version { get { return "1.0.0"; } }
 		public static string identifier { get { return "com.melrilor.clicker"; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static StackTraceLogType stackTraceLogType { get; set; }
 		public static string persistentDataPath { get { return Folder("persistent"); } }
 		public static string temporaryCachePath { get { return Folder("cache"); } }
-		public static string dataPath { get { return Folder("app"); } }
 
 		static string Folder(string name)
 		{
@@ -105,9 +91,7 @@ namespace UnityEngine
 			Engine.QuitRequested = true;
 		}
 
-		/// <summary>URLs opened by the game, in order (the phone would open the browser or store).</summary>
-		public static readonly List<string> OpenedUrls = new List<string>();
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); OpenedUrls.Add(url); }
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot " + filename); }
 		public static void CaptureScreenshot(string filename, int superSize) { CaptureScreenshot(filename); }
 	}
@@ -140,22 +124,11 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			JsonElement e;
 			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? (int)e.GetDouble() : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			JsonElement e;
-			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : defaultValue;
-		}
-		public static string GetString(string key, string defaultValue = "")
-		{
-			JsonElement e;
-			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
 		public static void Save()
 		{
@@ -170,10 +143,8 @@ namespace UnityEngine
 		public static int height { get; set; } = 1920;
 	}
 
-	public enum DeviceType { Unknown, Handheld, Console }
-
 	public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended = 3 }
 
 	public struct Touch
 	{
@@ -216,12 +187,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Assertions
 {
-	public static class Assert
-	{
-		public static bool raiseExceptions = true;
-		static void Fail(string message) { if (raiseExceptions) throw new AssertionException(message ?? "Assertion failed"); Debug.LogError(message); }
-		public static void IsNull(object value, string message = null) { if (value != null && !(value is Object o && o == null)) Fail(message); }
-	}
-
-	public class AssertionException : System.Exception { public AssertionException(string message) : base(message) { } }
+	/// <summary>The game only imports the namespace; a namespace is seen from another assembly only through a type in it.</summary>
+	public static class Assert { }
 }

@@ -67,7 +67,7 @@ namespace UnityEngine
 
 		// ---------------------------------------------------------------- registry
 
-		internal static void Register(GameObject go) { go.m_scene = ActiveSceneName; s_objects.Add(go); }
+		internal static void Register(GameObject go) { s_objects.Add(go); }
 		internal static void AssetCreated(ScriptableObject so) { s_assets.Add(so); }
 		internal static void DontDestroyOnLoad(Object target)
 		{
@@ -281,7 +281,7 @@ namespace UnityEngine
 				if (pair.Value is Component comp) CopyCollections(comp, map);
 			cloneRoot.name = srcGo.name + "(Clone)";
 			cloneRoot.transform.m_parent = null;
-			foreach (var pair in map) if (pair.Value is GameObject g) { g.m_scene = ActiveSceneName; s_objects.Add(g); }
+			foreach (var pair in map) if (pair.Value is GameObject g) s_objects.Add(g);
 			if (parent != null) { cloneRoot.transform.m_parent = parent; parent.m_children.Add(cloneRoot.transform); }
 			foreach (var pair in map)
 				if (pair.Value is MonoBehaviour mb) { mb.m_awoken = mb.m_started = mb.m_onEnableCalled = false; s_behaviours.Add(mb); }
@@ -584,8 +584,6 @@ namespace UnityEngine
 		static readonly List<AsyncOperation> s_pending = new List<AsyncOperation>();
 		internal Action m_work;
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
 
 		internal AsyncOperation(Action work) { m_work = work; s_pending.Add(this); }

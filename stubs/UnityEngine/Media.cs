@@ -14,17 +14,16 @@ namespace UnityEngine
 		public TextureWrapMode wrapMode { get; set; }
 	}
 
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureWrapMode { Repeat }
 	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture2D : Texture
 	{
 		Color[] m_pixels;
-		public TextureFormat format { get; private set; }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 			m_pixels = new Color[width * height];
 		}
 		public static Texture2D whiteTexture { get { return new Texture2D(4, 4); } }
@@ -33,50 +32,34 @@ namespace UnityEngine
 		public void SetPixels32(Color32[] colors) { m_pixels = colors.Select(c => (Color)c).ToArray(); }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public bool Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; return true; }
 		/// <summary>A blank image: a small fixed PNG-like byte header with the size.</summary>
 		public byte[] EncodeToPNG() { return BitConverter.GetBytes(width).Concat(BitConverter.GetBytes(height)).ToArray(); }
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 	}
 
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width, rect.height, 0)); } }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture == null ? "" : texture.name }; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { rect = rect, name = texture == null ? "" : texture.name }; }
 	}
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-		public Shader shader { get; set; }
-		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; foreach (var p in source.m_values) m_values[p.Key] = p.Value; }
-		public void SetFloat(string name, float value) { m_values[name] = value; }
-		public float GetFloat(string name) { object v; return m_values.TryGetValue(name, out v) ? (float)v : 0f; }
-		public void SetVector(string name, Vector4 value) { m_values[name] = value; }
-		public void SetTextureOffset(string name, Vector2 value) { m_values[name + "_ST"] = value; }
-		public void SetInt(string name, int value) { m_values[name] = (float)value; }
+		public Material(Shader shader) { }
+		public void SetFloat(string name, float value) { }
+		public void SetVector(string name, Vector4 value) { }
+		public void SetTextureOffset(string name, Vector2 value) { }
 	}
 
 	public class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
-		public Bounds bounds { get; set; }
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
+		public void Clear() { }
 	}
 
 	public class Renderer : Component
@@ -86,9 +69,7 @@ namespace UnityEngine
 		public Material material { get { return m_material ?? (m_material = new Material((Shader)null)); } set { m_material = value; } }
 		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -96,7 +77,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 
 	[Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
@@ -104,14 +84,10 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? FindObjectOfType<Camera>(); } }
-		public static Camera current { get { return main; } }
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public DepthTextureMode depthTextureMode { get; set; }
-		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
 		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(p, Vector3.forward); }
 	}
@@ -124,13 +100,10 @@ namespace UnityEngine
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
 		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public float scaleFactor { get; set; } = 1f;
 	}
 
 	public class CanvasGroup : Behaviour
 	{
-		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
 	}
 
@@ -140,7 +113,6 @@ namespace UnityEngine
 
 	public static class RectTransformUtility
 	{
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
 			var r = rect.rect; var p = rect.position;
@@ -312,9 +284,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public int frequency { get; set; } = 44100;
-		public int channels { get; set; } = 2;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return new AudioClip { name = name, length = (float)lengthSamples / frequency, channels = channels, frequency = frequency }; }
 	}
 
 	/// <summary>Keeps what it was told to play; a clip "plays" for its length in game time.</summary>
@@ -328,13 +297,11 @@ namespace UnityEngine
 		public float panStereo { get; set; }
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public int priority { get; set; } = 128;
 		public float time { get; set; }
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public bool isPlaying { get { return !m_paused && m_playEnd >= 0f && (loop || Time.time < m_playEnd); } }
 
 		public void Play() { m_paused = false; m_playEnd = Time.time + (clip == null ? 0f : clip.length / Math.Max(0.01f, Math.Abs(pitch))); }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { m_playEnd = -1f; }
 	}
 
@@ -342,27 +309,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool m_playing;
-		public bool isPlaying { get { return m_playing; } }
-		public float duration { get; set; } = 1f;
-		public bool loop { get; set; }
-		public MainModule main { get { return new MainModule(this); } }
-		public void Play() { m_playing = true; }
-		public void Play(bool withChildren) { m_playing = true; }
-		public void Stop() { m_playing = false; }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public bool IsAlive() { return m_playing; }
-		public bool IsAlive(bool withChildren) { return m_playing; }
-
-		public struct MainModule
-		{
-			readonly ParticleSystem m_ps;
-			internal MainModule(ParticleSystem ps) { m_ps = ps; }
-			public bool loop { get { return m_ps.loop; } set { m_ps.loop = value; } }
-			public float duration { get { return m_ps.duration; } }
-		}
-
+		public void Play() { }
 	}
 
 	// ---------------------------------------------------------------- text asset
@@ -370,16 +317,12 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly string m_text;
-		readonly byte[] m_bytes;
 		public TextAsset() : this("") { }
-		public TextAsset(string text) { m_text = text; m_bytes = System.Text.Encoding.UTF8.GetBytes(text); }
-		internal TextAsset(byte[] bytes) { m_bytes = bytes; m_text = System.Text.Encoding.UTF8.GetString(bytes); }
+		public TextAsset(string text) { m_text = text; }
+		internal TextAsset(byte[] bytes) { m_text = System.Text.Encoding.UTF8.GetString(bytes); }
 		public string text { get { return m_text; } }
-		public byte[] bytes { get { return m_bytes; } }
 		public override string ToString() { return m_text; }
 	}
-
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }
 
 namespace UnityEngine.Audio

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform m_parent;
@@ -15,7 +13,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public bool hasChanged { get; set; }
 
 		public Vector3 position
@@ -25,8 +22,6 @@ namespace UnityEngine
 		}
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 		public Vector3 forward { get { return Vector3.forward; } }
-		public Vector3 up { get { return Vector3.up; } }
-		public Vector3 right { get { return Vector3.right; } }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value); } }
 		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
@@ -118,7 +113,7 @@ namespace UnityEngine
 namespace UnityEngine
 {
 	[System.Flags]
-	public enum DrivenTransformProperties { None = 0, ScaleX = 0x400, ScaleY = 0x800, ScaleZ = 0x1000 }
+	public enum DrivenTransformProperties { ScaleX = 0x400, ScaleY = 0x800, ScaleZ = 0x1000 }
 
 	/// <summary>Records which properties of which RectTransforms a component drives; no editor here.</summary>
 	public struct DrivenRectTransformTracker

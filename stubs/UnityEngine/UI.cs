@@ -14,7 +14,7 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-	public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
+	public enum UnityEventCallState { Off, RuntimeOnly = 2 }
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -84,10 +84,8 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		readonly EventSystem m_eventSystem;
-		public BaseEventData(EventSystem eventSystem) { m_eventSystem = eventSystem; }
+		public BaseEventData(EventSystem eventSystem) { }
 		public bool used { get; private set; }
-		public void Use() { used = true; }
 		public void Reset() { used = false; }
 	}
 
@@ -98,17 +96,12 @@ namespace UnityEngine.EventSystems
 		public float distance, index;
 		public int depth, sortingLayer, sortingOrder;
 		public Vector2 screenPosition;
-		public void Clear() { this = default(RaycastResult); }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public bool dragging { get; set; }
-		public InputButton button { get; set; }
 	}
 
 	public interface IEventSystemHandler { }
@@ -129,16 +122,8 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		public static EventSystem current { get; set; }
-		public GameObject currentSelectedGameObject { get; private set; }
 		protected override void OnEnable() { if (current == null) current = this; }
 		protected override void OnDisable() { if (current == this) current = null; }
-		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
-		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { currentSelectedGameObject = selected; }
-		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-		{
-			raycastResults.Clear();
-			foreach (var r in FindObjectsOfType<BaseRaycaster>()) r.Raycast(eventData, raycastResults);
-		}
 	}
 
 	public abstract class BaseRaycaster : UIBehaviour
@@ -152,29 +137,18 @@ namespace UnityEngine.UI
 {
 	public struct UIVertex
 	{
-		public Vector3 position, normal;
-		public Color32 color;
 	}
 
-	public class VertexHelper : IDisposable
+	public class VertexHelper
 	{
-		readonly List<UIVertex> m_verts = new List<UIVertex>();
-		readonly List<int> m_indices = new List<int>();
-		public void Clear() { m_verts.Clear(); m_indices.Clear(); }
-		public void Dispose() { Clear(); }
+		public void Clear() { }
 	}
-
-	public interface ICanvasElement { Transform transform { get; } void Rebuild(CanvasUpdate executing); }
-	public enum CanvasUpdate { Prelayout, Layout }
-	public interface IMaskable { void RecalculateMasking(); }
 
 	/// <summary>Holds color and material; raycast is true while active (no geometry).</summary>
 	[RequireComponent(typeof(CanvasRenderer))]
-	public abstract class Graphic : UIBehaviour, ICanvasElement
+	public abstract class Graphic : UIBehaviour
 	{
 		public virtual Color color { get; set; } = Color.white;
-		public virtual Material material { get; set; }
-		public virtual Texture mainTexture { get { return null; } }
 		public bool raycastTarget { get; set; } = true;
 		public int depth { get { return 0; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
@@ -183,61 +157,37 @@ namespace UnityEngine.UI
 		public virtual void SetVerticesDirty() { }
 		public virtual void SetMaterialDirty() { }
 		public virtual void SetLayoutDirty() { }
-		public virtual void Rebuild(CanvasUpdate update) { using (var vh = new VertexHelper()) OnPopulateMesh(vh); }
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled; }
 		[Obsolete] protected virtual void OnFillVBO(List<UIVertex> vbo) { }
 		[Obsolete] protected virtual void OnPopulateMesh(Mesh m) { }
-		protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
+		protected virtual void OnPopulateMesh(VertexHelper vh) { }
 	}
 
-	public abstract class MaskableGraphic : Graphic, IMaskable
+	public abstract class MaskableGraphic : Graphic
 	{
-		public virtual void RecalculateMasking() { }
 	}
 
 	public class Text : MaskableGraphic
 	{
 		string m_text = "";
 		public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
-		public TextAnchor alignment { get; set; }
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
 		public Sprite sprite { get; set; }
 		public Sprite overrideSprite { get { return m_override ?? sprite; } set { m_override = value; } }
 		Sprite m_override;
-		public Type type { get; set; }
 		public float fillAmount { get; set; } = 1f;
-		public override Texture mainTexture { get { return overrideSprite == null ? null : overrideSprite.texture; } }
 	}
 
 	public class RawImage : MaskableGraphic
 	{
-		public Texture texture { get; set; }
 		public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
-		public override Texture mainTexture { get { return texture; } }
-	}
-
-	[Serializable]
-	public struct ColorBlock
-	{
-		public Color normalColor, highlightedColor, pressedColor, disabledColor;
-		public float colorMultiplier, fadeDuration;
-		public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.grey, disabledColor = Color.grey, colorMultiplier = 1, fadeDuration = 0.1f }; } }
-	}
-
-	[Serializable]
-	public struct Navigation
-	{
-		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Explicit = 4 }
-		public Mode mode { get; set; }
 	}
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 		protected enum SelectionState { Normal, Highlighted, Pressed, Disabled }
 
 		bool m_interactable = true;
@@ -246,16 +196,10 @@ namespace UnityEngine.UI
 			get { return m_interactable; }
 			set { if (m_interactable == value) return; m_interactable = value; DoStateTransition(currentSelectionState, false); }
 		}
-		public Transition transition { get; set; } = Transition.ColorTint;
-		public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-		public Graphic targetGraphic { get; set; }
-		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-		public Animator animator { get { return GetComponent<Animator>(); } }
 		protected SelectionState currentSelectionState { get { return m_interactable ? SelectionState.Normal : SelectionState.Disabled; } }
 
 		public virtual bool IsInteractable() { return m_interactable && isActiveAndEnabled; }
 		protected virtual void DoStateTransition(SelectionState state, bool instant) { }
-		public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
 		public virtual void OnPointerDown(PointerEventData eventData) { }
 		public virtual void OnPointerUp(PointerEventData eventData) { }
 		public virtual void OnPointerEnter(PointerEventData eventData) { }
@@ -287,7 +231,6 @@ namespace UnityEngine.UI
 		bool m_isOn;
 		ToggleGroup m_group;
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-		public Graphic graphic { get; set; }
 		public ToggleGroup group
 		{
 			get { return m_group; }
@@ -308,30 +251,11 @@ namespace UnityEngine.UI
 		public virtual void OnSubmit(BaseEventData eventData) { if (IsInteractable()) isOn = !isOn; }
 	}
 
-	public class Slider : Selectable
-	{
-		[Serializable] public class SliderEvent : UnityEvent<float> { }
-		float m_value;
-		public float minValue { get; set; }
-		public float maxValue { get; set; } = 1f;
-		public bool wholeNumbers { get; set; }
-		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-		public float value
-		{
-			get { return m_value; }
-			set { var v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, minValue, maxValue); if (v == m_value) return; m_value = v; onValueChanged.Invoke(v); }
-		}
-	}
-
 	public class InputField : Selectable
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 		string m_text = "";
 		public string text { get { return m_text; } set { m_text = value ?? ""; onValueChanged.Invoke(m_text); } }
-		public Text textComponent { get; set; }
-		public Graphic placeholder { get; set; }
-		public bool isFocused { get; private set; }
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 	}
 
@@ -342,10 +266,6 @@ namespace UnityEngine.UI
 
 		Vector2 m_normalizedPosition;
 		public RectTransform content { get; set; }
-		public RectTransform viewport { get; set; }
-		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
-		public bool inertia { get; set; } = true;
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 		public Vector2 normalizedPosition
 		{
@@ -359,7 +279,6 @@ namespace UnityEngine.UI
 		public virtual void OnEndDrag(PointerEventData eventData) { }
 		public virtual void OnScroll(PointerEventData data) { }
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
-		public virtual void Rebuild(CanvasUpdate executing) { }
 	}
 
 	public class GraphicRaycaster : BaseRaycaster
@@ -379,7 +298,6 @@ namespace UnityEngine.UI
 	{
 		public Vector2 referenceResolution { get; set; } = new Vector2(1080, 1920);
 		public float matchWidthOrHeight { get; set; }
-		public float scaleFactor { get; set; } = 1f;
 	}
 
 	public interface ILayoutElement { }
@@ -392,7 +310,6 @@ namespace UnityEngine.UI
 
 	public abstract class LayoutGroup : UIBehaviour, ILayoutElement
 	{
-		public RectOffset padding { get; set; } = new RectOffset();
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -404,7 +321,6 @@ namespace UnityEngine.UI
 
 	public abstract class BaseMeshEffect : UIBehaviour
 	{
-		protected Graphic graphic { get { return GetComponent<Graphic>(); } }
 	}
 
 	public class Shadow : BaseMeshEffect
@@ -413,17 +329,4 @@ namespace UnityEngine.UI
 	}
 
 	public class Outline : Shadow { }
-}
-
-namespace UnityEngine
-{
-	[Serializable]
-	public class RectOffset
-	{
-		public int left, right, top, bottom;
-		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-		public int horizontal { get { return left + right; } }
-		public int vertical { get { return top + bottom; } }
-	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW, WWWForm, AssetBundle and Caching. WWW makes a real HTTP request
+// Stand-in for Unity's WWW, WWWForm and AssetBundle. WWW makes a real HTTP request
 // through HttpClient; isDone turns true at the first frame start after the answer (or the failure)
 // is in, never in the frame that made the request, as in Unity. An AssetBundle here
 // is the plainest form the remote config payload needs: a JSON object of asset name to text.
@@ -14,16 +14,8 @@ namespace UnityEngine
 {
 	public class WWWForm
 	{
-		readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
-		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
-		public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { AddField(fieldName, Convert.ToBase64String(contents)); }
-		public IEnumerable<KeyValuePair<string, string>> Fields { get { return m_fields; } }
-		public byte[] data
-		{
-			get { return Encoding.UTF8.GetBytes(string.Join("&", m_fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? "")))); }
-		}
+		public void AddField(string fieldName, string value) { }
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { }
 	}
 
 	public class WWW : CustomYieldInstruction, IDisposable
@@ -39,9 +31,7 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return m_task == null || m_done; } }
 		public override bool keepWaiting { get { return !isDone; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? m_error : null; } }
-		public byte[] bytes { get { Wait(); return m_bytes; } }
 		public string text { get { Wait(); return Encoding.UTF8.GetString(m_bytes); } }
 		public Dictionary<string, string> responseHeaders { get { return isDone ? m_headers : new Dictionary<string, string>(); } }
 		public Texture2D texture { get { Wait(); return new Texture2D(4, 4); } }
@@ -56,8 +46,6 @@ namespace UnityEngine
 		}
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -115,7 +103,6 @@ namespace UnityEngine
 			if (m_task != null && !m_task.IsCompleted) m_task.Wait();
 		}
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
 		public void Dispose() { }
 	}
@@ -139,9 +126,7 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		public bool Contains(string name) { return m_assets.ContainsKey(name); }
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(TextAsset)); }
 		public Object LoadAsset(string name, Type type)
 		{
 			string text;
@@ -154,11 +139,6 @@ namespace UnityEngine
 			return typeof(T).IsAssignableFrom(typeof(TextAsset)) ? m_assets.Keys.Select(k => LoadAsset<T>(k)).ToArray() : new T[0];
 		}
 		public void Unload(bool unloadAllLoadedObjects) { m_assets.Clear(); }
-	}
-
-	public static class Caching
-	{
-		public static bool ready { get { return true; } }
 	}
 }
 
