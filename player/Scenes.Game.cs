@@ -40,8 +40,10 @@ namespace Player
 			investors.listController = AddList<DCInvestorObjectController>("InvestorsList", canvas.transform, 3);
 			AddProgression(root.transform, canvas.transform, popups.transform, popupManager);
 			Add<PiggybankManager>("PiggybankManager", root.transform);
-			Add<FriendCapsuleManager>("FriendCapsuleManager", root.transform);
-			Add<OddballSocialManager>("OddballSocialManager", root.transform).ValidFriendFenbeLioID = new List<long>();
+			Add<FriendCapsuleManager>("FriendCapsuleManager", root.transform).FriendCapsuleParticlesTemplate = Obj("FriendCapsuleParticles", templates.transform);
+			var social = Add<OddballSocialManager>("OddballSocialManager", root.transform);
+			social.ValidFriendFenbeLioID = new List<long>();
+			ui.ConnectButton.onClick.AddListener(social.OnFBConnectPressed);
 
 			var tutorials = Add<TutorialManager>("TutorialManager", root.transform);
 			tutorials.Tutorials = new List<Tutorial>();
@@ -61,7 +63,7 @@ namespace Player
 			// No clips: nothing is played.
 			Add<SoundManager>("SoundManager", root.transform).soundList = new SoundList();
 			var shop = Add<ShopManager>("ShopManager", root.transform);
-			shop.iapController = AddIAPStore(popups.transform, popupManager);
+			shop.iapController = ui.iAPStoreController = AddIAPStore(popups.transform, popupManager);
 			AddShop(shop, popups.transform, popupManager);
 			AddMessagePopups(popups.transform, popupManager);
 			Add<CloudSaveManagerInstancer>("CloudSaveManager", root.transform);
@@ -69,12 +71,21 @@ namespace Player
 			Add<TimeLockManager>("TimeLockManager", root.transform).events = new TimedEvent[0];
 			AddMusic(root.transform);
 
-			// One blank effect stands for every unlock and upgrade effect.
+			// Two blank effects: the unlock effect's tap clip tells the room it has unlocked and destroys the
+			// effect; the upgrade effect (every rarity) tells it the level-up shows, or on a new rarity starts the
+			// rarity clip that tells it then, and goes back to the pool at the end.
 			var effects = Add<UpgradeEffectsPool>("UpgradeEffectsPool", root.transform);
 			effects.Container = effects.transform;
-			var effect = Add<RoomPurchaseEffect>("RoomPurchaseEffect", templates.transform);
-			effect.RootNode = effect.transform;
-			effects.UnlockEffect = effects.BronzeUpgradeEffect = effects.SilverUpgradeEffect = effects.GoldUpgradeEffect = effects.PlatinumUpgradeEffect = effect.gameObject;
+			var unlock = Add<RoomPurchaseEffect>("UnlockEffect", templates.transform);
+			unlock.RootNode = unlock.transform;
+			unlock.gameObject.AddComponent<Animator>().AddClip(Clip("unlock", 1, "OnUnlockEvent", "OnDestroyEvent"), "tap");
+			effects.UnlockEffect = unlock.gameObject;
+			var upgrade = Add<RoomPurchaseEffect>("UpgradeEffect", templates.transform);
+			upgrade.RootNode = upgrade.transform;
+			var upgradeAnimator = upgrade.gameObject.AddComponent<Animator>();
+			upgradeAnimator.AddClip(Clip("upgrade", 1, "OnUpgradeEvent", "OnFinishEvent"), "tap");
+			upgradeAnimator.AddClip(Clip("upgrade_rarity", 1, "OnRarityChangeEvent", "OnFinishEvent"), "upgrade_rarity");
+			effects.BronzeUpgradeEffect = effects.SilverUpgradeEffect = effects.GoldUpgradeEffect = effects.PlatinumUpgradeEffect = upgrade.gameObject;
 
 			AddSector(canvas.transform, templates.transform);
 			AddPresents(root.transform, templates.transform);
@@ -112,23 +123,29 @@ namespace Player
 			ui.Buttons = new List<PopupLauncher>();
 			foreach (var name in new[] { "Settings", "AdBoost", "Upgrades", "Shares", "IAPStore" })
 			{
-				var launcher = Add<PopupLauncher>(name + "Button", canvas);
+				PopupLauncher launcher = name == "AdBoost" ? Add<AdBoostPopupLauncher>(name + "Button", canvas) : Add<PopupLauncher>(name + "Button", canvas);
 				launcher.PopupName = name;
 				launcher.Button = launcher.gameObject.AddComponent<DCToggle>();
+				// Turned on, the toggle opens its popup; turned off, it closes it.
+				launcher.Button.onValueChanged.AddListener(launcher.ShowPopup);
 				ui.Buttons.Add(launcher);
 			}
+			var home = Add<HomeButton>("HomeButton", canvas);
+			home.gameObject.AddComponent<Button>().onClick.AddListener(home.OnHomePressed);
 
 			var multiplier = Add<BuyMultiplierButton>("BuyMultiplierButton", canvas);
 			multiplier.MultiplierLabel = Add<Text>("Label", multiplier.transform);
 			multiplier.multibuyButton = multiplier.gameObject.AddComponent<DCButton>();
+			multiplier.multibuyButton.onClick.AddListener(multiplier.OnClick);
 			ui.buyMultiplierButton = multiplier;
 
 			var welcome = AddPopup("WelcomeBack", popups, popupManager);
 			var welcomeBack = welcome.gameObject.AddComponent<WelcomeBackController>();
-			welcomeBack.ContinueButton = Add<Button>("Continue", welcome.transform);
+			welcomeBack.ContinueButton = AddButton(welcome.transform, "Continue", welcome.ClosePopup);
 			welcomeBack.offlineTimeLabel = Add<Text>("OfflineTime", welcome.transform);
 			welcomeBack.earnedAmountLabel = Add<Text>("Earned", welcome.transform);
 			welcomeBack.DoubleUpButton = Add<DCButton>("DoubleUp", Obj("DoubleUpHolder", welcome.transform).transform);
+			welcomeBack.DoubleUpButton.onClick.AddListener(welcomeBack.OnDoubleUpClicked);
 			ui.WelcomeBackObject = welcomeBack;
 			return ui;
 		}
@@ -183,7 +200,7 @@ namespace Player
 			sectorUI.PurchasedContainer = Obj("Purchased", sector.transform);
 			sectorUI.PurchasableVisibleContainer = Obj("PurchasableVisible", sector.transform);
 			sectorUI.PurchasableInvisibleContainer = Obj("PurchasableInvisible", sector.transform);
-			sectorUI.PurchaseButton = Add<Button>("BuySector", sectorUI.PurchasableVisibleContainer.transform);
+			sectorUI.PurchaseButton = AddButton(sectorUI.PurchasableVisibleContainer.transform, "BuySector", sectorUI.OnPurchaseButtonClicked);
 			sectorUI.Costs = new[] { Add<Text>("Cost", sectorUI.PurchasableVisibleContainer.transform) };
 			sectorUI.Names = new[] { Add<Text>("Name", sectorUI.PurchasableVisibleContainer.transform) };
 			sectorUI.PurchasableInvisibleName = Add<Text>("Name", sectorUI.PurchasableInvisibleContainer.transform);
@@ -207,12 +224,18 @@ namespace Player
 
 			var dog = Add<DogIAPController>("Dog", sector.transform);
 			dog.gameObject.AddComponent<RectTransform>();
-			dog.DogContainer = Obj("DogContainer", dog.transform);
+			dog.DogContainer = AddButton(dog.transform, "DogContainer", dog.DogClicked).gameObject;
 			dog.KennelContainer = Obj("Kennel", dog.transform);
-			Obj("char_present_dog_house", Obj("DogHouse", dog.transform).transform);
+			// A tap on the dog house barks and offers the dog.
+			var house = AddButton(dog.transform, "DogHouse", dog.OnDogHouseClicked);
+			house.onClick.AddListener(dog.OpenDoghousePopup);
+			Obj("char_present_dog_house", house.transform);
 			dog.RoomCuller = dog.gameObject.AddComponent<RoomCullIfOffscreen>();
 			dog.RoomCuller.Nodes = new GameObject[0];
+			// The dog idles until its attack clip bites the present it leapt at and returns it to idle.
 			dog.DogAnimator = dog.gameObject.AddComponent<Animator>();
+			dog.DogAnimator.AddClip(Clip("Attack", 1, "AttackFairy"), "Attack");
+			dog.DogAnimator.Play("Idle1");
 			dog.DogHouseAnimator = dog.DogContainer.AddComponent<Animator>();
 			sector.DogIAPController = dog;
 
@@ -251,7 +274,12 @@ namespace Player
 			ui.purchasedBuyMoreItems = Add<Button>("BuyMore", ui.purchasedView.transform);
 			ui.purchasedBuyMoreItems.onClick.AddListener(room.OnPurchaseMoreButtonClicked);
 			ui.stars = new GameObject[4];
-			for (int i = 0; i < ui.stars.Length; i++) ui.stars[i] = Obj("Star" + i, ui.purchasedView.transform);
+			for (int i = 0; i < ui.stars.Length; i++)
+			{
+				ui.stars[i] = Obj("Star" + i, ui.purchasedView.transform);
+				Obj("PipUpgradeVFXLocator", ui.stars[i].transform);
+			}
+			ui.starEffectTemplate = Obj("StarEffect", sector.transform.root.Find("Templates"));
 			ui.expSlider = Add<Image>("Exp", ui.purchasedView.transform);
 			ui.unpurchasedView = Obj("Unpurchased", room.transform);
 			ui.unpurchasedCostLabel = new[] { Add<Text>("Cost", ui.unpurchasedView.transform) };
@@ -279,7 +307,10 @@ namespace Player
 			store.StoreItems = new List<IAPPurchaseObjectController>();
 			for (int i = 0; i < 5; i++) store.StoreItems.Add(AddStoreItem<IAPPurchaseObjectController>("Pack" + i, grid));
 			store.GridVaultItem = AddStoreItem<PiggyBankPurchaseObjectController>("Vault", grid);
-			Obj("Offerwall", list);
+			store.GridVaultItem.PurchaseButton = store.GridVaultItem.GetComponentInChildren<DCButton>();
+			// The free gold: a rewarded video.
+			AddButton(list, "Offerwall", store.OpenOfferwall);
+			AddButton(graphics, "Close", store.OnCloseClicked);
 			Obj("Gold", Obj("TabsGroup", Obj("ScreenTabs", graphics).transform).transform);
 			store.RegularBanner = Obj("RegularBanner", graphics);
 			store.SalesBanner = Obj("SalesBanner", graphics);
@@ -295,6 +326,7 @@ namespace Player
 			item.GetTitles = new[] { Add<Text>("Get", item.transform) };
 			item.SalesContainer = Obj("Sale", item.transform);
 			item.HotDealContainer = Obj("HotDeal", item.transform);
+			Add<DCButton>("Buy", item.transform).onClick.AddListener(item.OnPurchase);
 			return item;
 		}
 
@@ -309,11 +341,30 @@ namespace Player
 			message.NoButton = Obj("No", message.Popup.transform);
 			message.YesText = new[] { Add<Text>("Text", message.YesButton.transform) };
 			message.NoText = new[] { Add<Text>("Text", message.NoButton.transform) };
+			message.YesButton.AddComponent<Button>().onClick.AddListener(message.OnYesPressed);
+			message.NoButton.AddComponent<Button>().onClick.AddListener(message.OnNoPressed);
 
 			var purchase = Add<PurchasePopup>("Purchases", popups);
 			purchase.Popup = AddPopup("PurchasePopup", purchase.transform, manager);
 			purchase.Popup.gameObject.AddComponent<Animator>();
 			purchase.BuyGoldAmount = Add<Text>("Amount", purchase.Popup.transform);
+			AddButton(purchase.Popup.transform, "Close", purchase.Close);
+
+			// An inbox message shows its title, text and reward; the reward is paid once it closes.
+			var inbox = Add<DCInboxPopup>("Inbox", popups);
+			inbox.Popup = AddPopup("InboxPopup", inbox.transform, manager);
+			inbox.TitleText = Add<Text>("Title", inbox.Popup.transform);
+			inbox.MessageText = Add<Text>("Message", inbox.Popup.transform);
+			inbox.DefaultTitleText = inbox.DefaultMessageText = string.Empty;
+			inbox.CurrencyContainer = Obj("Currency", inbox.Popup.transform);
+			inbox.SoftCurrencyContainer = Obj("Cash", inbox.CurrencyContainer.transform);
+			inbox.SoftCurrencyText = Add<Text>("Text", inbox.SoftCurrencyContainer.transform);
+			inbox.PremiumCurrencyContainer = Obj("Gold", inbox.CurrencyContainer.transform);
+			inbox.PremiumCurrencyText = Add<Text>("Text", inbox.PremiumCurrencyContainer.transform);
+			inbox.MutantContainer = Obj("Mutants", inbox.CurrencyContainer.transform);
+			inbox.MutantText = Add<Text>("Text", inbox.MutantContainer.transform);
+			inbox.IAPContainer = Obj("IAP", inbox.Popup.transform);
+			AddButton(inbox.Popup.transform, "Close", inbox.Popup.ClosePopup);
 		}
 
 		static void AddMusic(Transform root)

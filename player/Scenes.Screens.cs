@@ -1,7 +1,8 @@
 // The screens part of the "Game" scene: the first-run lessons (assets in Resources/Tutorials) and
-// their popup, the settings (about) screen with the sound and music toggles, the sign-in buttons and
-// the hard reset that asks first, the credits, the rate-game popup, the arrows and swipes between
-// the areas, and the seasonal events with the store's and the music's timed assets.
+// their popup, the permissions popup and PermissionsManager, the settings (about) screen with the
+// sound and music toggles, the sign-in buttons and the hard reset that asks first, the credits, the
+// rate-game popup, the arrows and swipes between the areas, and the seasonal events with the
+// store's and the music's timed assets.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -37,23 +38,24 @@ namespace Player
 			lesson.TapToContinueButton = AddButton(lesson.transform, "TapToContinueButton", lesson.OnTutorialButtonClicked).gameObject;
 			lesson.TapToContinueDelay = 0.5f;
 
-			// Lessons wait while the permissions popup is up.
+			// Lessons wait while the permissions popup is up; its Allow asks the system through PermissionsManager.
 			var permissions = Add<PermissionsPopup>("Permissions", popups);
 			permissions.Popup = AddPopup("PermissionsPopup", permissions.transform, manager);
+			AddButton(permissions.Popup.transform, "Allow", permissions.AllowPermissions);
+			AddButton(permissions.Popup.transform, "Deny", permissions.DenyPermissions);
+			Add<PermissionsManager>("PermissionsManager", tutorials.transform.parent);
 		}
 
 		static void AddNavigation(Transform root, CasinoUISelector selector)
 		{
 			selector.PreviousButton.onClick.AddListener(selector.ShiftLeft);
 			selector.NextButton.onClick.AddListener(selector.ShiftRight);
+			// The rockets, shown at either end once space is unlocked, fly to the space base.
+			selector.RocketButton.onClick.AddListener(selector.ShiftLeft);
+			selector.RightRocketButton.onClick.AddListener(selector.ShiftRight);
 			// Each swipe clip calls the scroller back halfway, to swap the areas, and at its end.
 			foreach (var name in new[] { "screen_left_to_right", "screen_right_to_left" })
-			{
-				var clip = new AnimationClip { name = name, length = 0.5f };
-				clip.AddEvent(new AnimationEvent { functionName = "SwapScreens", time = 0.25f });
-				clip.AddEvent(new AnimationEvent { functionName = "OnAnimationComplete", time = 0.5f });
-				selector.ScrollingContent.ScreenAnimation.AddClip(clip, name);
-			}
+				selector.ScrollingContent.ScreenAnimation.AddClip(Clip(name, 0.5f, "SwapScreens", "OnAnimationComplete"), name);
 			Add<SwipeManager>("SwipeManager", root).casinoSelector = selector;
 		}
 

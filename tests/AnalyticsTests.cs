@@ -20,7 +20,7 @@ namespace Tests
 				game.AddCash(1000);
 				Engine.Run(1);
 				// The second room of the first location: its purchase handler reports it.
-				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				var amazon = MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "funnel.room");
 				var appsFlyer = AppsFlyer.TrackedEvents.Last(e => e.Name == "funnel.room");
 				Assert.Equal((1.0, 1.0), (amazon.Metrics["Progression"], amazon.Metrics["ov:WorldProgress"]));
@@ -35,6 +35,18 @@ namespace Tests
 				Assert.Equal(("0", "0"), (amazon.Attributes["FenbeLioID"], appsFlyer.Values["FenbeLioID"]));
 				Assert.Equal(ClickerAnalytics.Instance.SessionCount, amazon.Metrics["ov:Sessions"]);
 				Assert.True(appsFlyer.Values.ContainsKey("ov:Cohort"));
+			});
+		}
+
+		[Fact]
+		public void AppsFlyerStartsWithItsConfigAndHearsTheConversionData()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				Player.Scenes.Start(dir);
+				Engine.Run(2);
+				Assert.Equal("{\"af_status\":\"Organic\"}", Singleton<MelriLor.AppsFlyerCore.AppsFlyerManager>.Instance.ConversionData);
 			});
 		}
 

@@ -13,6 +13,12 @@ namespace Tests
 			return SingletonInstance<PopupManager>.Instance.Get("OddballResultPopUp").GetComponent<OddballUIResultPopup>();
 		}
 
+		/// <summary>Taps a button of the space base screen: "Hatch" or "Collection".</summary>
+		internal static void TapSpaceBase(string name)
+		{
+			GameCoreTests.Tap(ClickerGameController.Instance.arrowSelector.ScrollingContent.SpaceBase.transform, name);
+		}
+
 		static int Unique()
 		{
 			int unique, total;
@@ -34,14 +40,14 @@ namespace Tests
 
 				// Short of gold: nothing is taken or hatched.
 				game.AddGold(oddballs.GatchaCost - 1);
-				oddballs.OnGatchaClicked();
+				TapSpaceBase("Hatch");
 				Assert.Empty(gatched);
 				Assert.False(popup.gameObject.activeSelf);
 
 				// Gold for two, but a second press while the result shows is ignored.
 				game.AddGold(oddballs.GatchaCost + 1);
-				oddballs.OnGatchaClicked();
-				oddballs.OnGatchaClicked();
+				TapSpaceBase("Hatch");
+				TapSpaceBase("Hatch");
 				Engine.Run(1);
 				Assert.Equal(new[] { false }, gatched);
 				Assert.Equal(1, Unique());
@@ -64,7 +70,7 @@ namespace Tests
 				var popup = ResultPopup();
 				game.AddCash(40);
 				Engine.Run(1);
-				GameCoreTests.Room(1).OnPurchaseButtonClicked();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				var first = GameCoreTests.Room(0).Controller;
 				var second = GameCoreTests.Room(1).Controller;
 				double firstValue = first.ModifiedValue, secondValue = second.ModifiedValue;
@@ -76,8 +82,8 @@ namespace Tests
 				while (!oddballs.IsAllUnlockedUpToEnvironment() && gatched.Count < 50)
 				{
 					game.AddGold(oddballs.GatchaCost);
-					oddballs.OnGatchaClicked();
-					popup.OnCloseClicked();
+					TapSpaceBase("Hatch");
+					GameCoreTests.Tap(popup, "Close");
 					Engine.Run(1);
 				}
 				Assert.Equal(new[] { true, true, true, false }, oddballs.Oddballs.Select(o => o.IsUnlocked));
@@ -89,9 +95,9 @@ namespace Tests
 				// The second room's oddball doubles its output; the first room's boosts only bought perks.
 				Assert.Equal(2 * secondValue, second.ModifiedValue, 1e-9);
 				Assert.Equal(firstValue, first.ModifiedValue);
-				game._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades].OpenPopup();
+				var perks = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades).GetComponent<RoomPerksController>();
 				game.AddCash(1000);
-				SingletonInstance<PopupManager>.Instance.Get("Upgrades").GetComponent<RoomPerksController>().OnBuyAllClicked();
+				perks.BuyAllButton.onClick.Invoke();
 				// The perk's +100% made +150% by the oddball.
 				Assert.Equal(2.5 * firstValue, first.ModifiedValue, 1e-9);
 			});
@@ -105,7 +111,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.PlayBought(dir);
 				game.AddGold(OddballManager.Instance.GatchaCost);
-				OddballManager.Instance.OnGatchaClicked();
+				TapSpaceBase("Hatch");
 			});
 			Fresh.Run(() =>
 			{
@@ -114,10 +120,17 @@ namespace Tests
 				var won = OddballManager.Instance.Oddballs.Single(o => o.IsUnlocked);
 				Assert.Equal(1, won.NumOwned);
 				var collection = Object.FindObjectOfType<OddballUICollectionPopup>();
-				collection.Open();
+				TapSpaceBase("Collection");
 				Assert.EndsWith("1/4", collection.TitleText.text);
 				var item = collection.ItemContainer.GetChild((int)won.Data.Room).GetComponent<OddballUICollectionItem>();
 				Assert.True(item.OwnedContainer.activeSelf);
+				// Its item opens the oddball's own popup.
+				item.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				var individual = SingletonInstance<PopupManager>.Instance.Get("OddballIndividualPopup").GetComponent<OddballUIIndividualPopup>();
+				Assert.Equal(won.Data.Name(), individual.Name.text);
+				GameCoreTests.Tap(individual, "Close");
+				GameCoreTests.Tap(collection.Popup, "Close");
+				Assert.False(individual.gameObject.activeSelf || collection.Popup.gameObject.activeSelf);
 			});
 		}
 	}

@@ -138,6 +138,58 @@ namespace Tests
 			});
 		}
 
+		/// <summary>Two resumes in a row start two polls of the inbox: the message is paid once.</summary>
+		[Fact]
+		public void TwoInboxPollsTogetherPayAMessageOnce()
+		{
+			var dir = Fresh.NewDataFolder();
+			int port = Fresh.FreePort();
+			Fresh.Run(() =>
+			{
+				using (var server = Server.Start(port))
+				{
+					Player.Scenes.ServerPort = port;
+					var game = GameCoreTests.Play(dir);
+					server.SendMessage(LoggedIn().FenbeLioID, "CurrencyReward", new JsonObject { ["PC"] = 25 });
+					double gold = game.CurrentGoldTotal;
+					foreach (bool paused in new[] { true, false, true, false }) Engine.SendApplicationMessage("OnApplicationPause", paused);
+					Engine.Run(5);
+					Assert.Equal(gold + 25, game.CurrentGoldTotal);
+				}
+			});
+		}
+
+		[Fact]
+		public void AnInboxRewardShowsItsMessageAndIsPaidOnceClosed()
+		{
+			var dir = Fresh.NewDataFolder();
+			var idFile = Path.Combine(dir, "id");
+			int port = Fresh.FreePort();
+			using (var server = Server.Start(port))
+			{
+				Fresh.Run(() =>
+				{
+					Player.Scenes.ServerPort = port;
+					GameCoreTests.Play(dir);
+					File.WriteAllText(idFile, LoggedIn().FenbeLioID.ToString());
+				});
+				server.SendMessage(long.Parse(File.ReadAllText(idFile)), "CurrencyReward", new JsonObject { ["title"] = "Gift", ["text"] = "For you", ["PC"] = 25 });
+				Fresh.Run(() =>
+				{
+					Player.Scenes.ServerPort = port;
+					var game = GameCoreTests.Play(dir);
+					LoggedIn();
+					var inbox = UnityEngine.Object.FindObjectOfType<DCInboxPopup>();
+					Assert.True(inbox.Popup.gameObject.activeSelf);
+					Assert.Equal(("Gift", "For you", "25"), (inbox.TitleText.text, inbox.MessageText.text, inbox.PremiumCurrencyText.text));
+					Assert.Equal(0, game.CurrentGoldTotal);
+					GameCoreTests.Tap(inbox.Popup, "Close");
+					Engine.Run(2);
+					Assert.Equal(25, game.CurrentGoldTotal);
+				});
+			}
+		}
+
 		[Fact]
 		public void TheInboxEventTakesAScoreAndReadsBackItsRankAndReward()
 		{

@@ -14,9 +14,9 @@ namespace Tests
 			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
 		}
 
-		static PopupLauncher Launcher(ClickerUIController.ClickerButtonType button)
+		static void Tap(Component screen, string button)
 		{
-			return ClickerGameController.Instance._clickerUIController.Buttons[(int)button];
+			screen.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		}
 
 		[Fact]
@@ -27,7 +27,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.PlayBought(dir);
 				var generators = CurrencyGeneratorManager.Instance;
-				var perks = Launcher(ClickerUIController.ClickerButtonType.Upgrades).OpenPopup().GetComponent<RoomPerksController>();
+				var perks = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades).GetComponent<RoomPerksController>();
 				var cells = UpgradesManager.Instance.listController.Items.Cast<DCListObjectController>().ToList();
 				game.AddCash(1000);
 				Engine.Run(1);
@@ -67,24 +67,62 @@ namespace Tests
 				var game = GameCoreTests.PlayBought(dir);
 				game.AddCash(1e14);
 				Engine.Run(1);
-				for (int i = 1; i < 10; i++) Room(i).OnPurchaseButtonClicked();
+				for (int i = 1; i < 10; i++) Room(i).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 				Assert.Equal(10, game.MaxUnlockedRoomsPrevious);
 				// x10, then x50: each room goes from 1 to 51, the gold level (50).
-				game._clickerUIController.buyMultiplierButton.OnClick();
-				game._clickerUIController.buyMultiplierButton.OnClick();
-				for (int i = 0; i < 9; i++) Room(i).OnPurchaseMoreButtonClicked();
+				game._clickerUIController.buyMultiplierButton.multibuyButton.onClick.Invoke();
+				game._clickerUIController.buyMultiplierButton.multibuyButton.onClick.Invoke();
+				for (int i = 0; i < 9; i++) Room(i).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
 				var list = Room(0).Controller.GeneratorList;
 				Assert.Equal(ClickerConstants.Rarity.Bronze, list.EnvironmentRarity);
 
 				// The last room turns gold, so the whole sector does: every room earns 4 times.
 				double value = Room(0).Controller.ModifiedValue;
-				Room(9).OnPurchaseMoreButtonClicked();
+				Room(9).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
 				Assert.Equal(ClickerConstants.Rarity.Gold, list.EnvironmentRarity);
 				Assert.Equal(4 * value, Room(0).Controller.ModifiedValue, value * 1e-9);
 				Assert.Equal(10, game.MaxGoldRoomsPrevious);
 				Engine.Run(1);
 				Assert.True(EnvironmentRarityPopup.Instance.GoldRarityContainer.Container.activeSelf);
 				Assert.Equal("Every room here earns 100% more!", EnvironmentRarityPopup.Instance.GoldRarityContainer.BonusText.text);
+			});
+		}
+
+		[Fact]
+		public void StarsFollowTheLevelAsTheUpgradeClipsEndAndTheRarityPopupGivesInputBack()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.PlayBought(dir);
+				game.AddCash(1e15);
+				Engine.Run(1);
+				// The other nine rooms at 25, silver, by tapping at x1.
+				for (int i = 1; i < 10; i++)
+				{
+					Room(i).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+					for (int n = 1; n < 25; n++) Room(i).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
+				}
+				Engine.Run(30);
+				var ui = Room(0).RoomUI;
+				System.Func<int> stars = () => ui.stars.Count(s => s.activeSelf);
+
+				// A dozen buys: 13 rooms, the first star, shown with its effect once the clips have played.
+				for (int n = 0; n < 12; n++) ui.purchasedBuyMoreItems.onClick.Invoke();
+				Engine.Run(30);
+				Assert.Equal(1, stars());
+				Assert.Equal(1, ui.stars[0].transform.Find("PipUpgradeVFXLocator").childCount);
+
+				// A dozen more: 25, silver, and so the whole sector. The second star waits for its clip, and the
+				// rarity popup blocks input until its own clip ends.
+				for (int n = 0; n < 12; n++) ui.purchasedBuyMoreItems.onClick.Invoke();
+				Assert.Equal(ClickerConstants.Rarity.Silver, Room(0).Controller.GeneratorList.EnvironmentRarity);
+				Assert.Equal(1, stars());
+				Assert.True(game._clickerUIController.InputShield.enabled);
+				Engine.Run(30);
+				Assert.Equal(2, stars());
+				Assert.False(EnvironmentRarityPopup.Instance.SilverRarityContainer.Container.activeSelf);
+				Assert.False(game._clickerUIController.InputShield.enabled);
 			});
 		}
 
@@ -99,21 +137,24 @@ namespace Tests
 				double value = Room(0).Controller.ModifiedValue;
 				game.AddCash(1e15);
 				Engine.Run(1);
-				Room(1).OnPurchaseButtonClicked();
+				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
 
 				// Declining the sell-shares dialog keeps the run.
-				investors.OnSellShares();
-				PopupDialog.Instance.OnNoPressed();
+				var screen = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Shares);
+				Engine.Run(1);
+				Tap(screen, "SellShares");
+				Tap(PopupDialog.Instance.Popup, "No");
 				Assert.Equal(0, game.LifeTimeResets);
 				Assert.True(Room(1).Controller.IsPurchased);
 
-				// The red button: the first press opens its cover, the second causes the doomsday.
-				var screen = Launcher(ClickerUIController.ClickerButtonType.Shares).OpenPopup().GetComponent<DoomsdayScreenController>();
-				Engine.Run(1);
+				// The red button: a press opens its cover, which can be closed again; opened, the next press causes the doomsday.
 				double shares = investors.InvestorsGainedOnRestart;
 				Assert.InRange(shares, 1500, 1503);
-				screen.OnRedButtonClicked();
-				screen.OnRedButtonClicked();
+				Tap(screen, "RedButton");
+				Tap(screen, "CloseCover");
+				Tap(screen, "RedButton");
+				Assert.Equal(0, game.LifeTimeResets);
+				Tap(screen, "RedButton");
 
 				Assert.Equal(1, game.LifeTimeResets);
 				Assert.Equal(0, game.CurrentCashTotal);
@@ -122,6 +163,12 @@ namespace Tests
 				Assert.Equal(shares, investors.CurrentInvestorTotal);
 				// Each share adds the starting bonus, 2%.
 				Assert.Equal(value * (1 + shares * 2 / 100), Room(0).Controller.ModifiedValue, value * 1e-9);
+
+				// Input comes back once the doomsday's clips have played out.
+				Assert.True(game._clickerUIController.InputShield.enabled);
+				Engine.Run(50);
+				Assert.False(game._clickerUIController.InputShield.enabled);
+				Assert.True(game.GetComponent<CanvasGroup>().interactable);
 			});
 		}
 	}

@@ -1,7 +1,7 @@
 // Stand-in for Unity's player loop: the list of live objects, the component lifecycle (Awake,
 // OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Destroy at the end of
 // the frame, Instantiate as a copy of the object tree, and the fixed-step game time. The start
-// program (player/) calls Engine.Start and then Engine.RunFrame in a loop.
+// program (player/) calls Engine.Start, then Engine.RunFrame in a loop, and Engine.Quit at its end.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -185,6 +185,7 @@ namespace UnityEngine
 			foreach (var g in Subtree(go, true).ToArray())
 			{
 				if (g != go && !g.m_activeSelf) continue;
+				if (active && g.activeInHierarchy) foreach (var a in g.m_components.OfType<Animation>().ToArray()) a.PlayAutomatically();
 				foreach (var mb in g.m_components.OfType<MonoBehaviour>().ToArray())
 				{
 					if (mb.m_destroyed) continue;
@@ -495,6 +496,7 @@ namespace UnityEngine
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "Update");
 			ResumeCoroutines(false);
 			Animation.FireEvents();
+			Animator.FireEvents();
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "LateUpdate");
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "OnGUI");
 			ResumeCoroutines(true);
@@ -510,6 +512,15 @@ namespace UnityEngine
 		public static void Run(int frames)
 		{
 			for (int i = 0; i < frames && !QuitRequested; i++) RunFrame();
+		}
+
+		/// <summary>The application quit that ends the player, as in Unity: OnApplicationQuit to every object,
+		/// then every object destroyed (OnDisable, OnDestroy), and PlayerPrefs written.</summary>
+		public static void Quit()
+		{
+			SendApplicationMessage("OnApplicationQuit");
+			foreach (var go in Roots()) DestroyNow(go);
+			PlayerPrefs.Save();
 		}
 
 		/// <summary>Sends OnApplicationPause/Focus/Quit to every live behaviour.</summary>
