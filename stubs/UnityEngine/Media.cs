@@ -1,4 +1,4 @@
-// Stand-in for Unity's art, animation and sound types: they hold their state (triggers, bools,
+// Stand-in for Unity's art, animation and sound types: they hold their state (triggers,
 // isPlaying, sprites) and draw or play nothing; the clips the scene gives an Animation or Animator
 // send their events as the frames pass their times. Missing art is a blank placeholder.
 using System;
@@ -160,7 +160,6 @@ namespace UnityEngine
 		public float length { get { return clip == null ? 0f : clip.length; } }
 		public bool enabled { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public int layer { get; set; }
 	}
 
 	/// <summary>Legacy animation: keeps its clips and which one plays; a clip plays for its length in game time,
@@ -173,7 +172,6 @@ namespace UnityEngine
 		string m_playing;
 		float m_playEnd, m_playStart, m_eventsDone;
 		public AnimationClip clip { get; set; }
-		public WrapMode wrapMode { get; set; }
 
 		public bool isPlaying { get { return m_playing != null && (Time.time < m_playEnd || State(m_playing)?.wrapMode == WrapMode.Loop); } }
 		public bool IsPlaying(string name) { return isPlaying && m_playing == name; }
@@ -209,7 +207,6 @@ namespace UnityEngine
 		public AnimationState CrossFadeQueued(string name) { Play(name); return State(name); }
 		public void Stop() { m_playing = null; }
 		public void Stop(string name) { if (m_playing == name) m_playing = null; }
-		public void Sample() { }
 		internal void PlayAutomatically() { if (clip != null) Play(); }
 
 		/// <summary>Called each frame by the engine after Update: sends the events the playing clips have reached.</summary>
@@ -231,25 +228,13 @@ namespace UnityEngine
 		}
 	}
 
-	public enum AnimatorControllerParameterType { Float = 1, Trigger = 9 }
-
-	public class AnimatorControllerParameter
-	{
-		public string name { get; set; }
-		public AnimatorControllerParameterType type { get; set; }
-	}
-
 	public struct AnimatorStateInfo
 	{
 		internal int m_hash;
-		internal float m_time;
-		public float normalizedTime { get { return m_time; } }
-		public float length { get { return 1f; } }
-		public bool loop { get { return false; } }
 		public bool IsName(string name) { return Animator.StringToHash(name) == m_hash || m_hash == Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)); }
 	}
 
-	/// <summary>Keeps its parameters, the triggers set and the state last played. The scene gives it a clip per trigger
+	/// <summary>Keeps the triggers set and the state last played. The scene gives it a clip per trigger
 	/// or state name (AddClip), as its controller would: Play plays a state's clip at once, SetTrigger plays a trigger's
 	/// clip once no clip plays (a transition at exit time). A clip plays in the state named after it: the state's
 	/// behaviours are told when it is entered and left, the clip's events are sent to the object's behaviours by name as
@@ -263,7 +248,6 @@ namespace UnityEngine
 		}
 
 		static readonly List<Animator> s_playing = new List<Animator>();
-		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
 		readonly HashSet<int> m_triggers = new HashSet<int>();
 		readonly Dictionary<int, ClipState> m_clips = new Dictionary<int, ClipState>();
 		ClipState m_playing;
@@ -272,7 +256,6 @@ namespace UnityEngine
 
 		public float speed { get; set; } = 1f;
 		public bool isInitialized { get { return true; } }
-		public AnimatorControllerParameter[] parameters { get { return new AnimatorControllerParameter[0]; } }
 
 		public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name) h = h * 31 + c; return h; } }
 
@@ -289,18 +272,11 @@ namespace UnityEngine
 		}
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { m_triggers.Remove(id); if (m_queued == id) m_queued = 0; }
-		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
-		public void SetBool(int id, bool value) { m_params[id] = value; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public bool GetBool(int id) { object v; return m_params.TryGetValue(id, out v) && (bool)v; }
-		public void SetFloat(string name, float value) { m_params[StringToHash(name)] = value; }
-		public void SetFloat(int id, float value) { m_params[id] = value; }
-		public float GetFloat(string name) { object v; return m_params.TryGetValue(StringToHash(name), out v) ? (float)v : 0f; }
+		public void SetBool(string name, bool value) { }
 
 		// A null state name is a state that can't be found: nothing is played, as in Unity.
 		public void Play(string stateName) { if (stateName != null) Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName); }
-		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
 		{
 			if (m_playing != null) Leave();
@@ -308,9 +284,8 @@ namespace UnityEngine
 			m_stateStart = Time.time - normalizedTime;
 			if (m_clips.ContainsKey(stateNameHash)) Enter(stateNameHash);
 		}
-		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 		public void Update(float deltaTime) { }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_hash = m_stateHash, m_time = Time.time - m_stateStart }; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_hash = m_stateHash }; }
 
 		void Enter(int id)
 		{
