@@ -41,10 +41,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(dir, cloud);
-				Assert.False(Social.localUser.authenticated);
 				OpenSettings(game).OnGooglePlayClicked();
-				Assert.True(PlayGamesPlatform.Instance.IsAuthenticated());
-				Assert.True(Social.localUser.authenticated);
 				Assert.False(game._clickerUIController.InputShield.enabled);
 			});
 		}

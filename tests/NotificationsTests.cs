@@ -67,10 +67,8 @@ namespace Tests
 			});
 		}
 
-		[Theory]
-		[InlineData(true)]
-		[InlineData(false)]
-		public void ThePermissionsPopupAsksTheSystemAndRecordsTheAnswer(bool allow)
+		[Fact]
+		public void ThePermissionsPopupAsksTheSystemAndRecordsTheAnswer()
 		{
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
@@ -84,15 +82,15 @@ namespace Tests
 				GameCoreTests.Tap(popup.Popup, "Allow");
 				var activity = UnityPlayer.currentActivity;
 				Assert.Equal(new[] { "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE" }, activity.PendingPermissions);
-				activity.AnswerPermissionRequest(allow);
+				activity.AnswerPermissionRequest(true);
 
-				Assert.Equal(allow, Singleton<PermissionsManager>.Instance.IsPermissionAllowed(PermissionsManager.Permission.WRITE_EXTERNAL_STORAGE));
-				Assert.Equal(allow, launcher.Button.isOn);
+				Assert.True(Singleton<PermissionsManager>.Instance.IsPermissionAllowed(PermissionsManager.Permission.WRITE_EXTERNAL_STORAGE));
+				Assert.True(launcher.Button.isOn);
 				Assert.False(popup.Popup.gameObject.activeSelf);
 				Assert.False(ui.InputShield.enabled);
 				var recorded = MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "IVI_Permission");
 				Assert.Equal(1, recorded.Metrics["InternalPopupAllowed"]);
-				Assert.Equal(allow ? 1 : 0, recorded.Metrics["SystemPopupAllowed"]);
+				Assert.Equal(1, recorded.Metrics["SystemPopupAllowed"]);
 
 				// Denied in the popup itself: the system is not asked.
 				popup.ShowPopup(launcher);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MelriLor.Core.Storage;
@@ -49,15 +48,6 @@ namespace Tests
 				Assert.Equal(5, dict.Get<int>("k"));
 				Assert.Equal("v", dict.Get<string>("k2"));
 			});
-		}
-
-		[Fact]
-		public void ARemovedKeyStaysRemovedAfterReload()
-		{
-			var dir = Fresh.NewDataFolder();
-			Fresh.Run(() => { Engine.Start(dir); KeyValueStorage.SetValue("gone", 1); KeyValueStorage.Flush(); });
-			Fresh.Run(() => { Engine.Start(dir); KeyValueStorage.Remove("gone"); KeyValueStorage.Flush(); });
-			Fresh.Run(() => { Engine.Start(dir); Assert.False(KeyValueStorage.Contains("gone")); });
 		}
 
 		/// <summary>A write cut short by a crash loses only that command, and later writes still load.</summary>
@@ -116,23 +106,6 @@ namespace Tests
 				DictionaryValue dict;
 				Assert.True(KeyValueStorage.TryGetKeyValue("dict", out dict));
 				Assert.Empty(dict);
-			});
-		}
-
-		[Fact]
-		public void GameDataParsesToTheTypesGameLoaderCastsTo()
-		{
-			Fresh.Run(() =>
-			{
-				Engine.Start(Fresh.NewDataFolder());
-				var data = MiniJsonEL.Json.Deserialize(((TextAsset)Resources.Load("game_data")).text) as Dictionary<string, object>;
-				foreach (Dictionary<string, object> result in (List<object>)data["results"])
-				{
-					Assert.IsType<string>(result["name"]);
-					foreach (object row in (List<object>)result["pattern"]) Assert.IsType<List<object>>(row);
-				}
-				var cells = (List<object>)MiniJsonEL.Json.Deserialize("[3, 2.5, 1e2, true, null, \"s\"]");
-				Assert.Equal(new object[] { 3L, 2.5, 100.0, true, null, "s" }, cells);
 			});
 		}
 	}

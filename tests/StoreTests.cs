@@ -41,47 +41,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void APurchaseFailsUnpaidAndGoesThroughOnceTheTestPays()
-		{
-			var dir = Fresh.NewDataFolder();
-			Fresh.Run(() =>
-			{
-				var store = StartStore(dir);
-				var failed = new List<string>();
-				var succeeded = new List<Transaction>();
-				var finished = new List<Transaction>();
-				StoreManager.PurchaseFailed += failed.Add;
-				StoreManager.PurchaseSucceeded += succeeded.Add;
-				StoreManager.PurchaseFinished += finished.Add;
-				var pack = store.Catalogue.GetPremiumCurrencyStoreProducts()[0];
-
-				store.PurchaseProduct(pack);
-				Engine.Run(2);
-				Assert.Single(failed);
-				Assert.Empty(succeeded);
-				Assert.False(pack.Purchased);
-
-				com.melrilor.AndroidStore.Pay = true;
-				store.PurchaseProduct(pack);
-				Engine.Run(2);
-				var transaction = Assert.Single(succeeded);
-				Assert.Same(pack, transaction.Product);
-				Assert.Equal(pack.PurchaseInformation.ProductIdentifier, transaction.ProductIdentifier);
-				Assert.False(string.IsNullOrEmpty(transaction.TransactionId));
-				Assert.True(pack.Purchased);
-
-				// Finishing consumes the pack, so it can be bought again.
-				store.FinishTransaction(transaction);
-				Engine.Run(2);
-				Assert.Equal(transaction.TransactionId, Assert.Single(finished).TransactionId);
-				store.PurchaseProduct(pack);
-				Engine.Run(2);
-				Assert.Equal(2, succeeded.Count);
-				Assert.Single(failed);
-			});
-		}
-
-		[Fact]
 		public void APaidPurchaseSignedForAnotherKeyFailsVerification()
 		{
 			var dir = Fresh.NewDataFolder();

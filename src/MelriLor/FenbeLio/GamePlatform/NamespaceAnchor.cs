@@ -1,10 +1,4 @@
+// The using directive in OddballSocialManager.cs names this namespace, which declares nothing.
 namespace MelriLor.FenbeLio.GamePlatform
 {
-    /// <summary>
-    /// Nothing in src/ uses a type of this namespace; this keeps the namespace declared so that the
-    /// using directive in OddballSocialManager.cs resolves.
-    /// </summary>
-    internal static class NamespaceAnchor
-    {
-    }
 }

@@ -1,10 +1,4 @@
+// The using directive in MelriLor/FenbeLio/Tasks/UserTasks.cs names this namespace, which declares nothing.
 namespace MelriLor.FenbeLio.Net
 {
-	/// <summary>
-	/// Nothing in src/ uses a type of this namespace; this keeps the namespace declared so that the
-	/// using directive in MelriLor/FenbeLio/Tasks/UserTasks.cs resolves.
-	/// </summary>
-	internal static class NamespaceAnchor
-	{
-	}
 }

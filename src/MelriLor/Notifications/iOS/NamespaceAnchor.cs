@@ -1,10 +1,4 @@
+// The using directive in ClickerNotifications.cs names this namespace, which declares nothing.
 namespace MelriLor.Notifications.iOS
 {
-    /// <summary>
-    /// Nothing in src/ uses a type of this namespace; this keeps the namespace declared so that the
-    /// using directive in ClickerNotifications.cs resolves.
-    /// </summary>
-    internal static class NamespaceAnchor
-    {
-    }
 }
