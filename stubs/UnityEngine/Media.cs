@@ -1,4 +1,4 @@
-// Stand-in for Unity's art, animation and sound types: they hold their state (triggers, bools,
+// Stand-in for Unity's art, animation and sound types: they hold their state (triggers,
 // isPlaying, sprites) and draw or play nothing; the clips the scene gives an Animation or Animator
 // send their events as the frames pass their times. Missing art is a blank placeholder.
 using System;
@@ -15,17 +15,16 @@ namespace UnityEngine
 		public TextureWrapMode wrapMode { get; set; }
 	}
 
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureWrapMode { Repeat }
 	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture2D : Texture
 	{
 		Color[] m_pixels;
-		public TextureFormat format { get; private set; }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 			m_pixels = new Color[width * height];
 		}
 		public static Texture2D whiteTexture { get { return new Texture2D(4, 4); } }
@@ -34,50 +33,34 @@ namespace UnityEngine
 		public void SetPixels32(Color32[] colors) { m_pixels = colors.Select(c => (Color)c).ToArray(); }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public bool Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; return true; }
 		/// <summary>A blank image: a small fixed PNG-like byte header with the size.</summary>
 		public byte[] EncodeToPNG() { return BitConverter.GetBytes(width).Concat(BitConverter.GetBytes(height)).ToArray(); }
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 	}
 
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width, rect.height, 0)); } }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture == null ? "" : texture.name }; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { rect = rect, name = texture == null ? "" : texture.name }; }
 	}
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-		public Shader shader { get; set; }
-		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; foreach (var p in source.m_values) m_values[p.Key] = p.Value; }
-		public void SetFloat(string name, float value) { m_values[name] = value; }
-		public float GetFloat(string name) { object v; return m_values.TryGetValue(name, out v) ? (float)v : 0f; }
-		public void SetVector(string name, Vector4 value) { m_values[name] = value; }
-		public void SetTextureOffset(string name, Vector2 value) { m_values[name + "_ST"] = value; }
-		public void SetInt(string name, int value) { m_values[name] = (float)value; }
+		public Material(Shader shader) { }
+		public void SetFloat(string name, float value) { }
+		public void SetVector(string name, Vector4 value) { }
+		public void SetTextureOffset(string name, Vector2 value) { }
 	}
 
 	public class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
-		public Bounds bounds { get; set; }
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
+		public void Clear() { }
 	}
 
 	public class Renderer : Component
@@ -87,9 +70,7 @@ namespace UnityEngine
 		public Material material { get { return m_material ?? (m_material = new Material((Shader)null)); } set { m_material = value; } }
 		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -97,7 +78,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 
 	[Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
@@ -105,14 +85,10 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? FindObjectOfType<Camera>(); } }
-		public static Camera current { get { return main; } }
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public DepthTextureMode depthTextureMode { get; set; }
-		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
 		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(p, Vector3.forward); }
 	}
@@ -125,13 +101,10 @@ namespace UnityEngine
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
 		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public float scaleFactor { get; set; } = 1f;
 	}
 
 	public class CanvasGroup : Behaviour
 	{
-		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
 	}
 
@@ -141,7 +114,6 @@ namespace UnityEngine
 
 	public static class RectTransformUtility
 	{
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
 			var r = rect.rect; var p = rect.position;
@@ -188,7 +160,6 @@ namespace UnityEngine
 		public float length { get { return clip == null ? 0f : clip.length; } }
 		public bool enabled { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public int layer { get; set; }
 	}
 
 	/// <summary>Legacy animation: keeps its clips and which one plays; a clip plays for its length in game time,
@@ -201,7 +172,6 @@ namespace UnityEngine
 		string m_playing;
 		float m_playEnd, m_playStart, m_eventsDone;
 		public AnimationClip clip { get; set; }
-		public WrapMode wrapMode { get; set; }
 
 		public bool isPlaying { get { return m_playing != null && (Time.time < m_playEnd || State(m_playing)?.wrapMode == WrapMode.Loop); } }
 		public bool IsPlaying(string name) { return isPlaying && m_playing == name; }
@@ -237,7 +207,6 @@ namespace UnityEngine
 		public AnimationState CrossFadeQueued(string name) { Play(name); return State(name); }
 		public void Stop() { m_playing = null; }
 		public void Stop(string name) { if (m_playing == name) m_playing = null; }
-		public void Sample() { }
 		internal void PlayAutomatically() { if (clip != null) Play(); }
 
 		/// <summary>Called each frame by the engine after Update: sends the events the playing clips have reached.</summary>
@@ -259,25 +228,13 @@ namespace UnityEngine
 		}
 	}
 
-	public enum AnimatorControllerParameterType { Float = 1, Trigger = 9 }
-
-	public class AnimatorControllerParameter
-	{
-		public string name { get; set; }
-		public AnimatorControllerParameterType type { get; set; }
-	}
-
 	public struct AnimatorStateInfo
 	{
 		internal int m_hash;
-		internal float m_time;
-		public float normalizedTime { get { return m_time; } }
-		public float length { get { return 1f; } }
-		public bool loop { get { return false; } }
 		public bool IsName(string name) { return Animator.StringToHash(name) == m_hash || m_hash == Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)); }
 	}
 
-	/// <summary>Keeps its parameters, the triggers set and the state last played. The scene gives it a clip per trigger
+	/// <summary>Keeps the triggers set and the state last played. The scene gives it a clip per trigger
 	/// or state name (AddClip), as its controller would: Play plays a state's clip at once, SetTrigger plays a trigger's
 	/// clip once no clip plays (a transition at exit time). A clip plays in the state named after it: the state's
 	/// behaviours are told when it is entered and left, the clip's events are sent to the object's behaviours by name as
@@ -291,7 +248,6 @@ namespace UnityEngine
 		}
 
 		static readonly List<Animator> s_playing = new List<Animator>();
-		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
 		readonly HashSet<int> m_triggers = new HashSet<int>();
 		readonly Dictionary<int, ClipState> m_clips = new Dictionary<int, ClipState>();
 		ClipState m_playing;
@@ -300,7 +256,6 @@ namespace UnityEngine
 
 		public float speed { get; set; } = 1f;
 		public bool isInitialized { get { return true; } }
-		public AnimatorControllerParameter[] parameters { get { return new AnimatorControllerParameter[0]; } }
 
 		public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name) h = h * 31 + c; return h; } }
 
@@ -317,18 +272,11 @@ namespace UnityEngine
 		}
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { m_triggers.Remove(id); if (m_queued == id) m_queued = 0; }
-		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
-		public void SetBool(int id, bool value) { m_params[id] = value; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public bool GetBool(int id) { object v; return m_params.TryGetValue(id, out v) && (bool)v; }
-		public void SetFloat(string name, float value) { m_params[StringToHash(name)] = value; }
-		public void SetFloat(int id, float value) { m_params[id] = value; }
-		public float GetFloat(string name) { object v; return m_params.TryGetValue(StringToHash(name), out v) ? (float)v : 0f; }
+		public void SetBool(string name, bool value) { }
 
 		// A null state name is a state that can't be found: nothing is played, as in Unity.
 		public void Play(string stateName) { if (stateName != null) Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName); }
-		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
 		{
 			if (m_playing != null) Leave();
@@ -336,9 +284,8 @@ namespace UnityEngine
 			m_stateStart = Time.time - normalizedTime;
 			if (m_clips.ContainsKey(stateNameHash)) Enter(stateNameHash);
 		}
-		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 		public void Update(float deltaTime) { }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_hash = m_stateHash, m_time = Time.time - m_stateStart }; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_hash = m_stateHash }; }
 
 		void Enter(int id)
 		{
@@ -397,9 +344,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public int frequency { get; set; } = 44100;
-		public int channels { get; set; } = 2;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return new AudioClip { name = name, length = (float)lengthSamples / frequency, channels = channels, frequency = frequency }; }
 	}
 
 	/// <summary>Keeps what it was told to play; a clip "plays" for its length in game time.</summary>
@@ -413,13 +357,11 @@ namespace UnityEngine
 		public float panStereo { get; set; }
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public int priority { get; set; } = 128;
 		public float time { get; set; }
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public bool isPlaying { get { return !m_paused && m_playEnd >= 0f && (loop || Time.time < m_playEnd); } }
 
 		public void Play() { m_paused = false; m_playEnd = Time.time + (clip == null ? 0f : clip.length / Math.Max(0.01f, Math.Abs(pitch))); }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { m_playEnd = -1f; }
 	}
 
@@ -427,27 +369,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool m_playing;
-		public bool isPlaying { get { return m_playing; } }
-		public float duration { get; set; } = 1f;
-		public bool loop { get; set; }
-		public MainModule main { get { return new MainModule(this); } }
-		public void Play() { m_playing = true; }
-		public void Play(bool withChildren) { m_playing = true; }
-		public void Stop() { m_playing = false; }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public bool IsAlive() { return m_playing; }
-		public bool IsAlive(bool withChildren) { return m_playing; }
-
-		public struct MainModule
-		{
-			readonly ParticleSystem m_ps;
-			internal MainModule(ParticleSystem ps) { m_ps = ps; }
-			public bool loop { get { return m_ps.loop; } set { m_ps.loop = value; } }
-			public float duration { get { return m_ps.duration; } }
-		}
-
+		public void Play() { }
 	}
 
 	// ---------------------------------------------------------------- text asset
@@ -455,16 +377,12 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly string m_text;
-		readonly byte[] m_bytes;
 		public TextAsset() : this("") { }
-		public TextAsset(string text) { m_text = text; m_bytes = System.Text.Encoding.UTF8.GetBytes(text); }
-		internal TextAsset(byte[] bytes) { m_bytes = bytes; m_text = System.Text.Encoding.UTF8.GetString(bytes); }
+		public TextAsset(string text) { m_text = text; }
+		internal TextAsset(byte[] bytes) { m_text = System.Text.Encoding.UTF8.GetString(bytes); }
 		public string text { get { return m_text; } }
-		public byte[] bytes { get { return m_bytes; } }
 		public override string ToString() { return m_text; }
 	}
-
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }
 
 namespace UnityEngine.Audio
