@@ -126,7 +126,8 @@ namespace Tests
 					Assert.True(popup.Popup.gameObject.activeSelf);
 					Assert.Equal("A guest monster came by!", popup.Text.text);
 					GameCoreTests.Tap(popup.Popup, "Confirm");
-					Assert.Contains("https://example.com/guest-monster", Application.OpenedUrls);
+					Engine.Run(1);
+					Assert.False(popup.Popup.gameObject.activeSelf);
 				}
 			});
 		}
