@@ -109,7 +109,8 @@ namespace Tests
 
 		/// <summary>DCInboxHandler pays and marks read only with ClickerGameController (step 7): the mark is made here.</summary>
 		/// <summary>A reward sent while playing is fetched on resume and shown; closing its popup pays it
-		/// once and marks it read, so the next resume fetches nothing.</summary>
+		/// once and marks it read, so the next resume fetches nothing. Two resumes in a row start two
+		/// polls of the inbox: the message is still shown and paid once.</summary>
 		[Fact]
 		public void AnInboxRewardIsFetchedOnResumeShownAndPaidOnceClosed()
 		{
@@ -124,8 +125,7 @@ namespace Tests
 					server.SendMessage(LoggedIn().FenbeLioID, "CurrencyReward", new JsonObject { ["title"] = "Gift", ["text"] = "For you", ["PC"] = 25 });
 					var inbox = Service<MessagingService>();
 					Assert.Empty(inbox.AllMessages);
-					Engine.SendApplicationMessage("OnApplicationPause", true);
-					Engine.SendApplicationMessage("OnApplicationPause", false);
+					foreach (bool paused in new[] { true, false, true, false }) Engine.SendApplicationMessage("OnApplicationPause", paused);
 					Engine.Run(5);
 					Assert.Equal("CurrencyReward", Assert.Single(inbox.AllMessages).Subtype);
 					var popup = UnityEngine.Object.FindObjectOfType<DCInboxPopup>();
@@ -134,35 +134,11 @@ namespace Tests
 
 					GameCoreTests.Tap(popup.Popup, "Close");
 					Engine.Run(5);
+					Assert.False(popup.Popup.gameObject.activeSelf);
 					Assert.Equal(25, game.CurrentGoldTotal);
 					Engine.SendApplicationMessage("OnApplicationPause", false);
 					Engine.Run(5);
 					Assert.Empty(inbox.AllMessages);
-				}
-			});
-		}
-
-		/// <summary>Two resumes in a row start two polls of the inbox: the message is paid once.</summary>
-		[Fact]
-		public void TwoInboxPollsTogetherPayAMessageOnce()
-		{
-			var dir = Fresh.NewDataFolder();
-			int port = Fresh.FreePort();
-			Fresh.Run(() =>
-			{
-				using (var server = Server.Start(port))
-				{
-					Player.Scenes.ServerPort = port;
-					var game = GameCoreTests.Play(dir);
-					server.SendMessage(LoggedIn().FenbeLioID, "CurrencyReward", new JsonObject { ["PC"] = 25 });
-					double gold = game.CurrentGoldTotal;
-					foreach (bool paused in new[] { true, false, true, false }) Engine.SendApplicationMessage("OnApplicationPause", paused);
-					Engine.Run(5);
-					var popup = UnityEngine.Object.FindObjectOfType<DCInboxPopup>();
-					GameCoreTests.Tap(popup.Popup, "Close");
-					Engine.Run(5);
-					Assert.False(popup.Popup.gameObject.activeSelf);
-					Assert.Equal(gold + 25, game.CurrentGoldTotal);
 				}
 			});
 		}
