@@ -41,7 +41,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(dir, cloud);
-				OpenSettings(game).OnGooglePlayClicked();
+				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
 				Assert.False(game._clickerUIController.InputShield.enabled);
 			});
 		}
@@ -53,7 +53,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(phone, cloud);
-				OpenSettings(game).OnGooglePlayClicked();
+				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
 				game.AddCash(1000);
 				Engine.Run(1);
 				// Buying a room saves, to the cloud too.
@@ -64,7 +64,7 @@ namespace Tests
 			{
 				var game = Play(newPhone, cloud);
 				string guid = game.ProfileGUID;
-				OpenSettings(game).OnGooglePlaySavedGamesClicked();
+				GameCoreTests.Tap(OpenSettings(game), "SavedGames");
 				Engine.Run(3);
 				var popup = CloudConflictResolutionPopup.Instance;
 				Assert.True(popup.Popup.gameObject.activeSelf);
@@ -86,16 +86,14 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(dir, cloud);
-				OpenSettings(game).OnGooglePlayClicked();
+				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
 				// A player past the tutorial that opens the other locations, with the price of the next.
 				TutorialManager.Instance.Unlock(TutorialManager.Unlockable.Enviroments);
 				game._clickerUIController.RefreshButtons();
 				game.AddCash(1e13);
 				// To the next location: the swipe's animation events swap the screens and end it.
-				game.arrowSelector.ShiftRight();
-				game.arrowSelector.ScrollingContent.SwapScreens();
-				game.arrowSelector.ScrollingContent.OnAnimationComplete();
-				Engine.Run(3);
+				game.arrowSelector.NextButton.onClick.Invoke();
+				Engine.Run(10);
 				Assert.Equal(1, SingletonInstance<Sector>.Instance.SectorIndex);
 				SingletonInstance<Sector>.Instance.SectorUI.PurchaseButton.onClick.Invoke();
 				Engine.Run(3);
@@ -116,13 +114,13 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(phone, cloud);
-				OpenSettings(game).OnGooglePlayClicked();
+				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
 				Engine.Run(3);
 				// While this phone has the saved game open, the other phone, further on, saves to it.
 				Fresh.Run(() =>
 				{
 					var other = Play(otherPhone, cloud);
-					OpenSettings(other).OnGooglePlayClicked();
+					GameCoreTests.Tap(OpenSettings(other), "GooglePlay");
 					other.AddCash(5000);
 					Engine.Run(1);
 					GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
@@ -157,7 +155,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(phone, cloud);
-				OpenSettings(game).OnGooglePlayClicked();
+				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
 				Engine.Run(3);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 				Engine.Run(3);
@@ -168,7 +166,7 @@ namespace Tests
 				game.AddCash(5000);
 				Engine.Run(1);
 				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
-				OpenSettings(game).OnGooglePlayClicked();
+				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
 				Engine.Run(3);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 				Engine.Run(3);
@@ -192,7 +190,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(dir, cloud);
-				OpenSettings(game).OnGooglePlayClicked();
+				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
 				Engine.Run(3);
 				game._clickerUIController.OnQuitConfirmed();
 				Engine.Run(3);

@@ -12,7 +12,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(dir);
-				game._clickerUIController.OpenIAPStore();
+				Open(ClickerUIController.ClickerButtonType.IAP);
 				Engine.Run(5);
 				// The first pack of the store screen: 100 gold.
 				var pack = ShopManager.Instance.iapController.StoreItems[0];

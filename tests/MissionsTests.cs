@@ -104,12 +104,21 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = PlayBought(dir);
-				game.DoSocialSignIn(false, null);
+				var settings = Open(ClickerUIController.ClickerButtonType.Settings);
+				Tap(settings, "GooglePlay");
+				Tap(settings, "Close");
 				var reports = new List<string>();
 				Debug.Logged += (type, text) => { if (text.Contains("achievement " + GPGSIds.achievement_share_seller)) reports.Add(text); };
-				// The doomsday reset, twice: the first meets the one reset asked for.
-				game.SharesSold();
-				game.SharesSold();
+				// The doomsday, twice by the red button (a press opens its cover, the next causes it): the first meets the one reset asked for.
+				for (int i = 0; i < 2; i++)
+				{
+					var screen = Open(ClickerUIController.ClickerButtonType.Shares);
+					Engine.Run(1);
+					Tap(screen, "RedButton");
+					Tap(screen, "RedButton");
+					Engine.Run(50);
+				}
+				Assert.Equal(2, game.LifeTimeResets);
 				Assert.Equal(new[] { "PlayGamesPlatform: achievement " + GPGSIds.achievement_share_seller + " unlocked" }, reports);
 				Assert.Equal(100, GooglePlayGames.PlayGamesPlatform.Instance.Reported[GPGSIds.achievement_share_seller]);
 			});

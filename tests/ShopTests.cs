@@ -102,7 +102,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.PlayBought(dir);
-				game._clickerUIController.OpenIAPStore();
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.IAP);
 				Engine.Run(5);
 				GameCoreTests.Tap(ShopManager.Instance.iapController, "Offerwall");
 				Engine.Run(2);
@@ -118,8 +118,10 @@ namespace Tests
 			{
 				var game = PlayWithShopUnlocked(dir);
 				var piggybank = SingletonInstance<PiggybankManager>.Instance;
-				FillPiggybank(game).ClosePopup();
-				game._clickerUIController.OpenIAPStore();
+				FillPiggybank(game);
+				// Tapped again, the Upgrades launcher closes its screen.
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades);
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.IAP);
 				Engine.Run(5);
 				// The store's top item sells the piggy bank.
 				var item = ShopManager.Instance.iapController.TopStoreItem;
