@@ -382,8 +382,8 @@ public class ClickerGameController : MonoBehaviour
     /// <summary>
     /// Waits until GameLoader has both the scene and the game data, then loads the data and the
     /// saved profile (or starts a new one), credits the earnings of the time away and sets
-    /// GoodToGo. Sign-in and achievements go through Unity's Social API to Google Play Games, and
-    /// the cloud save is read once the player signs in.
+    /// GoodToGo. The player who signed in to Google Play Games before is signed in again silently;
+    /// achievements go through Unity's Social API to it, and the cloud save is read once signed in.
     /// </summary>
     private IEnumerator Start()
     {
@@ -397,6 +397,7 @@ public class ClickerGameController : MonoBehaviour
 
         GoodToGo = true;
 
+        DoSocialSignIn(true, success => Debug.Log("ClickerGameController: silent sign-in " + success));
         CloudSaveManager cloudSaveManager = SingletonInstance<CloudSaveManager>.Instance;
         cloudSaveManager.OnCloudConflictResolved += OnCloudConflictResolved;
         StartCoroutine(cloudSaveManager.Load());
@@ -757,7 +758,7 @@ public class ClickerGameController : MonoBehaviour
 
     public void DoSocialSignIn(bool silent, Action<bool> onComplete)
     {
-        Social.localUser.Authenticate(onComplete);
+        PlayGamesPlatform.Instance.Authenticate(onComplete, silent);
     }
 
     #endregion

@@ -107,6 +107,33 @@ namespace Tests
 			});
 		}
 
+		/// <summary>Lifetime earnings are checked ten seconds after the start (a start against the
+		/// server is ready before then): the player who signed in from Settings before is signed in
+		/// silently by then.</summary>
+		[Fact]
+		public void AfterASignInAndARestartLifetimeEarningsAreReported()
+		{
+			string dir = Fresh.NewDataFolder(), cloud = Fresh.NewDataFolder();
+			int port = Fresh.FreePort();
+			Fresh.Run(() =>
+			{
+				var game = Play(dir, cloud);
+				game.AddCash(2e6);
+				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
+				Engine.Quit();
+			});
+			using (GameServer.Server.Start(port))
+			{
+				Fresh.Run(() =>
+				{
+					Player.Scenes.ServerPort = port;
+					Play(dir, cloud);
+					Engine.Run(100);
+					Assert.Equal(100, PlayGamesPlatform.Instance.Reported[GPGSIds.achievement_garage]);
+				});
+			}
+		}
+
 		[Fact]
 		public void TwoPhonesWritingTheSavedGameAskWhichToKeep()
 		{

@@ -44,7 +44,7 @@ namespace Tests
 			return dir;
 		}
 
-		/// <summary>Runs body in a fresh game; what the lambda captures (strings, numbers) is copied over.</summary>
+		/// <summary>Runs body in a fresh game; what the lambda captures (strings, numbers) is copied over, and its numbers back.</summary>
 		public static void Run(Action body)
 		{
 			var ctx = new Context();
@@ -64,7 +64,13 @@ namespace Tests
 			}
 			try { method.Invoke(target, null); }
 			catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-			finally { ctx.Unload(); }
+			finally
+			{
+				if (target != null)
+					foreach (var f in body.Target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+						if (f.FieldType.IsPrimitive) f.SetValue(body.Target, target.GetType().GetField(f.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target));
+				ctx.Unload();
+			}
 		}
 	}
 }

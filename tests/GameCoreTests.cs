@@ -168,20 +168,24 @@ namespace Tests
 			});
 		}
 
-		/// <summary>The multiplier is written when the player ends (its quit disables the button).</summary>
+		/// <summary>The multiplier is written when the player ends (its quit disables the button), and the
+		/// cash earned since the last save is saved as the activity pauses on its way out.</summary>
 		[Fact]
-		public void TheBuyMultiplierIsKeptOverARestart()
+		public void TheBuyMultiplierAndTheCashAreKeptOverARestart()
 		{
 			var dir = Fresh.NewDataFolder();
+			double cash = 0;
 			Fresh.Run(() =>
 			{
-				var game = Play(dir);
+				var game = PlayBought(dir);
 				TutorialManager.Instance.Unlock(TutorialManager.Unlockable.MultiBuyButton);
 				game._clickerUIController.RefreshButtons();
 				var button = game._clickerUIController.buyMultiplierButton.multibuyButton;
 				Assert.True(button.IsInteractable());
 				button.onClick.Invoke();
 				Assert.Equal(10, game.PurchaseMulitplier);
+				Engine.Run(100);
+				cash = game.CurrentCashTotal;
 				Engine.Quit();
 			});
 			Fresh.Run(() =>
@@ -189,6 +193,7 @@ namespace Tests
 				var game = Play(dir);
 				Engine.Run(1);
 				Assert.Equal(10, game.PurchaseMulitplier);
+				Assert.True(game.CurrentCashTotal >= cash, game.CurrentCashTotal + " < " + cash);
 			});
 		}
 

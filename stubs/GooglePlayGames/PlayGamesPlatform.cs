@@ -1,7 +1,8 @@
 // Stand-in for Google Play Games for Unity: PlayGamesPlatform, the entry point the game calls and,
-// once activated, Unity's Social platform. Sign-in succeeds at once for one local player;
-// achievements reported while signed in are kept; saved games are files in a cloud folder shared
-// by every data folder, as the Play Games servers are shared by a player's phones.
+// once activated, Unity's Social platform. Sign-in succeeds at once for one local player, and a
+// silent one for that player once signed in before; achievements reported while signed in are
+// kept; saved games are files in a cloud folder shared by every data folder, as the Play Games
+// servers are shared by a player's phones.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +14,7 @@ namespace GooglePlayGames
 {
 	public class PlayGamesPlatform : ISocialPlatform
 	{
+		private const string c_loginFile = "playgames_login.txt";
 		private static PlayGamesPlatform s_instance;
 
 		private readonly LocalUser m_localUser = new LocalUser();
@@ -68,6 +70,22 @@ namespace GooglePlayGames
 
 		public void Authenticate(LocalUser user, Action<bool> callback)
 		{
+			Authenticate(callback, false);
+		}
+
+		/// <summary>
+		/// Signs the player in; a silent sign-in, which shows no UI, succeeds only for a player who
+		/// signed in before on this phone (kept in the data folder).
+		/// </summary>
+		public void Authenticate(Action<bool> callback, bool silent)
+		{
+			string login = Path.Combine(Engine.DataPath ?? Path.GetFullPath("data"), c_loginFile);
+			if (silent && !File.Exists(login))
+			{
+				callback?.Invoke(false);
+				return;
+			}
+			File.WriteAllText(login, "signed in");
 			m_localUser.authenticated = true;
 			Debug.Log("PlayGamesPlatform: signed in");
 			callback?.Invoke(true);

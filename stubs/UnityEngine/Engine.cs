@@ -518,10 +518,12 @@ namespace UnityEngine
 			for (int i = 0; i < frames && !QuitRequested; i++) RunFrame();
 		}
 
-		/// <summary>The application quit that ends the player, as in Unity: OnApplicationQuit to every object,
-		/// then every object destroyed (OnDisable, OnDestroy), and PlayerPrefs written.</summary>
+		/// <summary>The application quit that ends the player, as on Android: OnApplicationPause(true) as the
+		/// activity pauses, OnApplicationQuit to every object, then every object destroyed (OnDisable,
+		/// OnDestroy), and PlayerPrefs written.</summary>
 		public static void Quit()
 		{
+			SendApplicationMessage("OnApplicationPause", true);
 			SendApplicationMessage("OnApplicationQuit");
 			foreach (var go in Roots()) DestroyNow(go);
 			PlayerPrefs.Save();
