@@ -52,12 +52,12 @@ public class RoomIncident : MonoBehaviour
 
     /// <summary>
     /// Takes up the incident of the room at the sector's new index, if one is running there, shows
-    /// it in place of the room's disabled objects, and reports the room's incident starting or
-    /// ending.
+    /// it in place of the room's disabled objects and purchased view, and reports the room's incident
+    /// starting or ending.
     /// </summary>
     public void OnSectorIndexChangedEventFired()
     {
-        Room room = GetComponentInParent<Room>();
+        Room room = GetComponent<Room>();
         Incident incident = SingletonInstance<IncidentsManager>.Instance.GetIncidentForLocation(room.Sector.SectorIndex, room.RoomIndex);
         if (incident != Incident && m_view != null)
         {
@@ -86,6 +86,7 @@ public class RoomIncident : MonoBehaviour
         if (active != Active)
         {
             Active = active;
+            room.RoomUI.OnPurchased(false, false);
             for (int i = 0; i < m_disabledObjects.Count; i++)
             {
                 m_disabledObjects[i].SetActive(!active);

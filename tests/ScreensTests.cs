@@ -139,6 +139,23 @@ namespace Tests
 				Assert.Equal(ClickerGameController.GameMainState.SpaceBase, game.MainState);
 				Assert.True(selector.ScrollingContent.SpaceBase.activeSelf);
 				ReadLessonsUntil(Tutorial.TutorialType.GoToSpace);
+
+				// An incident breaks out in room 0 while the player stays there; back by the Next arrow, it is
+				// tapped down and the room plays on.
+				for (int i = 0; i < 250 && IncidentsManager.Instance.Incidents.Count == 0; i++) Engine.RunFrame();
+				var incident = Assert.Single(IncidentsManager.Instance.Incidents);
+				selector.NextButton.onClick.Invoke();
+				Engine.Run(10);
+				Assert.Equal(ClickerGameController.GameMainState.Earth, game.MainState);
+				var room = GameCoreTests.Room(0);
+				Assert.True(room.RoomIncident.Active);
+				var trigger = room.GetComponentInChildren<RoomIncidentTrigger>().GetComponent<Button>();
+				for (int i = 0; i < incident.MaxHealth; i++) trigger.onClick.Invoke();
+				game.AddCash(1e6);
+				int upgrades = game.LifeTimeUpgrades;
+				Assert.True(room.RoomUI.purchasedBuyMoreItems.gameObject.activeInHierarchy);
+				room.RoomUI.purchasedBuyMoreItems.onClick.Invoke();
+				Assert.Equal(upgrades + 1, game.LifeTimeUpgrades);
 			});
 		}
 
