@@ -32,10 +32,13 @@ namespace Player
 			wheel.welcomeBack = ui.WelcomeBackObject;
 
 			// Three zones of 60 degrees: 2x, 3x and 4x (one more each on the bought 4x wheel).
-			var gauge = popup.gameObject.AddComponent<PressureGauge>();
+			// The gauge stands on its own object, which the scene holds without the AdBoostController that
+			// its RequireComponent would add: the wheel's result comes from the controller's own timer.
+			var gauge = Add<PressureGauge>("Gauge", popup.transform);
+			Object.DestroyImmediate(gauge.GetComponent<AdBoostController>());
 			wheel.PressureGauge = gauge;
 			gauge.Arrow = Obj("Arrow", popup.transform).transform;
-			gauge.Animator = popup.gameObject.AddComponent<Animator>();
+			gauge.Animator = gauge.gameObject.AddComponent<Animator>();
 			gauge.AnimationCurve = AnimationCurve.Linear(0, 0, 1, 1);
 			gauge.AnimationTime = 4;
 			gauge.AnimationNumSpins = 3;

@@ -310,7 +310,7 @@ namespace Player
 			store.GridVaultItem.PurchaseButton = store.GridVaultItem.GetComponentInChildren<DCButton>();
 			// The free gold: a rewarded video.
 			AddButton(list, "Offerwall", store.OpenOfferwall);
-			AddButton(graphics, "Close", store.OnCloseClicked);
+			AddButton(graphics, "Close", store.OnCloseClicked).onClick.AddListener(() => popups.parent.Find("IAPStoreButton").GetComponent<DCToggle>().isOn = false);
 			Obj("Gold", Obj("TabsGroup", Obj("ScreenTabs", graphics).transform).transform);
 			store.RegularBanner = Obj("RegularBanner", graphics);
 			store.SalesBanner = Obj("SalesBanner", graphics);

@@ -82,7 +82,8 @@ namespace Player
 			AddButton(buttons, "Support", about.OnSupportClicked);
 			AddButton(buttons, "GooglePlay", about.OnGooglePlayClicked);
 			AddButton(buttons, "SavedGames", about.OnGooglePlaySavedGamesClicked);
-			AddButton(buttons, "Close", about.OnCloseClicked);
+			// As the scene's Close, it turns the launcher off too, so its next tap opens the screen again.
+			AddButton(buttons, "Close", about.OnCloseClicked).onClick.AddListener(() => popups.parent.Find("SettingsButton").GetComponent<DCToggle>().isOn = false);
 
 			// The hard reset asks first.
 			var confirm = AddPopup("HardReset", popups, manager);

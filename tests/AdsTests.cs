@@ -25,9 +25,12 @@ namespace Tests
 				var boost = AdBoostManager.Instance;
 				double income = Income();
 				var wheel = GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost).GetComponent<AdBoostController>();
-				// The first spin is free and lands on 4x.
+				// The first spin is free and lands on 4x, once.
+				int spins = 0;
+				boost.WheelSpun += m => spins++;
 				wheel.SpinButton.onClick.Invoke();
 				Engine.Run(46);
+				Assert.Equal(1, spins);
 				Assert.Equal(4, boost.CurrentMultiplier);
 				Assert.Equal(4 * income, Income(), 1e-9);
 				Assert.Equal("4<size=40>x</size>", UnityEngine.Object.FindObjectOfType<AdBoostMultiplier>().CurrentMultiplierText.text);

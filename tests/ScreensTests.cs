@@ -143,6 +143,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ALauncherOpensItsPopupAgainWithOneTapAfterThePopupsOwnClose()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				GameCoreTests.Play(dir);
+				foreach (var button in new[] { ClickerUIController.ClickerButtonType.Settings, ClickerUIController.ClickerButtonType.IAP })
+				{
+					var popup = GameCoreTests.Open(button);
+					GameCoreTests.Tap(popup, "Close");
+					Assert.False(popup.gameObject.activeSelf);
+					Assert.True(GameCoreTests.Open(button).gameObject.activeSelf);
+				}
+			});
+		}
+
+		[Fact]
 		public void SoundAndMusicSettingsSurviveARestart()
 		{
 			var dir = Fresh.NewDataFolder();
