@@ -26,6 +26,7 @@ namespace Player
 			wheel.NoVideoText = Add<Text>("NoVideo", popup.transform);
 			wheel.LoadingBar = Obj("LoadingBar", popup.transform);
 			wheel.SpinButton = AddButton(popup.transform, "Spin", wheel.OnSpinClicked);
+			AddButton(popup.transform, "Close", wheel.OnCloseClicked).onClick.AddListener(() => popups.parent.Find("AdBoostButton").GetComponent<DCToggle>().isOn = false);
 			wheel.UpgradeButtonContainer = Obj("Upgrade", popup.transform);
 			wheel.UpgradeButton = Add<DCButton>("UpgradeButton", wheel.UpgradeButtonContainer.transform);
 			wheel.UpgradeButton.onClick.AddListener(wheel.OnUpgradeClicked);

@@ -149,7 +149,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				GameCoreTests.Play(dir);
-				foreach (var button in new[] { ClickerUIController.ClickerButtonType.Settings, ClickerUIController.ClickerButtonType.IAP })
+				foreach (var button in new[] { ClickerUIController.ClickerButtonType.Settings, ClickerUIController.ClickerButtonType.IAP, ClickerUIController.ClickerButtonType.AdBoost })
 				{
 					var popup = GameCoreTests.Open(button);
 					GameCoreTests.Tap(popup, "Close");
