@@ -39,6 +39,8 @@ namespace Player
 			perks.BuyAllButton.onClick.AddListener(perks.OnBuyAllClicked);
 			perks.SlideOutAnimation = Add<PiggybankSlideoutAnimation>("PiggybankSlideout", content);
 			perks.SlideOutAnimation.SlideAnimation = perks.SlideOutAnimation.GoldAnimation = perks.SlideOutAnimation.gameObject.AddComponent<Animation>();
+			// The gold clip's event brings the slideout's label and Break up to the bank.
+			perks.SlideOutAnimation.GoldAnimation.AddClip(Clip("piggybank_get_gold", 1, "OnGoldAddedAnimationEvent"), "piggybank_get_gold");
 			Obj("Panel", perks.SlideOutAnimation.transform).AddComponent<RectTransform>();
 			// The slideout's break button opens the piggy bank popup.
 			var slideout = perks.SlideOutAnimation.gameObject.AddComponent<PiggybankSlideout>();

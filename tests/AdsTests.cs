@@ -21,12 +21,13 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.PlayBought(dir);
+				// The shop unlocked, the wheel shows its upgrade.
+				ShopTests.PlayWithShopUnlocked(dir);
 				var boost = AdBoostManager.Instance;
 				double income = Income();
 				var wheel = GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost).GetComponent<AdBoostController>();
 				// The first spin is free and lands on 4x.
-				wheel.SpinButton.onClick.Invoke();
+				wheel.SpinButton.OnPointerClick(null);
 				Engine.Run(46);
 				Assert.Equal(4, boost.CurrentMultiplier);
 				Assert.Equal(4 * income, Income(), 1e-9);
@@ -47,7 +48,7 @@ namespace Tests
 				GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost);
 				Assert.False(wheel.SpinButton.gameObject.activeSelf);
 				Assert.True(wheel.WatchAdButton.gameObject.activeSelf);
-				wheel.WatchAdButton.onClick.Invoke();
+				wheel.WatchAdButton.OnPointerClick(null);
 				Engine.Run(1);
 				Assert.True(wheel.IsSpinning);
 				Engine.Run(45);
@@ -56,7 +57,7 @@ namespace Tests
 				Assert.Equal(multiplier * income, Income(), 1e-9);
 
 				// The upgrade to the 4x wheel is sold in the boosts store.
-				wheel.UpgradeButton.onClick.Invoke();
+				wheel.UpgradeButton.OnPointerClick(null);
 				Assert.True(SingletonInstance<PopupManager>.Instance.Get("IAPStore").gameObject.activeSelf);
 			});
 		}
@@ -93,7 +94,7 @@ namespace Tests
 				Assert.InRange(earned, 3600 * Income(), ((DateTime.Now - left).TotalSeconds + 2) * Income());
 				Assert.Equal(ClickerHelpers.PrettyPrintDouble(earned), welcome.earnedAmountLabel.text);
 
-				welcome.DoubleUpButton.onClick.Invoke();
+				welcome.DoubleUpButton.OnPointerClick(null);
 				double before = game.CurrentCashLerpTotal;
 				Engine.Run(1);
 				// Paid once more, give or take a room's payout in that frame.
@@ -103,7 +104,7 @@ namespace Tests
 				// The offer is gone: the double up is paid once.
 				Assert.False(welcome.DoubleUpButton.transform.parent.gameObject.activeSelf);
 				Assert.True(game.WelcomeBackVideoNextAvailable > DateTime.Now.AddMinutes(59));
-				welcome.ContinueButton.onClick.Invoke();
+				welcome.ContinueButton.OnPointerClick(null);
 				Assert.False(welcome.gameObject.activeSelf);
 			});
 		}

@@ -20,18 +20,25 @@ namespace Tests
 				game.AddCash(1000);
 				Engine.Run(1);
 				// The second room of the first location: its purchase handler reports it.
-				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				var amazon = MobileAnalyticsManager.RecordedEvents.Last(e => e.EventType == "funnel.room");
 				var appsFlyer = AppsFlyer.TrackedEvents.Last(e => e.Name == "funnel.room");
 				Assert.Equal((1.0, 1.0), (amazon.Metrics["Progression"], amazon.Metrics["ov:WorldProgress"]));
 				Assert.Equal("0", amazon.Attributes["ov:PurchaseCount"]);
 				Assert.Equal(("1", "1", "0"), (appsFlyer.Values["Progression"], appsFlyer.Values["ov:PlayerProgress"], appsFlyer.Values["ov:PurchaseCount"]));
 
-				// A call to action carries the common segmentation parameters (AdBoostController's wheel).
-				ClickerAnalytics.Instance.ReportCTAEvent(true, "Wheel IVI", "IVI", "Premium");
+				// A call to action carries the common segmentation parameters: the wheel's WatchAd, shown once
+				// its free spin is used and the wheel opened again.
+				var wheel = GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost).GetComponent<AdBoostController>();
+				wheel.SpinButton.OnPointerClick(null);
+				Engine.Run(46);
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost);
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost);
+				wheel.WatchAdButton.OnPointerClick(null);
 				amazon = MobileAnalyticsManager.RecordedEvents.Last();
 				appsFlyer = AppsFlyer.TrackedEvents.Last();
 				Assert.Equal(("Wheel IVI", "Wheel IVI"), (amazon.Attributes["ImpressionName"], appsFlyer.Values["ImpressionName"]));
+				Assert.Equal("Conversion", amazon.Attributes["CountType"]);
 				Assert.Equal(("0", "0"), (amazon.Attributes["FenbeLioID"], appsFlyer.Values["FenbeLioID"]));
 				Assert.Equal(ClickerAnalytics.Instance.SessionCount, amazon.Metrics["ov:Sessions"]);
 				Assert.True(appsFlyer.Values.ContainsKey("ov:Cohort"));

@@ -57,7 +57,7 @@ namespace Tests
 				game.AddCash(1000);
 				Engine.Run(1);
 				// Buying a room saves, to the cloud too.
-				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Engine.Run(3);
 			});
 			Fresh.Run(() =>
@@ -92,10 +92,10 @@ namespace Tests
 				game._clickerUIController.RefreshButtons();
 				game.AddCash(1e13);
 				// To the next location: the swipe's animation events swap the screens and end it.
-				game.arrowSelector.NextButton.onClick.Invoke();
+				game.arrowSelector.NextButton.OnPointerClick(null);
 				Engine.Run(10);
 				Assert.Equal(1, SingletonInstance<Sector>.Instance.SectorIndex);
-				SingletonInstance<Sector>.Instance.SectorUI.PurchaseButton.onClick.Invoke();
+				SingletonInstance<Sector>.Instance.SectorUI.PurchaseButton.OnPointerClick(null);
 				Engine.Run(3);
 				Assert.Equal(new[] { "ACHIEVEMENT_ID_ENVIRONMENT_1" }, PlayGamesPlatform.Instance.Reported.Keys.ToArray());
 				Assert.Equal(100, PlayGamesPlatform.Instance.Reported["ACHIEVEMENT_ID_ENVIRONMENT_1"]);
@@ -123,14 +123,14 @@ namespace Tests
 					GameCoreTests.Tap(OpenSettings(other), "GooglePlay");
 					other.AddCash(5000);
 					Engine.Run(1);
-					GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
-					GameCoreTests.Room(2).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+					GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
+					GameCoreTests.Room(2).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 					Engine.Run(3);
 				});
 				string guid = game.ProfileGUID;
 				game.AddCash(1000);
 				Engine.Run(1);
-				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Engine.Run(3);
 				// The next save opens the saved game again and finds both versions.
 				Engine.SendApplicationMessage("OnApplicationPause", true);
@@ -165,7 +165,7 @@ namespace Tests
 				var game = Play(newPhone, cloud);
 				game.AddCash(5000);
 				Engine.Run(1);
-				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				GameCoreTests.Tap(OpenSettings(game), "GooglePlay");
 				Engine.Run(3);
 				Engine.SendApplicationMessage("OnApplicationPause", true);

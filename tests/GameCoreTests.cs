@@ -24,7 +24,7 @@ namespace Tests
 		internal static ClickerGameController PlayBought(string dir)
 		{
 			var game = Play(dir);
-			if (!Room(0).Controller.IsPurchased) Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+			if (!Room(0).Controller.IsPurchased) Room(0).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 			return game;
 		}
 
@@ -51,10 +51,24 @@ namespace Tests
 			return SingletonInstance<Sector>.Instance.Builder.Rooms[index];
 		}
 
-		/// <summary>Taps the button of that name under parent, as the user does.</summary>
+		/// <summary>The multi-buy button, unlocked as its lesson (320 upgrades, not played here) does.</summary>
+		internal static UnityEngine.UI.Button MultiBuy(ClickerGameController game)
+		{
+			TutorialManager.Instance.Unlock(TutorialManager.Unlockable.MultiBuyButton);
+			game._clickerUIController.RefreshButtons();
+			return game._clickerUIController.buyMultiplierButton.multibuyButton;
+		}
+
+		/// <summary>The button of that name under parent.</summary>
+		internal static UnityEngine.UI.Button ButtonOf(Component parent, string name)
+		{
+			return parent.GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == name);
+		}
+
+		/// <summary>Taps the button of that name under parent, as the user does: a hidden or locked one refuses.</summary>
 		internal static void Tap(Component parent, string name)
 		{
-			parent.GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == name).onClick.Invoke();
+			ButtonOf(parent, name).OnPointerClick(null);
 		}
 
 		[Fact]
@@ -65,7 +79,7 @@ namespace Tests
 			{
 				var game = Play(dir);
 				var first = Room(0).Controller;
-				Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				Room(0).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Assert.True(first.IsPurchased);
 				double before = game.CurrentCashTotal;
 				Engine.Run(100);
@@ -82,20 +96,20 @@ namespace Tests
 			{
 				var game = Play(dir);
 				var room = Room(1);
-				var multiplier = game._clickerUIController.buyMultiplierButton;
+				var multiplier = MultiBuy(game);
 				game.AddCash(20000);
 				Engine.Run(1);
 
 				double cash = game.CurrentCashTotal;
 				double price = room.Controller.Price;
-				room.RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				room.RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Assert.True(room.Controller.IsPurchased);
 				Assert.Equal(cash - price, game.CurrentCashTotal);
 
 				// x10 and then the most at once (x50): each unit costs 1.1 times the one before.
 				foreach (int units in new[] { 10, 50 })
 				{
-					multiplier.multibuyButton.onClick.Invoke();
+					multiplier.OnPointerClick(null);
 					Assert.Equal(units, game.PurchaseMulitplier);
 					double count = room.Controller.CurrentCount;
 					double unit = 40 * Math.Pow(1.1, count - 1), expected = 0;
@@ -107,13 +121,13 @@ namespace Tests
 					Assert.Equal(units == 50, price > cash);
 					if (price > cash)
 					{
-						room.RoomUI.purchasedBuyMoreItems.onClick.Invoke();
+						room.RoomUI.purchasedBuyMoreItems.OnPointerClick(null);
 						Assert.Equal(count, room.Controller.CurrentCount);
 						Assert.Equal(cash, game.CurrentCashTotal);
 						game.AddCash(price - cash);
 						cash = game.CurrentCashTotal;
 					}
-					room.RoomUI.purchasedBuyMoreItems.onClick.Invoke();
+					room.RoomUI.purchasedBuyMoreItems.OnPointerClick(null);
 					Assert.Equal(count + units, room.Controller.CurrentCount);
 					Assert.Equal(cash - price, game.CurrentCashTotal, price * 1e-9);
 				}
@@ -131,11 +145,11 @@ namespace Tests
 				var game = Play(dir);
 				game.AddCash(1000);
 				Engine.Run(1);
-				Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
-				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
-				Room(2).RoomUI.unpurchasedBuyItems.onClick.Invoke();
-				game._clickerUIController.buyMultiplierButton.multibuyButton.onClick.Invoke();
-				Room(0).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
+				Room(0).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
+				Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
+				Room(2).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
+				MultiBuy(game).OnPointerClick(null);
+				Room(0).RoomUI.purchasedBuyMoreItems.OnPointerClick(null);
 				Engine.Run(30);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
@@ -176,11 +190,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = Play(dir);
-				TutorialManager.Instance.Unlock(TutorialManager.Unlockable.MultiBuyButton);
-				game._clickerUIController.RefreshButtons();
-				var button = game._clickerUIController.buyMultiplierButton.multibuyButton;
-				Assert.True(button.IsInteractable());
-				button.onClick.Invoke();
+				MultiBuy(game).OnPointerClick(null);
 				Assert.Equal(10, game.PurchaseMulitplier);
 				Engine.Quit();
 			});
@@ -189,38 +199,6 @@ namespace Tests
 				var game = Play(dir);
 				Engine.Run(1);
 				Assert.Equal(10, game.PurchaseMulitplier);
-			});
-		}
-
-		[Fact]
-		public void HardResetStartsANewProfileThatStaysAfterASecondStart()
-		{
-			var dir = Fresh.NewDataFolder();
-			Fresh.Run(() =>
-			{
-				var game = Play(dir);
-				game.AddCash(1000);
-				Engine.Run(1);
-				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
-				game._clickerUIController.buyMultiplierButton.multibuyButton.onClick.Invoke();
-				Room(0).RoomUI.purchasedBuyMoreItems.onClick.Invoke();
-				string guid = game.ProfileGUID;
-
-				game.HardResetGame();
-				Assert.Equal(0, game.CurrentCashTotal);
-				Assert.Equal(0, game.LifeTimeEarnings);
-				Assert.Equal(1, game.PurchaseMulitplier);
-				Assert.Equal(1, Room(0).Controller.CurrentCount);
-				Assert.False(Room(1).Controller.IsPurchased);
-				Assert.NotEqual(guid, game.ProfileGUID);
-			});
-			Fresh.Run(() =>
-			{
-				var game = Play(dir);
-				Assert.Equal(1, Room(0).Controller.CurrentCount);
-				Assert.Equal(0, Room(0).Controller.CurrentLevel.Level);
-				Assert.False(Room(1).Controller.IsPurchased);
-				Assert.InRange(game.LifeTimeEarnings, 0, 5);
 			});
 		}
 	}

@@ -38,7 +38,7 @@ namespace Tests
 				Assert.True(button.gameObject.activeInHierarchy);
 
 				var missions = Offered();
-				button.onClick.Invoke();
+				button.OnPointerClick(null);
 				var screen = SingletonInstance<PopupManager>.Instance.Get("MonkeyMissionsPopup").GetComponent<MissionPopup>();
 				Assert.True(screen.gameObject.activeSelf);
 				int index = missions.Missions.FindIndex(m => m.Category == MissionType.MissionCategory.Humanitarian);
@@ -50,12 +50,12 @@ namespace Tests
 				// A second room: the humans a restart gives pass the target.
 				game.AddCash(1000);
 				Engine.Run(1);
-				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Assert.Equal("1 / 1", row.Progress.text);
 				Assert.True(row.CollectButton.gameObject.activeSelf);
 				double gold = game.CurrentGoldTotal;
-				row.CollectButton.onClick.Invoke();
-				row.CollectButton.onClick.Invoke();
+				row.CollectButton.OnPointerClick(null);
+				row.CollectButton.OnPointerClick(null);
 				Assert.Equal(gold + mission.GoldReward, game.CurrentGoldTotal);
 				Assert.DoesNotContain(mission, missions.Missions);
 			});
@@ -71,7 +71,7 @@ namespace Tests
 				Offered();
 				game.AddCash(1000);
 				Engine.Run(1);
-				Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				// The next offer adds Room to Move, which the room bought allows.
 				Engine.Run(60);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
@@ -91,7 +91,7 @@ namespace Tests
 				// The loaded missions go on counting, and the completed one stays complete.
 				game.AddCash(10000);
 				Engine.Run(1);
-				Room(2).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				Room(2).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Assert.StartsWith("1 / ", roomToMove.GetProgress());
 				Assert.True(done.Complete);
 			});
@@ -110,6 +110,7 @@ namespace Tests
 				var reports = new List<string>();
 				Debug.Logged += (type, text) => { if (text.Contains("achievement " + GPGSIds.achievement_share_seller)) reports.Add(text); };
 				// The doomsday, twice by the red button (a press opens its cover, the next causes it): the first meets the one reset asked for.
+				// Its share panel then covers the button: the screen is closed by its launcher and opened again.
 				for (int i = 0; i < 2; i++)
 				{
 					var screen = Open(ClickerUIController.ClickerButtonType.Shares);
@@ -117,6 +118,7 @@ namespace Tests
 					Tap(screen, "RedButton");
 					Tap(screen, "RedButton");
 					Engine.Run(50);
+					Open(ClickerUIController.ClickerButtonType.Shares);
 				}
 				Assert.Equal(2, game.LifeTimeResets);
 				Assert.Equal(new[] { "PlayGamesPlatform: achievement " + GPGSIds.achievement_share_seller + " unlocked" }, reports);

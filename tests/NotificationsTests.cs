@@ -20,13 +20,13 @@ namespace Tests
 			{
 				var game = GameCoreTests.PlayBought(dir);
 				// The first ad boost starts the EnableNotifications lesson; reading it through registers.
-				GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost).GetComponent<AdBoostController>().SpinButton.onClick.Invoke();
+				GameCoreTests.Open(ClickerUIController.ClickerButtonType.AdBoost).GetComponent<AdBoostController>().SpinButton.OnPointerClick(null);
 				Engine.Run(46);
 				Assert.Equal(Tutorial.TutorialType.EnableNotifications, TutorialManager.Instance.CurrentTutorial.Type);
 				Assert.True(string.IsNullOrEmpty(PushNotifications.Instance.PushToken));
 				var tap = TutorialManager.Instance.Popup.TapToContinueButton.GetComponent<UnityEngine.UI.Button>();
 				for (int i = 0; i < 20 && !tap.IsInteractable(); i++) Engine.RunFrame();
-				tap.onClick.Invoke();
+				tap.OnPointerClick(null);
 				Engine.Run(2);
 				Assert.True(TutorialManager.Instance.IsComplete(Tutorial.TutorialType.EnableNotifications));
 				Assert.False(string.IsNullOrEmpty(PushNotifications.Instance.PushToken));

@@ -33,6 +33,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.PlayBought(dir);
+				ScreensTests.GoToSpace(game);
 				var oddballs = OddballManager.Instance;
 				var popup = ResultPopup();
 				var gatched = new List<bool>();
@@ -70,7 +71,8 @@ namespace Tests
 				var popup = ResultPopup();
 				game.AddCash(40);
 				Engine.Run(1);
-				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
+				ScreensTests.GoToSpace(game);
 				var first = GameCoreTests.Room(0).Controller;
 				var second = GameCoreTests.Room(1).Controller;
 				double firstValue = first.ModifiedValue, secondValue = second.ModifiedValue;
@@ -89,15 +91,15 @@ namespace Tests
 				Assert.Equal(new[] { true, true, true, false }, oddballs.Oddballs.Select(o => o.IsUnlocked));
 				Assert.Equal(3, gatched.Count(d => !d));
 				Assert.Equal(gatched.Count, oddballs.Oddballs.Sum(o => o.NumOwned));
-				// Each lives in its room once the room is bought.
-				Assert.Equal(new[] { true, true, false }, new[] { 0, 1, 2 }.Select(i => GameCoreTests.Room(i).GetComponentInChildren<RoomOddball>().HasCharacter));
+				// Each lives in its room once the room is bought (the rooms are hidden while the space base shows).
+				Assert.Equal(new[] { true, true, false }, new[] { 0, 1, 2 }.Select(i => GameCoreTests.Room(i).GetComponentInChildren<RoomOddball>(true).HasCharacter));
 
 				// The second room's oddball doubles its output; the first room's boosts only bought perks.
 				Assert.Equal(2 * secondValue, second.ModifiedValue, 1e-9);
 				Assert.Equal(firstValue, first.ModifiedValue);
 				var perks = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades).GetComponent<RoomPerksController>();
 				game.AddCash(1000);
-				perks.BuyAllButton.onClick.Invoke();
+				perks.BuyAllButton.OnPointerClick(null);
 				// The perk's +100% made +150% by the oddball.
 				Assert.Equal(2.5 * firstValue, first.ModifiedValue, 1e-9);
 			});
@@ -110,13 +112,16 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.PlayBought(dir);
+				ScreensTests.GoToSpace(game);
 				game.AddGold(OddballManager.Instance.GatchaCost);
 				TapSpaceBase("Hatch");
 			});
 			Fresh.Run(() =>
 			{
 				// The hatch saved at once; no pause came before the game ended.
-				GameCoreTests.PlayBought(dir);
+				var game = GameCoreTests.PlayBought(dir);
+				game.arrowSelector.RocketButton.OnPointerClick(null);
+				Engine.Run(10);
 				var won = OddballManager.Instance.Oddballs.Single(o => o.IsUnlocked);
 				Assert.Equal(1, won.NumOwned);
 				var collection = Object.FindObjectOfType<OddballUICollectionPopup>();
@@ -125,7 +130,7 @@ namespace Tests
 				var item = collection.ItemContainer.GetChild((int)won.Data.Room).GetComponent<OddballUICollectionItem>();
 				Assert.True(item.OwnedContainer.activeSelf);
 				// Its item opens the oddball's own popup.
-				item.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				item.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
 				var individual = SingletonInstance<PopupManager>.Instance.Get("OddballIndividualPopup").GetComponent<OddballUIIndividualPopup>();
 				Assert.Equal(won.Data.Name(), individual.Name.text);
 				GameCoreTests.Tap(individual, "Close");

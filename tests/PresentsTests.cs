@@ -35,7 +35,7 @@ namespace Tests
 		/// <summary>Taps the element a present or an incident's trigger carries.</summary>
 		static void Tap(Component tapped)
 		{
-			tapped.GetComponent<Button>().onClick.Invoke();
+			tapped.GetComponent<Button>().OnPointerClick(null);
 		}
 
 		static Room RoomOf(Incident incident)
@@ -208,7 +208,7 @@ namespace Tests
 				Tap(drone);
 				var offer = SingletonInstance<IviPopup>.Instance;
 				Assert.True(offer.Popup.gameObject.activeSelf);
-				offer.Buttons.transform.Find("Watch").GetComponent<Button>().onClick.Invoke();
+				offer.Buttons.transform.Find("Watch").GetComponent<Button>().OnPointerClick(null);
 				Engine.Run(1);
 				var boost = AdBoostManager.Instance;
 				Assert.Equal(fairies.IVIDroneMultiplierValue, boost.ExtraMultiplier);

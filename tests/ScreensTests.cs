@@ -14,7 +14,7 @@ namespace Tests
 		{
 			var button = TutorialManager.Instance.Popup.TapToContinueButton.GetComponent<Button>();
 			for (int i = 0; i < 20 && !button.IsInteractable(); i++) Engine.RunFrame();
-			button.onClick.Invoke();
+			button.OnPointerClick(null);
 		}
 
 		/// <summary>Taps the lessons on until the one of this type is read.</summary>
@@ -40,7 +40,7 @@ namespace Tests
 			TapLesson();
 			TapLesson();
 			Engine.Run(5);
-			screen.GetComponentsInChildren<Button>().First(b => b.name == "RedButton").onClick.Invoke();
+			screen.GetComponentsInChildren<Button>().First(b => b.name == "RedButton").OnPointerClick(null);
 			Assert.False(game.GetComponent<CanvasGroup>().interactable);
 			// The lesson's own doomsday keeps the run; the doomsday's clips then end it and start DoomsdayIntro.
 			Assert.Equal(0, game.LifeTimeResets);
@@ -49,6 +49,17 @@ namespace Tests
 			ReadLessonsUntil(Tutorial.TutorialType.DoomsdayIntro);
 			Engine.Run(5);
 			Assert.True(game.GetComponent<CanvasGroup>().interactable);
+		}
+
+		/// <summary>Plays the lessons to the rocket, as a new game does, takes it to the space base and reads its lesson.</summary>
+		internal static void GoToSpace(ClickerGameController game)
+		{
+			PlayFirstDoomsday(game);
+			game.LifeTimeUpgrades = 450;
+			ReadLessonsUntil(Tutorial.TutorialType.UnlockSpace);
+			game.arrowSelector.RocketButton.OnPointerClick(null);
+			Engine.Run(10);
+			ReadLessonsUntil(Tutorial.TutorialType.GoToSpace);
 		}
 
 		static Button SettingsButton(Popup screen, string name)
@@ -76,7 +87,7 @@ namespace Tests
 				Assert.False(lessons.Popup.gameObject.activeSelf);
 				Assert.False(lessons.IsComplete(Tutorial.TutorialType.FirstRoom));
 
-				GameCoreTests.Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				GameCoreTests.Room(0).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Engine.Run(1);
 				Assert.True(lessons.IsComplete(Tutorial.TutorialType.FirstRoom));
 				Assert.Null(lessons.CurrentTutorial);
@@ -100,7 +111,7 @@ namespace Tests
 				var game = GameCoreTests.Play(dir);
 				game.AddCash(500);
 				Engine.Run(1);
-				for (int i = 0; i < 3; i++) GameCoreTests.Room(i).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				for (int i = 0; i < 3; i++) GameCoreTests.Room(i).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Assert.Equal(3, CurrencyGeneratorManager.Instance.NumGeneratorsUnlocked);
 				ReadLessonsUntil(Tutorial.TutorialType.UnlockPressureGauge);
 				Assert.True(game._clickerUIController.Buttons[1].Button.interactable);
@@ -128,17 +139,9 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.PlayBought(dir);
-				PlayFirstDoomsday(game);
-				game.LifeTimeUpgrades = 450;
-				ReadLessonsUntil(Tutorial.TutorialType.UnlockSpace);
-				var selector = game.arrowSelector;
-				Assert.True(selector.RocketButton.gameObject.activeSelf);
-
-				selector.RocketButton.onClick.Invoke();
-				Engine.Run(10);
+				GoToSpace(game);
 				Assert.Equal(ClickerGameController.GameMainState.SpaceBase, game.MainState);
-				Assert.True(selector.ScrollingContent.SpaceBase.activeSelf);
-				ReadLessonsUntil(Tutorial.TutorialType.GoToSpace);
+				Assert.True(game.arrowSelector.ScrollingContent.SpaceBase.activeSelf);
 			});
 		}
 
@@ -172,13 +175,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AboutScreenShowsTheEarningsAndTheHardResetAsksFirst()
+		public void AboutScreenShowsTheEarningsAndTheHardResetAsksFirstAndStartsANewProfileThatStays()
 		{
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
 				game.AddCash(1234.5);
+				Engine.Run(1);
+				GameCoreTests.Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
+				GameCoreTests.MultiBuy(game).OnPointerClick(null);
+				GameCoreTests.Room(0).RoomUI.purchasedBuyMoreItems.OnPointerClick(null);
+				string guid = game.ProfileGUID;
 				var settings = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings);
 				Engine.Run(1);
 				var about = settings.GetComponent<AboutController>();
@@ -187,17 +195,33 @@ namespace Tests
 				Assert.Equal("1", about.TotalResets.text);
 
 				var confirm = SingletonInstance<PopupManager>.Instance.Get("HardReset");
-				SettingsButton(settings, "Reset").onClick.Invoke();
+				SettingsButton(settings, "Reset").OnPointerClick(null);
 				Assert.True(confirm.gameObject.activeSelf);
-				SettingsButton(confirm, "No").onClick.Invoke();
+				SettingsButton(confirm, "No").OnPointerClick(null);
 				Assert.False(confirm.gameObject.activeSelf);
 				Assert.Equal(1234.5, game.LifeTimeEarnings);
 
-				SettingsButton(settings, "Reset").onClick.Invoke();
-				SettingsButton(confirm, "Yes").onClick.Invoke();
+				SettingsButton(settings, "Reset").OnPointerClick(null);
+				SettingsButton(confirm, "Yes").OnPointerClick(null);
+				// A new profile: the run, the multiplier and the rooms start over.
+				Assert.Equal(0, game.CurrentCashTotal);
+				Assert.Equal(0, game.LifeTimeEarnings);
+				Assert.Equal(1, game.PurchaseMulitplier);
+				Assert.Equal(1, GameCoreTests.Room(0).Controller.CurrentCount);
+				Assert.False(GameCoreTests.Room(1).Controller.IsPurchased);
+				Assert.NotEqual(guid, game.ProfileGUID);
 				Engine.Run(1);
 				Assert.False(confirm.gameObject.activeSelf);
 				Assert.Equal("0.00", about.LifetimeEarnings.text);
+			});
+			Fresh.Run(() =>
+			{
+				// It stays after a second start.
+				var game = GameCoreTests.Play(dir);
+				Assert.Equal(1, GameCoreTests.Room(0).Controller.CurrentCount);
+				Assert.Equal(0, GameCoreTests.Room(0).Controller.CurrentLevel.Level);
+				Assert.False(GameCoreTests.Room(1).Controller.IsPurchased);
+				Assert.InRange(game.LifeTimeEarnings, 0, 5);
 			});
 		}
 
@@ -210,7 +234,7 @@ namespace Tests
 				var launcher = GameCoreTests.PlayBought(dir)._clickerUIController.Buttons[(int)ClickerUIController.ClickerButtonType.Upgrades];
 				var upgrades = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades);
 				Assert.True(upgrades.gameObject.activeSelf);
-				Object.FindObjectOfType<HomeButton>().GetComponent<Button>().onClick.Invoke();
+				Object.FindObjectOfType<HomeButton>().GetComponent<Button>().OnPointerClick(null);
 				Assert.False(upgrades.gameObject.activeSelf);
 				Assert.False(launcher.Button.isOn);
 
@@ -228,7 +252,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.Play(dir);
-				GameCoreTests.Room(0).RoomUI.unpurchasedBuyItems.onClick.Invoke();
+				GameCoreTests.Room(0).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				PlayFirstDoomsday(game);
 				// The arrows show once the lesson that this many rooms bought brings on is read.
 				game.LifeTimeUpgrades = 400;
@@ -237,12 +261,12 @@ namespace Tests
 				Assert.True(selector.gameObject.activeInHierarchy);
 
 				var sector = SingletonInstance<Sector>.Instance;
-				selector.NextButton.onClick.Invoke();
+				selector.NextButton.OnPointerClick(null);
 				Engine.Run(10);
 				Assert.Equal(1, sector.SectorIndex);
 				Assert.True(selector.PreviousButton.gameObject.activeSelf);
 
-				selector.PreviousButton.onClick.Invoke();
+				selector.PreviousButton.OnPointerClick(null);
 				Engine.Run(10);
 				Assert.Equal(0, sector.SectorIndex);
 				Assert.Equal(selector.ScrollingContent.DefaultIndex, selector.ScrollingContent.CurrentIndex);

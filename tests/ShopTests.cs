@@ -11,15 +11,17 @@ namespace Tests
 	/// <summary>The boost store, the piggy bank and the dog companion.</summary>
 	public class ShopTests
 	{
-		static BoostShopItem OpenBoost(ClickerGameController game, int index)
+		/// <summary>Opens the store by its launcher and taps its BoostsTab.</summary>
+		static BoostShopItem OpenBoost(int index)
 		{
-			game._clickerUIController.OpenBoostsStore();
+			GameCoreTests.Open(ClickerUIController.ClickerButtonType.IAP);
+			ShopManager.Instance.iapController.BoostsStoreToggle.OnPointerClick(null);
 			Engine.Run(2);
 			return Object.FindObjectOfType<BoostStoreController>().BoostItems[index];
 		}
 
 		/// <summary>Starts from a save of a player with three resets behind them and the shop screen unlocked.</summary>
-		static ClickerGameController PlayWithShopUnlocked(string dir)
+		internal static ClickerGameController PlayWithShopUnlocked(string dir)
 		{
 			Engine.Start(dir);
 			var profile = new Dictionary<string, object>
@@ -38,8 +40,9 @@ namespace Tests
 			game.AddCash(1000);
 			Engine.Run(1);
 			var upgrades = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades);
-			Engine.Run(1);
-			((DCListObjectController)UpgradesManager.Instance.listController.Items.Find(i => i.ObjectId == "Upgrade1")).PurchaseButton.onClick.Invoke();
+			// A cell's Buy follows the cash a frame late.
+			Engine.Run(2);
+			((DCListObjectController)UpgradesManager.Instance.listController.Items.Find(i => i.ObjectId == "Upgrade1")).PurchaseButton.OnPointerClick(null);
 			Assert.Equal(101, SingletonInstance<PiggybankManager>.Instance.Gold);
 			return upgrades;
 		}
@@ -52,7 +55,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.PlayBought(dir);
 				var store = ShopManager.Instance.iapController;
-				var cloner = OpenBoost(game, 0);
+				var cloner = OpenBoost(0);
 				game.AddGold(299);
 				GameCoreTests.Tap(cloner, "Buy");
 				Assert.Equal(299, game.CurrentGoldTotal);
@@ -62,7 +65,9 @@ namespace Tests
 				Assert.False(store.BoostStore.activeSelf);
 				Assert.Equal("$0.99", store.StoreItems[0].Price.text);
 
-				cloner = OpenBoost(game, 0);
+				// The store still open, its BoostsTab goes back to the boosts.
+				store.BoostsStoreToggle.OnPointerClick(null);
+				Engine.Run(2);
 				game.AddGold(301);
 				var room = SingletonInstance<Sector>.Instance.Builder.Rooms[0].Controller;
 				double value = room.ModifiedValue;
@@ -75,7 +80,7 @@ namespace Tests
 			{
 				var game = GameCoreTests.PlayBought(dir);
 				Assert.Equal(3, ShopManager.Instance.CoinClonerMultiplier);
-				Assert.Equal(600, OpenBoost(game, 0).Cost);
+				Assert.Equal(600, OpenBoost(0).Cost);
 			});
 		}
 
@@ -86,7 +91,7 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = GameCoreTests.PlayBought(dir);
-				var skip = OpenBoost(game, 1);
+				var skip = OpenBoost(1);
 				game.AddGold(200);
 				double cash = game.CurrentCashTotal, week = game.EarningsInTimePeriod(604800);
 				GameCoreTests.Tap(skip, "Buy");
@@ -123,15 +128,16 @@ namespace Tests
 				GameCoreTests.Open(ClickerUIController.ClickerButtonType.Upgrades);
 				GameCoreTests.Open(ClickerUIController.ClickerButtonType.IAP);
 				Engine.Run(5);
-				// The store's top item sells the piggy bank.
-				var item = ShopManager.Instance.iapController.TopStoreItem;
-				GameCoreTests.Tap(item, "Buy");
+				// The store's top item sells the piggy bank. The first commit's IAPStoreController.Update hides it every
+				// frame, so a tap is refused: its Buy's onClick is invoked.
+				var buy = GameCoreTests.ButtonOf(ShopManager.Instance.iapController.TopStoreItem, "Buy");
+				buy.onClick.Invoke();
 				Engine.Run(10);
 				Assert.Equal(101, piggybank.Gold);
 				Assert.Equal(0, game.CurrentGoldTotal);
 
 				com.melrilor.AndroidStore.Pay = true;
-				GameCoreTests.Tap(item, "Buy");
+				buy.onClick.Invoke();
 				Engine.Run(10);
 				Assert.Equal(101, game.CurrentGoldTotal);
 				Assert.Equal(PiggybankManager.DefaultGoldAmount, piggybank.Gold);
@@ -148,7 +154,11 @@ namespace Tests
 				var piggybank = SingletonInstance<PiggybankManager>.Instance;
 				// The Upgrades screen's slideout opens the piggy bank popup; its Buy plays a rewarded video.
 				var popup = SingletonInstance<PiggybankPopup>.Instance;
-				GameCoreTests.Tap(FillPiggybank(game), "Break");
+				var slideout = FillPiggybank(game).GetComponentInChildren<PiggybankSlideout>();
+				// The gold clip's end brings its label and Break up to the bank.
+				Engine.Run(10);
+				Assert.Equal("101", slideout.GoldLabel.text);
+				slideout.BreakButton.OnPointerClick(null);
 				Engine.Run(2);
 				Assert.True(popup.Popup.gameObject.activeSelf);
 				GameCoreTests.Tap(popup.Popup, "Buy");

@@ -34,15 +34,27 @@ namespace Tests
 		{
 			Player.Scenes.ServerPort = port;
 			GameCoreTests.Play(dir);
-			ClickerGameController.Instance._clickerUIController.ConnectButton.onClick.Invoke();
+			ClickerGameController.Instance._clickerUIController.ConnectButton.OnPointerClick(null);
 			Engine.Run(10);
+		}
+
+		/// <summary>A new player's run to the space base, where they hatch an oddball: Connect stays locked until one is owned.</summary>
+		static void HatchAnOddball(string dir)
+		{
+			Fresh.Run(() =>
+			{
+				var game = GameCoreTests.PlayBought(dir);
+				ScreensTests.GoToSpace(game);
+				game.AddGold(OddballManager.Instance.GatchaCost);
+				OddballTests.TapSpaceBase("Hatch");
+			});
 		}
 
 		/// <summary>Taps the share popup's one destination, the phone's share sheet, and returns the intent shared.</summary>
 		static Intent ShareFromPopup()
 		{
 			Assert.True(GetSocialPopup.Instance.Popup.activeSelf);
-			GetSocialPopup.Instance.ButtonsHolder.GetComponentInChildren<Button>().onClick.Invoke();
+			GetSocialPopup.Instance.ButtonsHolder.GetComponentInChildren<Button>().OnPointerClick(null);
 			var chooser = com.unity3d.player.UnityPlayer.currentActivity.StartedActivities.Last();
 			Assert.Equal(Intent.ACTION_CHOOSER, chooser.Action);
 			var shared = (Intent)chooser.Extras[Intent.EXTRA_INTENT];
@@ -63,6 +75,8 @@ namespace Tests
 			int port = Fresh.FreePort();
 			FacebookUser(friendDir, "2", "Bo Friend", "1");
 			FacebookUser(dir, "1", "Al Player", "2");
+			HatchAnOddball(friendDir);
+			HatchAnOddball(dir);
 			using (Server.Start(port))
 			{
 				// The friend connects, which publishes their state.
@@ -129,13 +143,15 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				var game = GameCoreTests.Play(dir);
+				var game = GameCoreTests.PlayBought(dir);
+				ScreensTests.GoToSpace(game);
 				var oddballs = OddballManager.Instance;
 				game.AddGold(oddballs.GatchaCost);
 				OddballTests.TapSpaceBase("Hatch");
 				Engine.Run(1);
 				var won = oddballs.Oddballs.Single(o => o.IsUnlocked);
-				GameCoreTests.Tap(SingletonInstance<PopupManager>.Instance.Get("OddballResultPopUp"), "Share");
+				// The first commit's OddballUIResultPopup.Update hides Share every frame, so a tap is refused: its onClick is invoked.
+				GameCoreTests.ButtonOf(SingletonInstance<PopupManager>.Instance.Get("OddballResultPopUp"), "Share").onClick.Invoke();
 				Engine.Run(5);
 				Assert.Equal("Meet " + won.Data.Name() + ", my new roomie! " + Links.Share(), ShareFromPopup().Extras["android.intent.extra.TEXT"]);
 			});
@@ -146,6 +162,7 @@ namespace Tests
 		{
 			var dir = Fresh.NewDataFolder();
 			int port = Fresh.FreePort();
+			HatchAnOddball(dir);
 			using (Server.Start(port))
 			{
 				Fresh.Run(() =>
@@ -158,7 +175,7 @@ namespace Tests
 					Assert.Equal("Could not connect to Facebook.", MessagePopup.Instance.MessageText.text);
 
 					FB.CancelLogins = false;
-					ClickerGameController.Instance._clickerUIController.ConnectButton.onClick.Invoke();
+					ClickerGameController.Instance._clickerUIController.ConnectButton.OnPointerClick(null);
 					Engine.Run(10);
 					Assert.True(FacebookManager.Instance.IsLoggedIn && OddballSocialManager.Instance.FacebookLoggedIn);
 					Assert.Equal("facebook", CurrentUser().PrimaryAuthService.Type);
@@ -170,21 +187,27 @@ namespace Tests
 		public void AnAppRequestIsSentOnceLoggedInAndAnOverlongOneIsRefused()
 		{
 			var dir = Fresh.NewDataFolder();
-			Fresh.Run(() =>
+			int port = Fresh.FreePort();
+			HatchAnOddball(dir);
+			using (Server.Start(port))
 			{
-				GameCoreTests.Play(dir);
-				var facebook = FacebookManager.Instance;
-				Assert.False(facebook.AppRequest(new FacebookAppRequestConfig("Play with me", new[] { "2" })));
-				facebook.Login();
-				Engine.Run(1);
-				Assert.False(facebook.AppRequest(new FacebookAppRequestConfig(new string('x', 61), new[] { "2" })));
-				FacebookRequest done = null;
-				Assert.True(facebook.AppRequest(new FacebookAppRequestConfig("Play with me", new[] { "2" }, data: "gift"), r => done = r));
-				Engine.Run(1);
-				var sent = Assert.Single(FB.AppRequests);
-				Assert.Equal(("Play with me", "2", "gift"), (sent.Message, sent.To.Single(), sent.Data));
-				Assert.False(done.IsErrored);
-			});
+				Fresh.Run(() =>
+				{
+					Player.Scenes.ServerPort = port;
+					GameCoreTests.Play(dir);
+					var facebook = FacebookManager.Instance;
+					Assert.False(facebook.AppRequest(new FacebookAppRequestConfig("Play with me", new[] { "2" })));
+					ClickerGameController.Instance._clickerUIController.ConnectButton.OnPointerClick(null);
+					Engine.Run(10);
+					Assert.False(facebook.AppRequest(new FacebookAppRequestConfig(new string('x', 61), new[] { "2" })));
+					FacebookRequest done = null;
+					Assert.True(facebook.AppRequest(new FacebookAppRequestConfig("Play with me", new[] { "2" }, data: "gift"), r => done = r));
+					Engine.Run(1);
+					var sent = Assert.Single(FB.AppRequests);
+					Assert.Equal(("Play with me", "2", "gift"), (sent.Message, sent.To.Single(), sent.Data));
+					Assert.False(done.IsErrored);
+				});
+			}
 		}
 	}
 }

@@ -152,8 +152,6 @@ namespace UnityEngine
 		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
-	public enum WrapMode { Default = 0, Loop = 2 }
-
 	/// <summary>Evaluated linearly between keys.</summary>
 	[Serializable]
 	public class AnimationCurve

@@ -130,7 +130,6 @@ namespace UnityEngine
 	{
 		readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
 		public float length { get; set; } = 1f;
-		public WrapMode wrapMode { get; set; }
 		public AnimationEvent[] events { get { return m_events.ToArray(); } set { m_events.Clear(); m_events.AddRange(value); } }
 		public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
 		public void SampleAnimation(GameObject go, float time) { }
@@ -159,7 +158,6 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public float length { get { return clip == null ? 0f : clip.length; } }
 		public bool enabled { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
 
 	/// <summary>Legacy animation: keeps its clips and which one plays; a clip plays for its length in game time,
@@ -173,7 +171,7 @@ namespace UnityEngine
 		float m_playEnd, m_playStart, m_eventsDone;
 		public AnimationClip clip { get; set; }
 
-		public bool isPlaying { get { return m_playing != null && (Time.time < m_playEnd || State(m_playing)?.wrapMode == WrapMode.Loop); } }
+		public bool isPlaying { get { return m_playing != null && Time.time < m_playEnd; } }
 		public bool IsPlaying(string name) { return isPlaying && m_playing == name; }
 		public AnimationState this[string name] { get { return State(name); } }
 		public IEnumerator GetEnumerator() { return m_states.GetEnumerator(); }
@@ -185,7 +183,6 @@ namespace UnityEngine
 			var s = State(newName);
 			if (s == null) m_states.Add(s = new AnimationState { name = newName });
 			s.clip = c;
-			s.wrapMode = c == null ? WrapMode.Default : c.wrapMode;
 		}
 
 		public bool Play() { return clip != null ? Play(clip.name) : m_states.Count > 0 && Play(m_states[0].name); }
@@ -234,7 +231,7 @@ namespace UnityEngine
 		public bool IsName(string name) { return Animator.StringToHash(name) == m_hash || m_hash == Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)); }
 	}
 
-	/// <summary>Keeps the triggers set and the state last played. The scene gives it a clip per trigger
+	/// <summary>Keeps the trigger that waits and the state last played. The scene gives it a clip per trigger
 	/// or state name (AddClip), as its controller would: Play plays a state's clip at once, SetTrigger plays a trigger's
 	/// clip once no clip plays (a transition at exit time). A clip plays in the state named after it: the state's
 	/// behaviours are told when it is entered and left, the clip's events are sent to the object's behaviours by name as
@@ -248,11 +245,10 @@ namespace UnityEngine
 		}
 
 		static readonly List<Animator> s_playing = new List<Animator>();
-		readonly HashSet<int> m_triggers = new HashSet<int>();
 		readonly Dictionary<int, ClipState> m_clips = new Dictionary<int, ClipState>();
 		ClipState m_playing;
 		int m_stateHash, m_returnHash, m_queued;
-		float m_stateStart, m_clipTime, m_eventsDone;
+		float m_clipTime, m_eventsDone;
 
 		public float speed { get; set; } = 1f;
 		public bool isInitialized { get { return true; } }
@@ -265,13 +261,12 @@ namespace UnityEngine
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id)
 		{
-			m_triggers.Add(id);
 			if (!m_clips.ContainsKey(id)) return;
 			m_queued = id;
 			if (!s_playing.Contains(this)) s_playing.Add(this);
 		}
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { m_triggers.Remove(id); if (m_queued == id) m_queued = 0; }
+		public void ResetTrigger(int id) { if (m_queued == id) m_queued = 0; }
 		public void SetBool(string name, bool value) { }
 
 		// A null state name is a state that can't be found: nothing is played, as in Unity.
@@ -281,21 +276,17 @@ namespace UnityEngine
 		{
 			if (m_playing != null) Leave();
 			m_stateHash = stateNameHash;
-			m_stateStart = Time.time - normalizedTime;
 			if (m_clips.ContainsKey(stateNameHash)) Enter(stateNameHash);
 		}
-		public void Update(float deltaTime) { }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_hash = m_stateHash }; }
 
 		void Enter(int id)
 		{
 			var state = m_clips[id];
-			m_triggers.Remove(id);
 			if (m_queued == id) m_queued = 0;
 			if (m_playing == null) m_returnHash = m_stateHash;
 			m_playing = state;
 			m_stateHash = StringToHash(state.m_clip.name ?? "");
-			m_stateStart = Time.time;
 			m_clipTime = 0f;
 			m_eventsDone = -1f;
 			if (!s_playing.Contains(this)) s_playing.Add(this);
@@ -308,7 +299,6 @@ namespace UnityEngine
 			var info = GetCurrentAnimatorStateInfo(0);
 			m_playing = null;
 			m_stateHash = m_returnHash;
-			m_stateStart = Time.time;
 			foreach (var b in state.m_behaviours) b.OnStateExit(this, info, 0);
 		}
 
