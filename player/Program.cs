@@ -1,5 +1,6 @@
-// The start: plays Unity's part. It sets the data folder, loads the first scene, then runs
-// frames until Application.Quit or for --frames N, printing the log, and ends with the application quit.
+// The start: plays Unity's part. It sets the data folder, loads the first scene (or the test screen
+// that --scene NAME names), then runs frames until Application.Quit or for --frames N, printing the
+// log, and ends with the application quit.
 using System;
 using UnityEngine;
 
@@ -11,13 +12,15 @@ namespace Player
 		{
 			int frames = 300;
 			string data = "data";
+			string scene = Scenes.First;
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--frames") frames = int.Parse(args[++i]);
 				else if (args[i] == "--data") data = args[++i];
 				else if (args[i] == "--server-port") Scenes.ServerPort = int.Parse(args[++i]);
+				else if (args[i] == "--scene") scene = args[++i];
 			}
-			Scenes.Start(data);
+			Scenes.Start(data, scene);
 			// The cash is logged every 10 s of game time once the game is playing.
 			for (int done = 0; done < frames && !Engine.QuitRequested; done += 100)
 			{

@@ -502,6 +502,7 @@ namespace UnityEngine
 			Animation.FireEvents();
 			Animator.FireEvents();
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "LateUpdate");
+			GUILayout.Labels.Clear();
 			foreach (var mb in Live()) if (mb.m_started) Message(mb, "OnGUI");
 			ResumeCoroutines(true);
 			foreach (var entry in s_destroyQueue.ToArray())

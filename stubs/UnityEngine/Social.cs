@@ -1,7 +1,9 @@
 // Stand-in for Unity's Social API (UnityEngine.SocialPlatforms) and immediate-mode GUI. The
 // default platform signs in a local user at once; a platform (the Play Games stand-in) can take
-// its place through Social.Active. GUILayout draws nothing and no button of it is ever pressed.
+// its place through Social.Active. GUILayout draws nothing: a tap queued for a button's text makes
+// the next Button with that text answer true once, and the labels of the last OnGUI pass are kept.
 using System;
+using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -50,9 +52,17 @@ namespace UnityEngine
 
 	public static class GUILayout
 	{
+		static readonly List<string> s_taps = new List<string>();
+
+		/// <summary>The labels of the last OnGUI pass (the frame loop clears them before each).</summary>
+		public static readonly List<string> Labels = new List<string>();
+
+		/// <summary>A user's tap on the button with that text, answered by its next Button call.</summary>
+		public static void Tap(string text) { s_taps.Add(text); }
+
 		public static void BeginVertical() { }
 		public static void EndVertical() { }
-		public static void Label(string text) { }
-		public static bool Button(string text) { return false; }
+		public static void Label(string text) { Labels.Add(text); }
+		public static bool Button(string text) { return s_taps.Remove(text); }
 	}
 }

@@ -13,6 +13,7 @@ namespace com.melrilor.notifications
 		{
 			public int Id;
 			public string Title;
+			public string Message;
 			public string Icon;
 			public long FireTimeMillis;
 			public string Channel;
@@ -25,7 +26,7 @@ namespace com.melrilor.notifications
 		public static void scheduleNotification(int id, string title, string message, string icon, long fireTimeMillis, int badgeNumber, int identifier, string channel)
 		{
 			cancelNotification(id);
-			Scheduled.Add(new Notification { Id = id, Title = title, Icon = icon, FireTimeMillis = fireTimeMillis, Channel = channel });
+			Scheduled.Add(new Notification { Id = id, Title = title, Message = message, Icon = icon, FireTimeMillis = fireTimeMillis, Channel = channel });
 			Debug.Log("Android: notification " + id + " \"" + title + "\" at " + DateTimeOffset.FromUnixTimeMilliseconds(fireTimeMillis).LocalDateTime);
 		}
 

@@ -10,6 +10,9 @@ namespace com.melrilor.notifications
 	{
 		private static string s_token;
 
+		/// <summary>The token the device was given, null until it registers.</summary>
+		public static string Token { get { return s_token; } }
+
 		public static void registerDevice(string gameObjectName)
 		{
 			if (s_token == null)
