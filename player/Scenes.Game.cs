@@ -79,6 +79,8 @@ namespace Player
 			var unlock = Add<RoomPurchaseEffect>("UnlockEffect", templates.transform);
 			unlock.RootNode = unlock.transform;
 			unlock.gameObject.AddComponent<Animator>().AddClip(Clip("unlock", 1, "OnUnlockEvent", "OnDestroyEvent"), "tap");
+			// It shows the humans the room gives.
+			Add<HumanCountAttaboy>("HumanCount", unlock.transform);
 			effects.UnlockEffect = unlock.gameObject;
 			var upgrade = Add<RoomPurchaseEffect>("UpgradeEffect", templates.transform);
 			upgrade.RootNode = upgrade.transform;
@@ -111,6 +113,9 @@ namespace Player
 			ui.mainCashLabel = Add<Text>("Cash", canvas);
 			ui.mainCashLabel.gameObject.AddComponent<RectTransform>();
 			ui.suffixCashLabel = Add<Text>("CashSuffix", canvas);
+			// The gold balance beside the cash.
+			var gold = Add<GoldDisplay>("Gold", canvas);
+			gold.GoldText = gold.gameObject.AddComponent<Text>();
 			ui.cashAnimation = Add<Animation>("CashAnimation", canvas);
 			ui.InputShield = Add<Touchable>("InputShield", canvas);
 			ui.InputShield.enabled = false;

@@ -71,6 +71,7 @@ namespace Player
 			about.LifetimeEarnings = Add<Text>("LifetimeEarnings", content);
 			about.TotalInvestors = Add<Text>("TotalInvestors", content);
 			about.TotalResets = Add<Text>("TotalResets", content);
+			Add<FenbeLioIDDisplay>("FenbeLioID", content).TextFormat = "ID: {0}";
 			Add<AudioToggle>("SoundToggle", content).Audio = AudioToggle.AudioSelection.Sound;
 			Add<AudioToggle>("MusicToggle", content).Audio = AudioToggle.AudioSelection.Music;
 

@@ -35,6 +35,10 @@ namespace Player
 				boosts.BoostItems.Add(item);
 			}
 			boosts.CoinClonerDescriptionText = Add<Text>("Description", boosts.BoostItems[0].transform);
+			// The coin cloner's multiplier, which pulses as it changes.
+			var icon = Add<Text>("MultiplierIcon", boosts.BoostItems[0].transform).gameObject;
+			icon.AddComponent<MultiplierBoostIcon>();
+			icon.AddComponent<Animation>().AddClip(Clip("pulse", 0.5f), "pulse");
 			boosts.BoosterBoosterContainer = boosts.BoostItems[3].gameObject;
 
 			// The tabs switch the two contents on and off.

@@ -81,6 +81,8 @@ namespace Tests
 				var first = Room(0).Controller;
 				Room(0).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Assert.True(first.IsPurchased);
+				// Its unlock effect shows the human it gives.
+				Assert.Equal("1 Human", Room(0).RoomUI.effectLocator.GetComponentInChildren<UnityEngine.UI.Text>().text);
 				double before = game.CurrentCashTotal;
 				Engine.Run(100);
 				// Ten seconds at the room's rate, give or take the cycle in progress.

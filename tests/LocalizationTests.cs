@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -18,6 +19,13 @@ namespace Tests
 				Assert.Equal("Quit Game", loc.GetLocalizedText("Dialog_Quit_Game_Title", "fallback"));
 				Assert.Equal("fallback", loc.GetLocalizedText("No_Such_Key", "fallback"));
 				Assert.Equal("1.50 Million", ClickerHelpers.PrettyPrintDoubleWithLabel(1500000));
+
+				// The loading screen shows one of the table's tips until the game is ready.
+				var tip = Object.FindObjectOfType<LoadingText>();
+				Assert.True(tip.gameObject.activeInHierarchy);
+				Assert.Contains(tip.Text.text, Enumerable.Range(1, 15).Select(i => loc.GetLocalizedText("Loading_Text_Fun_" + i.ToString("D2"), null)));
+				for (int i = 0; i < 600 && GameLoader.Instance.LoadPhase != GameLoader.GameLoadPhase.GameReady; i++) Engine.RunFrame();
+				Assert.False(tip.gameObject.activeSelf);
 			});
 		}
 

@@ -59,6 +59,9 @@ namespace Tests
 					Assert.Equal(user.FenbeLioID, stored);
 					Assert.Contains(log, l => l.StartsWith("FB:FenbeLio | LoggedIn as") && l.Contains("IsAuth:True"));
 					Assert.Contains("RemoteConfigService payload loaded successfully", log);
+					// The Settings screen shows the ID.
+					var settings = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings);
+					Assert.Equal("ID: 1", settings.GetComponentInChildren<FenbeLioIDDisplay>().GetComponent<UnityEngine.UI.Text>().text);
 				});
 				Fresh.Run(() =>
 				{

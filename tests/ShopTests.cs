@@ -68,11 +68,17 @@ namespace Tests
 				// The store still open, its BoostsTab goes back to the boosts.
 				store.BoostsStoreToggle.OnPointerClick(null);
 				Engine.Run(2);
-				game.AddGold(301);
+				game.AddGold(1301);
 				var room = SingletonInstance<Sector>.Instance.Builder.Rooms[0].Controller;
 				double value = room.ModifiedValue;
+				var icon = cloner.GetComponentInChildren<MultiplierBoostIcon>();
+				Assert.Equal("<size=56>x</size>1", icon.GetComponent<UnityEngine.UI.Text>().text);
 				GameCoreTests.Tap(cloner, "Buy");
-				Assert.Equal(300, game.CurrentGoldTotal);
+				Assert.Equal(1300, game.CurrentGoldTotal);
+				// The main screen's gold balance and the item's multiplier, which pulses, follow.
+				Assert.Equal("1,300", Object.FindObjectOfType<GoldDisplay>().GoldText.text);
+				Assert.Equal("<size=56>x</size>3", icon.GetComponent<UnityEngine.UI.Text>().text);
+				Assert.True(icon.GetComponent<Animation>().isPlaying);
 				Assert.Equal(3 * value, room.ModifiedValue, 1e-9);
 				Assert.Equal(600, cloner.Cost);
 			});
