@@ -60,8 +60,7 @@ namespace Player
 			var achievements = Add<Achievements.AchievementManager>("AchievementManager", root.transform);
 			achievements.Enabled = true;
 			AddMissions(root, achievements, popups.transform, popupManager);
-			// No clips: nothing is played.
-			Add<SoundManager>("SoundManager", root.transform).soundList = new SoundList();
+			AddSounds(root.transform);
 			var shop = Add<ShopManager>("ShopManager", root.transform);
 			shop.iapController = ui.iAPStoreController = AddIAPStore(popups.transform, popupManager);
 			AddShop(shop, popups.transform, popupManager);
@@ -128,6 +127,9 @@ namespace Player
 				launcher.Button = launcher.gameObject.AddComponent<DCToggle>();
 				// Turned on, the toggle opens its popup; turned off, it closes it.
 				launcher.Button.onValueChanged.AddListener(launcher.ShowPopup);
+				var sound = launcher.gameObject.AddComponent<ClickerButtonSound>();
+				sound.sound = ClickerSound.toggle;
+				launcher.Button.onValueChanged.AddListener(sound.PlaySoundWhenToggled);
 				ui.Buttons.Add(launcher);
 			}
 			var home = Add<HomeButton>("HomeButton", canvas);
@@ -375,6 +377,16 @@ namespace Player
 			var list = new MusicList();
 			foreach (var field in typeof(MusicList).GetFields()) field.SetValue(list, track);
 			Add<MusicManager>("MusicManager", root).MusicList = list;
+		}
+
+		static void AddSounds(Transform root)
+		{
+			// One silent clip, named after its field, for every sound and every list of sounds.
+			var sounds = Add<SoundManager>("SoundManager", root);
+			sounds.soundList = new SoundList();
+			foreach (var field in typeof(SoundList).GetFields()) field.SetValue(sounds.soundList, new AudioClip { name = field.Name });
+			foreach (var field in typeof(SoundManager).GetFields())
+				if (field.FieldType == typeof(List<AudioClip>)) field.SetValue(sounds, new List<AudioClip> { new AudioClip { name = field.Name } });
 		}
 
 		static Popup AddPopup(string name, Transform popups, PopupManager manager)

@@ -25,7 +25,12 @@ namespace Player
 			rig.AddComponent<CharacterAnimation>().Animation = rig.AddComponent<Animation>();
 			var voice = rig.AddComponent<CharacterAudio>();
 			voice.Button = Obj("VoiceButton", rig.transform);
+			voice.MaxNumRandomClips = 1;
 			voice.Button.AddComponent<BoxCollider>();
+			// A tap on the button's collider plays the character's voice: a random clip, then the set ones.
+			var touch = voice.Button.AddComponent<Touchable3D>();
+			touch.OnClick = new UnityEngine.Events.UnityEvent();
+			touch.OnClick.AddListener(voice.OnClick);
 			Engine.RegisterPrefab(CharacterBuilder.OddballRigAssetHighSpec, rig);
 			Engine.RegisterPrefab(CharacterBuilder.OddballRigAssetLowSpec, rig);
 

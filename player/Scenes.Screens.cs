@@ -165,6 +165,8 @@ namespace Player
 		static Button AddButton(Transform parent, string name, UnityAction onClick)
 		{
 			var button = Add<Button>(name, parent);
+			// Each tap makes the button's sound (selection).
+			button.onClick.AddListener(button.gameObject.AddComponent<ClickerButtonSound>().PlaySound);
 			button.onClick.AddListener(onClick);
 			return button;
 		}

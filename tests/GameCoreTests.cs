@@ -71,6 +71,12 @@ namespace Tests
 			ButtonOf(parent, name).OnPointerClick(null);
 		}
 
+		/// <summary>The names of the clips that SoundManager plays now.</summary>
+		internal static string[] Playing()
+		{
+			return SoundManager.Instance.gameObject.GetComponents<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name).ToArray();
+		}
+
 		[Fact]
 		public void FirstRoomEarnsCashOverTime()
 		{

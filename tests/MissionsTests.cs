@@ -72,7 +72,7 @@ namespace Tests
 				game.AddCash(1000);
 				Engine.Run(1);
 				Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
-				// The next offer adds Room to Move, which the room bought allows.
+				// By the next offer Room to Move is on offer too, which the room bought allows.
 				Engine.Run(60);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
@@ -91,8 +91,9 @@ namespace Tests
 				// The loaded missions go on counting, and the completed one stays complete.
 				game.AddCash(10000);
 				Engine.Run(1);
+				int counted = int.Parse(roomToMove.GetProgress().Split(' ')[0]);
 				Room(2).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
-				Assert.StartsWith("1 / ", roomToMove.GetProgress());
+				Assert.StartsWith(counted + 1 + " / ", roomToMove.GetProgress());
 				Assert.True(done.Complete);
 			});
 		}

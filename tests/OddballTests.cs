@@ -57,6 +57,10 @@ namespace Tests
 				Assert.True(popup.gameObject.activeSelf);
 				Assert.Equal(popup.SuccessTitle, popup.Title.text);
 				Assert.Equal(won.Data.Name(), popup.Name.text);
+
+				// A tap on the oddball shown speaks.
+				Engine.MouseDown(popup.Locator.GetComponentInChildren<BoxCollider>());
+				Assert.Contains("oddball_voice_random", GameCoreTests.Playing());
 			});
 		}
 

@@ -172,7 +172,9 @@ namespace Tests
 				foreach (var button in new[] { ClickerUIController.ClickerButtonType.Settings, ClickerUIController.ClickerButtonType.IAP, ClickerUIController.ClickerButtonType.AdBoost })
 				{
 					var popup = GameCoreTests.Open(button);
+					Assert.Contains("toggleSoundList", GameCoreTests.Playing());
 					GameCoreTests.Tap(popup, "Close");
+					Assert.Contains("selection", GameCoreTests.Playing());
 					Assert.False(popup.gameObject.activeSelf);
 					Assert.True(GameCoreTests.Open(button).gameObject.activeSelf);
 				}
@@ -185,13 +187,28 @@ namespace Tests
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
 			{
-				GameCoreTests.Play(dir);
+				// A room's first star plays its sound; with sound off its next stars play nothing.
+				var game = GameCoreTests.PlayBought(dir);
+				game.AddCash(10000);
+				Engine.Run(1);
+				var buyMore = GameCoreTests.Room(0).RoomUI.purchasedBuyMoreItems;
+				GameCoreTests.MultiBuy(game).OnPointerClick(null);
+				buyMore.OnPointerClick(null);
+				Engine.Run(10);
+				Assert.Contains("levelUpSmall", GameCoreTests.Playing());
 				var settings = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings);
 				var toggles = settings.GetComponentsInChildren<AudioToggle>().Select(t => t.GetComponent<Toggle>()).ToArray();
 				Assert.True(toggles.All(t => t.isOn));
 				foreach (var toggle in toggles) toggle.OnPointerClick(null);
 				Assert.False(SoundManager.Instance.IsSoundEnabled());
 				Assert.True(MusicManager.Instance.CurrentPlayingEvent.Source.mute);
+				GameCoreTests.Tap(settings, "Close");
+				Engine.Run(10);
+				buyMore.OnPointerClick(null);
+				buyMore.OnPointerClick(null);
+				Engine.Run(20);
+				Assert.Equal(2, GameCoreTests.Room(0).Controller.CurrentLevel.StarCount);
+				Assert.Empty(GameCoreTests.Playing());
 			});
 			Fresh.Run(() =>
 			{

@@ -2,6 +2,7 @@
 // OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Destroy at the end of
 // the frame, Instantiate as a copy of the object tree, and the fixed-step game time. The start
 // program (player/) calls Engine.Start, then Engine.RunFrame in a loop, and Engine.Quit at its end.
+// A tap on a 3D collider is OnMouseDown to its object (Engine.MouseDown).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -527,6 +528,12 @@ namespace UnityEngine
 			SendApplicationMessage("OnApplicationQuit");
 			foreach (var go in Roots()) DestroyNow(go);
 			PlayerPrefs.Save();
+		}
+
+		/// <summary>The player's tap on a 3D collider: OnMouseDown to its object's behaviours while the object is active.</summary>
+		public static void MouseDown(Collider collider)
+		{
+			if (collider.gameObject.activeInHierarchy) collider.gameObject.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		/// <summary>Sends OnApplicationPause/Focus/Quit to every live behaviour.</summary>
