@@ -22,9 +22,10 @@ namespace Player
 			var screen = new GameObject(nameof(LocalNotificationTest)).AddComponent<LocalNotificationTest>();
 			foreach (var field in new[] { "Id", "Icon", "Title", "Message", "Delay", "Badge", "DeepLink", "IntentId", "Channel" })
 				Set(screen, field, Add<InputField>(field, screen.transform));
-			AddButton(screen.transform, "Schedule", screen.ScheduleLocalNotification);
-			AddButton(screen.transform, "CancelOne", screen.CancelOneLocalNotification);
-			AddButton(screen.transform, "CancelAll", screen.CancelAllLocalNotifications);
+			// Plain buttons: the screen has no SoundManager for the game's tap sound.
+			Add<Button>("Schedule", screen.transform).onClick.AddListener(screen.ScheduleLocalNotification);
+			Add<Button>("CancelOne", screen.transform).onClick.AddListener(screen.CancelOneLocalNotification);
+			Add<Button>("CancelAll", screen.transform).onClick.AddListener(screen.CancelAllLocalNotifications);
 		}
 
 		static void BuildPushNotificationTest()

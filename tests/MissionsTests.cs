@@ -15,7 +15,7 @@ namespace Tests
 		static MissionManager Offered()
 		{
 			var missions = MissionManager.Instance;
-			for (int i = 0; i < 300 && missions.Missions.Count == 0; i++) Engine.RunFrame();
+			for (int i = 0; i < 300 && !missions.Missions.Exists(m => m.Category == MissionType.MissionCategory.Humanitarian); i++) Engine.RunFrame();
 			Assert.Contains(missions.Missions, m => m.Category == MissionType.MissionCategory.Humanitarian);
 			return missions;
 		}
@@ -68,12 +68,15 @@ namespace Tests
 			Fresh.Run(() =>
 			{
 				var game = PlayBought(dir);
-				Offered();
 				game.AddCash(1000);
 				Engine.Run(1);
 				Room(1).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
-				// By the next offer Room to Move is on offer too, which the room bought allows.
+				// The room bought allows Room to Move; a third room completes Humanitarian.
+				Offered();
 				Engine.Run(60);
+				game.AddCash(10000);
+				Engine.Run(1);
+				Room(2).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
 			Fresh.Run(() =>
@@ -89,10 +92,10 @@ namespace Tests
 				Assert.True(MissionManager.Instance.DoCTA);
 
 				// The loaded missions go on counting, and the completed one stays complete.
-				game.AddCash(10000);
+				game.AddCash(100000);
 				Engine.Run(1);
 				int counted = int.Parse(roomToMove.GetProgress().Split(' ')[0]);
-				Room(2).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
+				Room(3).RoomUI.unpurchasedBuyItems.OnPointerClick(null);
 				Assert.StartsWith(counted + 1 + " / ", roomToMove.GetProgress());
 				Assert.True(done.Complete);
 			});
