@@ -165,18 +165,11 @@ public class AdBoostController : MonoBehaviour
             bool hasInternet = NetworkState.CurrentState != NetworkState.Status.Offline;
             bool adAvailable = SingletonInstance<AdvertisingManager>.Instance.VideoAvailable;
 
-            // The values read above are replaced. Without the remove-ad flag, an ad and internet
-            // are always assumed. With it, both are treated as missing, which makes the offline
-            // text appear.
-            if(!AdUtils.getIsRemoveAd())
-            {
-                adAvailable = true;
-                hasInternet = true;
-            }
-            else
+            // With the remove-ad flag no ad is offered, so the ad is treated as missing. The
+            // network state read above is kept.
+            if(AdUtils.getIsRemoveAd())
             {
                 adAvailable = false;
-                hasInternet = false;
             }
 
             WatchAdButton.interactable = adAvailable && hasInternet;
@@ -337,6 +330,7 @@ public class AdBoostController : MonoBehaviour
     }
     public void WatchAdError(string error)
     {
+        RefreshUI();
         CacheVideo();
     }
 
