@@ -116,8 +116,9 @@ public class AdBoostVideoCacher : Singleton<AdBoostVideoCacher>
 				OnVideoAttemptsMaxxedEvent();
 			}
 
-			// This retry is not stored in m_cachingRoutine, so a later reset cannot stop it.
-			StartCoroutine(PreCacheVideo());
+			// This retry is stored in m_cachingRoutine so a later reset can stop it.
+			m_caching = true;
+			m_cachingRoutine = StartCoroutine(PreCacheVideo());
 		}
 		else
 		{
