@@ -135,7 +135,7 @@ public class ApocalypseDataManager : MonoBehaviour
 		if (TutorialManager.Instance.IsComplete(Tutorial.TutorialType.DoomsdayIntro))
 			return;
 
-		ApocalypseData nufDoomsday = UnloadedDoomsdays.Find(delegate(ApocalypseData d) { return d.Name == NUFApocalypseName; });
+		ApocalypseData nufDoomsday = Array.Find(ApocalypseTemplates, delegate(ApocalypseData d) { return d.Name == NUFApocalypseName; });
 
 		for (int i = 0; i < LoadedDoomsdays.Count; ++i)
 		{
@@ -252,6 +252,7 @@ public class ApocalypseDataManager : MonoBehaviour
 		if (LoadedDoomsdays.Contains(next))
 			LoadedDoomsdays.Remove(next);
 		LoadedDoomsdays.Add(next);
+		UnloadedDoomsdays.Remove(next);
 
 		// Going over the cap evicts at most one Unused scene; if none is Unused the list stays
 		// over the cap.
