@@ -23,7 +23,7 @@ public class AudioEvent : ScriptableObject {
     [Range(0.0f, 2.0f)]
     public float Volume = 1.00f;
 
-    public AnimationCurve FadeIn = new AnimationCurve(new Keyframe(1, 0), new Keyframe(1, 1));
+    public AnimationCurve FadeIn = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
     /// <summary>
     /// Falls from full volume at time 0 to silence at time 1.
     /// </summary>
