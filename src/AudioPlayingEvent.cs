@@ -159,6 +159,9 @@ public class AudioPlayingEvent
 		}
 		else
 		{
+			m_fFadeVol = 1.0f;
+			m_volIsDirty = true;
+			UpdateChannels ();
 			State = PlayState.Playing;
 		}
 	}
