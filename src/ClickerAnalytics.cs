@@ -24,7 +24,7 @@ public class ClickerAnalytics : MonoBehaviour
     Dictionary<string, Value> CTASessionValues;
     float REPORTING_INTERVAL_SECONDS = 60f;
     /// <summary>
-    /// True while the app is unfocused, per OnApplicationFocus, and it gates the
+    /// True while the app is focused, per OnApplicationFocus, and it gates the
     /// OverAllGameTimeActive increment in ReportLastActiveMinute.
     /// </summary>
     bool timingForTimePlayed = true;
@@ -360,9 +360,9 @@ public class ClickerAnalytics : MonoBehaviour
 
     void OnApplicationFocus(bool focused)
     {
-        // Losing focus turns timing on and regaining it turns it off, so this flag is the reverse
-        // of "focused".
-        timingForTimePlayed = !focused;
+        // Regaining focus turns timing on and losing it turns it off, so this flag follows
+        // "focused".
+        timingForTimePlayed = focused;
 
         if (focused)
         {
