@@ -364,7 +364,7 @@ public static class ClickerHelpers
             // components stay empty.
             if (tmps.Length == 2)
             {
-                var d = Convert.ToDouble(tmps[0]);
+                var d = Convert.ToDouble(tmps[0], culture);
                 int p = Convert.ToInt32(tmps[1]);
                 number = d.ToString(specifier, culture);
                 if (shortSuffix) {
