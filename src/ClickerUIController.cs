@@ -87,12 +87,12 @@ public class ClickerUIController : MonoBehaviour
 
         LerpCash();
 
-        // Escape quits only while the input shield is off, so blocked input also blocks quitting.
+        // Escape is handled only while the input shield is off, so blocked input also blocks it.
         if (InputShield.enabled == false)
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                AdUtils.quitGame();
+                OnBackButtonPressed();
             }
         }
     }

@@ -277,7 +277,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ALauncherOpensItsPopupHomeClosesItAndTheBackKeyQuits()
+		public void ALauncherOpensItsPopupHomeClosesItAndTheBackKeyAsksToQuit()
 		{
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
@@ -289,8 +289,12 @@ namespace Tests
 				Assert.False(upgrades.gameObject.activeSelf);
 				Assert.False(launcher.Button.isOn);
 
-				// The phone's back key asks the Java side to quit; it confirms and the game quits.
+				// With nothing open, the phone's back key asks whether to quit; its Yes quits.
 				Input.PressKey(KeyCode.Escape);
+				Engine.Run(2);
+				Assert.False(Engine.QuitRequested);
+				Assert.True(MessagePopup.Instance.Popup.gameObject.activeSelf);
+				MessagePopup.Instance.YesButton.GetComponent<Button>().OnPointerClick(null);
 				Engine.Run(2);
 				Assert.True(Engine.QuitRequested);
 			});
