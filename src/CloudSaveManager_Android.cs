@@ -602,6 +602,7 @@ public class CloudSaveManager_Android : CloudSaveManager {
         screenShot.ReadPixels(new Rect(0, 0, Screen.width, ((Screen.width / screenshotWidth) * screenshotHeight)), 0, 0);
 
         byte[] pngEncoded = screenShot.EncodeToPNG();
+        UnityEngine.Object.Destroy(screenShot);
 
         return pngEncoded;
     }
