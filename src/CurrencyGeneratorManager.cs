@@ -261,7 +261,7 @@ public class CurrencyGeneratorManager : MonoBehaviour
                 Debug.LogError("Unequal number of rows in generator list game data. Expecting " + m_generatorLists.Length + ", got " + gameData.Count);
             }
 
-            for (int i = 0; i < m_generatorLists.Length; ++i)
+            for (int i = 0; i < m_generatorLists.Length && i < gameData.Count; ++i)
             {
                 Dictionary<string, object> row = gameData[i] as Dictionary<string, object>;
 
