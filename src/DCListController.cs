@@ -261,7 +261,7 @@ public class DCListController : ItemListController
 		float maxMovement = ((RectTransform)purchased).rect.size.y + ((RectTransform)purchased).rect.size.y - layout.spacing;
 		float curMovement = 0;
 		// Loop ends after about 0.33 seconds of accumulated frame time.
-		while (progress < 0.33f)
+		while (progress < 1f)
 		{
 			float dt = Time.deltaTime / duration;
 			progress += dt;
@@ -276,10 +276,10 @@ public class DCListController : ItemListController
 			{
 				curMovement += move;
 				
-				// On overshoot the frame's move is replaced by the excess amount.
+				// On overshoot the frame's move is cut by the excess amount.
 				if (curMovement > maxMovement)
 				{
-					move = curMovement - maxMovement;
+					move -= curMovement - maxMovement;
 				}
 			}
 			
