@@ -31,6 +31,7 @@ public class DCToggle : UnityEngine.UI.Toggle
 	private bool	m_IsCTA;
 	private	bool	m_internalIsOn;
 	private bool	m_IsReady;
+	private Coroutine	m_resetCoroutine;
 	public Button.ButtonClickedEvent m_onClick;
 	
 	public bool CallToActionEnabled
@@ -77,7 +78,11 @@ public class DCToggle : UnityEngine.UI.Toggle
 		m_readyAnimation.gameObject.SetActive(true);
 		m_readyAnimation.enabled = false;
 		m_readyAnimation.enabled = true;
-		StopCoroutine("ResetAnimation");
+		if ( m_resetCoroutine != null )
+		{
+			StopCoroutine(m_resetCoroutine);
+			m_resetCoroutine = null;
+		}
 		if ( value )
 		{
 			// Starts only from time zero, so repeated refreshes while ready do not restart a loop
@@ -91,7 +96,7 @@ public class DCToggle : UnityEngine.UI.Toggle
 		}
 		else
 		{
-			StartCoroutine(ResetAnimation(previouslyActive));	
+			m_resetCoroutine = StartCoroutine(ResetAnimation(previouslyActive));	
 		}
 	}
 	
