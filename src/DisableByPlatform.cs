@@ -22,8 +22,18 @@ public class DisableByPlatform : MonoBehaviour
 
 	void Awake()
 	{
-		// Acts only when Platform is exactly Android; combined flags don't match.
-		if (Platform == Platforms.Android)
+		// Acts when the running platform is one of the selected Platform flags.
+		Platforms current = 0;
+#if UNITY_TVOS
+		current = Platforms.tvOS;
+#elif UNITY_IOS
+		current = Platforms.iOS;
+#elif UNITY_ANDROID
+		current = Platforms.Android;
+#elif UNITY_STANDALONE
+		current = Platforms.PC;
+#endif
+		if ((Platform & current) != 0)
 		{
 			DoAction();
 		}
