@@ -236,6 +236,7 @@ public class DoomsdayScreenController : MonoBehaviour
 		// Reopening with the cover still open closes it and stops the alarm that is still looping.
 		if (CurrentState == State.RedButtonOpen)
 		{
+			CurrentState = State.RedButtonClosed;
 			Animator.SetTrigger("reset_screen");
 			SoundManager.Instance.StopSound(ClickerSound.alarm);
 		}
