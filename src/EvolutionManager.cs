@@ -120,7 +120,7 @@ public class EvolutionManager : SingletonInstance<EvolutionManager>
 		// Falls back to the lowest row when the reset count is below every threshold.
 		if (Proportions.Count > 0)
         {
-			EvolutionProportion result = Proportions[Proportions.Count - 1];
+			EvolutionProportion result = Proportions[0];
 			int numResets = ClickerGameController.Instance.LifeTimeResets;
 			for (int i = 0; i < Proportions.Count; i++)
             {
