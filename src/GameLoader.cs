@@ -198,8 +198,8 @@ public class GameLoader : Singleton<GameLoader>
                     {
                         string header = string.Empty;
 
-                        // Cells past the header count are keyed by the empty string, so a second
-                        // extra cell in the same row throws on the duplicate key.
+                        // Cells past the header count are keyed by the empty string, so a later
+                        // extra cell in the same row replaces an earlier one.
                         if (j >= headers.Count)
                         {
                             Debug.Log("Mismatched header count for row. Data: " + rowData.ToString());
@@ -208,7 +208,7 @@ public class GameLoader : Singleton<GameLoader>
                         {
                             header = headers[j].ToString();
                         }
-                        configRow.Add(header, rowData[j]);
+                        configRow[header] = rowData[j];
                     }
                     configTable.Add(configRow);
                 }
