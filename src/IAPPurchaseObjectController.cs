@@ -79,10 +79,11 @@ public class IAPPurchaseObjectController : MonoBehaviour
                 SalesContainer.SetActive(false);
 
             string text2 = StoreProduct.GetRegularAmount().ToString(ButtonAmountFormat);
-            // Unlike the sale branch, null entries in GetTitles are not skipped here.
+            // As in the sale branch, null entries in GetTitles are skipped here.
             foreach (Text text3 in GetTitles)
             {
-                text3.SetText(text2);
+                if (text3 != null)
+                    text3.SetText(text2);
             }
         }
 
