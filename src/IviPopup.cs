@@ -133,7 +133,7 @@ public class IviPopup : SingletonInstance<IviPopup>
         }
 
         ClickerAnalytics.Instance.ReportCTAEvent(false, "Drone IVI", "IVI", "Premium");
-        // Input stays blocked until OnVideoWatched or OnLaterPressed runs through the error path.
+        // Input stays blocked until OnVideoWatched or the error path runs.
         ClickerGameController.Instance._clickerUIController.BlockInput();
         if (Buttons != null)
         {
@@ -178,5 +178,6 @@ public class IviPopup : SingletonInstance<IviPopup>
         Debug.LogError("Not Ads");
         // A failed ad is handled like declining: the drone leaves and the cooldown restarts.
         OnLaterPressed();
+        ClickerGameController.Instance._clickerUIController.UnblockInput();
     }
 }
