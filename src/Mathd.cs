@@ -30,8 +30,8 @@ public static class Mathd
 	}
 
 	public static bool Approximately(double a, double b){
-		// Mathf.Epsilon is the smallest float, so this is almost an exact-equality test.
-		if(Mathd.Abs(a-b)<Mathf.Epsilon){
+		// Relative tolerance, matching the scheme Mathf.Approximately uses for floats.
+		if(Mathd.Abs(b-a) < Mathd.Max(0.000001 * Mathd.Max(Mathd.Abs(a), Mathd.Abs(b)), Mathf.Epsilon * 8)){
 			return true;
 		}
 		return false;
