@@ -130,8 +130,28 @@ namespace MelriLor.Core.Settings
 						}
 
 						value.Variable.SetValue(value.CurrentValue, outputValue);
+						WriteBackParents(instance, value);
 					}
 				}
+			}
+		}
+
+		private static void WriteBackParents(object root, Value value)
+		{
+			List<FieldInfo> fields = new List<FieldInfo>(value.Parents);
+			List<object> owners = new List<object>();
+			object current = root;
+			foreach (FieldInfo field in fields)
+			{
+				owners.Add(current);
+				current = field.GetValue(current);
+			}
+			value.Variable.SetValue(current, value.Variable.GetValue(value.CurrentValue));
+			object child = current;
+			for (int i = fields.Count - 1; i >= 0; i--)
+			{
+				fields[i].SetValue(owners[i], child);
+				child = owners[i];
 			}
 		}
 		
@@ -227,7 +247,11 @@ namespace MelriLor.Core.Settings
 					{
 						newGroup = group.GetCreateGroup<Screen>(variable.Name);
 					}
-					FindSettingsRecursive(root, variable.GetValue(currentObject), parents, newGroup);
+					object fieldValue = variable.GetValue(currentObject);
+					if (fieldValue != null)
+					{
+						FindSettingsRecursive(root, fieldValue, parents, newGroup);
+					}
 					parents.RemoveLast();
 				}
 			}
@@ -264,7 +288,11 @@ namespace MelriLor.Core.Settings
 				{
 					
 					parentVariables.AddLast(variable);
-					FindValuesRecursive(root, variable.GetValue(currentObject), parentVariables, values);
+					object fieldValue = variable.GetValue(currentObject);
+					if (fieldValue != null)
+					{
+						FindValuesRecursive(root, fieldValue, parentVariables, values);
+					}
 					parentVariables.RemoveLast();
 				}
 			}
