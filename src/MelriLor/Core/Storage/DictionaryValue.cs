@@ -145,9 +145,13 @@ namespace MelriLor.Core.Storage
 		public void Add(string key, Value value) {
 			Value val = Get(key);
 			// An equal value for an existing key writes nothing and does not throw; a different
-			// value is journaled and then throws on the duplicate key.
+			// value throws on the duplicate key before anything is journaled.
 			if (val == null || !val.Equals(value))
 			{
+				if (ContainsKey(key))
+				{
+					throw new ArgumentException("An item with the same key has already been added.", "key");
+				}
 				if (m_storage != null && m_journal != null)
 				{
 					m_journal.AddCommand(
@@ -295,15 +299,15 @@ namespace MelriLor.Core.Storage
 		#region IDictionary implementation
 		
 		/// <summary>
-		/// The untyped IDictionary members change only memory and write nothing to the journal, so
-		/// their changes are lost on reload.
+		/// The untyped IDictionary members go through the typed members, so their changes are
+		/// journaled like any other.
 		/// </summary>
 		public void Add (object key, object value)
 		{
 			// is string, value is value
 			if (key is string && value is Value)
 			{
-				this.m_collection.Add(key as string, value as Value);
+				this.Add(key as string, value as Value);
 			}
 		}
 		
@@ -322,7 +326,7 @@ namespace MelriLor.Core.Storage
 		{
 			if (key is string)
 			{
-				this.m_collection.Remove(key as string);
+				this.Remove(key as string);
 			}
 		}
 		
@@ -331,16 +335,15 @@ namespace MelriLor.Core.Storage
 			get {
 				if (key is string)
 				{
-					// Throws for a missing string key, unlike the typed indexer, which returns
-					// null.
-					return this.m_collection[key as string];
+					// Returns null for a missing string key, like the typed indexer.
+					return Get(key as string);
 				}
 				return null;
 			}
 			set {
 				if (key is string && value is Value)
 				{
-					this.Add(key as string, value as Value);
+					this[key as string] = value as Value;
 				}
 			}
 		}
