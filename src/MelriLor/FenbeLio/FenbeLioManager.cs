@@ -57,6 +57,7 @@ namespace MelriLor.FenbeLio
         private Dictionary<Error, List<HandleRequestError>> m_fenbeLioErrorHandlers = new Dictionary<Error, List<HandleRequestError>>();
         private Dictionary<int, List<HandleRequestError>> m_httpErrorHandlers = new Dictionary<int, List<HandleRequestError>>();
         private string m_languageAcceptHeader;
+        private bool m_initialised = false;
         #endregion
 
         /// <summary>
@@ -219,8 +220,11 @@ namespace MelriLor.FenbeLio
 
         private void OnEnable()
         {
-            // Re-enabling runs Initialise again, adding services and the upgrade handler again.
-            Initialise();
+            // Initialise runs only on the first enable; re-enabling keeps the existing services.
+            if (!m_initialised)
+            {
+                Initialise();
+            }
         }
 
         public void ForceDisconnect()
@@ -316,7 +320,7 @@ namespace MelriLor.FenbeLio
         {
             // Services added before Initialise are started by its loop; later ones start here at
             // once.
-            bool shouldStart = m_services.Count > 0;
+            bool shouldStart = m_initialised;
             m_services.Add(service);
 
             if (shouldStart)
@@ -373,6 +377,8 @@ namespace MelriLor.FenbeLio
             {
                 service.Start(this, this);
             }
+
+            m_initialised = true;
         }
 
         private void CreateRequestManager()
