@@ -185,8 +185,8 @@ namespace MelriLor.FenbeLio
             }
             else
             {
-                // A null value throws here.
-                builder.AppendLine(value.ToString());
+                // A null value is written as "null".
+                builder.AppendLine(value == null ? "null" : value.ToString());
             }
         }
     }
