@@ -208,7 +208,7 @@ namespace MelriLor.FenbeLio.Services {
 
             Dictionary<string, string> hashData = new Dictionary<string, string>();
             foreach(int id in cachedHashesToCheck) {
-                hashData.Add(id.ToString(), m_events[id].Hash);
+                hashData[id.ToString()] = m_events[id].Hash;
             }
             req.SetArgument("hashes", hashData);
 
@@ -383,9 +383,12 @@ namespace MelriLor.FenbeLio.Services {
                         // Entries whose key is not an integer are skipped.
                         if(kvp.Value.ToString() != null) {
                             var serialisedEvent = JSON.Deserialise(kvp.Value.ToString());
-                            // The entry is stored even when CreateFromDataTree returns null, so
-                            // the cache can hold null values after a load.
-                            m_events[key] = Services.LimitedTimeEvent.CreateFromDataTree(serialisedEvent as IDictionary<string, object>);
+                            // Entries for which CreateFromDataTree returns null are skipped, so
+                            // the cache holds no null values after a load.
+                            var loadedEvent = Services.LimitedTimeEvent.CreateFromDataTree(serialisedEvent as IDictionary<string, object>);
+                            if(loadedEvent != null) {
+                                m_events[key] = loadedEvent;
+                            }
                         }
                     }
                 }
