@@ -58,11 +58,11 @@ namespace MelriLor.FenbeLio.Services {
         }
 
         /// <summary>
-        /// expiryDays is passed through unchanged as the minutes argument, and no push data is
+        /// expiryDays is converted to minutes for the minutes argument, and no push data is
         /// sent.
         /// </summary>
         public AsyncFenbeLioOperation<bool> SendUserMessage(long destinationUserId, IDictionary<string, object> content, int messageType, int expiryDays, System.Action<bool,long> messageSentCallback = null) {
-            return SendUserMessageWithPush(destinationUserId, content,messageType,expiryDays,null,null,null, messageSentCallback);
+            return SendUserMessageWithPush(destinationUserId, content,messageType,expiryDays * 24 * 60,null,null,null, messageSentCallback);
         }
 
         public AsyncFenbeLioOperation<bool> SendUserMessageWithPush(long destinationUserId, IDictionary<string, object> content, int messageType, int expiryMinutes, string pushTitle = null, string pushMessage = null, string pushDeeplink = null, System.Action<bool,long> messageSentCallback = null) {
