@@ -147,7 +147,7 @@ namespace MelriLor.FenbeLio.Services
 			{
 				// The local dictionary becomes the same instance as the server one, then the
 				// server reference is dropped.
-				m_localUserState     = m_serverUserState;
+				m_localUserState     = m_serverUserState ?? new Dictionary<string, object>();
 				m_localUserStateKey  = m_serverUserStateKey;
 
 				// Saving before clearing the server fields keeps the chosen data on disc and
@@ -166,6 +166,8 @@ namespace MelriLor.FenbeLio.Services
 			{
 				// Sends the server's version key so the server accepts local data as the newer
 				// write over its own.
+				if(AllDataRevisionsSynced)
+					m_dataRevisionInMemory = m_dataRevisionOnDisc + 1;
 				return PerformUpdate(ResolveURL, m_serverUserStateKey, syncFinishedAction);
 			}
 		}
