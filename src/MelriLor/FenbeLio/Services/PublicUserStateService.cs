@@ -73,10 +73,10 @@ namespace MelriLor.FenbeLio.Services
 
 			req.SetArgument("state", newUserState);
 
-			// The user ID is read when the reply arrives, so it follows a user change made while
-			// sending.
+			// The user ID is read when sending, so the reply updates the user who set the text.
+			long fenbeLioID = m_userService.CurrentUser.FenbeLioID;
 			req.SetCompleteCallback((r) =>
-				OnStateSent(r, m_userService.CurrentUser.FenbeLioID, newUserState, asyncOp, onCompleteCallback));
+				OnStateSent(r, fenbeLioID, newUserState, asyncOp, onCompleteCallback));
 			
 			m_requestManager.SendRequest(req);
 			
