@@ -124,6 +124,7 @@ namespace MelriLor.FenbeLio.Services
 		{
 			// Uses offline mode, so finishing here never sets ConfigLoadedFromServer.
 			var asyncOp = new AsyncFenbeLioOperation<bool>(null);
+			m_configPayloadsLoaded = false;
 			DownloadConfigPayloads(false, asyncOp, onPayloadsRetrieved);
 
 			return asyncOp;
