@@ -251,21 +251,21 @@ namespace GameServer
 			return new JsonObject { ["user"] = Tree(account, true) };
 		}
 
-		JsonNode LogIn(Account account)
+		JsonNode LogIn(Account account, string key = "login")
 		{
 			if (account == null) return Error("no user with this login");
 			account.Session = Guid.NewGuid().ToString("N");
-			return new JsonObject { ["login"] = new JsonObject { ["user"] = Tree(account, true), ["session_id"] = account.Session } };
+			return new JsonObject { [key] = new JsonObject { ["user"] = Tree(account, true), ["session_id"] = account.Session } };
 		}
 
-		/// <summary>Upgrade makes the new login the primary one; attach adds it beside.</summary>
+		/// <summary>Upgrade makes the new login the primary one; attach adds it beside and answers under "bind".</summary>
 		JsonNode AddLogin(Account account, JsonObject msg, bool primary)
 		{
 			string type = Str(msg["login"]?["type"]), token = Str(msg["login"]?["token"]);
 			if (type == null || token == null || Find(type, token) != null) return Error("login missing or taken");
 			if (primary) account.Logins.ForEach(l => l.Primary = false);
 			account.Logins.Add(new Login { Type = type, Token = token, Primary = primary });
-			return LogIn(account);
+			return LogIn(account, primary ? "login" : "bind");
 		}
 
 		Account Find(string type, string token)

@@ -107,9 +107,9 @@ namespace MelriLor.FenbeLio.Services
 			Request request = new Request("/user/login/attach", m_currentUser);
 			AsyncFenbeLioOperation<UserOpCompleted> op = new AsyncFenbeLioOperation<UserOpCompleted>(request);
 
-			// The completion handler here expects a "login" key in the response, not the "bind"
-			// key that OnAttachComplete reads.
-			request.SetCompleteCallback(r => OnUpgradeComplete(r, op, callback));
+			// The completion handler here reads the "bind" key from the response, not the "login"
+			// key that OnUpgradeComplete reads.
+			request.SetCompleteCallback(r => OnAttachComplete(r, op, callback));
 			request.SetArgument("login", new Dictionary<string, object> { { "type", authType }, { "token", authToken } });
 			m_requestManager.SendRequest(request);
 
