@@ -167,8 +167,9 @@ namespace MelriLor.FenbeLio.Tasks
 
 			// Only a bad Facebook or Google token counts as a recoverable failure. Any other error
 			// ends the chain.
-			if (runner.RelevantRequestStatus.FenbeLioError == Error.InvalidFacebookToken
-			    || runner.RelevantRequestStatus.FenbeLioError == Error.InvalidGoogleToken)
+			if (runner.RelevantRequestStatus != null
+			    && (runner.RelevantRequestStatus.FenbeLioError == Error.InvalidFacebookToken
+			    || runner.RelevantRequestStatus.FenbeLioError == Error.InvalidGoogleToken))
 			{
 				CurrentState = State.Success;
 			}
