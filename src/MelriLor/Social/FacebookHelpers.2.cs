@@ -573,6 +573,7 @@ namespace MelriLor.Social
 			tex.Apply();
 
 			byte[] imageData = tex.EncodeToPNG();
+			Destroy( tex );
 			WWWForm formData = new WWWForm();
 			formData.AddBinaryData("image", imageData, imageName);
 			formData.AddField("message", message);
