@@ -93,6 +93,10 @@ namespace MelriLor.Social
 						break;
 					}
 				}
+				else
+				{
+					return null;
+				}
 			}
 
 			object innerObj;
