@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.IO;
 
 namespace MelriLor.TechArt
@@ -47,6 +48,15 @@ namespace MelriLor.TechArt
             // 3840x2160.
             Application.CaptureScreenshot(filepath, SizeMultiplier);
             Debug.Log("Screenshot saved at " + filepath);
+            StartCoroutine(ShowAfterCapture(ObjectsToHide));
+        }
+
+        private IEnumerator ShowAfterCapture(GameObject[] hidden)
+        {
+            // The capture happens at the end of the frame, so wait until the next frame.
+            yield return new WaitForEndOfFrame();
+            yield return null;
+            ShowObjects(hidden, true);
         }
 
         string GenerateFilePath()
