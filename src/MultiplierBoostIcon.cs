@@ -17,9 +17,14 @@ public class MultiplierBoostIcon : MonoBehaviour
         m_text = GetComponent<Text>();
         m_animation = GetComponent<Animation>();
 
-        // Subscribed once and never removed, so updates keep arriving while disabled.
+        // Subscribed once and removed only at destroy, so updates keep arriving while disabled.
         ShopManager.Instance.onMultiplierChanged += OnMultiplierChanged;
 	}
+
+    void OnDestroy()
+    {
+        ShopManager.Instance.onMultiplierChanged -= OnMultiplierChanged;
+    }
     void OnEnable()
     {
         // OnEnable can run before Start, so the Text may not be fetched yet.
