@@ -97,7 +97,7 @@ public class MusicManager : MonoBehaviour
 	{
 		// Every track is updated each frame, so fades and fade-out notices run even for tracks
 		// that are not current.
-		foreach(var clip in m_musicDictionary)
+		foreach(var clip in new List<KeyValuePair<MusicTrackType, AudioPlayingEvent>>(m_musicDictionary))
 		{
 			clip.Value.Update ();
 		}
@@ -169,15 +169,23 @@ public class MusicManager : MonoBehaviour
 					if(TimedEventMusicList[j].TimedAudioEvents != null && TimedEventMusicList[j].TimedAudioEvents.Count >= 0 && m_mainThemeTrack < TimedEventMusicList[j].TimedAudioEvents.Count)
 					{
 						// Timed-event tracks are built lazily the first time their event is seen.
-						// They are then added to the dictionary, so a repeated TrackType would
-						// throw.
+						// They are then added to the dictionary; a TrackType already there reuses
+						// its existing entry.
 						if(m_timedEventTracks.Count == 0)
 						{
 							var timedMusicClips = TimedEventMusicList[j];
 							for(int i = 0; i < timedMusicClips.TimedAudioEvents.Count; ++i)
 							{
 								var musicClip = timedMusicClips.TimedAudioEvents[i];
-								AddTimedEventMainMusic(musicClip.TrackType, CreatePlayingEvent(musicClip.TrackType, musicClip.AudioEvent));
+								AudioPlayingEvent existingEvent;
+								if(m_musicDictionary.TryGetValue(musicClip.TrackType, out existingEvent))
+								{
+									m_timedEventTracks.Add(existingEvent);
+								}
+								else
+								{
+									AddTimedEventMainMusic(musicClip.TrackType, CreatePlayingEvent(musicClip.TrackType, musicClip.AudioEvent));
+								}
 							}
 						}
 
