@@ -97,14 +97,16 @@ public class PermissionsSettingsPopup : SingletonInstance<PermissionsSettingsPop
         // Closes before running the callback so the callback may open this dialog again.
         this.Popup.ClosePopup();
 
-        if(m_onYesAction != null)
-        {
-            m_onYesAction();
-        }
+        var onYes = m_onYesAction;
 
-        // Cleared after running so a second press cannot repeat the action.
+        // Cleared before running so a second press cannot repeat the action.
         m_onYesAction = null;
         m_onNoAction = null;
+
+        if(onYes != null)
+        {
+            onYes();
+        }
         
     }
 
@@ -112,14 +114,16 @@ public class PermissionsSettingsPopup : SingletonInstance<PermissionsSettingsPop
     {
         this.Popup.ClosePopup();
 
-        if (m_onNoAction != null)
-        {
-            m_onNoAction();
-        }
+        var onNo = m_onNoAction;
 
         // Both actions are dropped so neither button fires the previous dialog's callback.
         m_onYesAction = null;
         m_onNoAction = null;
+
+        if (onNo != null)
+        {
+            onNo();
+        }
         
     }
 }
