@@ -131,9 +131,8 @@ public class PiggybankSlideout : MonoBehaviour
 
     public void OnGoldAddedAnimationEvent()
     {
-        // Called from an animation event. The label catches up to the last shown value plus the
-        // pending gain.
-        int increase = m_goldLabelValue + m_plusgoldValue;
+        // Called from an animation event. The label catches up to the manager's current gold.
+        int increase = SingletonInstance<PiggybankManager>.Instance.Gold;
         Refresh(increase);
     }
     public void ResetPlusGold()
