@@ -101,8 +101,8 @@ public class PressureGauge : MonoBehaviour
     private bool MultiplierSet { get; set; }
 
     /// <summary>
-    /// Runs on enable and again at the start of every spin. The extra-multiplier handler is added
-    /// on each call and never removed here, so repeated calls stack subscriptions.
+    /// Runs on enable and again at the start of every spin. The extra-multiplier handler is removed
+    /// before being added, so repeated calls keep a single subscription.
     /// </summary>
     void OnEnable()
     {
@@ -110,6 +110,7 @@ public class PressureGauge : MonoBehaviour
         ChosenZone = null;
 
         AdBoostManager adBoost = AdBoostManager.Instance;
+        adBoost.onExtraMultiplierChanged -= OnExtraMultiplierChanged;
         adBoost.onExtraMultiplierChanged += OnExtraMultiplierChanged;
 
         // Until a zone has been marked active, rebuild the whole wheel; afterwards only replay the
@@ -166,6 +167,11 @@ public class PressureGauge : MonoBehaviour
             Animator.Play("gauge_active_complete_idle");
             Animator.SetBool("IVIdrone_active", false);
         }
+    }
+
+    void OnDestroy()
+    {
+        AdBoostManager.Instance.onExtraMultiplierChanged -= OnExtraMultiplierChanged;
     }
 
     /// <summary>
