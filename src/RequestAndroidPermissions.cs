@@ -70,12 +70,10 @@ public class RequestAndroidPermissions : MonoBehaviour
 					// From https://developer.android.com/training/permissions/requesting.html#explain
 
 					// these steps require the user to give permission if you need to access them
-					if (contextCompatClass.CallStatic<bool>("shouldShowRequestPermissionRationale", unityActivity, permissions[i]) == false)
+					if (contextCompatClass.CallStatic<bool>("shouldShowRequestPermissionRationale", unityActivity, permissions[i])
+						|| contextCompatClass.CallStatic<int>("checkSelfPermission", context, permissions[i]) != 0)
 					{
-						if( contextCompatClass.CallStatic<int>("checkSelfPermission", context, permissions[i]) != 0 )
-						{
-							return false;
-						}
+						return false;
 					}
 				}
 			}
