@@ -38,6 +38,16 @@ public class RoomOddball : RoomCharacterRigHolder
 		manager.OnOddballRemoved += this.OnOddballStateChanged;
 	}
 
+	void OnDestroy()
+	{
+		OddballManager manager = OddballManager.Instance;
+		if ( manager != null )
+		{
+			manager.OnOddballAdded -= this.OnOddballStateChanged;
+			manager.OnOddballRemoved -= this.OnOddballStateChanged;
+		}
+	}
+
 	void OnPurchaseStateChanged( bool isUnlocked, bool isPurchased )
 	{
 		if ( isUnlocked )
