@@ -126,7 +126,7 @@ public class RoomPurchaseEffect : MonoBehaviour
         {
             m_upgradeEvent = false;
         }
-        else
+        else if (Visuals != null)
         {
             VisualsPool<UpgradeEffectsPool>.Instance.ReturnResource(Visuals.Effect);
         }
