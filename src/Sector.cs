@@ -106,7 +106,10 @@ public class Sector : SingletonInstance<Sector>
 
     public void OnIncidentEnded(Incident incident, ClickerConstants.Prize prize, string amount)
     {
-        SectorUI.ToggleFlashBorder(false);
+        if (IncidentsManager.Instance.CheckIncidentForEnvironment(SectorIndex) == 0)
+        {
+            SectorUI.ToggleFlashBorder(false);
+        }
     }
 
     public void OnProfileLoaded()
