@@ -25,9 +25,14 @@ public class SocialSharePanel : MonoBehaviour {
 
     void Awake()
     {
-        // Rebuilds the counter text whenever localization reloads, and the subscription is never
-        // removed.
+        // Rebuilds the counter text whenever localization reloads, and the subscription is
+        // removed in OnDestroy.
         LocalizationManager.Instance.onLocalizationLoaded += RefreshText;
+    }
+
+    void OnDestroy()
+    {
+        LocalizationManager.Instance.onLocalizationLoaded -= RefreshText;
     }
 
     void RefreshText()
