@@ -43,7 +43,7 @@ public class SortOrderOverrideCanvasManager : Singleton<SortOrderOverrideCanvasM
                     {
                         foreach (var child  in children)
                         {
-                            if (child != parentCanvasList[0]) SetChildrenDepth(parentDepth, child);
+                            if (child != parentCanvasList[0] && child.transform.parent.GetComponentInParent<SortOrderOverrideCanvas>() == parentCanvasList[0]) SetChildrenDepth(parentDepth, child);
                         }
                     }
                 }
@@ -63,7 +63,7 @@ public class SortOrderOverrideCanvasManager : Singleton<SortOrderOverrideCanvasM
         {
             foreach (var child in children)
             {
-                if (child != item) SetChildrenDepth(item.depth, child);
+                if (child != item && child.transform.parent.GetComponentInParent<SortOrderOverrideCanvas>() == item) SetChildrenDepth(item.depth, child);
             }
         }
     }
