@@ -365,6 +365,11 @@ public class SoundManager : MonoBehaviour {
 
     public void ToggleSoundSetting() {
         PlayerPrefs.SetInt("SoundSetting", IsSoundEnabled() ? 0 : 1);
+        if(soundSource != null) {
+            foreach(AudioSource s in soundSource) {
+                if(s != null) s.Stop();
+            }
+        }
         // Forgets the pooled sources so the pool is rebuilt. It acts only when musicSource is
         // assigned.
         ClearSounds();

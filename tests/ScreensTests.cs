@@ -226,6 +226,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SwitchingSoundOffSilencesALoopingSound()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				// The drone's flight loops until it goes.
+				GameCoreTests.PlayBought(dir);
+				FairieManager.Instance.MinUnlocksForIviDrone = 1;
+				Engine.Run(1);
+				Assert.Contains("droneFlying", GameCoreTests.Playing());
+				var settings = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings);
+				settings.GetComponentsInChildren<AudioToggle>().First(t => t.Audio == AudioToggle.AudioSelection.Sound).GetComponent<Toggle>().OnPointerClick(null);
+				Engine.Run(1);
+				Assert.DoesNotContain("droneFlying", GameCoreTests.Playing());
+			});
+		}
+
+		[Fact]
 		public void AboutScreenShowsTheEarningsAndTheHardResetAsksFirstAndStartsANewProfileThatStays()
 		{
 			var dir = Fresh.NewDataFolder();
