@@ -139,8 +139,8 @@ public class StaticLinearLayout : MonoBehaviour
 				SetPositionMinorAxis(ref pos, Padding.MinorAxis(Direction));
 				child.anchoredPosition = pos;
 
-				// A LayoutElement's min size replaces the rect size, even when that min size is
-				// zero or unset.
+				// A LayoutElement's min size replaces the rect size when it is set, even when that
+				// min size is zero.
 				currentY += GetSizeMajorAxis(child.rect.size, childElement);
 				currentY += Padding.Last(Direction);
 			}
@@ -217,7 +217,7 @@ public class StaticLinearLayout : MonoBehaviour
 		{
 			case GridLayoutDirection.LeftToRight:
 
-				if (layout!=null)
+				if (layout!=null && layout.minWidth >= 0)
 				{	
 					return layout.minWidth;
 				}
@@ -228,7 +228,7 @@ public class StaticLinearLayout : MonoBehaviour
 
 			case GridLayoutDirection.TopToBottom:
 
-				if (layout!=null)
+				if (layout!=null && layout.minHeight >= 0)
 				{
 					return -layout.minHeight;
 				}
