@@ -25,7 +25,9 @@ public class SwipeManager : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		DetectSwipe();
-		DetectButtonSwipe();
+		if (Input.touchCount == 0) {
+			DetectButtonSwipe();
+		}
 	}
 
 	/// <summary>
