@@ -46,6 +46,7 @@ public class TSVFileReader
                 if (headerStr.Trim().Length > 0)
                 {
                     ColumnHeaders = headerStr.Split('\t');
+                    ColumnHeaders[ColumnHeaders.Length - 1] = ColumnHeaders[ColumnHeaders.Length - 1].Trim();
                 }
             }
             int startIndex = HasTitleRow ? 1 : 0;
