@@ -151,7 +151,7 @@ public class WelcomeBackController : MonoBehaviour
 		if (AdUtils.getIsRemoveAd() == false)
 		{
 			Debug.Log("VideoButton On");
-			SetVideoButtonActive(true);
+			SetVideoButtonActive(allowDouble);
 			if( allowDouble )
 			{
 				Debug.Log("allowDouble = false");
@@ -245,6 +245,8 @@ public class WelcomeBackController : MonoBehaviour
 		else
 		{
 			Debug.Log("VideoWatched false");
+			DoingVideo = false;
+			TutorialManager.Instance.WelcomeBack = false;
 			MessagePopup.ShowErrorMessage("AdBoost_VideoInterruptedText", "AdBoost_VideoInterruptedTitle");
 		}
 

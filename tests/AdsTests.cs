@@ -111,5 +111,33 @@ namespace Tests
 				Assert.False(welcome.gameObject.activeSelf);
 			});
 		}
+
+		[Fact]
+		public void AReturnWithinTheDoubleUpsCooldownOffersNoDoubleUp()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				ScreensTests.PlayFirstDoomsday(GameCoreTests.PlayBought(dir));
+				Engine.SendApplicationMessage("OnApplicationPause", true);
+			});
+			Fresh.Run(() =>
+			{
+				// An hour away, with the double up paid half an hour before leaving.
+				Engine.Start(dir);
+				var profile = GameCoreTests.SavedProfile();
+				profile["TimeStamp"] = DateTime.Now.AddHours(-1);
+				profile["WelcomeBackVideoNextAvailable"] = DateTime.Now.AddMinutes(30);
+				KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));
+				KeyValueStorage.Flush();
+
+				Player.Scenes.Start(dir);
+				for (int i = 0; i < 600 && TutorialManager.Instance == null; i++) Engine.RunFrame();
+				var welcome = TutorialManager.Instance.ClickerUIController.WelcomeBackObject;
+				for (int i = 0; i < 600 && !welcome.gameObject.activeSelf; i++) Engine.RunFrame();
+				Assert.True(welcome.gameObject.activeSelf);
+				Assert.False(welcome.DoubleUpButton.transform.parent.gameObject.activeSelf);
+			});
+		}
 	}
 }
