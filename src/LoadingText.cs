@@ -33,6 +33,11 @@ public class LoadingText : MonoBehaviour
 		LocalizationManager.Instance.onLocalizationLoaded += OnLocalizationLoaded;
 	}
 	
+	private void OnDestroy()
+	{
+		LocalizationManager.Instance.onLocalizationLoaded -= OnLocalizationLoaded;
+	}
+	
 	private void OnLocalizationLoaded()
 	{
 		RandomEnabled = true;
