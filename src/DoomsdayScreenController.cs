@@ -105,6 +105,11 @@ public class DoomsdayScreenController : MonoBehaviour
 		LocalizationManager.Instance.onLocalizationLoaded += RefreshData;
 	}
 
+	void OnDestroy()
+	{
+		LocalizationManager.Instance.onLocalizationLoaded -= RefreshData;
+	}
+
 	private void OnEnable()
 	{
 		// Reset state
