@@ -30,8 +30,7 @@ public class PiggyBankPurchaseObjectController :IAPPurchaseObjectController
 
         if (RegularTitle != null)
         {
-            // Only the regular title is null-checked here; the sale branch skips null titles too,
-            // but the non-sale branch does not.
+            // The regular title is null-checked here; both branches below skip null titles too.
             RegularTitle.SetText(manager.Gold.ToString("N0"));
         }
 
@@ -61,7 +60,8 @@ public class PiggyBankPurchaseObjectController :IAPPurchaseObjectController
             string sales = manager.Gold.ToString("N0");
             foreach (Text t in GetTitles)
             {
-                t.SetText(sales);
+                if (t != null)
+                    t.SetText(sales);
             }
         }
 
