@@ -7,9 +7,14 @@ public class GoldDisplay : MonoBehaviour
 
 	public void Start()
 	{
-		// Subscribed in Start and never unsubscribed, so it keeps getting gold updates while
+		// Subscribed in Start and removed only at destroy, so it keeps getting gold updates while
 		// disabled.
 		ClickerGameController.GoldChangedEvent += OnGoldChanged;
+	}
+
+	private void OnDestroy()
+	{
+		ClickerGameController.GoldChangedEvent -= OnGoldChanged;
 	}
 
 	private void OnEnable()
