@@ -105,6 +105,11 @@ public class DoomsdayScreenController : MonoBehaviour
 		LocalizationManager.Instance.onLocalizationLoaded += RefreshData;
 	}
 
+	void OnDestroy()
+	{
+		LocalizationManager.Instance.onLocalizationLoaded -= RefreshData;
+	}
+
 	private void OnEnable()
 	{
 		// Reset state
@@ -236,6 +241,7 @@ public class DoomsdayScreenController : MonoBehaviour
 		// Reopening with the cover still open closes it and stops the alarm that is still looping.
 		if (CurrentState == State.RedButtonOpen)
 		{
+			CurrentState = State.RedButtonClosed;
 			Animator.SetTrigger("reset_screen");
 			SoundManager.Instance.StopSound(ClickerSound.alarm);
 		}

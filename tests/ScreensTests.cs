@@ -226,6 +226,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SwitchingSoundOffSilencesALoopingSound()
+		{
+			var dir = Fresh.NewDataFolder();
+			Fresh.Run(() =>
+			{
+				// The drone's flight loops until it goes.
+				GameCoreTests.PlayBought(dir);
+				FairieManager.Instance.MinUnlocksForIviDrone = 1;
+				Engine.Run(1);
+				Assert.Contains("droneFlying", GameCoreTests.Playing());
+				var settings = GameCoreTests.Open(ClickerUIController.ClickerButtonType.Settings);
+				settings.GetComponentsInChildren<AudioToggle>().First(t => t.Audio == AudioToggle.AudioSelection.Sound).GetComponent<Toggle>().OnPointerClick(null);
+				Engine.Run(1);
+				Assert.DoesNotContain("droneFlying", GameCoreTests.Playing());
+			});
+		}
+
+		[Fact]
 		public void AboutScreenShowsTheEarningsAndTheHardResetAsksFirstAndStartsANewProfileThatStays()
 		{
 			var dir = Fresh.NewDataFolder();
@@ -277,7 +295,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ALauncherOpensItsPopupHomeClosesItAndTheBackKeyQuits()
+		public void ALauncherOpensItsPopupHomeClosesItAndTheBackKeyAsksToQuit()
 		{
 			var dir = Fresh.NewDataFolder();
 			Fresh.Run(() =>
@@ -289,8 +307,12 @@ namespace Tests
 				Assert.False(upgrades.gameObject.activeSelf);
 				Assert.False(launcher.Button.isOn);
 
-				// The phone's back key asks the Java side to quit; it confirms and the game quits.
+				// With nothing open, the phone's back key asks whether to quit; its Yes quits.
 				Input.PressKey(KeyCode.Escape);
+				Engine.Run(2);
+				Assert.False(Engine.QuitRequested);
+				Assert.True(MessagePopup.Instance.Popup.gameObject.activeSelf);
+				MessagePopup.Instance.YesButton.GetComponent<Button>().OnPointerClick(null);
 				Engine.Run(2);
 				Assert.True(Engine.QuitRequested);
 			});
