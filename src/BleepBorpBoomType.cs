@@ -37,10 +37,10 @@ public class BleepBorpBoomType : MissionType
             return null;
         }
         // The int overload excludes 5, so the count is 1 to 4.
-        int num = UnityEngine.Random.Range(1, 5);
-        int[] array = new int[4] { 1, 1, 1, 2 };
-        // The count is 1-based, hence num - 1. Only a count of 4 pays 2 gold; the others pay 1.
-        int num2 = array[num - 1];
-        return new BleepBorpBoomMission(base.Category, num2, num, 0, false);
+        int timesToDestroy = UnityEngine.Random.Range(1, 5);
+        int[] goldChoices = new int[4] { 1, 1, 1, 2 };
+        // The count is 1-based, hence timesToDestroy - 1. Only a count of 4 pays 2 gold; the others pay 1.
+        int gold = goldChoices[timesToDestroy - 1];
+        return new BleepBorpBoomMission(base.Category, gold, timesToDestroy, 0, false);
     }
 }

@@ -12,7 +12,7 @@ public class ClearThemOutType : MissionType
 
     public override Mission CanHave()
     {
-        int num = 0;
+        int sectorBound = 0;
         // Scans lists 1 to 5; list 0 is not checked, so sector 0 alone offers nothing.
         for (int i = 1; i < 6; i++)
         {
@@ -21,12 +21,12 @@ public class ClearThemOutType : MissionType
             {
                 // Records the highest bought list plus one, making it an exclusive bound. For
                 // example, list 3 bought gives sectors 0 to 3.
-                num = i + 1;
+                sectorBound = i + 1;
             }
         }
-        if (num != 0)
+        if (sectorBound != 0)
         {
-            int sectorIndex = UnityEngine.Random.Range(0, num);
+            int sectorIndex = UnityEngine.Random.Range(0, sectorBound);
             // Reuses PestProblemMission with type "any" and a sector. It needs 100 pests and pays
             // 2 gold, and the description text also states 100.
             return new PestProblemMission(base.Category, "any", 100, 0, 2, false, sectorIndex);

@@ -16,9 +16,9 @@ public class GoldenPestType : MissionType
             return null;
         }
         // Paired by index: 2 or 3 gold needed pays 1, and 4 needed pays 2.
-        int[] array = new int[3] { 2, 3, 4 };
-        int[] array2 = new int[3] { 1, 1, 2 };
-        int num = UnityEngine.Random.Range(0, array.Length);
-        return new GoldenPestMission(base.Category, array[num], array2[num], 0, false);
+        int[] requiredGoldChoices = new int[3] { 2, 3, 4 };
+        int[] rewardChoices = new int[3] { 1, 1, 2 };
+        int choice = UnityEngine.Random.Range(0, requiredGoldChoices.Length);
+        return new GoldenPestMission(base.Category, requiredGoldChoices[choice], rewardChoices[choice], 0, false);
     }
 }

@@ -12,12 +12,12 @@ public class HighConversionType : MissionType
     {
         // The target is twice the current total. For example, 150 current Mutants gives a target
         // of 300.
-        double num = 2.0 * InvestorManager.Instance.CurrentInvestorTotal;
+        double mutantsToGet = 2.0 * InvestorManager.Instance.CurrentInvestorTotal;
         // With no Mutants the target would be 0 and instantly met, so no mission is offered.
-        if (num <= 0.0)
+        if (mutantsToGet <= 0.0)
         {
             return null;
         }
-        return new HighConversionMission(base.Category, num, false);
+        return new HighConversionMission(base.Category, mutantsToGet, false);
     }
 }

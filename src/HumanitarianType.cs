@@ -15,16 +15,16 @@ public class HumanitarianType : MissionType
     {
         // Multiplier choices: 1.0, 1.2 or 1.5, each equally likely, because Random.Range with ints
         // excludes the upper bound.
-        double[] array = new double[3] { 1.0, 1.2, 1.5 };
-        int num = UnityEngine.Random.Range(0, array.Length);
-        double num2 = array[num];
+        double[] multipliers = new double[3] { 1.0, 1.2, 1.5 };
+        int choice = UnityEngine.Random.Range(0, multipliers.Length);
+        double multiplier = multipliers[choice];
         // For example, a maximum of 1000 with 1.2 gives a target of 1200.
-        double num3 = InvestorManager.Instance.MaximumHumans * num2;
+        double humansToGet = InvestorManager.Instance.MaximumHumans * multiplier;
         // Offered only when the target is still above what a restart would give now, so it cannot
         // be complete the moment it is created.
-        if (num3 > InvestorManager.Instance.InvestorsGainedOnRestart)
+        if (humansToGet > InvestorManager.Instance.InvestorsGainedOnRestart)
         {
-            return new HumanitarianMission(base.Category, 1, num3, false);
+            return new HumanitarianMission(base.Category, 1, humansToGet, false);
         }
         return null;
     }

@@ -15,13 +15,12 @@ public class IncidentalType : MissionType
         {
             return null;
         }
-        int[] array = new int[5] { 1, 2, 5, 10, 20 };
+        int[] toGetChoices = new int[5] { 1, 2, 5, 10, 20 };
         // Paired reward by index: 1, 2 or 5 incidents pay 1 gold, and 10 or 20 pay 2.
-        int[] array2 = new int[5] { 1, 1, 1, 2, 2 };
-        int num = UnityEngine.Random.Range(0, array.Length);
-        int got = array2[num];
-        // The value named got fills the reward slot of IncidentalMission, and progress starts at
-        // 0.
-        return new IncidentalMission(base.Category, array[num], 0, got, false);
+        int[] rewardChoices = new int[5] { 1, 1, 1, 2, 2 };
+        int choice = UnityEngine.Random.Range(0, toGetChoices.Length);
+        int reward = rewardChoices[choice];
+        // Progress starts at 0.
+        return new IncidentalMission(base.Category, toGetChoices[choice], 0, reward, false);
     }
 }

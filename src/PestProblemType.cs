@@ -30,27 +30,27 @@ public class PestProblemType : MissionType
     public override Mission CanHave()
     {
         // Counts the purchased lists among 1 to 5, not the highest one, so the count is 0 to 5.
-        int num = 0;
+        int listsBought = 0;
         for (int i = 1; i < 6; i++)
         {
             CurrencyGeneratorList generatorList = CurrencyGeneratorManager.Instance.GetGeneratorList(i);
             if (generatorList != null && generatorList.EverPurchased)
             {
-                num++;
+                listsBought++;
             }
         }
-        // A count of 0 would index array[-1], so it returns early.
-        if (num <= 0)
+        // A count of 0 would index rewardChoices[-1], so it returns early.
+        if (listsBought <= 0)
         {
             return null;
         }
-        int[] array = new int[5] { 1, 1, 2, 2, 3 };
+        int[] rewardChoices = new int[5] { 1, 1, 2, 2, 3 };
         // The reward grows with the count: 1–2 lists pay 1, 3–4 pay 2, 5 pays 3.
-        int num2 = array[num - 1];
+        int reward = rewardChoices[listsBought - 1];
         // For example, 3 lists need 150 pests.
-        int amountRequired = num * 50;
-        string array2 = pestTypes[UnityEngine.Random.Range(0, pestTypes.Length)];
+        int amountRequired = listsBought * 50;
+        string pestType = pestTypes[UnityEngine.Random.Range(0, pestTypes.Length)];
         // Sector -1 means any sector, which separates these missions from the Clear Them Out kind.
-        return new PestProblemMission(base.Category, array2, amountRequired, 0, num2, false, -1);
+        return new PestProblemMission(base.Category, pestType, amountRequired, 0, reward, false, -1);
     }
 }

@@ -13,12 +13,12 @@ public class RedecoratingType : MissionType
 
     private List<int> GetPossibleMissions()
     {
-        List<int> list = new List<int>();
+        List<int> possible = new List<int>();
         // Index k counts how many of the 6 locations have ever bought the generator in slot k.
-        int[] array = new int[10];
+        int[] timesBought = new int[10];
         for (int i = 0; i < 10; i++)
         {
-            array[i] = 0;
+            timesBought[i] = 0;
         }
         CurrencyGeneratorManager instance = CurrencyGeneratorManager.Instance;
         for (int j = 0; j < 6; j++)
@@ -28,19 +28,19 @@ public class RedecoratingType : MissionType
                 CurrencyGenerator generator = instance.GetGenerator(j, k);
                 if (generator != null && generator.EverPurchased)
                 {
-                    array[k]++;
+                    timesBought[k]++;
                 }
             }
         }
         for (int l = 0; l < 10; l++)
         {
             // Only slots bought in two or more locations qualify.
-            if (array[l] >= 2)
+            if (timesBought[l] >= 2)
             {
-                list.Add(l);
+                possible.Add(l);
             }
         }
-        return list;
+        return possible;
     }
 
     /// <summary>
@@ -67,20 +67,20 @@ public class RedecoratingType : MissionType
         if (possibleMissions.Count > 0)
         {
             // Paired by index: 200 or 400 pay 1 gold, and 600 pays 2.
-            int[] array = new int[3] { 1, 1, 2 };
-            int[] array2 = new int[3] { 200, 400, 600 };
-            int num = UnityEngine.Random.Range(0, array.Length);
+            int[] rewardChoices = new int[3] { 1, 1, 2 };
+            int[] timesChoices = new int[3] { 200, 400, 600 };
+            int choice = UnityEngine.Random.Range(0, rewardChoices.Length);
             int sectorIndex = possibleMissions.GetRandom();
             int highestUnlockedLocation = GetHighestUnlockedLocation();
             // Scales with the number of locations past the first. For example, a highest location
             // of 3 with 400 gives 800.
-            int timesToRedecorate = array2[num] * (1 * (highestUnlockedLocation - 1));
+            int timesToRedecorate = timesChoices[choice] * (1 * (highestUnlockedLocation - 1));
             // Only location 0 unlocked gives a factor of 0, so no mission is offered.
             if (timesToRedecorate <= 0)
             {
                 return null;
             }
-            return new RedecoratingMission(base.Category, timesToRedecorate, 0, array[num], sectorIndex, false);
+            return new RedecoratingMission(base.Category, timesToRedecorate, 0, rewardChoices[choice], sectorIndex, false);
         }
         return null;
     }
