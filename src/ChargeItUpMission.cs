@@ -89,12 +89,12 @@ public class ChargeItUpMission : Mission
         // 4.
         if (this.m_timesToGet == 1)
         {
-            string localizedText = LocalizationManager.Instance.GetLocalizedText("Charge_it_Up!_Desc", "Get {0}x on the Supercharger");
-            return string.Format(localizedText, this.m_multiplierToGet);
+            string onceFormat = LocalizationManager.Instance.GetLocalizedText("Charge_it_Up!_Desc", "Get {0}x on the Supercharger");
+            return string.Format(onceFormat, this.m_multiplierToGet);
         }
         // The fallback text has no space before {0}.
-        string localizedText2 = LocalizationManager.Instance.GetLocalizedText("Four_Times_the_Fun!_Desc", "Get a 4x Supercharger{0} times");
-        return string.Format(localizedText2, this.m_timesToGet);
+        string timesFormat = LocalizationManager.Instance.GetLocalizedText("Four_Times_the_Fun!_Desc", "Get a 4x Supercharger{0} times");
+        return string.Format(timesFormat, this.m_timesToGet);
     }
 
     public override string GetTitle()

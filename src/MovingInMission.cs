@@ -96,21 +96,17 @@ public class MovingInMission : Mission
             // the title's multi/single order: "_2" is the single case.
             if (this.m_toGet <= 1)
             {
-                string localizedText = LocalizationManager.Instance.GetLocalizedText("Roomie_Duplicate_2_Desc", "Get a duplicate Roomie");
-                return localizedText;
+                return LocalizationManager.Instance.GetLocalizedText("Roomie_Duplicate_2_Desc", "Get a duplicate Roomie");
             }
-            string localizedText2 = LocalizationManager.Instance.GetLocalizedText("Roomie_Duplicate_1_Desc", "Get {0} duplicate Roomies");
-            localizedText2 = string.Format(localizedText2, this.m_toGet);
-            return localizedText2;
+            string duplicateFormat = LocalizationManager.Instance.GetLocalizedText("Roomie_Duplicate_1_Desc", "Get {0} duplicate Roomies");
+            return string.Format(duplicateFormat, this.m_toGet);
         }
         if (this.m_toGet <= 1)
         {
-            string localizedText3 = LocalizationManager.Instance.GetLocalizedText("Moving_in!_2_Desc", "Get a Roomie");
-            return localizedText3;
+            return LocalizationManager.Instance.GetLocalizedText("Moving_in!_2_Desc", "Get a Roomie");
         }
-        string localizedText4 = LocalizationManager.Instance.GetLocalizedText("Moving_in!_1_Desc", "Get {0} Roomies");
-        localizedText4 = string.Format(localizedText4, this.m_toGet);
-        return localizedText4;
+        string format = LocalizationManager.Instance.GetLocalizedText("Moving_in!_1_Desc", "Get {0} Roomies");
+        return string.Format(format, this.m_toGet);
     }
 
     public override string GetTitle()

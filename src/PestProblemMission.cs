@@ -74,10 +74,10 @@ public class PestProblemMission : Mission
     private void PestDestroyed(string type, int sectorIndex)
     {
         // Contains is used instead of equality, so a name that embeds the stored type also counts.
-        bool flag = type.Contains(this.m_pestType) || this.m_pestType == "any";
+        bool typeMatches = type.Contains(this.m_pestType) || this.m_pestType == "any";
         // -1 is the any-sector wildcard; otherwise only the exact sector index counts.
-        bool flag2 = sectorIndex == this.m_requiredSector || this.m_requiredSector == -1;
-        if (flag && flag2)
+        bool sectorMatches = sectorIndex == this.m_requiredSector || this.m_requiredSector == -1;
+        if (typeMatches && sectorMatches)
         {
             this.m_done++;
             if (this.m_done >= this.m_required)
@@ -130,21 +130,18 @@ public class PestProblemMission : Mission
         // Each pest type has its own key; the key numbers do not follow the pestTypes order.
         if (this.m_pestType == PestProblemType.pestTypes[1])
         {
-            string localizedText = LocalizationManager.Instance.GetLocalizedText("Pesticide_3_Desc", "Destroy {0} Rat Pests");
-            localizedText = string.Format(localizedText, this.m_required);
-            return localizedText;
+            string format = LocalizationManager.Instance.GetLocalizedText("Pesticide_3_Desc", "Destroy {0} Rat Pests");
+            return string.Format(format, this.m_required);
         }
         if (this.m_pestType == PestProblemType.pestTypes[3])
         {
-            string localizedText2 = LocalizationManager.Instance.GetLocalizedText("Pesticide_2_Desc", "Squash {0} Cockroach Pests");
-            localizedText2 = string.Format(localizedText2, this.m_required);
-            return localizedText2;
+            string format = LocalizationManager.Instance.GetLocalizedText("Pesticide_2_Desc", "Squash {0} Cockroach Pests");
+            return string.Format(format, this.m_required);
         }
         if (this.m_pestType == PestProblemType.pestTypes[2])
         {
-            string localizedText3 = LocalizationManager.Instance.GetLocalizedText("Pesticide_1_Desc", "Squash {0} Vulture Pests");
-            localizedText3 = string.Format(localizedText3, this.m_required);
-            return localizedText3;
+            string format = LocalizationManager.Instance.GetLocalizedText("Pesticide_1_Desc", "Squash {0} Vulture Pests");
+            return string.Format(format, this.m_required);
         }
         // Reached for a type string not in pestTypes.
         return string.Empty;
@@ -162,10 +159,10 @@ public class PestProblemMission : Mission
         string localizedText = LocalizationManager.Instance.GetLocalizedText("Clear_Them_Out_Desc", "Destroy 100 Pests in {0}");
         // Location keys are 1-based while sector indices are 0-based. For example, sector 2 gives
         // "Location3_Name".
-        int num = this.m_requiredSector + 1;
-        string text = "Location" + num + "_Name";
+        int location = this.m_requiredSector + 1;
+        string locationKey = "Location" + location + "_Name";
         // The key doubles as the fallback, so a missing translation shows the key.
-        string arg = LocalizationManager.Instance.GetLocalizedText(text, text);
+        string arg = LocalizationManager.Instance.GetLocalizedText(locationKey, locationKey);
         return string.Format(localizedText, arg);
     }
 
