@@ -14,7 +14,7 @@ public class FairieParticles : MonoBehaviour
 
 	public void PlayCashParticle()
 	{
-		if ((Object)cashParticle != (Object)null)
+		if (cashParticle != null)
 		{
 			cashParticle.gameObject.layer = LayerMask.NameToLayer("Particle");
 			cashParticle.Play();
@@ -23,7 +23,7 @@ public class FairieParticles : MonoBehaviour
 
 	public void PlayShareParticle()
 	{
-		if ((Object)shareParticle != (Object)null)
+		if (shareParticle != null)
 		{
 			shareParticle.gameObject.layer = LayerMask.NameToLayer("Particle");
 			shareParticle.Play();
@@ -32,7 +32,7 @@ public class FairieParticles : MonoBehaviour
 
 	public void PlayGoldParticle()
 	{
-		if ((Object)goldParticle != (Object)null)
+		if (goldParticle != null)
 		{
 			goldParticle.gameObject.layer = LayerMask.NameToLayer("Particle");
 			goldParticle.Play();

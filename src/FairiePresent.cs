@@ -100,9 +100,9 @@ public class FairiePresent : MonoBehaviour
 		PlaySetupAnimation();
 		RectTransform rectTransform = base.transform as RectTransform;
 		rectTransform.SetParent(GetLocator(sector), false);
-		int num = UnityEngine.Random.Range(0, 2);
+		int coinFlip = UnityEngine.Random.Range(0, 2);
 		// Starts at either edge of the Min..Max range, chosen with equal odds.
-		m_startAnchor = ((num != 0) ? MaxAnchor : MinAnchor);
+		m_startAnchor = ((coinFlip != 0) ? MaxAnchor : MinAnchor);
 		m_targetAnchor = UnityEngine.Random.Range(MinAnchor, MaxAnchor);
 		rectTransform.anchorMin = rectTransform.anchorMin.SetX(m_startAnchor);
 		rectTransform.anchorMax = rectTransform.anchorMax.SetX(m_startAnchor);
@@ -126,15 +126,15 @@ public class FairiePresent : MonoBehaviour
 		else
 		{
 			// Range's upper bound is exclusive, so only sector indices 0 to 4 can be picked here.
-			int num2 = UnityEngine.Random.Range(0, 5);
+			int sectorIndex = UnityEngine.Random.Range(0, 5);
 			for (int k = 0; k < EnvironmentVisuals.Length; k++)
 			{
-				EnvironmentVisual environmentVisual2 = EnvironmentVisuals[k];
-				if (environmentVisual2.SectorIndex == num2)
+				EnvironmentVisual environmentVisual = EnvironmentVisuals[k];
+				if (environmentVisual.SectorIndex == sectorIndex)
 				{
-					for (int l = 0; l < environmentVisual2.Visuals.Length; l++)
+					for (int l = 0; l < environmentVisual.Visuals.Length; l++)
 					{
-						environmentVisual2.Visuals[l].SetActive(true);
+						environmentVisual.Visuals[l].SetActive(true);
 					}
 				}
 			}
@@ -179,31 +179,31 @@ public class FairiePresent : MonoBehaviour
 			else
 			{
 				RectTransform rectTransform = base.transform as RectTransform;
-				if ((UnityEngine.Object)rectTransform != (UnityEngine.Object)null)
+				if (rectTransform != null)
 				{
 					// Direction only: movement per frame is Speed times deltaTime, e.g. 0.1 *
 					// 0.016 = 0.0016 anchor units.
-					float num = Mathf.Sign(m_targetAnchor - m_startAnchor);
-					float num2 = num * Speed * Time.deltaTime;
-					rectTransform.anchorMin = rectTransform.anchorMin.SetX(rectTransform.anchorMin.x + num2);
-					rectTransform.anchorMax = rectTransform.anchorMax.SetX(rectTransform.anchorMax.x + num2);
+					float direction = Mathf.Sign(m_targetAnchor - m_startAnchor);
+					float step = direction * Speed * Time.deltaTime;
+					rectTransform.anchorMin = rectTransform.anchorMin.SetX(rectTransform.anchorMin.x + step);
+					rectTransform.anchorMax = rectTransform.anchorMax.SetX(rectTransform.anchorMax.x + step);
 					// Overshoot of the target picks a new target inset by |InitialAnchor| from
 					// each edge, e.g. 0.4 to 0.8 with the defaults.
 					if (Mathf.Abs(rectTransform.anchorMin.x - m_startAnchor) > Mathf.Abs(m_targetAnchor - m_startAnchor))
 					{
 						m_startAnchor = rectTransform.anchorMin.x;
 						m_targetAnchor = UnityEngine.Random.Range(MinAnchor + Mathf.Abs(InitialAnchor), MaxAnchor - Mathf.Abs(InitialAnchor));
-						int num3 = 0;
+						int rerolls = 0;
 						// Rerolls up to 20 times to avoid a target closer than 2 * Speed; after
 						// that the last roll is kept.
-						while (Mathf.Abs(m_targetAnchor - m_startAnchor) < 2f * Speed && num3 < 20)
+						while (Mathf.Abs(m_targetAnchor - m_startAnchor) < 2f * Speed && rerolls < 20)
 						{
-							num3++;
+							rerolls++;
 							m_targetAnchor = UnityEngine.Random.Range(MinAnchor + Mathf.Abs(InitialAnchor), MaxAnchor - Mathf.Abs(InitialAnchor));
 						}
 					}
 					// Mathf.Sign returns 1 for zero, so the zero branch only guards the formula.
-					float x = (num == 0f) ? m_initialXScale : (num * m_initialXScale);
+					float x = (direction == 0f) ? m_initialXScale : (direction * m_initialXScale);
 					rectTransform.localScale = rectTransform.localScale.SetX(x);
 				}
 			}
@@ -241,15 +241,15 @@ public class FairiePresent : MonoBehaviour
 	/// </summary>
 	protected void Stop()
 	{
-		Button component = GetComponent<Button>();
-		if ((UnityEngine.Object)component != (UnityEngine.Object)null)
+		Button button = GetComponent<Button>();
+		if (button != null)
 		{
-			component.interactable = false;
+			button.interactable = false;
 		}
-		Touchable component2 = GetComponent<Touchable>();
-		if ((UnityEngine.Object)component2 != (UnityEngine.Object)null)
+		Touchable touchable = GetComponent<Touchable>();
+		if (touchable != null)
 		{
-			component2.enabled = false;
+			touchable.enabled = false;
 		}
 		FairieManager.Instance.RemovePresent(this);
 		m_prizeEnabled = false;
