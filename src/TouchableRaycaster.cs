@@ -52,7 +52,7 @@ public class TouchableRaycaster : GraphicRaycaster
         }
         // Distance to the nearest blocking 3D or 2D collider; graphics at or beyond it are
         // dropped.
-        float num = float.MaxValue;
+        float hitDistance = float.MaxValue;
         var ray = new Ray();
         if (eventCamera != null)
         {
@@ -71,7 +71,7 @@ public class TouchableRaycaster : GraphicRaycaster
                 RaycastHit hitInfo;
                 if (Physics.Raycast(ray, out hitInfo, maxDistance, m_BlockingMask))
                 {
-                    num = hitInfo.distance;
+                    hitDistance = hitInfo.distance;
                 }
             }
             if (blockingObjects == BlockingObjects.TwoD || blockingObjects == BlockingObjects.All)
@@ -81,7 +81,7 @@ public class TouchableRaycaster : GraphicRaycaster
                 {
                     // Physics2D reports a fraction of the ray length, so it is scaled back to
                     // distance.
-                    num = rayIntersection.fraction * maxDistance;
+                    hitDistance = rayIntersection.fraction * maxDistance;
                 }
             }
         }
@@ -90,24 +90,24 @@ public class TouchableRaycaster : GraphicRaycaster
         for (int i = 0; i < m_RaycastResults.Count; i++)
         {
             var gameObject = m_RaycastResults[i].gameObject;
-            bool flag = true;
+            bool appendGraphic = true;
             // Graphics facing away from the camera, or away from screen forward without a camera,
             // are skipped.
             if (ignoreReversedGraphics)
             {
                 if (eventCamera == null)
                 {
-                    Vector3 vector3 = gameObject.transform.rotation * Vector3.forward;
-                    flag = Vector3.Dot(Vector3.forward, vector3) > 0.0;
+                    Vector3 graphicForward = gameObject.transform.rotation * Vector3.forward;
+                    appendGraphic = Vector3.Dot(Vector3.forward, graphicForward) > 0.0;
                 }
                 else
                 {
-                    Vector3 vector3_1 = eventCamera.transform.rotation * Vector3.forward;
-                    Vector3 vector3_2 = gameObject.transform.rotation * Vector3.forward;
-                    flag = Vector3.Dot(vector3_1, vector3_2) > 0.0;
+                    Vector3 cameraForward = eventCamera.transform.rotation * Vector3.forward;
+                    Vector3 graphicForward = gameObject.transform.rotation * Vector3.forward;
+                    appendGraphic = Vector3.Dot(cameraForward, graphicForward) > 0.0;
                 }
             }
-            if (flag)
+            if (appendGraphic)
             {
                 float t = 0.0f;
                 if (eventCamera == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay)
@@ -126,7 +126,7 @@ public class TouchableRaycaster : GraphicRaycaster
                         continue;
                     }
                 }
-                if (t >= (double)num)
+                if (t >= hitDistance)
                 {
                     continue;
                 }
