@@ -23,9 +23,9 @@ public class EventIntroController : MonoBehaviour
 
 	private void Awake()
 	{
-		Popup component = GetComponent<Popup>();
-		component.OnEnterAnimationEnd += OnEnterAnimationEnd;
-		component.OnExitAnimationEnd += OnExitAnimationEnd;
+		Popup popup = GetComponent<Popup>();
+		popup.OnEnterAnimationEnd += OnEnterAnimationEnd;
+		popup.OnExitAnimationEnd += OnExitAnimationEnd;
 	}
 
 	private void OnEnterAnimationEnd()
@@ -67,9 +67,9 @@ public class EventIntroController : MonoBehaviour
 		// A key with no record means never seen, so the intro shows.
 		if (m_seenEventIntros.ContainsKey(key))
 		{
-			int num = m_seenEventIntros[key];
+			int seenYear = m_seenEventIntros[key];
 			DateTime utcNow = DateTime.UtcNow;
-			if (num == utcNow.Year)
+			if (seenYear == utcNow.Year)
 			{
 				return false;
 			}
