@@ -194,7 +194,7 @@ public class DogIAPController : MonoBehaviour
 		DogContainer.transform.position += requiredFacingDir * m_dogMoveSpeed * Time.deltaTime;
 
 		// Check if close in enough to start attacking yet
-		Vector3 distanceVector = (Vector3) m_fairyToChase.transform.position - DogContainer.transform.position;
+		Vector3 distanceVector = m_fairyToChase.transform.position - DogContainer.transform.position;
 		float distance = distanceVector.magnitude;
 		// Once in range the dog leaps, and stays Attacking until the animator returns to an idle
 		// clip.
@@ -251,7 +251,7 @@ public class DogIAPController : MonoBehaviour
         {
             if (bestFairy.transform.position.x >= MinChasePosition.position.x && bestFairy.transform.position.x <= MaxChasePosition.position.x)
             {
-                m_fairyToChase = bestFairy as FairiePresent;
+                m_fairyToChase = bestFairy;
 				// Check if close enough to start attacking immediately
 				Vector3 distanceVector = m_fairyToChase.transform.position - DogContainer.transform.position;
 				float distance = distanceVector.magnitude;

@@ -142,7 +142,7 @@ public class JSONTools
 	
 	public static float ReadFloat(object obj)
 	{
-		double floatA = (double)ReadDouble(obj);
+		double floatA = ReadDouble(obj);
 		// Doubles beyond the float range become infinity.
 		return Convert.ToSingle(floatA);
 	}

@@ -84,7 +84,7 @@ public class OddballData
         if (gameData.TryGetValue("Room", out outValue))
         {
             // Enum.Parse throws if the room name does not match a TopicType member.
-            Room = (ClickerConstants.TopicType)(ClickerConstants.TopicType)Enum.Parse(typeof(ClickerConstants.TopicType), outValue.ToString());
+            Room = (ClickerConstants.TopicType)Enum.Parse(typeof(ClickerConstants.TopicType), outValue.ToString());
         }
 
         if (gameData.TryGetValue("Environment", out outValue))
@@ -148,7 +148,7 @@ public static class OddballTextData
                 {
                     string roomKey = string.Format("Game{0}_Games", (int)data.Room + 1);
                     // Parameter is a fraction shown as a whole percent: 0.25 becomes 25.
-                    int val = (int)(Mathf.RoundToInt(data.PerkData.Parameter * 100));
+                    int val = Mathf.RoundToInt(data.PerkData.Parameter * 100);
                     return string.Format(perkDesc, lm.GetLocalizedText(roomKey, roomKey), val);
                 }
 
@@ -157,7 +157,7 @@ public static class OddballTextData
                 {
 
                     string locationKey = string.Format("Location{0}_Name", data.Environment + 1);
-                    int val = (int)(Mathf.RoundToInt(data.PerkData.Parameter *100));
+                    int val = Mathf.RoundToInt(data.PerkData.Parameter *100);
                     return string.Format(perkDesc, lm.GetLocalizedText(locationKey, locationKey), val);
 
                 }
@@ -165,7 +165,7 @@ public static class OddballTextData
                 {
 
                     string locationKey = string.Format("Location{0}_Name", data.Environment + 1);
-                    int val = (int)(Mathf.RoundToInt(data.PerkData.Parameter * 100));
+                    int val = Mathf.RoundToInt(data.PerkData.Parameter * 100);
 
                     // Argument order differs here: percent first, then location, matching the
                     // placeholders in this perk's text.
@@ -178,7 +178,7 @@ public static class OddballTextData
                     string locationKey = string.Format("Location{0}_Name", data.Environment + 1);
 
 
-                    int val = (int)(Mathf.RoundToInt(data.PerkData.Parameter * 100));
+                    int val = Mathf.RoundToInt(data.PerkData.Parameter * 100);
 
                     return string.Format(perkDesc, lm.GetLocalizedText(roomKey, roomKey), lm.GetLocalizedText(locationKey, locationKey), val);
                 }

@@ -86,11 +86,10 @@ public class ShopObjectController : MonoBehaviour, IListItem {
                 _upgradeType = (ClickerConstants.UpgradeType)Enum.Parse(typeof(ClickerConstants.UpgradeType), type);
             }
             if (data.ContainsKey("Amount")) {
-                _reward = (double)JSONTools.ReadDouble(data["Amount"]);
+                _reward = JSONTools.ReadDouble(data["Amount"]);
             }
             if (data.ContainsKey("Cost")) {
-                double _cost = (double)JSONTools.ReadDouble(data["Cost"]);
-                _price = _cost;
+                _price = JSONTools.ReadDouble(data["Cost"]);
             }
             if (data.ContainsKey("CashType")) {
                 string cash = data["CashType"].ToString();

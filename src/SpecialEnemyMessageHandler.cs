@@ -108,7 +108,7 @@ public class SpecialEnemyMessageHandler : MonoBehaviour
 		long expireLocal = (long)KeyValueStorage.GetValue(payloadExpireKey, 0);
 
 		DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		date = date.AddMilliseconds((double)expireLocal);
+		date = date.AddMilliseconds(expireLocal);
 		// Compares a UTC date with local time; the offset shifts the effective expiry by the
 		// device's time zone.
 		bool isExpired = date <= DateTime.Now;
