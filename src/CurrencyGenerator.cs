@@ -618,7 +618,7 @@ public class CurrencyGenerator : IListItem
 			
 			// Below half a second, ProgressComplete pays continuously by elapsed time instead of
 			// in whole cycles.
-			return CurrentTimer < 0.5;
+			return CurrentTimer < SliderThreshold;
 		}
 	}
 	
@@ -784,7 +784,7 @@ public class CurrencyGenerator : IListItem
 			var timeOverflow = (float)m_waitTimer;
 			var timeClicked = m_timerStarted + timeOverflow;
 			
-			if (CurrentTimer >= 0.5)
+			if (CurrentTimer >= SliderThreshold)
 			{
 				// More than one cycle has elapsed: one full payout is made, and the leftover time
 				// carries into the next cycle.
