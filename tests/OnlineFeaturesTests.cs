@@ -110,7 +110,7 @@ namespace Tests
 			});
 		}
 
-		/// <summary>DCInboxHandler pays and marks read only with ClickerGameController (step 7): the mark is made here.</summary>
+		/// <summary>DCInboxHandler pays and marks read only with ClickerGameController: the mark is made here.</summary>
 		/// <summary>A reward sent while playing is fetched on resume and shown; closing its popup pays it
 		/// once and marks it read, so the next resume fetches nothing. Two resumes in a row start two
 		/// polls of the inbox: the message is still shown and paid once.</summary>
