@@ -256,10 +256,10 @@ public class WelcomeBackController : MonoBehaviour
 
 	void SetVideoButtonActive(bool active)
 	{
-		((DoubleUpButton as DCButton).gameObject.transform.parent).gameObject.SetActive(active);
-		(DoubleUpButton as DCButton).CallToActionEnabled = active;
-		(DoubleUpButton as DCButton).enabled = active;
-		(DoubleUpButton as DCButton).interactable = active;
+		DoubleUpButton.gameObject.transform.parent.gameObject.SetActive(active);
+		DoubleUpButton.CallToActionEnabled = active;
+		DoubleUpButton.enabled = active;
+		DoubleUpButton.interactable = active;
 	}
 
 	#region Event Handlers
