@@ -724,13 +724,13 @@ public class ClickerAnalytics : MonoBehaviour
             ae.AddInt("Friends", OddballSocialManager.Instance.friendsData.Count);    
         }
 
-        int inCurrentLevel = 0;
-        int inHighestLevel = 0;
+        int uniqueRoomies = 0;
+        int totalRoomies = 0;
 
-        OddballManager.Instance.GetUniqueOddballCount(out inCurrentLevel, out inHighestLevel);
+        OddballManager.Instance.GetUniqueOddballCount(out uniqueRoomies, out totalRoomies);
 
-        ae.AddInt("Roomies", inCurrentLevel);
-        ae.AddInt("MaxRoomies", inHighestLevel);
+        ae.AddInt("Roomies", uniqueRoomies);
+        ae.AddInt("MaxRoomies", totalRoomies);
         ae.AddString("Connected", OddballSocialManager.Instance.FacebookLoggedIn ? "True" : "False");
 
         if (enter)
@@ -762,13 +762,13 @@ public class ClickerAnalytics : MonoBehaviour
         AddProgressPerformanceInformation(ae);
         AddUserBehaviorInformation(ae);
 
-        int inCurrentLevel = 0;
-        int inHighestLevel = 0;
+        int uniqueRoomies = 0;
+        int totalRoomies = 0;
 
-        OddballManager.Instance.GetUniqueOddballCount(out inCurrentLevel, out inHighestLevel);
+        OddballManager.Instance.GetUniqueOddballCount(out uniqueRoomies, out totalRoomies);
 
-        ae.AddInt("Roomies", inCurrentLevel);
-        ae.AddInt("MaxRoomies", inHighestLevel);
+        ae.AddInt("Roomies", uniqueRoomies);
+        ae.AddInt("MaxRoomies", totalRoomies);
         if (OddballSocialManager.Instance.FriendsUpdated)
         {
             ae.AddInt("Friends", OddballSocialManager.Instance.friendsData.Count);

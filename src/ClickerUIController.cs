@@ -144,10 +144,10 @@ public class ClickerUIController : MonoBehaviour
         buyMultiplierButton.SetMultiBuyButtonInteractable(unlockedMultiBuy);
 
 
-        var totalOddballs = 0;
         var uniqueOddballs = 0;
-        OddballManager.Instance.GetUniqueOddballCount(out totalOddballs, out uniqueOddballs);
-        var haveADoge = totalOddballs > 0;
+        var totalOddballs = 0;
+        OddballManager.Instance.GetUniqueOddballCount(out uniqueOddballs, out totalOddballs);
+        var haveADoge = uniqueOddballs > 0;
         var isOnline = NetworkState.CurrentState == NetworkState.Status.Online;
         // Connect needs at least one oddball and a connection. It is re-evaluated only when
         // buttons are refreshed, not when network status changes.

@@ -620,13 +620,13 @@ public class CurrencyGeneratorManager : MonoBehaviour
 
     public void UpdateNumGeneratorsUnlocked()
     {
-        int num = 0;
+        int unlocked = 0;
         for (int i = 0; i < m_generatorLists.Length; ++i)
         {
-            num += GetNumGeneratorsUnlocked(i);
+            unlocked += GetNumGeneratorsUnlocked(i);
         }
 
-        NumGeneratorsUnlocked = num;
+        NumGeneratorsUnlocked = unlocked;
         MaxGeneratorPurchased = Mathf.Max(MaxGeneratorPurchased, NumGeneratorsUnlocked);
     }
 
@@ -636,7 +636,7 @@ public class CurrencyGeneratorManager : MonoBehaviour
     /// </summary>
     public int GetNumGeneratorsUnlocked(int sector)
     {
-        int num = 0;
+        int unlocked = 0;
         if (0 <= sector && sector < m_generatorLists.Length)
         {
             CurrencyGeneratorList list = m_generatorLists[sector];
@@ -646,13 +646,13 @@ public class CurrencyGeneratorManager : MonoBehaviour
                 {
                     if (list.GetGenerator(i).IsPurchased)
                     {
-                        ++num;
+                        ++unlocked;
                     }
                 }
             }
         }
 
-        return num;
+        return unlocked;
     }
 
     /// <summary>

@@ -64,12 +64,12 @@ public class IAPPurchaseObjectController : MonoBehaviour
             // The sale amount is looked up by product identifier, so PurchaseInformation must be
             // set when OnSale is true.
             int salesAmountForProductIdentifier = PremiumCurrencyStoreProduct.GetSalesAmountForProductIdentifier(StoreProduct, StoreProduct.PurchaseInformation.ProductIdentifier);
-            string text2 = salesAmountForProductIdentifier.ToString(ButtonAmountFormat);
-            foreach (Text text3 in GetTitles)
+            string amountText = salesAmountForProductIdentifier.ToString(ButtonAmountFormat);
+            foreach (Text title in GetTitles)
             {
-                if (text3 != null)
+                if (title != null)
                 {                    
-                    text3.SetText(text2);
+                    title.SetText(amountText);
                 }
             }
         }
@@ -78,12 +78,12 @@ public class IAPPurchaseObjectController : MonoBehaviour
             if (SalesContainer != null)
                 SalesContainer.SetActive(false);
 
-            string text2 = StoreProduct.GetRegularAmount().ToString(ButtonAmountFormat);
+            string amountText = StoreProduct.GetRegularAmount().ToString(ButtonAmountFormat);
             // As in the sale branch, null entries in GetTitles are skipped here.
-            foreach (Text text3 in GetTitles)
+            foreach (Text title in GetTitles)
             {
-                if (text3 != null)
-                    text3.SetText(text2);
+                if (title != null)
+                    title.SetText(amountText);
             }
         }
 

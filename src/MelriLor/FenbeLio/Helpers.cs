@@ -30,17 +30,17 @@ namespace MelriLor.FenbeLio
         {
             // Set first so every false return leaves the caller's default.
             outValue = defaultValue;
-            object outoutput;
-            if (!dictionary.TryGetValue(keyValue, out outoutput) ||
-                outoutput == null ||
-                !s_numericOutputTypes.Contains(outoutput.GetType()))
+            object output;
+            if (!dictionary.TryGetValue(keyValue, out output) ||
+                output == null ||
+                !s_numericOutputTypes.Contains(output.GetType()))
             {
                 //not valid output type, used default
                 return false;
             }
 
             // May throw OverflowException when narrowing, e.g. 300 into byte.
-            object convertedValue = System.Convert.ChangeType(outoutput, typeof(OutType));
+            object convertedValue = System.Convert.ChangeType(output, typeof(OutType));
             outValue = (OutType)convertedValue;
             return true;
         }
@@ -63,14 +63,14 @@ namespace MelriLor.FenbeLio
             }
 
             outValue = defaultValue;
-            object outoutput;
-            if (!dictionary.TryGetValue(keyValue, out outoutput) ||
-                !(outoutput is OutType))
+            object output;
+            if (!dictionary.TryGetValue(keyValue, out output) ||
+                !(output is OutType))
             {
                 return false;
             }
 
-            outValue = (OutType)outoutput;
+            outValue = (OutType)output;
             return true;
         }
 
