@@ -69,28 +69,17 @@ namespace Tests
 		public void SecondStartShowsTheTimeAwayEarningsAndAWatchedVideoPaysThemOnceMore()
 		{
 			var dir = Fresh.NewDataFolder();
-			Fresh.Run(() =>
-			{
-				// The welcome back waits for a player past the doomsday lessons.
-				ScreensTests.PlayFirstDoomsday(GameCoreTests.PlayBought(dir));
-				Engine.SendApplicationMessage("OnApplicationPause", true);
-			});
+			LeaveAfterTheFirstDoomsday(dir);
 			Fresh.Run(() =>
 			{
 				// An hour away.
-				Engine.Start(dir);
-				var profile = GameCoreTests.SavedProfile();
 				var left = DateTime.Now.AddHours(-1);
-				profile["TimeStamp"] = left;
-				KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));
-				KeyValueStorage.Flush();
-				double saved = Convert.ToDouble(profile["CurrentCashTotal"]);
-
-				Player.Scenes.Start(dir);
-				for (int i = 0; i < 600 && TutorialManager.Instance == null; i++) Engine.RunFrame();
-				var welcome = TutorialManager.Instance.ClickerUIController.WelcomeBackObject;
-				for (int i = 0; i < 600 && !welcome.gameObject.activeSelf; i++) Engine.RunFrame();
-				Assert.True(welcome.gameObject.activeSelf);
+				double saved = 0;
+				var welcome = ComeBack(dir, profile =>
+				{
+					profile["TimeStamp"] = left;
+					saved = Convert.ToDouble(profile["CurrentCashTotal"]);
+				});
 
 				var game = ClickerGameController.Instance;
 				double earned = game.CurrentCashLerpTotal - saved;
@@ -116,28 +105,44 @@ namespace Tests
 		public void AReturnWithinTheDoubleUpsCooldownOffersNoDoubleUp()
 		{
 			var dir = Fresh.NewDataFolder();
+			LeaveAfterTheFirstDoomsday(dir);
+			Fresh.Run(() =>
+			{
+				// An hour away, with the double up paid half an hour before leaving.
+				var welcome = ComeBack(dir, profile =>
+				{
+					profile["TimeStamp"] = DateTime.Now.AddHours(-1);
+					profile["WelcomeBackVideoNextAvailable"] = DateTime.Now.AddMinutes(30);
+				});
+				Assert.False(welcome.DoubleUpButton.transform.parent.gameObject.activeSelf);
+			});
+		}
+
+		/// <summary>The welcome back waits for a player past the doomsday lessons.</summary>
+		static void LeaveAfterTheFirstDoomsday(string dir)
+		{
 			Fresh.Run(() =>
 			{
 				ScreensTests.PlayFirstDoomsday(GameCoreTests.PlayBought(dir));
 				Engine.SendApplicationMessage("OnApplicationPause", true);
 			});
-			Fresh.Run(() =>
-			{
-				// An hour away, with the double up paid half an hour before leaving.
-				Engine.Start(dir);
-				var profile = GameCoreTests.SavedProfile();
-				profile["TimeStamp"] = DateTime.Now.AddHours(-1);
-				profile["WelcomeBackVideoNextAvailable"] = DateTime.Now.AddMinutes(30);
-				KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));
-				KeyValueStorage.Flush();
+		}
 
-				Player.Scenes.Start(dir);
-				for (int i = 0; i < 600 && TutorialManager.Instance == null; i++) Engine.RunFrame();
-				var welcome = TutorialManager.Instance.ClickerUIController.WelcomeBackObject;
-				for (int i = 0; i < 600 && !welcome.gameObject.activeSelf; i++) Engine.RunFrame();
-				Assert.True(welcome.gameObject.activeSelf);
-				Assert.False(welcome.DoubleUpButton.transform.parent.gameObject.activeSelf);
-			});
+		/// <summary>Starts again with the saved profile changed by <paramref name="away"/> and waits for the welcome back.</summary>
+		static WelcomeBackController ComeBack(string dir, Action<Dictionary<string, object>> away)
+		{
+			Engine.Start(dir);
+			var profile = GameCoreTests.SavedProfile();
+			away(profile);
+			KeyValueStorage.SetValue("Profile", JSON.Serialise(profile));
+			KeyValueStorage.Flush();
+
+			Player.Scenes.Start(dir);
+			for (int i = 0; i < 600 && TutorialManager.Instance == null; i++) Engine.RunFrame();
+			var welcome = TutorialManager.Instance.ClickerUIController.WelcomeBackObject;
+			for (int i = 0; i < 600 && !welcome.gameObject.activeSelf; i++) Engine.RunFrame();
+			Assert.True(welcome.gameObject.activeSelf);
+			return welcome;
 		}
 	}
 }
